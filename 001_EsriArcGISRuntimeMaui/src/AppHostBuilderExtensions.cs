@@ -1,0 +1,41 @@
+#if !WINDOWS
+using Microsoft.Maui.Hosting;
+using Esri.ArcGISRuntime.UI.Controls;
+using Esri.ArcGISRuntime.Maui.Handlers;
+using Microsoft.Maui.Controls.Hosting;
+
+namespace Esri.ArcGISRuntime.Maui;
+
+public static class AppHostBuilderExtensions
+{
+	public static MauiAppBuilder UseArcGISRuntime(this MauiAppBuilder builder)
+	{
+		return UseArcGISRuntime(builder, null);
+	}
+
+	public static MauiAppBuilder UseArcGISRuntime(this MauiAppBuilder builder, Action<IArcGISConfiguration>? configure)
+	{
+		builder.ConfigureMauiHandlers(handlers =>
+		{
+			// Add custom Control handler to replace default one.
+#if ANDROID
+			handlers.AddHandler(typeof(MapView), typeof(MapViewHandler));
+#elif IOS
+			handlers.AddHandler(typeof(MapView), typeof(MapViewHandler));
+#endif
+		});
+		builder.ConfigureMauiHandlers(handlers =>
+		{
+			// Add custom Control handler to replace default one.
+#if ANDROID
+			handlers.AddHandler(typeof(SceneView), typeof(SceneViewHandler));
+#elif IOS
+			handlers.AddHandler(typeof(SceneView), typeof(SceneViewHandler));
+#endif
+		});
+
+		ArcGISRuntimeEnvironment.Initialize(configure);
+		return builder;
+	}
+}
+#endif

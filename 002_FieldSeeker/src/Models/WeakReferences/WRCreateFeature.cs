@@ -1,0 +1,14 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace FieldSeeker.Models.WeakReferences
+{
+    /// <summary>
+    /// Messenger payload carrying a plain string. The sender and recipients must agree on its
+    /// meaning.
+    /// </summary>
+    public class WRCreateFeature : ValueChangedMessage<string>
+    {
+        public WRCreateFeature(string value) : base(value)
+        { }
+    }
+}

@@ -1,0 +1,14 @@
+namespace FieldSeeker.Views.Search
+{
+    using CommunityToolkit.Maui.Views;
+    using FieldSeeker.Models.Search;
+    using FieldSeeker.ViewModels.Search;
+
+    public partial class CustomSearchPage : ContentPage
+    {
+        /// <summary>
+        /// Static, so one value is shared by all instances; empty until assigned.
+        /// </summary>
+        public static string FeatureLayer = string.Empty;
+    }
+}

@@ -1,0 +1,19 @@
+using CommunityToolkit.Maui.Alerts;
+using CommunityToolkit.Maui.Core;
+using FieldSeeker.ViewModels.ServiceRequestManager;
+using Microsoft.Maui.Controls;
+
+namespace FieldSeeker.Views.ServiceRequestManager;
+
+public partial class ServiceRequestPage : ContentPage
+{
+    private sealed partial class id
+    {
+        /// <summary>
+        /// Explicit empty constructor; adds no setup beyond any field initializers.
+        /// </summary>
+        public id()
+        {
+        }
+    }
+}
