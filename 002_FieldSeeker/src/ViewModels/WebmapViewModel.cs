@@ -20,7 +20,6 @@ using FieldSeekerMAUI.Constants;
 using static FieldSeekerMAUI.Helpers.Common;
 using static FieldSeeker.Models.AppSetting;
 using static FieldSeekerMAUI.Constants.AppConstant;
-using Field = FieldSeeker.Models.AppSetting.Field;
 using Grid = Microsoft.Maui.Controls.Grid;
 using Map = Esri.ArcGISRuntime.Mapping.Map;
 
@@ -685,7 +684,7 @@ public partial class WebmapViewModel : FieldSeekerMAUI.ViewModels.BaseViewModel
         if (AddNewLocation.ObjAttributesValueDictionary != null)
         {
             // The object id is stored as text.
-            CommaSeperatedObject = AddNewLocation.ObjAttributesValueDictionary[Field.ObjectId].ToString();
+            CommaSeperatedObject = AddNewLocation.ObjAttributesValueDictionary[AppSetting.Field.ObjectId].ToString();
         }
 
         isTreatmentClicked = true;

@@ -11,7 +11,7 @@ namespace FieldSeekerMAUI.Helpers
     /// Builds the bottom bars that screens place in their own grids, and passes taps on to
     /// navigation or to the shared map view model.
     /// </summary>
-    public class Common
+    public partial class Common
     {
         /// <summary>
         /// Shared by every menu built here and read only when a button is tapped, so taps use

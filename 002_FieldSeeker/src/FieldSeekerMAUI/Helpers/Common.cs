@@ -44,7 +44,6 @@ namespace FieldSeekerMAUI.Helpers
 {
     public partial class Common
     {
-        public static WebmapViewModel webMapViewModel;
         public static int SelectedLayerMTabItemIndex { get; set; }
         public static int SelectedSearchMTabItemIndex { get; set; }
         public static Basemap BaseMapItem { get; set; }

@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Crashes;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Models;
-using Field = FieldSeeker.Models.AppSetting.Field;
 
 namespace FieldSeekerMAUI.Helpers
 {
@@ -59,9 +58,9 @@ namespace FieldSeekerMAUI.Helpers
                             // reported and skipped while the others still load.
                             _measurementConversions.Add(new MeasurementConversions
                             {
-                                From = feat.Attributes[Field.UnitFrom]?.ToString(),
-                                To = feat.Attributes[Field.UnitTo]?.ToString(),
-                                MultiPlier = feat.Attributes[Field.Multiplier]?.ToString()
+                                From = feat.Attributes[AppSetting.Field.UnitFrom]?.ToString(),
+                                To = feat.Attributes[AppSetting.Field.UnitTo]?.ToString(),
+                                MultiPlier = feat.Attributes[AppSetting.Field.Multiplier]?.ToString()
                             });
                         }
                         catch (Exception ex)

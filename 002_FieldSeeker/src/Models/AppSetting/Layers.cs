@@ -1,4 +1,4 @@
-namespace FieldSeeker.Models.AppSetting { 
+namespace FieldSeeker.Models.AppSettingLayerNames { 
 /// <summary>
 /// Layer and table names kept as exact text; the values are compared, not the member names.
 /// BeeHives contains a space. Any name used as a key in AppConstant's dictionaries must stay unique

@@ -1,0 +1,160 @@
+// The phone's part that no platform gives here: a dispatcher, the Essentials services that the app calls
+// (preferences and files in a folder of this machine, connectivity on, device info, a position from a setting,
+// sign-in through the portal stand-in), then the app's own start, MauiProgram.CreateMauiApp().
+using System.Reflection;
+using System.Text.Json;
+using Microsoft.Maui.Authentication;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Devices.Sensors;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+
+namespace FieldSeekerHost
+{
+    public static class PhoneHost
+    {
+        static bool started;
+
+        // FIELDSEEKER_HOME: the folder that holds the app's files and preferences (default: a folder under the temp path).
+        // FIELDSEEKER_POSITION: "latitude,longitude" that the GPS reports.
+        public static string Home { get; private set; }
+
+        public static void Start()
+        {
+            if (started)
+            {
+                return;
+            }
+            started = true;
+            Home = Environment.GetEnvironmentVariable("FIELDSEEKER_HOME") ?? Path.Combine(Path.GetTempPath(), "fieldseeker-home");
+            Directory.CreateDirectory(Path.Combine(Home, "cache"));
+            DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
+            Call(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => true), (Action<Action>)(a => a()));
+            Call(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(Home, "preferences.json")));
+            Call(typeof(FileSystem), "SetCurrent", new FolderFileSystem(Home));
+            Call(typeof(Connectivity), "SetCurrent", new OnlineConnectivity());
+            Call(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
+            Call(typeof(Geolocation), "SetDefault", new SettingGeolocation());
+            Call(typeof(WebAuthenticator), "SetDefault", new PortalWebAuthenticator());
+        }
+
+        // Builds the app as the platform does and returns its first window.
+        public static Window CreateWindow()
+        {
+            Start();
+            var mauiApp = FieldSeekerMAUI.MauiProgram.CreateMauiApp();
+            var app = mauiApp.Services.GetService(typeof(IApplication)) as IApplication;
+            var window = (Window)app.CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+            ((IWindow)window).Created();
+            return window;
+        }
+
+        static void Call(Type type, string name, params object[] args) =>
+            type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
+
+        class InlineDispatcherProvider : IDispatcherProvider
+        {
+            readonly InlineDispatcher dispatcher = new InlineDispatcher();
+            public IDispatcher GetForCurrentThread() => dispatcher;
+        }
+
+        class InlineDispatcher : IDispatcher
+        {
+            public bool IsDispatchRequired => false;
+            public bool Dispatch(Action action) { action(); return true; }
+            public bool DispatchDelayed(TimeSpan delay, Action action) { Task.Delay(delay).ContinueWith(_ => action()); return true; }
+            public IDispatcherTimer CreateTimer() => new ThreadTimer();
+        }
+
+        class ThreadTimer : IDispatcherTimer
+        {
+            System.Threading.Timer timer;
+            public TimeSpan Interval { get; set; }
+            public bool IsRepeating { get; set; } = true;
+            public bool IsRunning => timer != null;
+            public event EventHandler Tick;
+            public void Start() => timer ??= new System.Threading.Timer(_ => { if (!IsRepeating) Stop(); Tick?.Invoke(this, EventArgs.Empty); }, null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
+            public void Stop() { timer?.Dispose(); timer = null; }
+        }
+
+        class FilePreferences : IPreferences
+        {
+            readonly string file;
+            readonly Dictionary<string, JsonElement> values;
+            public FilePreferences(string file)
+            {
+                this.file = file;
+                values = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)) : new();
+            }
+            static string Key(string key, string sharedName) => string.IsNullOrEmpty(sharedName) ? key : sharedName + "/" + key;
+            public bool ContainsKey(string key, string sharedName) { lock (values) return values.ContainsKey(Key(key, sharedName)); }
+            public void Remove(string key, string sharedName) { lock (values) { values.Remove(Key(key, sharedName)); Save(); } }
+            public void Clear(string sharedName) { lock (values) { values.Clear(); Save(); } }
+            public void Set<T>(string key, T value, string sharedName) { lock (values) { values[Key(key, sharedName)] = JsonSerializer.SerializeToElement(value); Save(); } }
+            public T Get<T>(string key, T defaultValue, string sharedName)
+            {
+                lock (values) return values.TryGetValue(Key(key, sharedName), out var value) ? value.Deserialize<T>() : defaultValue;
+            }
+            void Save() => File.WriteAllText(file, JsonSerializer.Serialize(values));
+        }
+
+        class FolderFileSystem : IFileSystem
+        {
+            public FolderFileSystem(string home) { AppDataDirectory = home; CacheDirectory = Path.Combine(home, "cache"); }
+            public string CacheDirectory { get; }
+            public string AppDataDirectory { get; }
+            public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
+            public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
+        }
+
+        class OnlineConnectivity : IConnectivity
+        {
+            public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
+            public NetworkAccess NetworkAccess => NetworkAccess.Internet;
+            public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
+        }
+
+        class PhoneDeviceInfo : IDeviceInfo
+        {
+            public string Model => "Host";
+            public string Manufacturer => "Host";
+            public string Name => Environment.MachineName;
+            public string VersionString => Environment.OSVersion.VersionString;
+            public Version Version => Environment.OSVersion.Version;
+            public DevicePlatform Platform => DevicePlatform.Android;
+            public DeviceIdiom Idiom => DeviceIdiom.Phone;
+            public DeviceType DeviceType => DeviceType.Virtual;
+        }
+
+        class SettingGeolocation : IGeolocation
+        {
+            static Location Position()
+            {
+                var parts = (Environment.GetEnvironmentVariable("FIELDSEEKER_POSITION") ?? "27.9506,-82.4572").Split(',');
+                return new Location(double.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)) { Timestamp = DateTimeOffset.Now };
+            }
+            public Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Position());
+            public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken) => Task.FromResult(Position());
+            public bool IsListeningForeground { get; private set; }
+            public bool IsEnabled => true;
+            public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged;
+            public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed { add { } remove { } }
+            public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request)
+            {
+                IsListeningForeground = true;
+                LocationChanged?.Invoke(this, new GeolocationLocationChangedEventArgs(Position()));
+                return Task.FromResult(true);
+            }
+            public void StopListeningForeground() => IsListeningForeground = false;
+        }
+
+        // Sign-in is a plain stand-in: the browser step answers with an authorization code at once.
+        class PortalWebAuthenticator : IWebAuthenticator
+        {
+            public Task<WebAuthenticatorResult> AuthenticateAsync(WebAuthenticatorOptions options) => AuthenticateAsync(options, CancellationToken.None);
+            public Task<WebAuthenticatorResult> AuthenticateAsync(WebAuthenticatorOptions options, CancellationToken cancellationToken) =>
+                Task.FromResult(new WebAuthenticatorResult(new Dictionary<string, string> { ["code"] = "host-code" }));
+        }
+    }
+}
