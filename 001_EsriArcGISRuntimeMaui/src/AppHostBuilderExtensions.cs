@@ -22,6 +22,8 @@ public static class AppHostBuilderExtensions
 			handlers.AddHandler(typeof(MapView), typeof(MapViewHandler));
 #elif IOS
 			handlers.AddHandler(typeof(MapView), typeof(MapViewHandler));
+#else
+			handlers.AddHandler(typeof(MapView), typeof(MapViewHandler));
 #endif
 		});
 		builder.ConfigureMauiHandlers(handlers =>
@@ -30,6 +32,8 @@ public static class AppHostBuilderExtensions
 #if ANDROID
 			handlers.AddHandler(typeof(SceneView), typeof(SceneViewHandler));
 #elif IOS
+			handlers.AddHandler(typeof(SceneView), typeof(SceneViewHandler));
+#else
 			handlers.AddHandler(typeof(SceneView), typeof(SceneViewHandler));
 #endif
 		});

@@ -18,7 +18,7 @@ public interface IMapView : IGeoView
 	/// <summary>
 	/// Gets or sets the Map displayed in the MapView.
 	/// </summary>
-	Map? Map { get; set; }
+	Mapping.Map? Map { get; set; }
 
 	/// <summary>
 	/// Gets or sets a value indicating how the MapView wraps map content at the international date line (+/- 180 degrees longitude).

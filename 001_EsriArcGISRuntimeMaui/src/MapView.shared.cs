@@ -28,7 +28,7 @@ namespace Esri.ArcGISRuntime.Maui
         public static readonly Microsoft.Maui.Controls.BindableProperty MapProperty =
             Microsoft.Maui.Controls.BindableProperty.Create(
             nameof(Map),
-            typeof(Map),
+            typeof(Mapping.Map),
             typeof(MapView),
             defaultValue: null,
             defaultBindingMode: Microsoft.Maui.Controls.BindingMode.OneWay,
@@ -103,7 +103,7 @@ namespace Esri.ArcGISRuntime.Maui
         public static readonly Microsoft.Maui.Controls.BindableProperty GridProperty =
             Microsoft.Maui.Controls.BindableProperty.Create(
             nameof(Grid),
-            typeof(Grid),
+            typeof(UI.Grid),
             typeof(MapView),
             defaultValue: null,
             defaultBindingMode: Microsoft.Maui.Controls.BindingMode.OneWay);
@@ -122,8 +122,8 @@ namespace Esri.ArcGISRuntime.Maui
 
         /// <summary>
         /// Every new view starts with its own SketchEditor, GeometryEditor and BackgroundGrid
-        /// instead of the null defaults the properties declare. Grid, InteractionOptions and
-        /// LocationDisplay stay null.
+        /// instead of the null defaults the properties declare. Grid and InteractionOptions stay
+        /// null, and LocationDisplay stays null until a handler connects.
         /// </summary>
         public MapView() : base()
         {
@@ -146,9 +146,9 @@ namespace Esri.ArcGISRuntime.Maui
         private PlatformMapView PlatformMapViewThrow => (Handler as Microsoft.Maui.IElementHandler)?.PlatformView as PlatformMapView ?? throw new InvalidOperationException("Operation not supported until view handler is initialized");
 
         [System.ComponentModel.TypeConverter(typeof(MapConverter))]
-        public Map Map
+        public Mapping.Map Map
         {
-            get { return GetValue(MapProperty) as Map; }
+            get { return GetValue(MapProperty) as Mapping.Map; }
             set { SetValue(MapProperty, value); }
         }
 
@@ -184,8 +184,8 @@ namespace Esri.ArcGISRuntime.Maui
         }
 
         /// <summary>
-        /// Read-only here: the class never sets LocationDisplayProperty, so the value stays null
-        /// unless the property is set from outside.
+        /// Read-only here: the handler sets LocationDisplayProperty to the platform view's location
+        /// display when it connects, so the value is null until then.
         /// </summary>
         public LocationDisplay LocationDisplay => (LocationDisplay)GetValue(LocationDisplayProperty);
 
@@ -209,9 +209,9 @@ namespace Esri.ArcGISRuntime.Maui
             set { SetValue(BackgroundGridProperty, value); }
         }
 
-        public Grid Grid
+        public UI.Grid Grid
         {
-            get { return GetValue(GridProperty) as Grid; }
+            get { return GetValue(GridProperty) as UI.Grid; }
             set { SetValue(GridProperty, value); }
         }
 

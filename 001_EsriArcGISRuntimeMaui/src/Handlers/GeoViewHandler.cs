@@ -1,5 +1,7 @@
+#if ANDROID
 using Android.Util;
 using AndroidX.Core.App;
+#endif
 using Esri.ArcGISRuntime.Internal;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.UI;
@@ -151,6 +153,7 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 
 	private void GeoViewHandler_Loaded(object? sender, EventArgs e)
 	{
+#if ANDROID
 		if (Context is AndroidX.AppCompat.App.AppCompatActivity appCompatActivity &&
 			PlatformGeoView is not null)
 		{
@@ -159,10 +162,12 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 			// AppCompatActivity; any other context leaves the view without lifecycle tracking.
 			appCompatActivity.Lifecycle.AddObserver(PlatformGeoView);
 		}
+#endif
 	}
 
 	private void GeoViewHandler_Unloaded(object? sender, EventArgs e)
 	{
+#if ANDROID
 		if (Context is AndroidX.AppCompat.App.AppCompatActivity appCompatActivity &&
 			PlatformGeoView is not null)
 		{
@@ -170,6 +175,7 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 			// not keep a reference to a view that is no longer shown.
 			appCompatActivity.Lifecycle.RemoveObserver(PlatformGeoView);
 		}
+#endif
 	}
 
 	// When a GeoView instance is disconnected we clean up the WeakEventListener objects we instantiated when the 
@@ -261,6 +267,7 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 			return;
 		}
 
+#if ANDROID
 		var thickness = geoView.ViewInsets;
 
 		// Convert from device independent units to pixels using the display density
@@ -276,6 +283,7 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 		// Insets are passed in physical pixels, so a Maui Thickness in device independent units
 		// must be converted first.
 		handler.PlatformGeoView.SetViewInsets(left, top, right, bottom);
+#endif
 	}
 
 	public static void MapTimeExtent(GeoViewHandler<S, T> handler, IGeoView geoView)

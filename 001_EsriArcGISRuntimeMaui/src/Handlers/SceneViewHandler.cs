@@ -19,6 +19,11 @@ namespace Esri.ArcGISRuntime.Maui.Handlers
         {
         }
 
+        private SceneViewHandler(PropertyMapper mapper)
+            : base(mapper)
+        {
+        }
+
         #endregion Public Constructors
 
         #region Public Methods
@@ -171,7 +176,11 @@ namespace Esri.ArcGISRuntime.Maui.Handlers
         {
             // The native scene view is built on the Android context of this handler, and a new one
             // is created for each call.
+#if ANDROID
             return new PlatformView(Context);
+#else
+            return new PlatformView();
+#endif
         }
 
         #endregion Protected Methods

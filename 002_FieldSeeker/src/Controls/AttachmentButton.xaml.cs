@@ -56,4 +56,9 @@ public partial class AttachmentButton : ContentView, INotifyPropertyChanged
         BindingContext = this;
 
     }
+
+    private void Button_Clicked(object sender, EventArgs e)
+    {
+        Tapped?.Invoke(this, e);
+    }
 }

@@ -82,6 +82,8 @@ public partial class CustomEditor : ContentView
         set => SetValue(LabelFontsizeProperty, value);
     }
 
+    public Color BorderColor { get => Editorframe.BorderColor; set => Editorframe.BorderColor = value; }
+
     /// <summary>
     /// Not bindable. The floating caption and the inner Editor's hint always show the same text.
     /// </summary>

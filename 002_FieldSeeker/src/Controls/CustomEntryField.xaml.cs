@@ -133,6 +133,8 @@ public partial class CustomEntryField : ContentView
         set => SetValue(LabelFontsizeProperty, 12);
     }
 
+    public Color BorderColor { get => Entryframe.BorderColor; set => Entryframe.BorderColor = value; }
+
     /// <summary>
     /// The same text goes to both the label and the Entry placeholder. Only one is visible at a
     /// time, switched by colour and visibility.

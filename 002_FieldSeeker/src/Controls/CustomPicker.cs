@@ -4,7 +4,6 @@ using FieldSeekerMAUI.Models;
 using System;
 using FieldSeeker.Converter;
 using FieldSeeker;
-using CommunityToolkit.Maui.Core.Views;
 
 namespace FieldSeeker.Controls;
 

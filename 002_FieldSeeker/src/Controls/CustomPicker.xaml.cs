@@ -343,6 +343,11 @@ public partial class CustomPicker : ContentView
 
     }
 
+    /// <summary>
+    /// True when the helper entry belongs to this picker (its PickerType is the ClassId).
+    /// </summary>
+    public bool GetPickerName(FieldSeeker.Helpers.PickerHelper helper) => helper.PickerType == ClassId;
+
     public int SelectedIndex
     {
         get => (int)GetValue(SelectedIndexProperty);

@@ -1,4 +1,3 @@
-using Microsoft.AppCenter.Analytics;
 
 namespace FieldSeeker.Enums
 {

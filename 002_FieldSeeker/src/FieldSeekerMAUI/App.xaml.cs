@@ -7,14 +7,8 @@ using Microsoft.Maui.Controls;
 using Plugin.Firebase.CloudMessaging;
 using Plugin.Firebase.CloudMessaging.EventArgs;
 using System.Net.Http.Headers;
-using Android.OS;
-using Android.Widget;
-using Android.Views;
 using System.Security.Cryptography.X509Certificates;
-using FieldSeekerMAUI.Views.ControlPages;
-using Android.Content;
 using System.Net.Http;
-using FieldSeekerMAUI.ApiServices;
 using FieldSeeker.Views.ServiceRequestManager;
 
 namespace FieldSeekerMAUI
@@ -50,6 +44,7 @@ namespace FieldSeekerMAUI
                     ResourceDictionary.Add(path, dictItem);
                 }
             }
+#if ANDROID
             Microsoft.Maui.Handlers.EntryHandler.Mapper.AppendToMapping("Entry", (handler, view) =>
         {
             handler.PlatformView.SetBackgroundColor(Android.Graphics.Color.Transparent);
@@ -59,6 +54,7 @@ namespace FieldSeekerMAUI
          {
              handler.PlatformView.SetBackgroundColor(Android.Graphics.Color.Transparent);
          });
+#endif
             MainPage = new NavigationPage(new LoginPageView()); ;
         }
 

@@ -62,5 +62,10 @@ namespace FieldSeeker.Helpers
         public string RodentLocation { get; set; } = "RodentLocation";
         public string RodentInspection { get; set; } = "RodentInspection";
         public string CompositeProductFormulation { get; set; } = "CompositeProductFormulation";
+        public string WetlandsLine { get; set; } = "WetlandsLine";
+        public string MaintenanceActivity { get; set; } = "MaintenanceActivity";
+        public string BeeHives { get; set; } = "BeeHives";
+        public string StormDrainTreatment { get; set; } = "StormDrainTreatment";
+        public string SiteVisits { get; set; } = "SiteVisits";
     }
 }

@@ -1,12 +1,5 @@
-using Android.Content;
-using Android.Content.Res;
-using Android.Graphics;
-using Android.OS;
 using FieldSeeker.Constants;
-using FieldSeeker.Platforms.Android;
-using FieldSeeker.Platforms.Android.Customs;
 using System.Drawing;
-using AnGraphics = Android.Graphics;
 
 namespace FieldSeeker.Helpers
 {

@@ -59,5 +59,10 @@ namespace FieldSeeker.Interface
         string RodentLocation { get; set; }
         string RodentInspection { get; set; }
         string CompositeProductFormulation { get; set; }
+        string WetlandsLine { get; set; }
+        string MaintenanceActivity { get; set; }
+        string BeeHives { get; set; }
+        string StormDrainTreatment { get; set; }
+        string SiteVisits { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using Esri.ArcGISRuntime.Data;
 using System.Collections.ObjectModel;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI;
 
 namespace FieldSeeker.Models
 {

@@ -3,7 +3,6 @@ using CommunityToolkit.Maui.Views;
 using FieldSeekerMAUI.ViewModels;
 
 
-using static FieldSeekerMAUI.ViewModels.ServiceStatusPageViewModel;
 
 namespace FieldSeeker.Models
 {

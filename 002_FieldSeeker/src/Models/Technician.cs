@@ -1,5 +1,4 @@
 using Esri.ArcGISRuntime.Geometry;
-using FieldSeeker.Pages;
 using FieldSeeker;
 using System;
 using System.ComponentModel;

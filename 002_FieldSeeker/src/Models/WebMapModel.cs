@@ -1,5 +1,6 @@
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Maui;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.Models
 {

@@ -1,4 +1,3 @@
-using FieldSeeker.Resources.Languages;
 using FieldSeekerMAUI.ViewModels;
 
 namespace FieldSeeker.ViewModels

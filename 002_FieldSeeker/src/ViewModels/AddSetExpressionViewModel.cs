@@ -2,7 +2,6 @@ using FieldSeeker.Controls;
 using FieldSeeker.Models;
 using FieldSeeker.Views.Search;
 using FieldSeekerMAUI.Constants;
-using FieldSeekerMAUI.Services;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using static FieldSeeker.ViewModels.CustomSearchViewModel;

@@ -4,7 +4,6 @@ using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Views.Map;
 using FieldSeeker.Views.Search;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.ViewModels;
@@ -14,6 +13,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Input;
 using static Microsoft.Maui.ApplicationModel.Permissions;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

@@ -11,8 +11,6 @@ using Esri.ArcGISRuntime.UI;
 using System.Windows.Input;
 using System;
 using CommunityToolkit.Mvvm.Messaging;
-using Microsoft.AppCenter.Analytics;
-using FieldSeeker.Services;
 using FieldSeeker.Models;
 using Microsoft.AppCenter.Crashes;
 using FieldSeeker.Helpers;
@@ -23,8 +21,8 @@ using Esri.ArcGISRuntime.Geometry;
 using FieldSeekerMAUI.Helpers;
 using static FieldSeekerMAUI.Constants.AppConstant;
 using View = Microsoft.Maui.Controls.View;
-using FieldSeekerMAUI.Services;
 using FieldSeekerMAUI.ViewModels;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

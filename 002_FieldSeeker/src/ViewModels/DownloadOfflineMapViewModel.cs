@@ -29,6 +29,7 @@ using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Storage;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Graphics;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

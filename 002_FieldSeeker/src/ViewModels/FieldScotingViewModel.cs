@@ -17,7 +17,6 @@ using FieldSeeker.Helpers;
 using FieldSeeker.Enums;
 using FieldSeekerMAUI.Helpers;
 using FieldSeeker.Views;
-using CommunityToolkit.Maui.Converters;
 using MauiPopup;
 using FieldSeekerMAUI.ViewModels;
 using Microsoft.Maui.Controls;
@@ -30,10 +29,10 @@ using Microsoft.Maui.Graphics;
 using Color = Microsoft.Maui.Graphics.Color;
 using Font = Microsoft.Maui.Graphics.Font;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
-using CommunityToolkit.Maui.Storage;
 using System.Threading;
 using Microsoft.Maui.Devices.Sensors;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

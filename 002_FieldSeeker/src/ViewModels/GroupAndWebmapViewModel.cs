@@ -1,4 +1,3 @@
-using Android.Widget;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using CommunityToolkit.Maui.Views;

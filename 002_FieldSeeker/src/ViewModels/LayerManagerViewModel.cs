@@ -10,7 +10,6 @@ using Esri.ArcGISRuntime.Data;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.Maui.Graphics;
 using System.Collections.ObjectModel;
-using FieldSeekerMAUI.View;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using MauiPopup;
@@ -22,6 +21,7 @@ using FieldSeeker.Models.WeakReferences;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.Controls;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

@@ -3,7 +3,6 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Models;
 using FieldSeeker.Enums;
-using FieldSeeker.Views.ToolBarForm;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

@@ -1,4 +1,3 @@
-using Android.Service.QuickSettings;
 using CommunityToolkit.Mvvm.Input;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
@@ -24,7 +23,6 @@ using Esri.ArcGISRuntime.Symbology;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using FieldSeekerMAUI.Models;
 using FieldSeekerMAUI.Constants;
-using FieldSeekerMAUI.Offline;
 
 namespace FieldSeeker.ViewModels
 {

@@ -11,6 +11,7 @@ using Microsoft.Maui.Storage;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
+using FieldSeekerMAUI;
 
 namespace FieldSeeker.ViewModels
 {

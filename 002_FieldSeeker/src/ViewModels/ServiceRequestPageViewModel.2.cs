@@ -15,7 +15,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Threading.Tasks;
-using static FieldSeekerMAUI.Helpers.GeometryHelper;
 
 namespace FieldSeeker.ViewModels;
 
@@ -128,7 +127,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     ObjAttributes.Add(AppSetting.Field.ACCEPTEDDATE, DateTime.UtcNow);
                     ObjAttributes.Add(AppSetting.Field.ACCEPTEDBY, selectTechnicianName);
                     ObjAttributes.Add(AppSetting.Field.AssignedTech, selectTechnicianName);
-                    if (await Common.EditFeatures(ObjectIDSList, false, null, null, ObjAttributes, layer: AppSetting.Layers.ServiceRequest))
+                    if (await Common.EditFeatures(ObjectIDSList, false, null, null, ObjAttributes, AppSetting.Layers.ServiceRequest))
                     {
                         var _data = await GetServiceRequestAllDataList(null, true);
                         await BindData(_data, false);
@@ -247,7 +246,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     ObjAttributes.Add(AppSetting.Field.ACCEPTEDDATE, null);
                     ObjAttributes.Add(AppSetting.Field.ACCEPTEDBY, null);
                     ObjAttributes.Add(AppSetting.Field.AssignedTech, null);
-                    if (await Common.EditFeatures(ObjectIDSList, false, null, null, ObjAttributes, layer: AppSetting.Layers.ServiceRequest))
+                    if (await Common.EditFeatures(ObjectIDSList, false, null, null, ObjAttributes, AppSetting.Layers.ServiceRequest))
                     {
                         var _data = await GetServiceRequestAllDataList(null, true);
                         await BindData(_data, false);

@@ -18,6 +18,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using static FieldSeekerMAUI.Constants.AppConstant;
 using static FieldSeekerMAUI.Helpers.Common;
+using DateTime = System.DateTime;
 
 namespace FieldSeeker.ViewModels
 {
@@ -101,7 +102,7 @@ namespace FieldSeeker.ViewModels
                             attri.Add("NOTIFICATIONTIMESTAMP", ntJson);
                             attri.Add(AppSetting.Field.ACCEPTED, Convert.ToInt16(1));
                             attri.Add(AppSetting.Field.Status, "Assigned");
-                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, "Accepted on " + UTCDate.ToString() + " by " + LoggedUser.UserName);
+                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, "Accepted on " + UTCDate.ToString() + " by " + Helpers.LoggedUser.UserName);
                             attri.Add(AppSetting.Field.REJECTEDDATE, UTCDate);
                             attri.Add(AppSetting.Field.REJECTEDBY, AppSetting.FieldTech);
                             attri.Add(AppSetting.Field.AssignedTech, AppSetting.FieldTech);
@@ -339,7 +340,7 @@ namespace FieldSeeker.ViewModels
                             attri.Add("NOTIFICATIONTIMESTAMP", ntJson);
                             attri.Add(AppSetting.Field.ACCEPTED, Convert.ToInt16(1));
                             attri.Add(AppSetting.Field.Status, "Assigned");
-                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, "Accepted on " + UTCDate.ToString() + " by " + LoggedUser.UserName);
+                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, "Accepted on " + UTCDate.ToString() + " by " + Helpers.LoggedUser.UserName);
                             attri.Add(AppSetting.Field.ACCEPTEDDATE, UTCDate);
                             attri.Add(AppSetting.Field.ACCEPTEDBY, AppSetting.FieldTech);
                             attri.Add(AppSetting.Field.AssignedTech, AppSetting.FieldTech);
@@ -513,7 +514,7 @@ namespace FieldSeeker.ViewModels
                     FeaturesInfo.Attributes["NOTIFICATIONTIMESTAMP"] = ntJson;
                     FeaturesInfo.Attributes[AppSetting.Field.Status] = "Assigned";
                     FeaturesInfo.Attributes[AppSetting.Field.ACCEPTED] = Convert.ToInt16(1);
-                    FeaturesInfo.Attributes[AppSetting.Field.REQPROGRAMACTIONS] = "Accepted on " + UTCDate.ToString() + " by " + LoggedUser.UserName;
+                    FeaturesInfo.Attributes[AppSetting.Field.REQPROGRAMACTIONS] = "Accepted on " + UTCDate.ToString() + " by " + Helpers.LoggedUser.UserName;
                     FeaturesInfo.Attributes[AppSetting.Field.ACCEPTEDDATE] = UTCDate;
                     FeaturesInfo.Attributes[AppSetting.Field.ACCEPTEDBY] = selectedTech;
                     FeaturesInfo.Attributes[AppSetting.Field.AssignedTech] = selectedTech;

@@ -15,7 +15,7 @@ namespace FieldSeeker.ViewModels
         /// async void, so callers cannot await it or see its errors; the catch below is the only
         /// handler. isBusy is cleared in finally on every path.
         /// </summary>
-        public async void ServiceRequestCountIncreaseDecrease(CollectionView collectionView, bool IsFromSearch)
+        public async void ServiceRequestCountIncreaseDecrease(CollectionView collectionView, bool IsFromSearch = false)
         {
             try
             {

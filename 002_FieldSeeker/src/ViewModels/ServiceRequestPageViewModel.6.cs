@@ -1,7 +1,5 @@
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Models.POCO;
-using FieldSeeker.Services;
 using FieldSeekerMAUI.ViewModels;
 using System.Collections.ObjectModel;
 

@@ -15,21 +15,19 @@ using Esri.ArcGISRuntime.Tasks.NetworkAnalysis;
 using Microsoft.AppCenter.Crashes;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.UI;
-using Microsoft.AppCenter.Analytics;
 using CommunityToolkit.Maui.Core.Extensions;
 using FieldSeeker.Models;
 using Microsoft.Maui.Graphics;
-using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Maui;
 using FieldSeeker.Helpers;
 using Esri.ArcGISRuntime.Geometry.Offline;
-using static FieldSeeker.Helpers.TripNotificationDataHelper;
 using System.Runtime.CompilerServices;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
 using System.Collections.Immutable;
 using Microsoft.Maui.Controls;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

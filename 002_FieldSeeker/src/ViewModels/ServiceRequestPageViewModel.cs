@@ -15,6 +15,7 @@ using FieldSeekerMAUI.Helpers;
 using System.Linq;
 using FieldSeekerMAUI.ViewModels;
 using CommunityToolkit.Maui.Core.Extensions;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.ViewModels
 {

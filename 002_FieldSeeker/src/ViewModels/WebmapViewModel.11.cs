@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Mvvm.Input;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
@@ -11,7 +10,6 @@ using FieldSeeker.Models;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using MauiPopup;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
@@ -26,7 +24,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
-using FieldSeekerMAUI.Controls;
 using Microsoft.Maui;
 
 

@@ -1,4 +1,3 @@
-using Android.Webkit;
 using CommunityToolkit.Mvvm.Input;
 using Esri.ArcGISRuntime;
 using Esri.ArcGISRuntime.Data;
@@ -15,7 +14,6 @@ using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.ViewModels;
 using MauiPopup;
-using static Android.Provider.DocumentsContract;
 using Application = Microsoft.Maui.Controls.Application;
 using DrawingColor = System.Drawing.Color;
 using Exception = System.Exception;
@@ -34,7 +32,7 @@ public partial class WebmapViewModel : BaseViewModel
     public static double AvailableSecondProductQuantity;
     public static MapView WebMapView = null;
     private static StackLayout ULVandBarrierDetails = null;
-    public static Grid MainScreenGrid = null;
+    public static Microsoft.Maui.Controls.Grid MainScreenGrid = null;
     private static string InitialMapArea = string.Empty;
     public static GraphicsOverlay Graphicoverlay = null;
     /// <summary>

@@ -8,8 +8,6 @@ using Microsoft.Maui.Dispatching;
 
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
-using CommunityToolkit.Maui.Extensions;
-using CommunityToolkit.Maui.Alerts;
 
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
@@ -21,7 +19,6 @@ using ICSharpCode.SharpZipLib.Zip;
 
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views;
-using FieldSeeker.Views.NonFieldSeeker;
 using FieldSeeker.Views.AddLocation;
 using FieldSeeker.Models;
 using FieldSeeker.Controls;
@@ -35,13 +32,11 @@ using MauiPopup;
 using CommunityToolkit.Maui.Behaviors;
 
 // AppCenter analytics and crashes
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 
 using Microsoft.Maui.ApplicationModel;
 
 using Microsoft.Maui.ApplicationModel.DataTransfer;
-using FieldSeeker.DAL.Models;
 
 namespace FieldSeeker.ViewModels
 {
@@ -786,7 +781,7 @@ namespace FieldSeeker.ViewModels
                                                                     this.StormDrainType = activityTypeObj;
                                                                 }
 
-                                                                FieldSeekerMAUI.Helpers.Common.UpdtaeDateAndTimeInAttributes();
+                                                                FieldSeekerMAUI.Helpers.Common.UpdateDateAndTimeInAttributesForPtaDraw();
 
                                                                 var treatRelationGlobalId = string.Empty;
                                                                 Esri.ArcGISRuntime.Geometry.Geometry selectedStormdrainGeometry = null;

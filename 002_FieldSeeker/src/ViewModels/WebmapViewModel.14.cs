@@ -11,7 +11,6 @@ using Esri.ArcGISRuntime.Tasks;
 using Esri.ArcGISRuntime.UI;
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Pages;
 using FieldSeekerMAUI.ViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -19,7 +18,6 @@ using CommunityToolkit.Maui.Views;
 using FieldSeekerMAUI.Models;
 
 using Geometry = Esri.ArcGISRuntime.Geometry.Geometry;
-using Object = Java.Lang.Object;
 
 // Color
 using Color = Microsoft.Maui.Graphics.Color;
@@ -30,7 +28,7 @@ using MauiPopup;
 using Newtonsoft.Json;
 using System.Data;
 using Esri.ArcGISRuntime.Portal;
-using Android.Util;
+using Grid = Microsoft.Maui.Controls.Grid;
 
 namespace FieldSeeker.ViewModels;
 

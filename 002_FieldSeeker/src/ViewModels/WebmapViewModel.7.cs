@@ -5,14 +5,10 @@ using FieldSeeker.Constants;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Resx;
-using FieldSeeker.Services;
 using FieldSeeker.Views.AddLocation;
-using FieldSeeker.Views.ServiceRequest;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.ViewModels;
 using MauiPopup;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using Plugin.Firebase.CloudMessaging;
@@ -405,7 +401,7 @@ namespace FieldSeeker.ViewModels
                 else
                 {
                     // query select geometry
-                    await _featureLayer.SelectFeaturesAsync(queryParams, SelectionMode.New);
+                    await _featureLayer.SelectFeaturesAsync(queryParams, Esri.ArcGISRuntime.Mapping.SelectionMode.New);
                     FeatureQueryResult queryResult = await _featureLayer.GetSelectedFeaturesAsync();
 
                     // select features from offline

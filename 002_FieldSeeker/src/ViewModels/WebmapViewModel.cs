@@ -728,7 +728,7 @@ public partial class WebmapViewModel : FieldSeekerMAUI.ViewModels.BaseViewModel
         {
             // The follow flag is set before the null check, so it is on even when there is no map
             // view.
-            FollowGPSSwtToggled = true;
+            AppSetting.FollowGPSSwtToggled = true;
             if (WebMapView == null)
             {
                 return;

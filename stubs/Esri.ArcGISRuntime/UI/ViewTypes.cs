@@ -9,7 +9,7 @@ namespace Esri.ArcGISRuntime.UI
     public enum AnimationCurve { Linear, EaseInOutCubic }
     public enum DeviceOrientation { Portrait, LandscapeRight, ReversePortrait, LandscapeLeft }
     public enum LocationVisibility { Visible, HiddenByBaseSurface, HiddenByEarth, HiddenByElevation, NotOnScreen }
-    public enum SketchCreationMode { Point, Multipoint, Polyline, Polygon }
+    public enum SketchCreationMode { Point, Polyline, Polygon }
     public enum LocationDisplayAutoPanMode { Off, Recenter, Navigation, CompassNavigation }
 
     public partial class DrawStatusChangedEventArgs : EventArgs
@@ -34,7 +34,6 @@ namespace Esri.ArcGISRuntime.UI
 
     public partial class MapViewInteractionOptions
     {
-        public bool IsEnabled { get; set; } = true;
         public bool IsRotateEnabled { get; set; } = true;
     }
 }

@@ -236,5 +236,23 @@ namespace FieldSeekerMAUI.Helpers
         /// </summary>
         public string RODENTINSPECTIONID { get; set; } = "rodentinspectionid";
         public string JURISDICTION { get; set; } = "JURISDICTION";
+        public string SERVICEGLOBALID { get; set; } = "SERVICEGLOBALID";
+        public string ParentGlobalId { get; set; } = "PARENTGLOBALID";
+        public string Parentglobalidfield { get; set; } = "PARENTGLOBALID";
+        public string Treatedbystorage { get; set; } = "TREATEDBYSTORAGE";
+        public string TreatedbyepaControl { get; set; } = "TREATEDBYEPACONTROL";
+        public string PerimeterTreatment { get; set; } = "PERIMETERTREATMENT";
+        public string InspTreatAccessInUpperCase { get; set; } = "INSPTREATACCESS";
+        public string Equipment { get; set; } = "EQUIPMENT";
+        public string Actiontype { get; set; } = "ACTIONTYPE";
+        public string ACTIONSTYPE { get; set; } = "ACTIONSTYPE";
+        public string TreatmentPeriodInUpperCase { get; set; } = "TREATMENTPERIOD";
+        public string TableName { get; set; } = "TABLENAME";
+        public string REQPIC { get; set; } = "REQPIC";
+        public string Numberofcontainers { get; set; } = "NUMBEROFCONTAINERS";
+        public string IsObserved { get; set; } = "ISOBSERVED";
+        public string Immaturetype { get; set; } = "IMMATURETYPE";
+        public string Immaturecount { get; set; } = "IMMATURECOUNT";
+        public string EPARegisteredbr { get; set; } = "EPA Registered";
     }
 }

@@ -228,5 +228,23 @@ namespace FieldSeekerMAUI.Helpers
         /// </summary>
         public string RODENTINSPECTIONID { get; set; } = "rodentinspectionid";
         public string JURISDICTION { get; set; } = "jurisdiction";
+        public string SERVICEGLOBALID { get; set; } = "serviceglobalid";
+        public string ParentGlobalId { get; set; } = "parentglobalid";
+        public string Parentglobalidfield { get; set; } = "parentglobalid";
+        public string Treatedbystorage { get; set; } = "treatedbystorage";
+        public string TreatedbyepaControl { get; set; } = "treatedbyepacontrol";
+        public string PerimeterTreatment { get; set; } = "perimetertreatment";
+        public string InspTreatAccessInUpperCase { get; set; } = "insptreataccess";
+        public string Equipment { get; set; } = "equipment";
+        public string Actiontype { get; set; } = "actiontype";
+        public string ACTIONSTYPE { get; set; } = "actionstype";
+        public string TreatmentPeriodInUpperCase { get; set; } = "treatmentperiod";
+        public string TableName { get; set; } = "tablename";
+        public string REQPIC { get; set; } = "reqpic";
+        public string Numberofcontainers { get; set; } = "numberofcontainers";
+        public string IsObserved { get; set; } = "isobserved";
+        public string Immaturetype { get; set; } = "immaturetype";
+        public string Immaturecount { get; set; } = "immaturecount";
+        public string EPARegisteredbr { get; set; } = "EPA Registered";
     }
 }

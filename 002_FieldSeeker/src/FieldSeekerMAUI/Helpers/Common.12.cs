@@ -4,8 +4,6 @@ using Esri.ArcGISRuntime.Mapping.Popups;
 
 using FieldSeeker.Models;
 
-using FieldSeekerMAUI.Views.InspectorMaui;
-using FieldSeekerMAUI.Views.Maps;
 using FieldSeekerMAUI;
 
 using Microsoft.AppCenter.Crashes;
@@ -15,6 +13,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using FieldSeeker.Views.LayerManage;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 namespace FieldSeekerMAUI.Helpers
 {
     /// <summary>

@@ -7,7 +7,6 @@ using FieldSeeker.Helpers;
 using Field = Esri.ArcGISRuntime.Data.Field;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using CommunityToolkit.Maui.Converters;
 
 namespace FieldSeekerMAUI.Helpers
 {

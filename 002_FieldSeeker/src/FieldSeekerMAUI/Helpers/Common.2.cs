@@ -2,7 +2,6 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
-using FieldSeeker.Resources.Strings;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Models;

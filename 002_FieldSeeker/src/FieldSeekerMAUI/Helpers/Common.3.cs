@@ -1,17 +1,14 @@
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
-using FieldSeeker.Services;
 using System.Collections.Concurrent;
 using FieldSeeker.Models;
 using FieldSeeker.Helpers;
 using Esri.ArcGISRuntime.Tasks.Offline;
 using Microsoft.AppCenter.Crashes;
-using Command = FieldSeeker.Controls.Models.Command;
 using CommunityToolkit.Maui.Core.Extensions;
 using FieldSeekerMAUI.ViewModels;
 using CommunityToolkit.Mvvm.ComponentModel;
-using FieldSeeker.Controls.Models;
 using System.Runtime.CompilerServices;
 using Esri.ArcGISRuntime.Mapping.Popups;
 using Microsoft.Maui.Animations;

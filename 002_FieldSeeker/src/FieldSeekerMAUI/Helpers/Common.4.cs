@@ -12,6 +12,7 @@ using Microsoft.Maui.Controls;
 using System.Linq;
 using Color = Microsoft.Maui.Graphics.Color;
 using Geometry = Esri.ArcGISRuntime.Geometry.Geometry;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 
 namespace FieldSeekerMAUI.Helpers

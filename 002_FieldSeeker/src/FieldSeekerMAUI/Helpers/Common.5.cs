@@ -84,7 +84,7 @@ public partial class Common
     /// Returns true when any geodatabase in the area holds the prefixed table name. The prefix is
     /// added here whatever AppSetting.IsFieldCase says, and exceptions are not caught.
     /// </summary>
-    public static async Task<bool> GetFieldcaseSensitivityOfGeodatabase(string layer, string Area)
+    public static async Task<bool> GetFieldcaseSensitivityOfGeodatabase(string layer, string Area = null)
     {
         var offlineArea = Area;
         // True when Area is null or empty.

@@ -16,6 +16,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeekerMAUI.Helpers;
 

@@ -14,6 +14,7 @@ using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using Microsoft.AppCenter.Crashes;
 using MauiPopup;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeekerMAUI.Helpers
 {

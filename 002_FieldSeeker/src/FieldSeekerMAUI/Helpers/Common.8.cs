@@ -20,6 +20,7 @@ using Esri.ArcGISRuntime.Security;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.ApplicationModel;
 using System.Text.Json;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeekerMAUI.Helpers
 {

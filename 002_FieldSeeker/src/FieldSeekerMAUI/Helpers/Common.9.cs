@@ -21,7 +21,7 @@ using System.Net.Http.Headers;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using FieldSeekerMAUI.Views;
-using CommunityToolkit.Maui.Alerts;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeekerMAUI.Helpers
 {

@@ -10,16 +10,13 @@ using Esri.ArcGISRuntime.Tasks.Geocoding;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.UI.Controls;
 using FieldSeeker.Controls;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using ICSharpCode.SharpZipLib.Zip;
 using FieldSeeker.Models;
 using FieldSeeker.Helpers;
 using System.Linq;
-using FieldSeeker.AppPages;
 using System.Net.Http.Json;
 using Microsoft.Maui.Controls.Shapes;
-using FieldSeekerMAUI.AppPages.FormsListPage;
 using Microsoft.Maui.Devices;
 
 #if ANDROID
@@ -31,14 +28,12 @@ using FieldSeekerMAUI.Platforms.Android;
 #endif
 
 using Newtonsoft.Json;
-using FieldSeeker.BaseClasses;
-using FieldSeekerMAUI.AppPages.FormsListPage.Models;
 using MauiPopup;
-using OfflineMapsSearchingWithinArea;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Platform;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeekerMAUI.Helpers
 {

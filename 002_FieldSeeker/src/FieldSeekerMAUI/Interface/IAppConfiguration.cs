@@ -205,5 +205,23 @@ namespace FieldSeekerMAUI.Interface
         string ACRES { get; set; }
         string HECTARES { get; set; }
         string SAMPLEID { get; set; }
+        string SERVICEGLOBALID { get; set; }
+        string ParentGlobalId { get; set; }
+        string Parentglobalidfield { get; set; }
+        string Treatedbystorage { get; set; }
+        string TreatedbyepaControl { get; set; }
+        string PerimeterTreatment { get; set; }
+        string InspTreatAccessInUpperCase { get; set; }
+        string Equipment { get; set; }
+        string Actiontype { get; set; }
+        string ACTIONSTYPE { get; set; }
+        string TreatmentPeriodInUpperCase { get; set; }
+        string TableName { get; set; }
+        string REQPIC { get; set; }
+        string Numberofcontainers { get; set; }
+        string IsObserved { get; set; }
+        string Immaturetype { get; set; }
+        string Immaturecount { get; set; }
+        string EPARegisteredbr { get; set; }
     }
 }

@@ -6,14 +6,9 @@ using Esri.ArcGISRuntime.Tasks.NetworkAnalysis;
 using FieldSeeker;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
-using FieldSeeker.Features;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
-using FieldSeeker.ViewModels.MainPage;
-using FieldSeeker.Views.Main;
-using FieldSeeker.Views.QuickInspection;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Views.LoginView;
 using MauiPopup;
@@ -25,7 +20,7 @@ namespace FieldSeekerMAUI.ViewModels
     /// View model for the sign-in page. It restores saved setup files, runs online, enterprise or
     /// offline sign-in, and navigates to map/group selection or zone and vehicle setup.
     /// </summary>
-    public class LoginPageViewModel : Helpers.BaseViewModel
+    public class LoginPageViewModel : BaseViewModel
     {
         private bool isFirstTimeAppearing = true;
         private string _version = "FieldSeeker Version : 1.0";

@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.App;
 using Android.Content.PM;
 
@@ -18,3 +19,4 @@ public class WebAuthenticationCallbackActivity : Microsoft.Maui.Authentication.W
 {
 
 }
+#endif

@@ -1,3 +1,4 @@
+#if ANDROID
 using AndroidX.AppCompat.Widget;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -94,3 +95,4 @@ namespace FieldSeeker.Platforms.Android
         }
     }
 }
+#endif

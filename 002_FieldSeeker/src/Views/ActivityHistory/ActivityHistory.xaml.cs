@@ -1,7 +1,6 @@
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Resources.Languages;
 using FieldSeeker.ViewModels;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
@@ -11,19 +10,15 @@ using CommunityToolkit.Maui.Core.Primitives;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics.Platform;
-using FieldSeekerMAUI.PopUps;
 using Path = Microsoft.Maui.Controls.Shapes.Path;
 using Esri.ArcGISRuntime.Geometry;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using Esri.ArcGISRuntime.Tasks.Offline;
-using FieldSeeker.Views.HomePageView;
 using Point = Microsoft.Maui.Graphics.Point;
 using Microsoft.Maui.Graphics;
 using Size = Microsoft.Maui.Graphics.Size;
 using Font = Microsoft.Maui.Graphics.Font;
-using CommunityToolkit.Maui.Extensions;
-using FieldSeeker.PopUps;
 
 namespace FieldSeeker.Views.ActivityHistory
 {

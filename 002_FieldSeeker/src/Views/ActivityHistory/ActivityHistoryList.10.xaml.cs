@@ -5,25 +5,20 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Tasks.Geocoding;
 using FieldSeeker.Constants;
-using FieldSeeker.Constants.Common;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
-using FieldSeeker.Mapping;
 using FieldSeeker.Models;
-using FieldSeeker.Models.AppSetting;
-using FieldSeeker.Models.AppSetting.ConfigurationJsonRootObjects.AccountSetting;
-using FieldSeeker.Models.AppSetting.ConfigurationJsonRootObjects.QuerySetting;
-using FieldSeeker.Popups.ActivityHistory;
-using FieldSeeker.Repository.Interface.Source;
-using FieldSeeker.Services.Implementation;
-using FieldSeeker.Services.Interface.Local;
-using FieldSeeker.Views.Popups;
 using Microsoft.Maui.Layouts;
 
 namespace FieldSeeker.Views.ActivityHistory;
 
 public partial class ActivityHistoryList : ContentPage
 {
+	private Label LblLocation;
+	private CollectionView ActivityHistoryListView;
+	private Grid MainFormStackLayout, ListViewGrid;
+	private AbsoluteLayout mainAbsoluteLayout;
+
 	/// <summary>
 	/// Builds the page in code. The loader is added after the content, so it draws over the whole
 	/// page and shows while IsBusy on the binding context is true.

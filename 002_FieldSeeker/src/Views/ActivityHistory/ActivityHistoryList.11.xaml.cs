@@ -4,7 +4,6 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Extensions;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;

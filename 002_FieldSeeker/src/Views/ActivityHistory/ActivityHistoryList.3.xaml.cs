@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;

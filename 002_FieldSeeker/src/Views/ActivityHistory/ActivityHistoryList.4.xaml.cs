@@ -1,41 +1,23 @@
-using Android.Text;
-using Android.Text.Style;
-using AndroidX.ConstraintLayout.Constraints;
-using CommunityToolkit.Maui.Core.Views;
 using CommunityToolkit.Maui.Views;
-using DocumentFormat.OpenXml.Spreadsheet;
 using Esri.ArcGISRuntime;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Portal;
 using Esri.ArcGISRuntime.Security;
 using Esri.ArcGISRuntime.Geometry;
-using FieldSeeker.Behaviors;
-using FieldSeeker.Extensions;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
-using FieldSeeker.Services.DataServices;
 using FieldSeeker.ViewModels;
-using FieldSeeker.ViewModels.MapView;
-using FieldSeeker.OfflineMapping;
-using InspectorActivity.Helpers;
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.IdentityModel.Tokens;
 using Microsoft.AppCenter.Crashes;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.UI;
 using Esri.ArcGISRuntime.UI.Controls;
-using FieldSeeker.Controls.CustomViews;
-using FieldSeeker.Controls.Popups;
-using FieldSeeker.Views.DynamicFormEdit;
-using FieldSeeker.Views.Flyout;
 using Mopups.Services;
 using Esri.ArcGISRuntime.Tasks.Offline;
 
 namespace FieldSeeker.Views.ActivityHistory;
 
-[XamlFilePath("Views/ActivityHistory/ActivityHistoryList.xaml")]
 public partial class ActivityHistoryList : ContentPage
 {
     #region Private Methods

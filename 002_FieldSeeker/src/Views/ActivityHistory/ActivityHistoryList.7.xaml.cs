@@ -8,9 +8,7 @@ using FieldSeeker.Views.AddLocation;
 using FieldSeeker.Views.RecordActvity;
 using Microsoft.AppCenter.Crashes;
 using static FieldSeekerMAUI.Constants.AppConstant;
-using static FieldSeekerMAUI.Constants.GlobalMethods;
 using static FieldSeekerMAUI.Helpers.Common;
-using FieldSeeker.Views.ActivityHistory.Historical;
 
 namespace FieldSeeker.Views.ActivityHistory;
 

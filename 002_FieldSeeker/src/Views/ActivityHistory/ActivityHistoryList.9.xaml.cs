@@ -2,7 +2,6 @@ using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Constants;
-using FieldSeeker.Elements;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
@@ -47,7 +46,7 @@ public partial class ActivityHistoryList : ContentPage
             // attribute and attachment pass.
             if (AppSetting.IsOffline)
             {
-                await SelectedFeatureLayer.SelectFeaturesAsync(queryParams, SelectionMode.New);
+                await SelectedFeatureLayer.SelectFeaturesAsync(queryParams, Esri.ArcGISRuntime.Mapping.SelectionMode.New);
                 selectedFeatures = await SelectedFeatureLayer.GetSelectedFeaturesAsync();
                 list = await FieldSeekerMAUI.Helpers.Common.GetFeatureData(queryParams, AppSetting.Layers.TrapData);
             }

@@ -6,8 +6,6 @@ using FieldSeeker.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
-using FieldSeeker.Views.Sketch;
 using View = Microsoft.Maui.Controls.View;
 using System.Threading.Tasks;
 

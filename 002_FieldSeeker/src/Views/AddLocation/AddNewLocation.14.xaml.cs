@@ -1,8 +1,6 @@
-using CommunityToolkit.Maui.Storage;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Mapping.Popups;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.Maui.Graphics;
 using System;
 using System.Collections.Generic;
@@ -11,14 +9,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using FieldSeeker.Controls;
-using FieldSeeker.CustomFlyouts;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
-using FieldSeeker.InterFace;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
-using FieldSeeker.Views.Offline;
-using FieldSeeker.Views.SearchForm;
 using Microsoft.Maui.Controls.Shapes;
 using static FieldSeekerMAUI.Constants.AppConstant;
 using static FieldSeekerMAUI.Helpers.Common;
@@ -576,7 +569,7 @@ public partial class AddNewLocation
                             {
                                 if (item.Name == AppSetting.Field.CreateUser)
                                 {
-                                    objEntry.Text = LoggedUser.UserName;
+                                    objEntry.Text = Helpers.LoggedUser.UserName;
                                 }
                             }
                         }
@@ -584,7 +577,7 @@ public partial class AddNewLocation
                     else if (fieldType.ToString() == FieldType.Date.ToString())
                     {
                         // Taken once per date field and used for the default time of day.
-                        DateTime current = DateTime.Now;
+                        DateTime current = System.DateTime.Now;
 
                         if (EsriDateFormat.TimeFormatType != null)
                         {

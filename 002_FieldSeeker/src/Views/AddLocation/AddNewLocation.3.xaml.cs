@@ -1,8 +1,6 @@
 using FieldSeeker.Controls;
-using FieldSeeker.Dependencies;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Repository;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Esri.ArcGISRuntime.Data;

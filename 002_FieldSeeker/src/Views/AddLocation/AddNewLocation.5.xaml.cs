@@ -1,14 +1,10 @@
-using CommunityToolkit.Maui.Extensions;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Constants;
 using FieldSeeker.Controls;
-using FieldSeeker.Handlers;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.PriorityChanges;
-using FieldSeeker.ViewModels.Common;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using System.Collections.ObjectModel;
@@ -35,7 +31,7 @@ public partial class AddNewLocation : ContentPage
 
             // Kept ahead of reading Common.Attributes, because every check below works on that
             // dictionary afterwards.
-            Common.UpdtaeDateAndTimeInAttributes();
+            Common.UpdateDateAndTimeInAttributesForPtaDraw();
 
             var attributes = Common.Attributes;
 

@@ -1,7 +1,6 @@
 using FieldSeekerMAUI.Helpers;
 using FieldSeeker.ViewModels;
 using MauiPopup;
-using Microsoft.AppCenter.Analytics;
 using Esri.ArcGISRuntime.Data;
 using Microsoft.Maui.Controls.Shapes;
 using static Esri.ArcGISRuntime.Mapping.FeatureCollection;

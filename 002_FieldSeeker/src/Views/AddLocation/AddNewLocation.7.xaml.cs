@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime;
 using Esri.ArcGISRuntime.Data;
@@ -12,14 +11,12 @@ using Esri.ArcGISRuntime.Tasks.Geocoding;
 using Esri.ArcGISRuntime.UI;
 using FieldSeeker.Enums;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
 using Color = Microsoft.Maui.Graphics.Color;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Common = FieldSeekerMAUI.Helpers.Common;
-using Grid = Esri.ArcGISRuntime.Symbology.Grid;
 using Page = Microsoft.Maui.Controls.Page;
 using Symbol = Esri.ArcGISRuntime.Symbology.Symbol;
 

@@ -15,7 +15,6 @@ using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using FieldSeeker.Enums;
 using FieldSeeker.Views.ActivityHistory;
-using CommunityToolkit.Maui.Extensions;
 using Esri.ArcGISRuntime.Geometry;
 using MauiPopup;
 using Microsoft.Maui.Layouts;
@@ -23,7 +22,6 @@ using Microsoft.Maui.Layouts;
 
 #if ANDROID
 using PlatformView = Microsoft.Maui.Platform.ContentViewGroup;
-using CommunityToolkit.Maui.Converters;
 #elif IOS || MACCATALYST
 using PlatformView = Microsoft.Maui.Platform.ContentView;
 #elif WINDOWS

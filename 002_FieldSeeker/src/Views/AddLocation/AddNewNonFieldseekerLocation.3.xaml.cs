@@ -21,7 +21,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
     {
         try
         {
-            Common.UpdtaeDateAndTimeInAttributes();
+            Common.UpdateDateAndTimeInAttributesForPtaDraw();
             Dictionary<string, object> attributes = Common.Attributes;
 
             if (mainFormLayout is not null)

@@ -7,18 +7,13 @@ using FieldSeeker.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
-using FieldSeeker.Implementations;
-using FieldSeeker.Managers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.Views.ActivityHistory;
 using FieldSeekerMAUI.Helpers;
-using FieldSeeker.Views.MapView;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
-using FieldSeekerMAUI.Views.AddNewLocation;
 
 namespace FieldSeeker.Views.AddLocation
 {

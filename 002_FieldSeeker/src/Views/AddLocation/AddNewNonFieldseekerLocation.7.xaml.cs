@@ -2,10 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping.Popups;
-using FieldSeeker.Api;
-using FieldSeeker.Messages;
 using FieldSeeker.Models;
-using FieldSeeker.Views.WorkOrders;
 using System;
 using System.Threading.Tasks;
 

@@ -9,7 +9,6 @@ using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Service;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using ICSharpCode.SharpZipLib.Zip;
@@ -17,6 +16,7 @@ using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using static FieldSeekerMAUI.Constants.AppConstant;
+using DateTime = System.DateTime;
 
 public partial class AddNewNonFieldseekerLocation : ContentPage
 {
@@ -474,7 +474,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                                 // name.
                                 if (this.featuresmode == FeaturesMode.Create.ToString() && item.Name == AppSetting.Field.CreateUser)
                                 {
-                                    objEntryField.Text = LoggedUser.UserName;
+                                    objEntryField.Text = Helpers.LoggedUser.UserName;
                                 }
                             }
                         }
@@ -637,7 +637,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                             var compareResult = (DateTime.Compare(yourDate, editdate));
 
                             var editedBy = this.objAttributesValueDictionary["last_edited_user"].ToString();
-                            if ((compareResult == 0) && (editedBy == LoggedUser.UserName))
+                            if ((compareResult == 0) && (editedBy == Helpers.LoggedUser.UserName))
                             {
                                 this.EdittableFlag = true;
                             }

@@ -392,7 +392,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
 				objImageStreamDictionaryLis = objAttributesValueDictionary["ImageMemoryStreamList"] as Dictionary<string, MemoryStream>;
 				SetImageCount();
 			}
-			await CreateFeaturesForm();
+			await GenerateDynamicControls();
 			// Cleared once the form is built. The multi-select handlers set it again on each tap.
 			IsUpdate = false;
 		}

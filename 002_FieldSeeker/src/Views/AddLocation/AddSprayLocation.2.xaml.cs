@@ -5,13 +5,10 @@ using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
-using FieldSeeker.Services.RequestProvider;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Services.RequestProvider;
 using Location = FieldSeeker.Models.Location;
 
 namespace FieldSeeker.Views.AddLocation;
@@ -216,7 +213,7 @@ public partial class AddSprayLocation : ContentPage
 
                 // TreatmentLength and LineLength start equal. TreatMentLengthTextChanged later
                 // raises TreatmentLength, while LineLength keeps the geometry length.
-                TreatmentLength = LineLength = Common.GetGeometryLength(GetTreatmentPoints);
+                TreatmentLength = LineLength = Common.GetLineLengthByGeom(GetTreatmentPoints);
                 if (Featuresmode == AppConstant.FeaturesMode.Edit.ToString())
                 {
 
@@ -231,7 +228,7 @@ public partial class AddSprayLocation : ContentPage
                     // contains the field name, ignoring case, supplies it.
                     TxtTreatmentLength.Text = editFeature.FirstOrDefault(z => z.Key
                             .ToLower()
-                            .Contains(AppSetting.Field.TREATMENTLENGTH.ToLower()))
+                            .Contains(AppSetting.Field.TreatmentLengthInUpperCase.ToLower()))
                         .Value.ToString();
                 }
 
@@ -242,7 +239,7 @@ public partial class AddSprayLocation : ContentPage
 
                 // The dictionary receives the geometry length even when the text box shows the
                 // stored value.
-                ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
+                ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
             }
             else
             {
@@ -251,11 +248,11 @@ public partial class AddSprayLocation : ContentPage
                 if (SelectedTreatementId != null && SelectedTreatementId != 0)
                 {
                     FixedLocation = await  addNewLocationViewModel.GetFixedLocationbyId(AppSetting.WorkOrderCleanupStatusLocalDb.LocatingUnitTable.ToString(), new ObjectId("FIXEDLOCATIONID"), SelectedTreatementId??0);
-                    TreatmentLength =  LineLength = Common.GetGeometryLength((MapPoint)FixedLocation.Geometry);
+                    TreatmentLength =  LineLength = Common.GetLineLengthByGeom((MapPoint)FixedLocation.Geometry);
                     if (Featuresmode == AppConstant.FeaturesMode.Edit.ToString())
                     {
                         TxtTreatmentLength.Text = Math.Round((decimal)TreatmentLength, 2).ToString();
-                        ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
+                        ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
 
                     }
                     else if (Featuresmode == AppConstant.FeaturesMode.Information.ToString() && editFeature != null &&
@@ -263,9 +260,9 @@ public partial class AddSprayLocation : ContentPage
                     {
                         TxtTreatmentLength.Text = editFeature.FirstOrDefault(z => z.Key
                                 .ToLower()
-                                .Contains(AppSetting.Field.TREATMENTLENGTH.ToLower()))
+                                .Contains(AppSetting.Field.TreatmentLengthInUpperCase.ToLower()))
                             .Value.ToString();
-                        ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
+                        ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
 
                     }
                 }

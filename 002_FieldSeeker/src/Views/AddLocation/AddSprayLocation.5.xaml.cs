@@ -2,14 +2,11 @@ using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Models;
-using FieldSeeker.Models.Database;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
-using CommunityToolkit.Maui.Storage;
 
 namespace FieldSeeker.Views.AddLocation
 {

@@ -6,7 +6,6 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Enums;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;

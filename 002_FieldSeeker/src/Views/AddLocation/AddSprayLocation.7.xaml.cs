@@ -11,6 +11,18 @@ namespace FieldSeeker.Views.AddLocation;
 
 public partial class AddSprayLocation : ContentPage
 {
+    private AbsoluteLayout mainAbsoluteLayout;
+    private Grid MainFormGrid, SubmitGrid;
+    private StackLayout MainFormStackLayout, StartDateStackLayout, EndDateLabelStackLayout, EndDateStackLayout, TreatmentLayout, BarrierLayout, ExpanderVisibility;
+    private CustomEntryField TxtZone, TxtZone2, TxtProduct, TxtTotalFogHours, TxtTotalSprayMiles, TxtFlowRate, TxtTreatmentLength, TxtQty, TxtQtyUnit, TxtTreatedAcres, TxtTreatedHectares;
+    private CustomPicker EquipmentPicker, ProductPicker, TreatLengthUnitPicker, QuantityUnitPicker;
+    private Expander dynamicFloater;
+    private Image expanderImage;
+    private HorizontalStackLayout EditFormFrameVisibility, DeleteFrameVisibility;
+    private Button CancelButton, ApplyButton;
+    private ActivityLoader loader;
+    private CheckBox ChkReQCReInspection = new CheckBox();
+
     /// <summary>
     /// Every field listed in the attribute counts as non-null once this returns, so each must be
     /// assigned here. The loader is added last so that it covers the whole form when shown.

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
@@ -12,7 +11,6 @@ using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
-using FieldSeeker.Views.Popup;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;

@@ -16,6 +16,6 @@ public partial class AppVersionInformation : ContentPage
 
     private async void Support_Clicked(object sender, EventArgs e)
     {
-        await Navigation.PushAsync(new Views.SupportDeskPage());
+        await Navigation.PushAsync(new SupportDeskPage());
     }
 }

@@ -6,6 +6,7 @@ using FieldSeeker.Models.WeakReferences;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Helpers;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.Views.CreateFeature;
 

@@ -1,16 +1,7 @@
-using FieldSeeker.Configuration;
-using FieldSeeker.ContentViews.Jobs;
 using FieldSeeker.Controls;
-using FieldSeeker.DataSource.Jobs;
-using FieldSeeker.Helper;
-using FieldSeeker.Model;
-using FieldSeeker.ViewModel;
-using FieldSeeker.ViewModel.DAO;
-using FieldSeeker.Views.Actions.Jobs;
-using FieldSeeker.Views.Actions.LocatorInformation;
-using FieldSeeker.Views.Actions.Time;
 using FieldSeeker.Views.Dashboard;
 using Microsoft.Maui.Layouts;
+using BoxViewItemControl = FieldSeeker.ContentViews.DashBoardMenuCard;
 
 namespace FieldSeeker.Views.Dashboard;
 

@@ -5,27 +5,14 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 
 
-using FieldSeeker.Constant;
 using FieldSeeker.Controls;
-using FieldSeeker.Controls.PopUpView;
-using FieldSeeker.Converters;
-using FieldSeeker.Database;
 using FieldSeeker.Enums;
-using FieldSeeker.ExtensionFunctions;
-using FieldSeeker.Helper;
 using FieldSeeker.Helpers;
-using FieldSeeker.MapHelpers;
-using FieldSeeker.Messages;
 using FieldSeeker.Models;
-using FieldSeeker.Resources.Languages;
 using FieldSeeker.ViewModels;
-using FieldSeeker.Views.CreateNewRequest;
-using FieldSeeker.Views.EditFeatures;
-using FieldSeeker.Views.FieldSeekerHome;
 using FieldSeeker.Views.LayerManage;
 using FieldSeeker.Views.ManageOffline;
 using FieldSeeker.Views.ProductCalculator;
-using FieldSeeker.Views.ReviewTodayworkDetails;
 using FieldSeeker.Views.ReviewTodayWork;
 using FieldSeeker.Views.ServiceRequestManager;
 using FieldSeeker.Views.TruckInventory;
@@ -33,13 +20,10 @@ using FieldSeeker.Views.Webmap;
 
 using CommunityToolkit.Maui.Views;
 using MauiPopup;
-using Microsoft.AppCenter.Analytics;
 
 using FieldSeekerMAUI.Helpers;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.AppCenter.Crashes;
-using FieldSeeker.CustomRenderer;
-using FieldSeeker.Controls.DashboardControl;
 using System.Collections.Generic;
 using FieldSeekerMAUI;
 

@@ -265,8 +265,8 @@ public partial class FieldScouting : ContentView
                 // through ToString and Convert.ToDateTime uses the current culture's general
                 // format. That format drops fractional seconds, so 14:05:09.734 is stored as
                 // 14:05:09. The parsed value has DateTimeKind.Unspecified, even for the UTC stamp.
-                var datetimelocal = DateTime.Now;
-                var datetimeglobal = DateTime.UtcNow;
+                var datetimelocal = System.DateTime.Now;
+                var datetimeglobal = System.DateTime.UtcNow;
                 DateTime localDate = new DateTime(datetimelocal.Year, datetimelocal.Month, datetimelocal.Day);
                 localDate = localDate.Add(datetimelocal.TimeOfDay);
                 string datelocal = localDate.ToString();

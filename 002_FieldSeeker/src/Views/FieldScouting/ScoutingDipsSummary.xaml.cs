@@ -127,7 +127,7 @@ public partial class ScoutingDipsSummary : ContentPage
                 Helpers.FieldScoutingIdentity.NumberOfOutAreaDips = 0;
                 FinalScoutingPointsList.Clear();
                 AppSetting.IsfieldSoutingVisible = false;
-                var lastPageCount = App.Current.MainPage.Navigation.NavigationStack.ToList();
+                var lastPageCount = FieldSeekerMAUI.App.Current.MainPage.Navigation.NavigationStack.ToList();
                 // A new map page is pushed rather than popping back to an existing one.
                 await Application.Current.MainPage.Navigation.PushAsync(new FieldSeeker.Views.Webmap.WebmapView(null, false, false, false, false, false));
             }

@@ -1,12 +1,10 @@
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.Dashboard;
 using FieldSeeker.Views.Webmap;
 using FieldSeekerMAUI.Helpers;
 using MauiPopup;
-using Microsoft.AppCenter.Analytics;
 using System;
 
 namespace FieldSeeker.Views.LayerManage;

@@ -1,4 +1,3 @@
-using FieldSeeker.ViewModel.LayerManage;
 
 using FieldSeekerMAUI.Helpers;
 

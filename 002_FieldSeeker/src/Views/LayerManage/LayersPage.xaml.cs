@@ -1,13 +1,12 @@
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.Dashboard;
 using FieldSeeker.Views.Webmap;
 using FieldSeekerMAUI.Helpers;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using Microsoft.Maui.Layouts;
 
 
 namespace FieldSeeker.Views.LayerManage;

@@ -1,6 +1,5 @@
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using System.Data;

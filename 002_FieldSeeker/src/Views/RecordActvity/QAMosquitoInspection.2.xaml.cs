@@ -2,9 +2,7 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Tasks;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
-using FieldSeeker.ModelSeeker;
 using FieldSeekerMAUI.Constants;
-using FieldSeekerMAUI.Services;
 
 namespace FieldSeeker.Views.RecordActvity;
 

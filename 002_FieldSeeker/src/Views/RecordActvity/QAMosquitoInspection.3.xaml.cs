@@ -1,4 +1,3 @@
-using ArcGISRuntime.Samples.Managers;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;

@@ -4,18 +4,10 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Maui;
 using FieldSeeker.Constants;
-using FieldSeeker.Constants.DBConstants;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Utilities;
-using FieldSeeker.ViewModels.RecordActivity;
 using FieldSeekerMAUI.Constants;
-using FieldSeeker.Resources;
-using FieldSeeker.Services;
-using FieldSeeker.Views.DataTierService;
-using FieldSeeker.Views.Utilities;
 using Microsoft.AppCenter.Crashes;
-using FieldSeeker.DTO;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Buffers.Text;
 using System.Text.Json;
@@ -37,7 +29,7 @@ public partial class QAMosquitoInspection : ContentPage
     {
         try
         {
-            FieldSeekerMAUI.Helpers.Common.UpdtaeDateAndTimeInAttributes();
+            FieldSeekerMAUI.Helpers.Common.UpdateDateAndTimeInAttributesForPtaDraw();
             Dictionary<string, object> attributes = FieldSeekerMAUI.Helpers.Common.Attributes;
             // With no MainFormLayout, nothing is validated or saved and the page stays open.
             if (MainFormLayout != null)

@@ -4,7 +4,6 @@ using Esri.ArcGISRuntime.Mapping.Popups;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
 using System.Text.Json;
-using FieldSeeker.Services;
 using CommunityToolkit.Maui.Views;
 
 namespace FieldSeeker.Views.RecordActvity;

@@ -5,7 +5,6 @@ using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Collections.Generic;
@@ -259,7 +258,7 @@ public partial class QAMosquitoInspection : ContentPage
             bool isReference = false;
 
             //CHECK THE RECORD IS NEW OR EXISTING
-            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.Globalid) && ObjAttributesValueDictionary[AppSetting.Field.Globalid] != null)
+            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.GlobalId) && ObjAttributesValueDictionary[AppSetting.Field.GlobalId] != null)
             {
                 isReference = true;
             }
@@ -271,17 +270,17 @@ public partial class QAMosquitoInspection : ContentPage
                 // CreationDateTimeDisplay must be present and non-null, or ToString throws.
                 qaMosquitoInspectionViewModel.DateLabel = ObjAttributesValueDictionary["CreationDateTimeDisplay"].ToString();
             }
-            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.Globalid) && ObjAttributesValueDictionary[AppSetting.Field.Globalid] != null)
+            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.GlobalId) && ObjAttributesValueDictionary[AppSetting.Field.GlobalId] != null)
             {
                 // GlobalID must be stored as a boxed Guid. A Guid held as text throws
                 // InvalidCastException, which stops the remaining setup through the outer catch.
-                if (ObjAttributesValueDictionary[AppSetting.Field.Globalid] is Guid guidValue)
+                if (ObjAttributesValueDictionary[AppSetting.Field.GlobalId] is Guid guidValue)
                 {
                     QAMosquitoInspectionGlobalID = guidValue;
                 }
                 else
                 {
-                    throw new InvalidCastException("ObjAttributesValueDictionary[AppSetting.Field.Globalid] is not of type Guid.");
+                    throw new InvalidCastException("ObjAttributesValueDictionary[AppSetting.Field.GlobalId] is not of type Guid.");
                 }
             }
             if (EdittableFlag)
@@ -356,7 +355,7 @@ public partial class QAMosquitoInspection : ContentPage
             //START Q/A MOSQUITO INSPECTION FORM RIGHT CONTENT & EVENT BINDING
             if (ObjAttributesValueDictionary != null)
             {
-                var entitiesType = await App.DatabaseLocal.GetEntityTypesData();
+                var entitiesType = await FieldSeekerMAUI.App.DatabaseLocal.GetEntityTypesData();
                 // The local entity-type list must contain QAQCLarvaObservation, or FirstOrDefault
                 // returns null and the rest of this setup is skipped through the catch.
                 var entityClass = entitiesType.Where(x => x.EntityName == AppSetting.Entity.QAQCLarvaObservation).FirstOrDefault().EntityClass;

@@ -7,16 +7,13 @@ using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
-using FieldSeeker.Configs;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
-using FieldSeeker.Messages;
 using FieldSeeker.Models;
-using FieldSeeker.Popups;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.Maui.Controls.Xaml;
-using Popups;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 
 namespace FieldSeeker.Views.RecordActvity;

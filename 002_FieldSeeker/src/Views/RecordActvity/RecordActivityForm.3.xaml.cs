@@ -8,8 +8,8 @@ using Esri.ArcGISRuntime.Geometry;
 using System.Drawing;
 using System.Xml.Linq;
 using System.Security.Policy;
-using FieldSeeker.Views.OfflineManager.OfflineMap;
 using CommunityToolkit.Maui.Core;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 namespace FieldSeeker.Views.RecordActvity;
 
 public partial class RecordActivityForm : ContentPage

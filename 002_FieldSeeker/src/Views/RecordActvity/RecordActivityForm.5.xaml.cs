@@ -13,6 +13,15 @@ namespace FieldSeeker.Views.RecordActvity;
 [XamlFilePath("Views/RecordActvity/RecordActivityForm.xaml")]
 public partial class RecordActivityForm : ContentPage
 {
+    private Button AddSampleTreatment;
+    private AbsoluteLayout mainAbsoluteLayout;
+    private Grid ListViewGrid;
+    private StackLayout MainFormStackLayout, NoContentStackLayout;
+    private ListView RecordActivityListView;
+    private ContentView NoContentOverLay;
+    private Label NoContentLabel;
+    private ActivityLoader loader;
+
     /// <summary>
     /// Later children draw on top, so the loader covers the list and empty-list overlay.
     /// </summary>

@@ -1,5 +1,3 @@
-using ArcGIS.Helpers;
-using ArcGISRuntime.Samples.Shared.Models;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Maui.Core.Extensions;

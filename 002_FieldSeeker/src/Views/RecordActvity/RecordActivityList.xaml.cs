@@ -12,6 +12,7 @@ using FieldSeekerMAUI;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 namespace FieldSeeker.Views.RecordActvity;
 
 public partial class RecordActivityList : ContentPage
@@ -37,7 +38,7 @@ public partial class RecordActivityList : ContentPage
         // MainMap must be set before AddRecordActivity, which reads its operational layers.
         MainMap = AppSetting.IsOffline ? WebMapModel.OfflineWebmap : WebMapModel.OnlineWebmap;
         AddRecordActivity();
-        Common.AddBottomMenu(mainScreenGrid, "RecordActivity");
+        Common.AddBottomMenu(mainScreenGrid, "RecordActivity", 2);
     }
 
     #region Add Record Activity

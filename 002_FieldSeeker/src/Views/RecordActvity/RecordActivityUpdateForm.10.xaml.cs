@@ -1,16 +1,12 @@
-using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Editing;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping.Popups;
-using FieldSeeker.Backend.Controller;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Popups;
 using FieldSeeker.ViewModels;
-using FieldSeeker.ViewModels.Controls;
 using MauiPopup;
 using Font = Microsoft.Maui.Graphics.Font;
 

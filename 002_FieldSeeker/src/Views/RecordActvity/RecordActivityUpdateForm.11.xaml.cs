@@ -7,7 +7,6 @@ using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ValidationBehavior;
-using FieldSeeker.ViewModel.RecordActivity;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;

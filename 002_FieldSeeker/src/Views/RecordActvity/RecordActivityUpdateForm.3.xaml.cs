@@ -1,10 +1,8 @@
 using CommunityToolkit.Maui.Views;
 using FieldSeekerMAUI.Constants;
-using FieldSeeker.Converters;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Services;
 using Microsoft.AppCenter.Crashes;
 using MauiPopup;
 using System;

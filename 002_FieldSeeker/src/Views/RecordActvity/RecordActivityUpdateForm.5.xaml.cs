@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Primitives;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
@@ -8,21 +7,9 @@ using FieldSeekerMAUI.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
-using FieldSeeker.IpsaHelpers;
 using FieldSeeker.Models;
-using FieldSeeker.Models.FeatureRelatedModel;
-using FieldSeeker.Resources;
 using FieldSeeker.ViewModels;
-using FieldSeeker.Views.Map;
 using FieldSeeker.Views.RecordActvity;
-using FieldSeeker.Views.RecordActvity.RecordActivityViewAll;
-using FieldSeeker.Views.TreatmentForms;
-using FieldSeeker.Views.WorkOrders;
-using FieldSeeker.Views.WorkOrders.LandingCount;
-using FieldSeeker.Views.WorkOrders.TreatmentForms;
-using FieldSeeker.Views.WorkOrders.TrapData;
-using FieldSeeker.Views.WorkOrders.TrapLocation;
-using FieldSeeker.Views.WorkOrders.WildLifeInspection;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Models;
 using Microsoft.AppCenter.Crashes;
@@ -46,7 +33,7 @@ public partial class RecordActivityUpdateForm : ContentPage
             {
                 // Refreshes the date and time values in the shared attribute set before it is read
                 // and extended below.
-                Common.UpdtaeDateAndTimeInAttributes();
+                Common.UpdateDateAndTimeInAttributesForPtaDraw();
 
                 // This is the shared Common.Attributes dictionary itself, not a copy. Every key
                 // added below stays in it after this method returns, including after a validation

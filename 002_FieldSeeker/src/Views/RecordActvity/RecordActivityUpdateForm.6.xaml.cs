@@ -2,28 +2,22 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Text.Json.Serialization;
 using FieldSeeker.Helpers;
-using FieldSeeker.Views.Authenticate;
 using Microsoft.Maui.Controls;
 using FieldSeeker.ViewModels;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Models;
 using FieldSeeker.Interface;
 using Microsoft.Maui.Graphics.Platform;
-using FieldSeeker.CustomClasses.EpicMobileArcgisLite;
 using Microsoft.AppCenter.Crashes;
 using MauiPopup;
-using FieldSeeker.Views.Popup;
 
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Geometry;
-using CommunityToolkit.Maui.Media;
-using CommunityToolkit.Maui.Storage;
 using Microsoft.Maui.Controls.Shapes;
 using System.Runtime.ConstrainedExecution;
 using System.Net.Http.Headers;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Constants;
-using FieldSeeker.Http;
 
 namespace FieldSeeker.Views.RecordActvity;
 

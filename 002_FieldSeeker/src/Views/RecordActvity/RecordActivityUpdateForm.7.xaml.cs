@@ -15,10 +15,8 @@ using FieldSeekerMAUI.Helpers;
 using CommunityToolkit.Maui.Core.Extensions;
 using System.IO.Compression;
 using FieldSeeker.Enums;
-using FieldSeeker.Services;
 using Esri.ArcGISRuntime.Tasks.Offline;
 using System.Linq;
-using FieldSeeker.SuportsClasses;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime.Tasks.NetworkAnalysis;
 

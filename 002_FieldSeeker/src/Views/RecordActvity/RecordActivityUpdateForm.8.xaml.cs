@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Behaviors;
-using FieldSeeker.DAL.RestClient;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Models;

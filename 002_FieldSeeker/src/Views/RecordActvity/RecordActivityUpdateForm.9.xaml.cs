@@ -1,13 +1,9 @@
 using CommunityToolkit.Maui.Behaviors;
 using FieldSeeker.Controls;
-using FieldSeeker.Manager;
 using CommunityToolkit.Maui.Views;
 using FieldSeeker.Models;
-using FieldSeeker.Platforms.Android.CustomControls;
-using FieldSeeker.ViewModels.RecordActivity;
 using Esri.ArcGISRuntime.Data;
 using Microsoft.Maui.ApplicationModel;
-using FieldSeeker.Controls.Popups;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Layouts;
 
@@ -27,7 +23,7 @@ public partial class RecordActivityUpdateForm : ContentPage
     private Button CancelButton;
     private Button ApplyButton;
 
-    public RecordActivityUpdateForm(RecordActivityUpdateFormVwiewmodel recordActivityFormVwiewmodel)
+    public RecordActivityUpdateForm(ViewModels.RecordActivityUpdateFormViewModel recordActivityFormVwiewmodel)
     {
         InitializeComponent();
         this.BindingContext = recordActivityFormVwiewmodel;
@@ -335,82 +331,5 @@ public partial class RecordActivityUpdateForm : ContentPage
         mainAbsoluteLayout.Children.Add(activityLoader);
 
         Content = mainAbsoluteLayout;
-    }
-
-    void EditOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
-    {
-        // Showing only this row marks Edit as the action Submit runs. The Delete and Attachments
-        // handlers follow the same pattern.
-        EditFrameVisibility.IsVisible = true;
-        DeleteFrameVisibility.IsVisible = false;
-        AttachmentFrameVisibility.IsVisible = false;
-        // Collapse the menu and show the plus icon again once a choice is made.
-        dynamicFloater.IsExpanded = false;
-        expanderImage.Source = "expander_plus.png";
-    }
-
-    void DeleteOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
-    {
-        EditFrameVisibility.IsVisible = false;
-        DeleteFrameVisibility.IsVisible = true;
-        AttachmentFrameVisibility.IsVisible = false;
-        dynamicFloater.IsExpanded = false;
-        expanderImage.Source = "expander_plus.png";
-    }
-
-    void AttachmentOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
-    {
-        EditFrameVisibility.IsVisible = false;
-        DeleteFrameVisibility.IsVisible = false;
-        AttachmentFrameVisibility.IsVisible = true;
-        dynamicFloater.IsExpanded = false;
-        expanderImage.Source = "expander_plus.png";
-    }
-
-    void CancelButton_Clicked(System.Object sender, System.EventArgs e)
-    {
-        Shell.Current.GoToAsync("..");
-    }
-
-    async void SubmitButton_Clicked(System.Object sender, System.EventArgs e)
-    {
-        RecordActivityUpdateFormVwiewmodel recordActivityFormVwiewmodel = BindingContext as RecordActivityUpdateFormVwiewmodel;
-        try
-        {
-            // The option rows' visibility is the selected action: a branch runs only when exactly
-            // one row is visible. All three rows start visible, so Submit does nothing until an
-            // option is tapped.
-            if (EditFrameVisibility.IsVisible == true && DeleteFrameVisibility.IsVisible == false && AttachmentFrameVisibility.IsVisible == false)
-            {
-               
-                if (recordActivityFormVwiewmodel != null)
-                {
-                    await recordActivityFormVwiewmodel.UpdateRecord();
-                }
-            }
-            else if (EditFrameVisibility.IsVisible == false && DeleteFrameVisibility.IsVisible == true && AttachmentFrameVisibility.IsVisible == false)
-            {
-               
-                if (recordActivityFormVwiewmodel != null)
-                {
-                    await recordActivityFormVwiewmodel.DeleteRecord();
-                }
-            }
-            else if (EditFrameVisibility.IsVisible == false && DeleteFrameVisibility.IsVisible == false && AttachmentFrameVisibility.IsVisible == true)
-            {
-                if (recordActivityFormVwiewmodel != null)
-                {
-                    await recordActivityFormVwiewmodel.CreateAttachment();
-                }
-
-            }
-        }
-        catch(Exception ex)
-        {
-           // An exception from the chosen action is shown as an alert instead of escaping this
-           // async void handler.
-           await recordActivityFormVwiewmodel.ShowAlert("Error", ex.Message, "Ok");
-        }
-       
     }
 }

@@ -437,7 +437,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                 }
             }
         }
-        await CreateFeaturesForm();
+        await LoadDynamicFieldsWithPopup();
     }
 
     /// <summary>

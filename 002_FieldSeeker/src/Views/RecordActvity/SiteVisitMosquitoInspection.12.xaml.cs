@@ -1,8 +1,6 @@
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping.Popups;
-using FieldSeeker.API;
 using FieldSeeker.Controls;
-using FieldSeeker.Extensions;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using Microsoft.Maui.Controls;
@@ -13,7 +11,6 @@ using CommunityToolkit.Maui.Core.Extensions;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Esri.ArcGISRuntime.Portal;
-using FieldSeeker.Services;
 using Microsoft.Maui.Animations;
 
 namespace FieldSeeker.Views.RecordActvity;

@@ -4,13 +4,8 @@ using FieldSeeker.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Models.ASPPost;
-using FieldSeeker.MyPopups;
-using FieldSeekerMAUI.Config;
 using FieldSeekerMAUI.Constants;
-using FieldSeekerMAUI.Framework;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Handler;
 using FieldSeekerMAUI.Interface;
 using FieldSeekerMAUI.ViewModels;
 using static FieldSeekerMAUI.Constants.AppConstant;
@@ -27,7 +22,6 @@ using Path = System.IO.Path;
 using Dispatcher = Microsoft.Maui.Dispatching.Dispatcher;
 using CommunityToolkit.Maui.Core.Extensions;
 using System.Diagnostics.Metrics;
-using FieldSeekerMAUI.Net;
 using System.Net.Http;
 using System.ComponentModel;
 
@@ -483,7 +477,7 @@ namespace FieldSeeker.Views.RecordActvity
                                             // Here the date label is visible and the date-time
                                             // grid is hidden, the reverse of the stored-value
                                             // layout.
-                                            DateTime CurrentDate = DateTime.Now;
+                                            DateTime CurrentDate = System.DateTime.Now;
                                             objCustomDateTimeControl.DateValue = CurrentDate.Date;
                                             objCustomDateTimeControl.IsDateLabelFrameVisible = true;
                                             objCustomDateTimeControl.IsDateTimeGridVisible = false;

@@ -206,7 +206,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 		{
 			StackLayout stackFlex = new StackLayout();
 
-			RelationshipInfo data = AppSetting.Field.RelationshipInfoList.Where(x => x.Name == AppSetting.Field.TreatmentFieldName).FirstOrDefault();
+			Esri.ArcGISRuntime.ArcGISServices.RelationshipInfo data = AppSetting.Field.RelationshipInfoList.Where(x => x.Name == AppSetting.Field.TreatmentFieldName).FirstOrDefault();
 			if (data != null)
 			{
 				objLabel = new Label
@@ -550,7 +550,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 						// subtypes[0] and that domain entry must exist. The result is used as a
 						// List<CodedValue>, and a different type becomes null at the as-cast.
 						var subtypedata = Common.Field.Subtypes![0].Domain![att.Key]!.Value();
-						List<CodedValue> subtypes = subtypedata as List<CodedValue>;
+						List<Esri.ArcGISRuntime.Data.CodedValue> subtypes = subtypedata as List<Esri.ArcGISRuntime.Data.CodedValue>;
 						// Non-supervisors and supervisors get the same label-plus-chip layout
 						// built from separate objects. Both paths end in continue, which skips the
 						// daily-message check below. The attribute is already in

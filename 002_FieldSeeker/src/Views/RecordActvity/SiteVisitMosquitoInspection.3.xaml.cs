@@ -1,11 +1,9 @@
-using CommunityToolkit.Maui.Extensions;
 using FieldSeeker.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Helpers;
 using CommunityToolkit.Maui.Views;
-using FieldSeeker.Views.RecordActvity.CustomCell;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Collections.Generic;

@@ -4,15 +4,12 @@ using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.ViewModels.FieldScouting;
-using FieldSeeker.ViewModels.RecordActivity;
 using FieldSeeker.Views.FieldScouting;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static FieldSeeker.Models.AppSetting;
 using System.Threading.Tasks;
 using Esri.ArcGISRuntime.UI.Controls;
 using Microsoft.AppCenter.Crashes;
@@ -23,10 +20,11 @@ using Microsoft.Maui.Platform;
 using System.Runtime.InteropServices;
 using FieldSeeker.Views.ServiceRequestManager;
 using Esri.ArcGISRuntime.Portal;
-using FieldSeeker.Views.Maps;
+using SelectionMode = Esri.ArcGISRuntime.Mapping.SelectionMode;
 
 namespace FieldSeeker.Views.RecordActvity
 {
+    using static FieldSeeker.Models.AppSetting;
     public partial class SiteVisitMosquitoInspection : ContentPage
     {
         /// <summary>
@@ -883,13 +881,12 @@ namespace FieldSeeker.Views.RecordActvity
                                                     OInspectionSampleh.Add(containerDictionaryAttributesForSample);
                                                     if (AppSetting.IsOffline)
                                                     {
-                                                        // The plural insert takes a list, so the single link
-                                                        // row is wrapped in one.
-                                                        IsSaved = await FieldSeekerMAUI.Helpers.Common.InsertFeaturesData(OInspectionSampleh, null, AppSetting.Layers.ContainerRelate, null, null);
+                                                        // The list holds the single link row.
+                                                        IsSaved = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(OInspectionSampleh[0], null, AppSetting.Layers.ContainerRelate, null, null);
                                                     }
                                                     else
                                                     {
-                                                        Task<IReadOnlyList<EditResult>> containerRelateTask = FieldSeekerMAUI.Helpers.Common.SaveFeaturesData(OInspectionSampleh, AppSetting.Layers.ContainerRelate, null, null);
+                                                        Task<IReadOnlyList<EditResult>> containerRelateTask = FieldSeekerMAUI.Helpers.Common.SaveFeatureData(OInspectionSampleh, AppSetting.Layers.ContainerRelate, null);
                                                         IReadOnlyList<EditResult> containerRelateUidResult = await containerRelateTask;
                                                         List<EditResult> OList = containerRelateUidResult.ToList();
                                                         if (OList != null)
@@ -1911,11 +1908,11 @@ namespace FieldSeeker.Views.RecordActvity
                                         OInspectionSampleh.Add(containerDictionaryAttributesInspSample);
                                         if (AppSetting.IsOffline)
                                         {
-                                            treatpolygon = await FieldSeekerMAUI.Helpers.Common.InsertFeaturesData(OInspectionSampleh, null, AppSetting.Layers.ContainerRelate, null, null);
+                                            treatpolygon = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(OInspectionSampleh[0], null, AppSetting.Layers.ContainerRelate, null, null);
                                         }
                                         else
                                         {
-                                            Task<IReadOnlyList<EditResult>> containerRelateTask = FieldSeekerMAUI.Helpers.Common.SaveFeaturesData(OInspectionSampleh, AppSetting.Layers.ContainerRelate, null, null);
+                                            Task<IReadOnlyList<EditResult>> containerRelateTask = FieldSeekerMAUI.Helpers.Common.SaveFeatureData(OInspectionSampleh, AppSetting.Layers.ContainerRelate, null);
                                             IReadOnlyList<EditResult> containerRelateUidResult = await containerRelateTask;
                                             List<EditResult> OList = containerRelateUidResult.ToList();
                                             if (OList != null)

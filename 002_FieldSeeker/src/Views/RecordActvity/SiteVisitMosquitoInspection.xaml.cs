@@ -1,16 +1,13 @@
 #region
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Core.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Controls;
-using FieldSeeker.Converters;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Message;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Graphics;
 using Esri.ArcGISRuntime.Geometry;

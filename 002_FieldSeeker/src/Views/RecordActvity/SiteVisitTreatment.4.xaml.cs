@@ -8,24 +8,20 @@ using FieldSeekerMAUI.Models;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
-using FieldSeeker.Views.Popup;
 
 using Microsoft.AppCenter.Crashes;
 using FieldSeeker.Models;
 using FieldSeeker.Helpers;
 using static System.Net.Mime.MediaTypeNames;
-using FieldSeeker.MobileService;
 using System.Globalization;
 using FieldSeeker;
 using FieldSeeker.Controls;
 using System.Data;
-using FieldSeeker.Views.Popup;
 using FieldSeeker.Helpers;
 using CommunityToolkit.Maui.Core.Primitives;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Constants;
 using FieldSeeker.Models;
-using FieldSeekerMAUI.Service;
 
 namespace FieldSeeker.Views.RecordActvity;
 

@@ -222,7 +222,7 @@ public partial class SiteVisitTreatment : ContentPage
                     isEditSiteVisit = false;
                 }
             }
-            await CreateFeaturesForm();
+            InitializeValue();
             recordActivityViewModel.IsBusy = false;
         }
         catch (System.Exception ex)

@@ -1,12 +1,10 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
-using FieldSeeker.ViewModels.Search;
-using FieldSeeker.Models.Users;
 using System.Collections.ObjectModel;
-using FieldSeeker.DatabaseQuery;
 using FieldSeeker.ValidationBehavior;
 using FieldSeeker.Controls;
 using Microsoft.Maui.Layouts;
+using AddExpressionData = FieldSeeker.ViewModels.AddSetExpressionViewModel;
 
 namespace FieldSeeker.Views.Search;
 
@@ -17,6 +15,10 @@ public partial class AddSetExpressionPage : ContentPage
     private CollectionView AddSetExpressionData;
     private Button AddExpressionCancelButton;
     private Button AddExpressionOkButton;
+    private Calender singleCalender = new(), doubleCalender = new();
+    private Entry StringValueEntry, IntValueEntry;
+    private CustomPicker TimeValue;
+    private Label ExpressionText;
 
     private AddExpressionData AddSetExpressionViewModel = new();
     private ObservableCollection<AddExpressionData> ExpressionItems { get; set; }
@@ -228,29 +230,5 @@ public partial class AddSetExpressionPage : ContentPage
                 return true;
         }
         return false;
-    }
-
-    /// <summary>
-    /// Recomputes the set values and rebinds the all/any section to the same view model.
-    /// </summary>
-    public void AllAnycontroller_EventClicked(object? sender, object e)
-    {
-        AddSetExpressionViewModel.SetExpressionsValues();
-        if (BoolController is not null)
-            BoolController.BindingContext = AddSetExpressionViewModel;
-    }
-
-    
-    public void OnCancelButtonClicked(object? sender, EventArgs e)
-    {
-        _ = PopupService.Current.PopAsync();
-    }
-
-    /// <summary>
-    /// Does the same as Cancel: closes the popup without awaiting it.
-    /// </summary>
-    public void OnOkButtonClicked(object? sender, EventArgs e)
-    {
-        _ = PopupService.Current.PopAsync();
     }
 }

@@ -1,9 +1,9 @@
 using FieldSeeker.ViewModels.Search;
-using CommunityToolkit.Maui.Extensions;
 using FieldSeeker.Controls;
 using FieldSeeker.Popup;
 using FieldSeeker.ValidationBehavior;
 using AppPopUp=FieldSeeker.Popup.MyPopup;
+using Mopups.Services;
 
 namespace FieldSeeker.Views.Search;
 
@@ -398,12 +398,14 @@ public partial class AddSetExpressionPage : ContentPage
 
         if(Handler is not null)
         {
+#if ANDROID
             if(Handler.PlatformView is Android.Views.View view)
             {
                 // This runs each time a non-null handler is attached. The Android touch listener
                 // is given the root Layout.
                 view.SetOnTouchListener(ViewTouchListener.Instance.SetRootContentView(Layout));
             }
+#endif
         }
     }
     private void valueEntry_Changed(object sender, object e)

@@ -9,13 +9,8 @@ using FieldSeeker.ViewModels;
 using System.Globalization;
 using System.Text.Json;
 using Esri.ArcGISRuntime.Data;
-using FieldSeeker.Services.DependentFields;
 using FieldSeeker.Helpers;
-using FieldSeeker.Services.QueryFeatureFrameworkService;
-using FieldSeeker.Models.QueryModelType;
-using FieldSeeker.Resources.Themes;
 
-using QueryValue = FieldSeeker.Models.QueryModelType.QueryValue;
 
 namespace FieldSeeker.Views.Search;
 public partial class AddSetExpressionPage : ContentPage

@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
 using FieldSeeker.Controls;
-using FieldSeeker.Resources.DB;
-using FieldSeeker.Resources.Layers;
 using FieldSeeker.ViewModels;
-using FieldSeeker.ViewModels.Search;
+using Esri.ArcGISRuntime.Mapping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +10,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
-using static FieldSeeker.Resources.Properties.StaticColors;
-using FieldSeeker.Resources.Storage;
-using FieldSeeker.Views.Search.SearchHome;
-using FieldSeeker.Views.HomePage;
-using FieldSeeker.Resources.Properties;
 
 namespace FieldSeeker.Views.Search;
 
@@ -36,8 +29,6 @@ public partial class CustomSearchPage : ContentPage
     private CollectionView AddExpressionsSetData;
     private Button CustomSearchCancelButton;
     private Button CustomSearchApplyButton;
-
-    public CustomSearchPage() { InitializeComponent(); }
 
 
     public CustomSearchPage(CreateQueryVM CreateQueryVM, Layer? selectedLayer, List<Layer> layersList)
@@ -276,10 +267,4 @@ public partial class CustomSearchPage : ContentPage
         return default!;
     }
 
-    private void LayerPicker_SelectionChanged(object sender, object parameter)
-    {
-    }
-    private void AllAnycontroller_EventClicked(object sender, object e)
-    {
-    }
 }

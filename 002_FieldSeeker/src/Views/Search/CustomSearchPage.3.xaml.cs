@@ -1,8 +1,6 @@
 namespace FieldSeeker.Views.Search
 {
     using CommunityToolkit.Maui.Views;
-    using FieldSeeker.Models.Search;
-    using FieldSeeker.ViewModels.Search;
 
     public partial class CustomSearchPage : ContentPage
     {

@@ -1,5 +1,3 @@
-using FieldSeeker.Model;
-using FieldSeeker.ViewModel;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

@@ -1,6 +1,5 @@
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Controls;
-using FieldSeeker.Data;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using FieldSeeker.Models;

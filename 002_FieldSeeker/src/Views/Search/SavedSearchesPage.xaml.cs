@@ -2,7 +2,6 @@ using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Runtime.ExceptionServices;
 using Esri.ArcGISRuntime.Security;
@@ -11,6 +10,7 @@ using Esri.ArcGISRuntime.Mapping;
 using System.Linq.Expressions;
 using FieldSeekerMAUI.Helpers;
 using System.Collections.ObjectModel;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.Views.Search;
 

@@ -30,7 +30,6 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using System.Collections.Immutable;
 using FieldSeeker.Models;
 using FieldSeeker.Enums;
-using static Android.Util.EventLogTags;
 using Microsoft.Extensions.Primitives;
 
 namespace FieldSeeker.Views.Search;

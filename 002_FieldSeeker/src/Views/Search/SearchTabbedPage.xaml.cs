@@ -1,4 +1,5 @@
 using Esri.ArcGISRuntime.Mapping;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.Views.Search;
 

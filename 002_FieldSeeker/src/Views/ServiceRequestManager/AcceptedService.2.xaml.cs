@@ -1,20 +1,11 @@
-using Controls;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
-using FieldSeeker.CustomMasterDetailPage;
-using FieldSeeker.Logical;
-using FieldSeeker.Logical.ChildActivity;
-using FieldSeeker.Logical.ServiceRequestActivity;
 using FieldSeeker.Models;
-using FieldSeeker.MVVM.Sidebar;
 using FieldSeeker.Popup;
-using FieldSeeker.Views.Investigate.MosquitoInspection;
 using FieldSeeker.Views.RecordActvity;
-using FieldSeeker.Views.Traps;
-using FieldSeeker.Views.WebMap;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
@@ -24,9 +15,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using static FieldSeeker.Models.AppSetting;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
+using static FieldSeeker.Models.AppSetting;
 
 public partial class AcceptedService : ContentPage
 {
@@ -317,7 +308,7 @@ public partial class AcceptedService : ContentPage
                 // Only attributes are edited, so the geometry is not fetched.
                 query.ReturnGeometry = false;
 
-                await _featureLayer.SelectFeaturesAsync(query, SelectionMode.New);
+                await _featureLayer.SelectFeaturesAsync(query, Esri.ArcGISRuntime.Mapping.SelectionMode.New);
 
                 FeatureQueryResult ObjFeatureQueryResult = await _featureLayer.GetSelectedFeaturesAsync();
                 foreach (ArcGISFeature FeaturesInfo in ObjFeatureQueryResult)

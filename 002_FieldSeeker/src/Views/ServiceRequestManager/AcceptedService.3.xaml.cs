@@ -6,16 +6,13 @@ using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Mapping.Popups;
 using Esri.ArcGISRuntime.Security;
 using Esri.ArcGISRuntime.Symbology;
-using FieldSeeker.Converters;
 using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
-using FieldSeeker.Model;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views;
 using FieldSeeker.Views.RecordActvity;
-using FieldSeeker.Views.Setting;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Constants;
 using MauiPopup.Views;
@@ -25,7 +22,6 @@ using Microsoft.Maui.Graphics.Platform;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 using System.Text.Json;
-using static FieldSeeker.Models.AppSetting;
 using static FieldSeeker.Models.WebMapModel;
 #if IOS
 using UIKit;
@@ -35,6 +31,7 @@ using Microsoft.Maui.Platform;
 using Esri.ArcGISRuntime.ArcGISServices;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
+using static FieldSeeker.Models.AppSetting;
 
 public partial class AcceptedService : ContentPage
 {

@@ -4,10 +4,8 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Models;
-using FieldSeeker.Views.MosquitoInspectionManager;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.RestModel.ReturnModel;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Collections.Generic;
@@ -16,7 +14,7 @@ using System.Linq;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using static FieldSeeker.Models.ServiceRequestModel;
+using SelectionMode = Esri.ArcGISRuntime.Mapping.SelectionMode;
 
 namespace FieldSeeker.Views.ServiceRequestManager
 {

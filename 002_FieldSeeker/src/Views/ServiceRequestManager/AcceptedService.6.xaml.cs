@@ -1,6 +1,4 @@
 using CommunityToolkit.Maui.Views;
-using FieldSeeker.Models.ServiceRequest;
-using FieldSeeker.Models.AccessManager.LocalModels;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
 public partial class AcceptedService : ContentPage

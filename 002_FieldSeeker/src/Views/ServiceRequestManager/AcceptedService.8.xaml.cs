@@ -3,7 +3,6 @@ using Esri.ArcGISRuntime.Editing;
 using Esri.ArcGISRuntime.Location;
 using Esri.ArcGISRuntime.Mapping.Popups;
 using FieldSeeker.Models;
-using FieldSeeker.Views.TemplateManager;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Controls;
 using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
@@ -11,7 +10,6 @@ using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Extensions.Primitives;
 using Microsoft.Maui.ApplicationModel;
@@ -20,7 +18,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using RM = FieldSeeker.Resources.AppResources;
 namespace FieldSeeker.Views.ServiceRequestManager;
 public partial class AcceptedService : ContentPage
 {
@@ -606,11 +603,11 @@ public partial class AcceptedService : ContentPage
                         var ObjEntryField = new Controls.CustomEntryField()
                         {
                             ClassId = Items.Name,
-                            EntryTitle=Items.Title,
-                            Keyboard = Keyboard.Text,
-                            FontSize = 15,
+                            Placeholder=Items.Title,
+                            KeyboardType = Keyboard.Text,
+                            EntryFontSize = 15,
                             BackgroundColor = Color.FromArgb("#fdfdfd"),
-                            TextColor = Color.FromArgb("#121212"),
+                            EntryFontColor = Color.FromArgb("#121212"),
                             BorderColor = Color.FromArgb("#fdfdfd"),
                             HorizontalOptions = LayoutOptions.Fill,
                             VerticalOptions = LayoutOptions.Start,
@@ -632,11 +629,11 @@ public partial class AcceptedService : ContentPage
                     var ObjEditor = new Controls.CustomEditor()
                     {
                             ClassId = Items.Name,
-                            EditorTitle=Items.Title,
-                            Keyboard = Keyboard.Text,
-                            FontSize = 15,
+                            Placeholder=Items.Title,
+                            KeyboardType = Keyboard.Text,
+                            EditorFontSize = 15,
                             BackgroundColor = Color.FromArgb("#fdfdfd"),
-                            TextColor = Color.FromArgb("#121212"),
+                            EditorFontColor = Color.FromArgb("#121212"),
                             BorderColor = Color.FromArgb("#fdfdfd"),
                             HorizontalOptions = LayoutOptions.Fill,
                             VerticalOptions = LayoutOptions.Start,
@@ -674,8 +671,8 @@ public partial class AcceptedService : ContentPage
                         var ObjPicker = new Controls.CustomPicker()
                         {
                             ClassId = Items.Name,
-                            PickerTitle = Items.Title,
-                            ItemsSource = _PickerHelper.DomainValueList.Select(x => x.PickerValue).ToList()
+                            Placeholder = Items.Title,
+                            Items = new(_PickerHelper.DomainValueList.Select(x => x.PickerValue))
                         };
 
                         if (AnonCaller == true)

@@ -6,7 +6,6 @@ using FieldSeeker.Controls;
 using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.RecordActvity;
 using FieldSeekerMAUI.Constants;
@@ -16,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
 

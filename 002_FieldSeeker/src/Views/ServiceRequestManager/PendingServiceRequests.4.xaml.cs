@@ -1,17 +1,9 @@
-using CommunityToolkit.Maui.Converters;
 using FieldSeeker.Controls;
-using FieldSeeker.DataStore;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Utilities;
-using FieldSeeker.Views.ChoiceList;
-using FieldSeeker.DataStore;
-using FieldSeeker.Models.ChoiceList;
 using FieldSeeker.Views.ServiceRequestManager;
 using FieldSeeker.Controls;
-using FieldSeeker.Utilities;
 using FieldSeeker.Views.ServiceRequestManager;
-using FieldSeeker.Factories;
 using FieldSeeker.Helpers;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
@@ -37,7 +29,6 @@ using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Graphics;
-using System.Reflection.Emit;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
 

@@ -11,13 +11,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
-using FieldSeeker.Services.ArcGIS;
-using FieldSeeker.Services.Camera;
-using FieldSeeker.Services.DataAccess;
 using FieldSeeker.Views.ActivityHistory;
 using FieldSeeker.Views.AddLocation;
 using FieldSeekerMAUI.Constants;
-using FieldSeekerMAUI.DataHelper;
 using FieldSeekerMAUI.Helpers;
 
 

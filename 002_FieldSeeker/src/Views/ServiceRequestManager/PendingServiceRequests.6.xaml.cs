@@ -1,10 +1,6 @@
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using FieldSeeker.Controls;
-using FieldSeeker.MVVM.Models;
-using FieldSeeker.Views.Admin;
-using FieldSeeker.Views.FieldNote;
 using Microsoft.Maui.Layouts;
 
 namespace FieldSeeker.Views.ServiceRequestManager;
@@ -34,11 +30,6 @@ public partial class PendingServiceRequests : ContentPage
     private Grid SubmitGrid;
     private Button RejectButton;
     private Button AcceptButton;
-
-    public PendingServiceRequests()
-    {
-        InitializeComponent();
-    }
 
     /// <summary>
     /// Builds the whole page in code. The loader is added after the form, so it draws on top and

@@ -310,6 +310,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
 
                                     }
                                     itm1 = new CustomPicker { Items = pickerListItems, isEnabled = isAttributeEditable, ClassId = prototypeField, Placeholder = "Select " + result };
+                                    itm1.SelectionChanged += (picker, args) => ObjPicker_SelectedIndexChanged(picker, EventArgs.Empty);
 
                                     MainFormLayout.Children.Add(itm1);
                                 }

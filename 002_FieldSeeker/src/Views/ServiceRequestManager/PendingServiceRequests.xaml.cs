@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Media;
 using CommunityToolkit.Maui.Views;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
@@ -7,9 +6,7 @@ using FieldSeeker.Constants;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Resources.Helpers;
 using FieldSeeker.ViewModels;
-using FieldSeeker.Views.HomeScreen;
 using FieldSeekerMAUI.Helpers;
 using Font = Microsoft.Maui.Font;
 using ICSharpCode.SharpZipLib.Zip;
@@ -25,7 +22,6 @@ using static System.Net.WebRequestMethods;
 using Microsoft.Maui.Authentication;
 using File = Microsoft.Maui.Storage.FileSystem;
 using Microsoft.Maui.Graphics.Text;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Firebase.CloudMessaging;
 using static FieldSeekerMAUI.Constants.AppConstant;
@@ -211,7 +207,7 @@ public partial class PendingServiceRequests : ContentPage
 
                 // SelectionMode.New replaces any existing selection on the layer with the feature
                 // that matches the object id.
-                await _featureLayer.SelectFeaturesAsync(queryParams, SelectionMode.New);
+                await _featureLayer.SelectFeaturesAsync(queryParams, Esri.ArcGISRuntime.Mapping.SelectionMode.New);
                 var selectedFeatures = await _featureLayer.GetSelectedFeaturesAsync();
 
                 foreach (Esri.ArcGISRuntime.Data.Feature item in selectedFeatures)
@@ -602,10 +598,10 @@ public partial class PendingServiceRequests : ContentPage
     }
 
     /// <summary>
-    /// Async void: exceptions from CreateFeaturesForm are not seen by the constructor's catch.
+    /// Async void: exceptions from DataBindServReqDetailsForm are not seen by the constructor's catch.
     /// </summary>
     public async void BindForm()
     {
-        await CreateFeaturesForm();
+        await DataBindServReqDetailsForm();
     }
 }

@@ -1,9 +1,6 @@
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
-using FieldSeeker.Services;
-using FieldSeeker.Services.ArcGISService;
 using FieldSeeker.ViewModels;
-using FieldSeekerMAUI.Resources.Strings;
 using Microsoft.AppCenter.Crashes;
 
 namespace FieldSeeker.Views.ServiceRequestManager
@@ -59,7 +56,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                 }
 
                 //Old List comes Back To Normal Size
-                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(SRCollectionView, IncreaseCount: false);
+                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(SRCollectionView, false);
 
                 //Removing Any Applied filters
                 serviceRequestPageViewModel.isFilterApplied = false;
@@ -325,7 +322,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
             // active.
             listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesAssignedRequests;
             if (listViewFeatures.ItemsSource != null)
-                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(serviceRequestPageViewModel.SrTitleCollectionView, IncreaseCount: false);
+                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(serviceRequestPageViewModel.SrTitleCollectionView, false);
             ShowNoContentView(this, serviceRequestPageViewModel);
         }
 
@@ -367,7 +364,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesRejectedRequests.Count.ToString();
                     }
 
-                    serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(serviceRequestPageViewModel.SrTitleCollectionView, IncreaseCount: false);
+                    serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(serviceRequestPageViewModel.SrTitleCollectionView, false);
                 }
             }
             catch (Exception ex)
@@ -459,7 +456,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                 var requestIDs = await serviceRequestPageViewModel.GetServiceRequestAllDataList(null,true);
                 await serviceRequestPageViewModel.BindData(requestIDs);
 
-                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(SRCollectionView, IncreaseCount: false);
+                serviceRequestPageViewModel.ServiceRequestCountIncreaseDecrease(SRCollectionView, false);
 
                 if (serviceRequestPageViewModel.GroupingEnable)
                 {

@@ -1,11 +1,5 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Extensions;
 using FieldSeeker.Controls;
-using FieldSeeker.Model.Data;
-using FieldSeeker.Model.Utility;
-using FieldSeeker.Resources.Strings;
-using FieldSeeker.Utility;
-using FieldSeeker.ViewModel;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -13,12 +7,12 @@ using Microsoft.Maui.Layouts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ServiceRequestStatus = FieldSeekerMAUI.Constants.AppConstant.ServiceRequestStatus;
 
 
 namespace FieldSeeker.Views.ServiceRequestManager;
 public partial class ServiceRequestPage : ContentPage
 	{
-		ServiceRequestViewModel ViewModel { get; set; }
     Dictionary<ServiceRequestFilter, bool> ServiceRequestFiltersSelected = new Dictionary<ServiceRequestFilter, bool>();
     Dictionary<ServiceRequestPriority, bool> ServiceRequestPriotitiesSelected = new Dictionary<ServiceRequestPriority, bool>();
     Dictionary<ServiceRequestStatus, bool> ServiceRequestStatusesSelected = new Dictionary<ServiceRequestStatus, bool>();
@@ -46,30 +40,6 @@ public partial class ServiceRequestPage : ContentPage
 		CustomEntryField TxtComments;
 		Button btnCloseRequest;
 		Button btnCloseOverlay;
-
-    public ServiceRequestPage()
-		{
-			InitializeComponent();
-
-			// The field is only assigned inside InitializeComponent, so this line must come after
-			// that call.
-			pendingBottomButtonsLayout.IsVisible = false;
-
-            ViewModel = new ServiceRequestViewModel();
-
-			PopulateServiceRequestsStatusCountCollectionView();
-
-			BindingContext = ViewModel;
-			SRCollectionView.ItemsSource = ViewModel.SRLists;
-
-			Title = Strings.ServiceRequestPageTitle;
-
-
-			// Both controls start unchecked, so these assignments change nothing and raise no
-			// CheckedChanged or Toggled event.
-			CheckBoxCheck.IsChecked = false;
-			MultiSelectionSwitch.IsToggled = false;
-		}
 
 		/// <summary>
 		/// Builds the whole page in code on a four-row grid of 67, 80, star and 80 units. The three

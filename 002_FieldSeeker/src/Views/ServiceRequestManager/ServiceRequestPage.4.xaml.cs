@@ -1,6 +1,4 @@
-using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
-using FieldSeeker.ViewModels.ServiceRequestManager;
 using Microsoft.Maui.Controls;
 
 namespace FieldSeeker.Views.ServiceRequestManager;

@@ -5,7 +5,6 @@ using FieldSeeker.Helpers;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Models;

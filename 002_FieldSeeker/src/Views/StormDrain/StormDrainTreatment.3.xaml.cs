@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using FieldSeeker.Interfaces;
 using FieldSeeker.ViewModels;
 using Microsoft.Maui.Controls;
 using static FieldSeeker.Models.AppSetting;

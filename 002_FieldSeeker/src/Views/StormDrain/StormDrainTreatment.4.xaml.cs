@@ -8,6 +8,15 @@ namespace FieldSeeker.Views.StormDrain;
 
 public partial class StormDrainTreatment : ContentView
 {
+    private AbsoluteLayout mainAbsoluteLayout;
+    private Grid MainFormGrid;
+    private Label LblAlert, LblStormDrain;
+    private StackLayout TreatmentStack;
+    private CustomPicker ProductPicker, UnitPicker;
+    private CustomEntryField TxtQuantity, TxtTreatArea, FirstProductQuantity, SecondProductQuantity, FirstProduct, SecondProduct;
+    private Button CancelButton, ApplyButton;
+    private ActivityLoader Loader;
+
     /// <summary>
     /// Loader is added last so its full-size overlay covers the form.
     /// </summary>

@@ -8,11 +8,6 @@ namespace FieldSeeker.Views.StormDrain;
 
 public partial class StormDrainTreatment : ContentView
 {
-    public StormDrainTreatment()
-    {
-        InitializeComponent();
-    }
-
     private static void ShowLayerMissingAlert()
     {
         Application.Current.MainPage.DisplayAlert("Info!", AppSetting.Layers.Treatment  + "  feature layer doesn't exist", "OK");

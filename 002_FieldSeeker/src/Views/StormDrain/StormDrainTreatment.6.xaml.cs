@@ -8,6 +8,7 @@ using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using Common = FieldSeekerMAUI.Helpers.Common;
+using FieldSeekerMAUI;
 
 namespace FieldSeeker.Views.StormDrain
 {

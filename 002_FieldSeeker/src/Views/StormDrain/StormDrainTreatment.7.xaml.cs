@@ -15,7 +15,7 @@ public partial class StormDrainTreatment : ContentView
         SecondProductDetail = new ProductInventory();
         this.ProductObjectID = product.OBJECTID.ToString();
         this.ProductQtyUnit = product.QTYUNIT;
-        WebmapViewModel.Quantity = product.QTY;
+        ViewModels.WebmapViewModel.Quantity = product.QTY;
 
         var stormDrainFeature = GetFeatureAttribute(product.PRODUCT);
 

@@ -5,7 +5,6 @@ using FieldSeekerMAUI.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommunityToolkit.Maui.Extensions;
 using Microsoft.AppCenter.Crashes;
 
 namespace FieldSeeker.Views.TruckInventory;

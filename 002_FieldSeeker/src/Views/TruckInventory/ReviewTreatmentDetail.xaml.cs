@@ -1,5 +1,4 @@
 using FieldSeeker.ViewModels;
-using CommunityToolkit.Maui.Alerts;
 using FieldSeeker.Models;
 using Microsoft.AppCenter.Crashes;
 

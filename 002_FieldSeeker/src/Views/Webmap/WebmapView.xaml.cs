@@ -7,30 +7,20 @@ using Esri.ArcGISRuntime.Symbology;
 using Esri.ArcGISRuntime.Tasks.Offline;
 using Esri.ArcGISRuntime.UI;
 using Esri.ArcGISRuntime.UI.Controls;
-using FieldSeeker.Controls.Details;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Models;
-using FieldSeeker.Views.MosquitoDataEntry;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Helpers;
-using FieldSeeker.Helpers.Netsync;
 using System.Text.Json;
-using FieldSeeker.Models.RestRequest;
-using FieldSeeker.Models.ServerNotification;
-using FieldSeeker.Services;
-using FieldSeeker.Services.Service;
 using FieldSeeker.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Devices.Sensors;
-using FieldSeekerMAUI.Models.RestRequest;
-using FieldSeekerMAUI.NetworkCalls;
 using Esri.ArcGISRuntime.ArcGISServices;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
-using CommunityToolkit.Maui.Converters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,6 +64,51 @@ public partial class WebmapView : ContentPage
     string defaultZone = string.Empty;
     #endregion
     #endregion
+
+    /// <summary>
+    /// Opens the map: "measure" starts a measurement, isFieldScouting shows the scouting overlay,
+    /// isStormDrain the storm drain floater, and isMainMapInitialized reuses the loaded map.
+    /// isPreload builds the page only to load the map, so it logs no location track; no caller
+    /// sets isReserved.
+    /// </summary>
+    public WebmapView(string measurementType = null, bool isFieldScouting = false, bool isMainMapInitialized = false, bool isStormDrain = false, bool isPreload = false, bool isReserved = false)
+    {
+        InitializeComponent();
+        try
+        {
+            if (isFieldScouting)
+            {
+                AppSetting.IsfieldSoutingVisible = true;
+            }
+            if (isStormDrain)
+            {
+                AppSetting.IsStormDrainVisible = true;
+            }
+            webmapViewModel = new WebmapViewModel(WebMapView, mainScreenGrid, filterFrame, isMainMapInitialized);
+            BindingContext = webmapViewModel;
+            AddBottomBar();
+            Time = AppSetting.TimeInterval;
+            if (Time > 0 && !isPreload)
+            {
+                _dispatcherTimer = Dispatcher.CreateTimer();
+                _dispatcherTimer.Interval = TimeSpan.FromSeconds(Time);
+                _dispatcherTimer.Tick += OnLocationTrackingTick;
+                _dispatcherTimer.Start();
+            }
+            if (AppSetting.RestrictedInterval > 0)
+            {
+                Dispatcher.StartTimer(TimeSpan.FromSeconds(AppSetting.RestrictedInterval), RefreshRestrictedAreaInfo);
+            }
+            if (measurementType != null)
+            {
+                DashboardToMeasure(measurementType);
+            }
+        }
+        catch (Exception ex)
+        {
+            Crashes.TrackError(ex);
+        }
+    }
     #region "Webmap cs design Implemented here"
     /// <summary>
     /// Return polyline object from PolylineBuilder

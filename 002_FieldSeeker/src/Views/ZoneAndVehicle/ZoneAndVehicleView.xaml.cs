@@ -17,11 +17,10 @@ using Microsoft.AppCenter.Crashes;
 using MauiPopup.Views;
 using Microsoft.Maui.Controls;
 using FieldSeekerMAUI.Helpers;
-using FieldSeekerMAUI.Services;
+using Map = Esri.ArcGISRuntime.Mapping.Map;
 #pragma warning restore CS0105
 namespace FieldSeeker.Views.ZoneAndVehicle;
 
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePath("Views/ZoneAndVehicle/ZoneAndVehicleView.xaml")]
 public partial class ZoneAndVehicleView : ContentPage
 {
     private string Logintoken;

@@ -1,3 +1,4 @@
+#if ANDROID
 using FieldSeeker.Enums;
 using FieldSeeker.Interface;
 using IOPath = System.IO.Path;
@@ -51,3 +52,4 @@ namespace FieldSeeker.Platforms.Android.Services
         }
     }
 }
+#endif

@@ -1,0 +1,49 @@
+using System.Net.Http.Json;
+using FieldSeeker.Helpers;
+using FieldSeekerMAUI.Constants;
+using Microsoft.AppCenter.Crashes;
+using Plugin.Firebase.CloudMessaging;
+
+namespace FieldSeekerMAUI.Helpers
+{
+    /// <summary>
+    /// Registers this device's push token with the notification service for the signed-in user, and removes it.
+    /// </summary>
+    public class FirebaseToken
+    {
+        public async Task CheckAndRefreshTokenAsync()
+        {
+            try
+            {
+                string token = await CrossFirebaseCloudMessaging.Current.GetTokenAsync();
+                Preferences.Set("DeviceToken", token);
+                using HttpClient client = CreateClient();
+                await client.PostAsJsonAsync(AppConstant.RegisterDeviceToken, new { DeviceToken = token, LoggedUser.UserName });
+            }
+            catch (Exception ex) { Crashes.TrackError(ex); }
+        }
+
+        public async Task DeregisterDeviceAsync()
+        {
+            try
+            {
+                string token = Preferences.Get("DeviceToken", string.Empty);
+                if (!string.IsNullOrEmpty(token))
+                {
+                    using HttpClient client = CreateClient();
+                    await client.DeleteAsync(AppConstant.DeleteDeviceToken + Uri.EscapeDataString(token));
+                    Preferences.Remove("DeviceToken");
+                }
+            }
+            catch (Exception ex) { Crashes.TrackError(ex); }
+        }
+
+        private static HttpClient CreateClient()
+        {
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.Add("x-api-key", AppConstant.xapikey);
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Preferences.Get("RequiredFirebaseToken", string.Empty));
+            return client;
+        }
+    }
+}
