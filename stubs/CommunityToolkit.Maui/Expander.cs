@@ -10,7 +10,7 @@ namespace CommunityToolkit.Maui.Views
         public static readonly BindableProperty DirectionProperty = BindableProperty.Create(nameof(Direction), typeof(ExpandDirection), typeof(Expander), ExpandDirection.Down, propertyChanged: (b, o, n) => ((Expander)b).Arrange());
 
         private readonly ContentView header = new ContentView();
-        private readonly ContentView body = new ContentView { IsVisible = false };
+        private readonly ContentPresenter body = new ContentPresenter { IsVisible = false };
         private readonly VerticalStackLayout layout = new VerticalStackLayout();
 
         public event EventHandler<ExpandedChangedEventArgs> ExpandedChanged;
@@ -21,7 +21,7 @@ namespace CommunityToolkit.Maui.Views
             tap.Tapped += (s, e) => IsExpanded = !IsExpanded;
             header.GestureRecognizers.Add(tap);
             Arrange();
-            base.Content = layout;
+            ControlTemplate = new ControlTemplate(() => layout);
         }
 
         public IView Header
@@ -40,16 +40,6 @@ namespace CommunityToolkit.Maui.Views
         {
             get => (ExpandDirection)GetValue(DirectionProperty);
             set => SetValue(DirectionProperty, value);
-        }
-
-        protected override void OnPropertyChanged(string propertyName = null)
-        {
-            base.OnPropertyChanged(propertyName);
-            if (propertyName == nameof(Content) && Content != layout)
-            {
-                body.Content = Content;
-                base.Content = layout;
-            }
         }
 
         private void Arrange()

@@ -19,6 +19,7 @@ namespace Esri.ArcGISRuntime.ArcGISServices
     {
         public long Id { get; internal set; }
         public string Name { get; internal set; }
+        public string Description { get; internal set; }
         public long RelatedTableId { get; internal set; }
         public string KeyField { get; internal set; }
         public RelationshipRole Role { get; internal set; }

@@ -138,7 +138,8 @@ namespace Esri.ArcGISRuntime.Data
                 {
                     TableDef destination = defs.First(x => x.Name == origin.Name);
                     origin.RelatedTableId = destination.Id;
-                    destination.Relationships.Add(new RelationshipInfo { Id = destination.Relationships.Count, Name = def.Name, RelatedTableId = def.Id, KeyField = origin.RelatedKeyField, RelatedKeyField = origin.KeyField, Role = RelationshipRole.Destination });
+                    origin.Description = destination.DisplayName;
+                    destination.Relationships.Add(new RelationshipInfo { Id = destination.Relationships.Count, Name = def.Name, Description = def.DisplayName, RelatedTableId = def.Id, KeyField = origin.RelatedKeyField, RelatedKeyField = origin.KeyField, Role = RelationshipRole.Destination });
                 }
             }
             return defs;

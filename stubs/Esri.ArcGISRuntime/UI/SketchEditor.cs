@@ -24,7 +24,6 @@ namespace Esri.ArcGISRuntime.UI
 
         public SketchCreationMode CreationMode { get; private set; }
         public Geometry.Geometry Geometry { get; private set; }
-        public bool IsEnabled => _tcs != null;
         public ICommand CompleteCommand { get; }
         public ICommand CancelCommand { get; }
         public ICommand UndoCommand { get; }

@@ -362,13 +362,13 @@ public partial class AddNewLocation : ContentPage
                     {
                         Url = targetFile
                     };
-                    var objPopupPage = new ContentPage()
+                    var objPopupPage1 = new ContentPage()
                     {
                         Title = "PDFViewer",
 
                         Content = webView
                     };
-                    await Microsoft.Maui.Controls.Application.Current.MainPage.Navigation.PushAsync(objPopupPage);
+                    await Microsoft.Maui.Controls.Application.Current.MainPage.Navigation.PushAsync(objPopupPage1);
                     return;
                 }
 

@@ -20,7 +20,7 @@ namespace FieldSeeker.Views.FieldScouting
     public partial class FieldScouting : ContentView
     {
         /// <summary>
-        /// Hidden player that never autoplays. Every mode change stops it before switching panels.
+        /// Hidden player that never autoplays; the tap handlers play their sounds through it.
         /// </summary>
         private MediaElement mediaElement;
         private Frame ControlsFrame;

@@ -16,7 +16,7 @@ namespace FieldSeeker.Views.RecordActvity
         double ControlWidth;
 
         /// <summary>
-        /// Both counts are reset to zero together by DeleteOption_Tapped and gate the Edit option.
+        /// Counts of the two record types; DynamicExpander hides Delete while either is zero.
         /// </summary>
         private int ProductObservationCount = 0;
         private int LarvaeCount = 0;

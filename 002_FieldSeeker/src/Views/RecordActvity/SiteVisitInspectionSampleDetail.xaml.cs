@@ -667,9 +667,9 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                         {
                             await sampleTable.DeleteFeaturesAsync(selectedFeatures);
                             var deleteResults = await sampleTable.ApplyEditsAsync();
-                            foreach (var result in deleteResults)
+                            foreach (var result3 in deleteResults)
                             {
-                                if (result.CompletedWithErrors)
+                                if (result3.CompletedWithErrors)
                                 {
                                     AlertMessage = "Feature not deleted successfully.".ToString();
                                     await this.DisplayAlert("Info!", AlertMessage, "OK");
