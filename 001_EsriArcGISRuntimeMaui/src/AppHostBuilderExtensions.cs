@@ -38,6 +38,12 @@ public static class AppHostBuilderExtensions
 #endif
 		});
 
+		// The core's location source reports the position that the device's geolocation gives.
+		Location.SystemLocationDataSource.PositionProvider ??= async () =>
+		{
+			var location = await Geolocation.Default.GetLastKnownLocationAsync() ?? await Geolocation.Default.GetLocationAsync();
+			return location == null ? null : (location.Latitude, location.Longitude);
+		};
 		ArcGISRuntimeEnvironment.Initialize(configure);
 		return builder;
 	}

@@ -8,6 +8,7 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
+using Microsoft.Maui.Platform;
 using Microsoft.Maui.Storage;
 
 namespace FieldSeekerHost
@@ -18,6 +19,8 @@ namespace FieldSeekerHost
 
         // FIELDSEEKER_HOME: the folder that holds the app's files and preferences (default: a folder under the temp path).
         // FIELDSEEKER_POSITION: "latitude,longitude" that the GPS reports.
+        // FIELDSEEKER_NOTIFICATION_URL: the notification service's base address (default: this machine).
+        // FIELDSEEKER_DATA_DIR / FIELDSEEKER_PORTAL_DIR: where the feature service and portal stand-ins keep and find their data.
         public static string Home { get; private set; }
 
         public static void Start()
@@ -29,6 +32,16 @@ namespace FieldSeekerHost
             started = true;
             Home = Environment.GetEnvironmentVariable("FIELDSEEKER_HOME") ?? Path.Combine(Path.GetTempPath(), "fieldseeker-home");
             Directory.CreateDirectory(Path.Combine(Home, "cache"));
+            if (Environment.GetEnvironmentVariable("FIELDSEEKER_DATA_DIR") == null)
+            {
+                // The feature service stand-in keeps its tables beside the phone's files unless a setting says otherwise.
+                Environment.SetEnvironmentVariable("FIELDSEEKER_DATA_DIR", Path.Combine(Home, "service"));
+            }
+            if (Environment.GetEnvironmentVariable("FIELDSEEKER_NOTIFICATION_URL") == null)
+            {
+                // No notification service runs here: its address points at this machine.
+                Environment.SetEnvironmentVariable("FIELDSEEKER_NOTIFICATION_URL", "http://127.0.0.1:9/api/");
+            }
             DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
             Call(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => true), (Action<Action>)(a => a()));
             Call(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(Home, "preferences.json")));
@@ -44,8 +57,17 @@ namespace FieldSeekerHost
         {
             Start();
             var mauiApp = FieldSeekerMAUI.MauiProgram.CreateMauiApp();
+            var context = new MauiContext(mauiApp.Services);
             var app = mauiApp.Services.GetService(typeof(IApplication)) as IApplication;
-            var window = (Window)app.CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+            // The platform gives a view its handler when it is shown; here only the map views need one.
+            ((Application)app).DescendantAdded += (sender, e) =>
+            {
+                if (e.Element is Esri.ArcGISRuntime.Maui.MapView mapView && mapView.Handler == null)
+                {
+                    mapView.ToHandler(context);
+                }
+            };
+            var window = (Window)app.CreateWindow(new ActivationState(context));
             ((IWindow)window).Created();
             return window;
         }

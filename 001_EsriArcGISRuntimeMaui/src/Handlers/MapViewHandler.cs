@@ -1,4 +1,3 @@
-using Esri.ArcGISRuntime.Location;
 using Microsoft.Maui;
 using Microsoft.Maui.Handlers;
 using PlatformView = Esri.ArcGISRuntime.UI.Controls.MapView;
@@ -8,16 +7,6 @@ namespace Esri.ArcGISRuntime.Maui.Handlers
     /// <summary>Maps MAUI properties and methods to the native MapView control.</summary>
     public partial class MapViewHandler : GeoViewHandler<IMapView, PlatformView>
     {
-        static MapViewHandler()
-        {
-            // The core's location source reports the position that the device's geolocation gives.
-            SystemLocationDataSource.PositionProvider ??= async () =>
-            {
-                var location = await Geolocation.Default.GetLastKnownLocationAsync() ?? await Geolocation.Default.GetLocationAsync();
-                return location == null ? null : (location.Latitude, location.Longitude);
-            };
-        }
-
         public MapViewHandler()
             : this(MapViewMapper)
         {

@@ -18,7 +18,7 @@ namespace FieldSeekerMAUI.Helpers
                 string token = await CrossFirebaseCloudMessaging.Current.GetTokenAsync();
                 Preferences.Set("DeviceToken", token);
                 using HttpClient client = CreateClient();
-                await client.PostAsJsonAsync(AppConstant.RegisterDeviceToken, new { DeviceToken = token, LoggedUser.UserName });
+                await client.PostAsJsonAsync(Address(AppConstant.RegisterDeviceToken), new { DeviceToken = token, LoggedUser.UserName });
             }
             catch (Exception ex) { Crashes.TrackError(ex); }
         }
@@ -31,12 +31,16 @@ namespace FieldSeekerMAUI.Helpers
                 if (!string.IsNullOrEmpty(token))
                 {
                     using HttpClient client = CreateClient();
-                    await client.DeleteAsync(AppConstant.DeleteDeviceToken + Uri.EscapeDataString(token));
+                    await client.DeleteAsync(Address(AppConstant.DeleteDeviceToken) + Uri.EscapeDataString(token));
                     Preferences.Remove("DeviceToken");
                 }
             }
             catch (Exception ex) { Crashes.TrackError(ex); }
         }
+
+        // The setting FIELDSEEKER_NOTIFICATION_URL points the service's base address elsewhere (the host: this machine).
+        private static string Address(string url) =>
+            url.Replace(AppConstant.BaseNotificationURL, Environment.GetEnvironmentVariable("FIELDSEEKER_NOTIFICATION_URL") ?? AppConstant.BaseNotificationURL);
 
         private static HttpClient CreateClient()
         {
