@@ -28,7 +28,7 @@ public partial class Calender : ContentView
 
     private void OnCustomDateSelected(object sender, DateChangedEventArgs e)
     {
-        DateSelector.Text = e.NewDate.ToString("dd/MM/yyyy");
+        DateSelector.Text = e.NewDate?.ToString("dd/MM/yyyy");
         DateSelector.IsVisible = true;
         CustomDatePicker.IsVisible = false;
         DateEntry.IsVisible = false;

@@ -62,14 +62,14 @@ public partial class CustomDatePick : ContentView
 
     public DateTime MinimumDateValue
     {
-        get => DatePick.MinimumDate;
+        get => DatePick.MinimumDate.Value;
         // The inner picker keeps its date at or after this minimum.
         set => DatePick.MinimumDate = value;
     }
 
     public DateTime DateValue
     {
-        get => DatePick.Date;
+        get => DatePick.Date.Value;
         // Goes straight to the inner picker, so setting a date here also raises OnDateSelect
         // through DateSelected.
         set => DatePick.Date = value;

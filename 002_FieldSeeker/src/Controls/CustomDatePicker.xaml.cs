@@ -129,7 +129,7 @@ public partial class CustomDatePicker : ContentView
         DatePicker selectedDate = sender as DatePicker;
         // Custom format with literal dashes: 5 March 2024 becomes "05-03-2024". Setting the text
         // raises TextChanged, which reveals the label and updates Text.
-        DateEntry.Text = selectedDate.Date.ToString("dd-MM-yyyy");
+        DateEntry.Text = selectedDate.Date?.ToString("dd-MM-yyyy");
         DateEntry.IsEnabled = false;
     }
 }

@@ -99,7 +99,7 @@ public partial class CustomDateTimePicker : ContentView
 
     public DateTime MinimumDateValue
     {
-        get => DatePick.MinimumDate;
+        get => DatePick.MinimumDate.Value;
         set
         {
             DatePick.MinimumDate = value;
@@ -108,7 +108,7 @@ public partial class CustomDateTimePicker : ContentView
 
     public DateTime DateValue
     {
-        get => DatePick.Date;
+        get => DatePick.Date.Value;
         set
         {
             DatePick.Date = value;
@@ -117,7 +117,7 @@ public partial class CustomDateTimePicker : ContentView
 
     public TimeSpan TimeValue
     {
-        get => TimePick.Time;
+        get => TimePick.Time.Value;
         set
         {
             TimePick.Time = value;
@@ -176,7 +176,7 @@ public partial class CustomDateTimePicker : ContentView
         var datePicker = (TimePicker)sender;
         if (IsTimePickerFocused && e.PropertyName == TimePicker.TimeProperty.PropertyName)
         {
-            TimeValue = datePicker.Time;
+            TimeValue = datePicker.Time.Value;
         }
 
         // This fires for every TimePicker property change, not only Time, and whether or not the

@@ -83,7 +83,7 @@ public partial class CustomTimePick : ContentView
     {
         if (e.PropertyName == TimePicker.TimeProperty.PropertyName)
         {
-            Time = _timePicker.Time;
+            Time = _timePicker.Time.Value;
         }
 
         // This is raised for every property change on the inner picker, not only Time.

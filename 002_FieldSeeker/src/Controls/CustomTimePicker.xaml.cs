@@ -231,7 +231,7 @@ public partial class CustomTimePicker : ContentView
     {
         var datePicker = sender as DatePicker;
         // Two-digit day and month, then a four-digit year, separated by hyphens.
-        TimeEntry.Text = datePicker.Date.ToString("dd-MM-yyyy");
+        TimeEntry.Text = datePicker.Date?.ToString("dd-MM-yyyy");
         TimeEntry.IsEnabled = false;
     }
 }

@@ -114,7 +114,7 @@ namespace FieldSeeker.ViewModels
                             {
                                 // Refreshing before the popup means the lists and counters already
                                 // show the edits when Success appears.
-                                var SRData = await GetServiceRequestAllDataList(IsAcceptedAndRejected: true);
+                                var SRData = await GetServiceRequestAllDataList(ISAccepted: true);
                                 await BindData(SRData);
                                 ServiceRequestCountIncreaseDecrease(SrTitleCollectionView);
                                 await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Success"));
@@ -129,7 +129,7 @@ namespace FieldSeeker.ViewModels
                         {
                             if (await RejectStatus(selectedValue))
                             {
-                                var SRData = await GetServiceRequestAllDataList(IsAcceptedAndRejected: true);
+                                var SRData = await GetServiceRequestAllDataList(ISAccepted: true);
                                 await BindData(SRData);
                                 ServiceRequestCountIncreaseDecrease(SrTitleCollectionView);
                                 await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Success"));
@@ -349,7 +349,7 @@ namespace FieldSeeker.ViewModels
                             // Every ID in ObjectIDSList receives the same attribute values.
                             if (await EditFeatures(ObjectIDSList, IsBatch, null, null, attri, AppSetting.Layers.ServiceRequest))
                             {
-                                var SRData = await GetServiceRequestAllDataList(IsAcceptedAndRejected: true);
+                                var SRData = await GetServiceRequestAllDataList(ISAccepted: true);
                                 await BindData(SRData);
                                 ServiceRequestCountIncreaseDecrease(SrTitleCollectionView);
                                 await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Success"));
@@ -365,7 +365,7 @@ namespace FieldSeeker.ViewModels
                             {
                                 // The data reloads before Success is shown, so the lists and
                                 // counters already reflect the acceptance.
-                                var SRData = await GetServiceRequestAllDataList(IsAcceptedAndRejected: true);
+                                var SRData = await GetServiceRequestAllDataList(ISAccepted: true);
                                 await BindData(SRData);
                                 ServiceRequestCountIncreaseDecrease(SrTitleCollectionView);
                                 await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Success"));
