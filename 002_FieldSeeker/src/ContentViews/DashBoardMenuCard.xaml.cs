@@ -41,6 +41,23 @@ public partial class DashBoardMenuCard : ContentView
         }
     }
 
+    public static readonly BindableProperty FrameBackgroundColorProperty =
+          BindableProperty.Create(
+              "FrameBackgroundColor", typeof(Color),
+              typeof(DashBoardMenuCard), Colors.White);
+
+    public Color FrameBackgroundColor
+    {
+        set
+        {
+            SetValue(FrameBackgroundColorProperty, value);
+        }
+        get
+        {
+            return (Color)GetValue(FrameBackgroundColorProperty);
+        }
+    }
+
     public event EventHandler<object> OnItemTapped;
 
     public DashBoardMenuCard()

@@ -16,7 +16,7 @@ namespace FieldSeeker.Models
     /// App-wide session state held in plain static members. Values persist across pages until
     /// overwritten, and nothing here synchronises access from different threads.
     /// </summary>
-    public class AppSetting
+    public partial class AppSetting
     {
         /// <summary>
         /// Concrete configuration and layer-name objects are created on first use of the type and

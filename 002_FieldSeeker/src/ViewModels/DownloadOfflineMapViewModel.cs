@@ -890,7 +890,7 @@ namespace FieldSeeker.ViewModels
         public async Task BindOfflineAreaList()
         {
             TapGestureRecognizer OnTapGestureRecognizerTapped = new TapGestureRecognizer();
-            Uri WebmapUri = WebMapModel.Webmap;
+            var WebmapUri = WebMapModel.Webmap;
             try
             {
                 takeMapOfflineTask = await OfflineMapTask.CreateAsync(WebmapUri);

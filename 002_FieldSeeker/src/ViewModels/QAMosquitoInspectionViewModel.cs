@@ -49,6 +49,15 @@ namespace FieldSeeker.ViewModels
             }
         }
 
-      
+        string _dateLabel;
+        public string DateLabel
+        {
+            get { return _dateLabel; }
+            set
+            {
+                _dateLabel = value;
+                OnPropertyChanged(nameof(DateLabel));
+            }
+        }
     }
 }

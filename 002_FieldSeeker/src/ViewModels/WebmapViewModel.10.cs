@@ -368,7 +368,7 @@ namespace FieldSeeker.ViewModels
                     MainMap = WebMapModel.OnlineWebmap;
                     // Every call adds another handler; += does not check for an existing
                     // subscription.
-                    SearchResultViewModel.OnZoomToFeature += SearchResultMapAsync;
+                    SearchResultViewModel.OnZoomToFeature += (s, r) => Search_ResultCompletedFeature(r);
                     Page page = null;
                     switch (Search)
                     {

@@ -89,7 +89,7 @@ namespace FieldSeeker.ViewModels
                                 GeometryType = AppConstant.GeomType.RecordActivityStromDrainPolygon.ToString();
                                 ClearAllGraphicsOverlay();
                                 BottomMenuType = AppConstant.BottomMenuType.RecordActivityStromDrainGroup.ToString();
-                                this.DrawButtonClick(2);
+                                DrawButtonClick(2);
                                 EditFormFrameVisibility = false;
 
                                 MeasurementValueFrameVisibility = false;
@@ -258,7 +258,7 @@ namespace FieldSeeker.ViewModels
                     await Application.Current.MainPage.DisplayAlert("Info!", "No nearby Storm Drain found.", "OK");
                     ClearAllGraphicsOverlay();
                     IsBusy = false;
-                    this.DrawButtonClick(2);
+                    DrawButtonClick(2);
                 }
                 IsBusy = false;
             }
@@ -343,7 +343,7 @@ namespace FieldSeeker.ViewModels
                 StormDrainType = ClassId;
                 BottomMenuType = AppConstant.BottomMenuType.Location.ToString();
                 GeometryType = AppConstant.GeomType.StormDrainPoint.ToString();
-                this.DrawButtonClick(0);
+                DrawButtonClick(0);
                 EditFormFrameVisibility = true;
                 MeasurementValueFrameVisibility = false;
                 ProfileRefreshStackMargin = new Thickness(0, 80, 20, 0);

@@ -263,7 +263,7 @@ namespace FieldSeeker.ViewModels
                                 var FrameContect = (Frame)element;
                                 if (FrameContect.ClassId.Equals("TreatmentFrame"))
                                 {
-                                    foreach (View elementChild in FrameContect.Children)
+                                    foreach (View elementChild in FrameContect.LogicalChildren)
                                     {
                                         if (elementChild.GetType().Name == "Grid")
                                         {

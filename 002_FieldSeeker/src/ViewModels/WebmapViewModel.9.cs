@@ -1,6 +1,7 @@
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Enums;
+using Microsoft.Maui.Layouts;
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.ViewModels;

@@ -11,7 +11,7 @@ namespace FieldSeekerMAUI.Constants;
 /// copied into each caller at compile time. The static fields and dictionaries are built once, on
 /// first use of a non-const member, in declaration order.
 /// </summary>
-public static class AppConstant
+public static partial class AppConstant
 {
     #region Constants
     /// <summary>

@@ -369,7 +369,7 @@ namespace FieldSeekerMAUI.Helpers
                 }
                 if (MainDatePicker != null && MainDatePicker.IsVisible)
                 {
-                    DateTime date = MainDatePicker.Date;
+                    DateTime date = MainDatePicker.Date.Value;
                     Dates dates = new Dates();
                     var newDate = new DateTime(date.Year, date.Month, date.Day);
                     var SeletedDateTime = Convert.ToDateTime(newDate.ToString());
@@ -387,9 +387,9 @@ namespace FieldSeekerMAUI.Helpers
                         // The chosen time-of-day is added to the date, for example day plus 14:30
                         // gives that day at 14:30. The result becomes the attribute value, while
                         // dates.Date stays date-only.
-                        newDate = newDate.Add(ChildTimePicker.Time);
+                        newDate = newDate.Add(ChildTimePicker.Time.Value);
                         SeletedDateTime = Convert.ToDateTime(newDate.ToString());
-                        dates.Time = ChildTimePicker.Time;
+                        dates.Time = ChildTimePicker.Time.Value;
                         ChildTimePicker = null;
                     }
                     DateAndTimeList.Add(dates);

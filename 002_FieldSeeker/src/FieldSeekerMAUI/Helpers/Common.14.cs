@@ -289,7 +289,7 @@ namespace FieldSeekerMAUI.Helpers
 
         public static FieldSeeker.Controls.CustomDatePick CreateCustomDatePicker(string ClassID, bool IsEnable, bool PreventMinDate = true, string Titles = null, string DateFormate = null)
         {
-            Microsoft.Maui.Controls.DatePicker ObjDatePicker = null;
+            ContentView ObjDatePicker = null;
             FieldSeeker.Controls.CustomDatePick ObjCustomDatePick = null;
             try
             {
@@ -299,9 +299,8 @@ namespace FieldSeekerMAUI.Helpers
                     FormatValue = DateFormate == null ? FieldSeeker.Models.AppSetting.DateFormats : DateFormate,
 
                 };
-                // CustomDatePick can be assigned to a DatePicker variable, so it derives from
-                // DatePicker, and the enabled state and AutomationId are set through that base
-                // reference.
+                // CustomDatePick is a ContentView; the enabled state and AutomationId are set
+                // through that base reference.
                 ObjDatePicker = ObjCustomDatePick;
                 // Set the enabled state
                 ObjDatePicker.IsEnabled = IsEnable;

@@ -41,7 +41,7 @@ public partial class ActivityHistoryList : ContentPage
 		ActivityHistoryListView.IsGrouped = true;
 		ActivityHistoryListView.HorizontalOptions = LayoutOptions.FillAndExpand;
 		ActivityHistoryListView.VerticalScrollBarVisibility = ScrollBarVisibility.Always;
-		ActivityHistoryListView.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+		ActivityHistoryListView.GroupHeaderTemplate = CreateHeadingTemplate();
 		ActivityHistoryListView.ItemTemplate = new DataTemplate(LoadItemTemplate);
 
 		MainFormStackLayout = new Grid

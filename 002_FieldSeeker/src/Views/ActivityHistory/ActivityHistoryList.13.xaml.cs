@@ -16,7 +16,7 @@ public partial class ActivityHistoryList
             NameScope.SetNameScope(layout, new NameScope());
 
             var heading = new Label();
-            heading.SetBinding(Label.TextProperty, "Heading");
+            heading.SetBinding(Label.TextProperty, "Key");
             heading.SetAppThemeColor(Label.TextColorProperty, FindColor("Black"), FindColor("White"));
             heading.FontAttributes = FontAttributes.Bold;
 

@@ -485,7 +485,7 @@ public partial class ActivityHistoryList : ContentPage
                     AttributeDictionary = objSampleCollectionInformation.FeatureAttributeDictionary;
                     if (objSampleCollectionInformation.TableName == AppSetting.Layers.MosquitoInspection)
                     {
-                        await Inspection(objSampleCollectionInformation, ObjId, isFromHistoryView: true, sender);
+                        await Inspection(objSampleCollectionInformation, ObjId, isNavigate: true, sender);
                     }
 
                     else if (objSampleCollectionInformation.TableName == AppSetting.Layers.TimeCard)
@@ -540,7 +540,7 @@ public partial class ActivityHistoryList : ContentPage
 
             ((CollectionView)sender).SelectedItem = null;
             ((CollectionView)ActivityHistoryListView).SelectedItem = null;
-            await Navigation.PushAsync(new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ServiceRequestLocation, _isEditFlag, isInfofromHistoryView: true));
+            await Navigation.PushAsync(new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ServiceRequestLocation, _isEditFlag, IsHistoryType: true));
         }
     }
     #endregion

@@ -279,7 +279,7 @@ public partial class ActivityHistoryList : ContentPage
         {
             case LayerEnum.PointLocation:
                 ActivityHistoryListView.ItemsSource = null;
-                BindPointLinePolygonActivityHistoryList();
+                ProcessFeatures();
                 break;
             case LayerEnum.LandingCount:
                 ActivityHistoryListView.ItemsSource = null;
@@ -291,7 +291,7 @@ public partial class ActivityHistoryList : ContentPage
                 break;
             case LayerEnum.ServiceRequest:
                 ActivityHistoryListView.ItemsSource = null;
-                BindServiceRequestActivityHistoryList();
+                LoadActivityHistoryList();
                 break;
             // These inspection layer types leave the current ItemsSource as it is.
             case LayerEnum.InspectionSample:

@@ -98,7 +98,7 @@ public partial class AddNewLocation : ContentPage
                     await DisplayAlert("Information", "Next Teatment Date/Time can not be less than Last Teatment Date/Time", "Ok");
                     // Reverts to the date held before this selection rather than picking a new
                     // one.
-                    nextDateTimePicker.DateValue = DateErgs.OldDate;
+                    nextDateTimePicker.DateValue = DateErgs.OldDate.Value;
                 }
             }
             // Covers the case where the dates differ and the last date is later than the next
@@ -106,7 +106,7 @@ public partial class AddNewLocation : ContentPage
             if (lastDateTimePicker.DateValue > nextDateTimePicker.DateValue)
             {
                 await DisplayAlert("Information", "Next Teatment Date/Time can not be less than Last Teatment Date/Time", "Ok");
-                nextDateTimePicker.DateValue = DateErgs.OldDate;
+                nextDateTimePicker.DateValue = DateErgs.OldDate.Value;
             }
         }
         catch (Exception ex)
@@ -132,13 +132,13 @@ public partial class AddNewLocation : ContentPage
                 if (nextDateTimePicker.TimeValue < lastDateTimePicker.TimeValue)
                 {
                     await DisplayAlert("Information", "Next Teatment Date/Time can not be less than Last Teatment Date/Time", "Ok");
-                    lastDateTimePicker.DateValue = DateErgs.OldDate;
+                    lastDateTimePicker.DateValue = DateErgs.OldDate.Value;
                 }
             }
             if (nextDateTimePicker != null && lastDateTimePicker != null && lastDateTimePicker.DateValue > nextDateTimePicker.DateValue)
             {
                 await DisplayAlert("Information", "Next Teatment Date/Time can not be less than Last Teatment Date/Time", "Ok");
-                lastDateTimePicker.DateValue = DateErgs.OldDate;
+                lastDateTimePicker.DateValue = DateErgs.OldDate.Value;
             }
         }
         catch (Exception ex)

@@ -68,7 +68,7 @@ public partial class AddNewLocation : ContentPage
                                 // "B".
                                 string[] MultiValues = ObjValue.ToString().Split('|');
 
-                                foreach (var items in ObjmultioptionIssueReport.Children)
+                                foreach (var items in ObjmultioptionIssueReport.LogicalChildren)
                                 {
 
                                     foreach (var itemFlexLayout in ((Microsoft.Maui.Controls.VerticalStackLayout)items).Children)
@@ -127,7 +127,7 @@ public partial class AddNewLocation : ContentPage
                             {
                                 string[] MultiValues_1 = ObjValue_1.ToString().Split('|');
 
-                                foreach (var items in ObjmultioptionIssueReport_1.Children)
+                                foreach (var items in ObjmultioptionIssueReport_1.LogicalChildren)
                                 {
 
                                     foreach (var itemFlexLayout in ((Microsoft.Maui.Controls.VerticalStackLayout)items).Children)

@@ -69,7 +69,7 @@ public partial class AddNewLocation : ContentPage
 					GeodatabaseFeatureTable? qaMosGeoTable;
 					// These three location types share one cascade. Only the location key field in
 					// the where clause differs between them.
-					if (NewLocationType == NewLocationType.Mosquito || NewLocationType == NewLocationType.LineLocation || NewLocationType == NewLocationType.PolygonLocation)
+					if (NewLocationType == NewLocationType.PointLocation || NewLocationType == NewLocationType.LineLocation || NewLocationType == NewLocationType.PolygonLocation)
 					{
                         // Delete mosquite inspection related data
                         timeCardTable = null;
@@ -95,7 +95,7 @@ public partial class AddNewLocation : ContentPage
 							QAMosquiteInspectionTable = await Common.GetServiceFeatureTableByName(AppSetting.Layers.QAMosquitoInspection, WebMapModel.Webmap);
 						}
                         queryParams = new QueryParameters();
-						if (NewLocationType == NewLocationType.Mosquito)
+						if (NewLocationType == NewLocationType.PointLocation)
 						{
 							// new Guid parses the stored GlobalId and ToString writes it lowercase
 							// without braces. The braces are added back and UPPER is applied in

@@ -180,7 +180,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                     await DisplayAlert("Information", "Finish Date can not be less than Start Date", "Ok");
                     // Rolls back to the previous date when the same day would put the finish
                     // before the start time.
-                    EndDateTimePicker.DateValue = dateEvtArgs.OldDate;
+                    EndDateTimePicker.DateValue = dateEvtArgs.OldDate.Value;
                 }
                 if (EndData.IsDatePickerFocused && StartDateTimePicker.DateValue > dateEvtArgs.NewDate)
                 {
@@ -251,7 +251,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                         // Example: "Trash | Water" selects the chips labelled
                                         // "Trash" and "Water".
                                         string[] strarray = lblvalue.ToString().Split('|');
-                                        foreach (var child in multioption.Children)
+                                        foreach (var child in multioption.LogicalChildren)
                                         {
                                             VerticalStackLayout stackLayout = (VerticalStackLayout)child;
                                             foreach (var stackvalues in stackLayout.Children)
@@ -305,7 +305,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                     if (lblvalue != null)
                                     {
                                         string[] strarray = lblvalue.ToString().Split('|');
-                                        foreach (var child in multioption.Children)
+                                        foreach (var child in multioption.LogicalChildren)
                                         {
                                             VerticalStackLayout stackLayout = (VerticalStackLayout)child;
                                             foreach (var stackvalues in stackLayout.Children)
@@ -354,7 +354,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                     if (lblvalue != null)
                                     {
                                         string[] strarray = lblvalue.ToString().Split('|');
-                                        foreach (var child in multioption.Children)
+                                        foreach (var child in multioption.LogicalChildren)
                                         {
                                             VerticalStackLayout stackLayout = (VerticalStackLayout)child;
                                             foreach (var stackvalues in stackLayout.Children)
@@ -403,7 +403,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                     if (lblvalue != null)
                                     {
                                         string[] strarray = lblvalue.ToString().Split('|');
-                                        foreach (var child in multioption.Children)
+                                        foreach (var child in multioption.LogicalChildren)
                                         {
                                             VerticalStackLayout stackLayout = (VerticalStackLayout)child;
                                             foreach (var stackvalues in stackLayout.Children)

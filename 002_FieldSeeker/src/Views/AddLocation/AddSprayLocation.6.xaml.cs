@@ -324,10 +324,10 @@ public partial class AddSprayLocation : ContentPage
             }
         }
 
-        // This is reset before ConfigureTreatementField runs, so each appearance starts from
+        // This is reset before the area is recalculated, so each appearance starts from
         // false. Defaults are set before the form is bound.
         AppSetting.TreatAcresHectaresBothPresent = false;
-        this.ConfigureTreatementField();
+        this.TreatAreaCalculation();
 
         this.setDafaultData();
 

@@ -44,7 +44,7 @@ public partial class AddSprayLocation : ContentPage
             CustomEntryField objEntry = null;
             CustomDateTimePicker objDateTime = null;
 
-            IReadOnlyList<Field> objSecondaryFields = await secondaryLayer.GetFieldsByLayerName(WebMapModel.Webmap);
+            IReadOnlyList<Field> objSecondaryFields = await Common.GetFieldsByLayerName(secondaryLayer, WebMapModel.Webmap);
 
             if (objSecondaryFields == null)
             {
@@ -75,7 +75,7 @@ public partial class AddSprayLocation : ContentPage
                 return;
             }
 
-            PopupDefinition ObjPopupDefination = await secondaryLayer.GetLayerPopupDefinationByName(WebMapModel.Webmap);
+            PopupDefinition ObjPopupDefination = await Common.GetLayerPopupDefinationByName(secondaryLayer, WebMapModel.Webmap);
 
             if (ObjPopupDefination == null)
             {

@@ -210,6 +210,6 @@ public partial class DashboardView : ContentPage
         {
             await Application.Current.MainPage.Navigation.PushAsync(new WebmapView());
         }
-        await Application.Current.MainPage.Navigation.PushAsync(new ServiceRequestPage(status:status));
+        await Application.Current.MainPage.Navigation.PushAsync(new ServiceRequestPage(Status:status));
     }
 }

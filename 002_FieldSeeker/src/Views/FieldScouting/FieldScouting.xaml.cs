@@ -89,7 +89,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
     /// <summary>
@@ -119,7 +119,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
     /// <summary>
@@ -138,7 +138,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
     /// <summary>
@@ -157,7 +157,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
     /// <summary>
@@ -286,7 +286,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
 
@@ -454,7 +454,7 @@ public partial class FieldScouting : ContentView
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
-            _ = FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
+            FieldSeekerMAUI.Helpers.Common.DisplayExceptionMessage(ex.Message);
         }
     }
     /// <summary>

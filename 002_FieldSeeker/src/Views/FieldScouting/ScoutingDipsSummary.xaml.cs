@@ -249,7 +249,7 @@ public partial class ScoutingDipsSummary : ContentPage
                                     else
                                     {
                                         IsSaved = true;
-                                        Obj.SiteVisitGUID = change.GlobalId;
+                                        Obj.SiteVisitGUID = new Guid(change.GlobalId);
                                         Obj.SiteVisitObjectID = change.ObjectId.ToString();
                                     }
                                 }

@@ -553,7 +553,7 @@ public partial class QAMosquitoInspection : ContentPage
                                     // Saved multi-choice values are '|'-separated. Each part is
                                     // trimmed before it is compared with a label's text, so "A |
                                     // B" selects "A" and "B".
-                                    foreach (VerticalStackLayout controllists in actionmultioption.Children)
+                                    foreach (VerticalStackLayout controllists in actionmultioption.LogicalChildren)
                                     {
                                         foreach (IView flexlayout in controllists.Children)
                                         {

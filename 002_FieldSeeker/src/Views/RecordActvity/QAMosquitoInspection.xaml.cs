@@ -1004,7 +1004,7 @@ public partial class QAMosquitoInspection : ContentPage
                     await DisplayAlert("Information", "Finish Time can not be less than Start Time", "Ok");
                     // Same day but start time later than end time: the end date returns to its
                     // previous value.
-                    EndDateTimePicker.DateValue = dateEvtArgs.OldDate;
+                    EndDateTimePicker.DateValue = dateEvtArgs.OldDate.Value;
                 }
                 if (EndData.IsDatePickerFocused && StartDateTimePicker.DateValue > dateEvtArgs.NewDate)
                 {

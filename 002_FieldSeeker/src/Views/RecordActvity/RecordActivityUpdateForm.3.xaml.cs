@@ -78,7 +78,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     // and must equal a chip label exactly, including case. For
                                     // example, "Wet | Overgrown" selects "Wet" and "Overgrown".
                                     string[] sitecondarray_main = sitecondarray.Split('|');
-                                    foreach (Element em in SiteCondMultiOption.Children)
+                                    foreach (Element em in SiteCondMultiOption.LogicalChildren)
                                     {
                                         foreach (var item in (em as VerticalStackLayout).Children)
                                         {
@@ -139,7 +139,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 {
                                     string sitecondarray = ActionTakenObj.ToString();
                                     string[] sitecondarray_main = sitecondarray.Split('|');
-                                    foreach (Element em in ActiontakenMultiOption.Children)
+                                    foreach (Element em in ActiontakenMultiOption.LogicalChildren)
                                     {
                                         foreach (var item in (em as VerticalStackLayout).Children)
                                         {
@@ -196,7 +196,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 {
                                     string sitecondarray = RodentEvidenceObj.ToString();
                                     string[] sitecondarray_main = sitecondarray.Split('|');
-                                    foreach (Element em in RodentEvidenceMultiOption.Children)
+                                    foreach (Element em in RodentEvidenceMultiOption.LogicalChildren)
                                     {
                                         foreach (var item in (em as VerticalStackLayout).Children)
                                         {
@@ -253,7 +253,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 {
                                     string sitecondarray = FoodSourceObj.ToString();
                                     string[] sitecondarray_main = sitecondarray.Split('|');
-                                    foreach (Element em in FoodSourceMultiOption.Children)
+                                    foreach (Element em in FoodSourceMultiOption.LogicalChildren)
                                     {
                                         foreach (var item in (em as VerticalStackLayout).Children)
                                         {
@@ -554,7 +554,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                         await this.DisplayAlert("Information", "Finish Date can not be less than Start Date", "Ok");
                         // When the dates are equal but the end time is earlier than the start
                         // time, the date goes back to the value it had before this change.
-                        EndDateTimePicker.DateValue = dateEvtArgs.OldDate;
+                        EndDateTimePicker.DateValue = dateEvtArgs.OldDate.Value;
                     }
 
                 }

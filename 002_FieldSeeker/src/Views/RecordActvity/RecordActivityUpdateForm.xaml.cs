@@ -133,7 +133,7 @@ public partial class RecordActivityUpdateForm : ContentPage
     public RecordActivityUpdateForm(Dictionary<string, object> AttributesDictionary, NewLocationType newLocationType, bool IsEditFlag = false, bool IsHistoryType = false, ActivitesAndTimeInformation ObjSLocation = null)
     {
         InitializeComponent();
-        BindingContext = recordActivityUpdateFormViewModel = new RecordActivityUpdateFormViewModel(AttributesDictionary, newLocationType, MainFormStackLayout, mainAbsoluteLayout, IsHistoryType: IsHistoryType, RecordType: ObjSLocation);
+        BindingContext = recordActivityUpdateFormViewModel = new RecordActivityUpdateFormViewModel(AttributesDictionary, newLocationType, MainFormStackLayout, mainAbsoluteLayout, IsHistoryType: IsHistoryType, ObjSLocation: ObjSLocation);
 
 
 
@@ -356,7 +356,7 @@ public partial class RecordActivityUpdateForm : ContentPage
             {
                 this.dynamicFloater.IsVisible = true;
                 this.EditFrameVisibility.IsVisible = false;
-                recordActivityUpdateFormViewModel.IsSaveVisible = true;
+                recordActivityUpdateFormViewModel.IsActionButtonVisible = true;
             }
             // Unlike the other branches, BindForm runs last here, after the visibility has been
             // set.

@@ -840,7 +840,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                                 // "Aedes| Culex" splits to "Aedes" and " Culex", and each part is
                                 // trimmed before it is compared with the chip labels.
                                 string[] FieldValue = choicevalue.ToString().Split('|');
-                                foreach (VerticalStackLayout vsl in checkbox.Children)
+                                foreach (VerticalStackLayout vsl in checkbox.LogicalChildren)
                                 {
                                     foreach (var flx in vsl.Children)
                                     {

@@ -73,7 +73,7 @@ namespace FieldSeeker.Views.RecordActvity
                             // ClassId becomes "" and falls to the default case, so that control is
                             // neither filled nor enabled here.
                             var obj = objID == null ? "" : objID.Split('-')[0];
-                            var oflexlayout = item.Children;
+                            var oflexlayout = item.LogicalChildren;
                             switch (obj)
                             {
                                 case "HabitatType":
@@ -119,7 +119,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     {
                                         item.IsEnabled = IsEnable;
                                         item.IsMultioptionListEnabled = IsEnable;
-                                        foreach (var itemlayout in item.Children)
+                                        foreach (var itemlayout in item.LogicalChildren)
                                         {
                                             foreach (var layNext in (itemlayout as VerticalStackLayout).Children)
                                             {
@@ -154,7 +154,7 @@ namespace FieldSeeker.Views.RecordActvity
                                                                         // If none matches, FirstOrDefault returns null, the
                                                                         // next member access throws, and the rest of this
                                                                         // control is skipped.
-                                                                        foreach (var objvalue in this.HabitatRelateHistories.Where(h => h.ListTitle == ListTitle).FirstOrDefault().HabitatType.ToString().Split('|'))
+                                                                        foreach (var objvalue in this.HabitatRelateHistories.Where(h => h.HabitatType == ListTitle).FirstOrDefault().HabitatType.ToString().Split('|'))
                                                                         {
                                                                             if (objLabel.Text == objvalue.Trim())
                                                                             {
@@ -194,7 +194,7 @@ namespace FieldSeeker.Views.RecordActvity
                                                                         // record must have a ContainerRelateHistories entry,
                                                                         // or this control's remaining options stay
                                                                         // unhighlighted.
-                                                                        foreach (var objvalue in this.ContainerRelateHistories.Where(c => c.ListTitle == ListTitle).FirstOrDefault().ContainerType.ToString().Split('|'))
+                                                                        foreach (var objvalue in this.ContainerRelateHistories.Where(c => c.ContainerType == ListTitle).FirstOrDefault().ContainerType.ToString().Split('|'))
                                                                         {
                                                                             if (objLabel.Text == objvalue.Trim())
                                                                             {
@@ -277,7 +277,7 @@ namespace FieldSeeker.Views.RecordActvity
                                         // "Eggs" and "Pupae". Matching against the option label is
                                         // exact and case-sensitive.
                                         string[] datalist = value.ToString().Split('|');
-                                        foreach (var itemlayout in item.Children)
+                                        foreach (var itemlayout in item.LogicalChildren)
                                         {
                                             foreach (var layNext in (itemlayout as VerticalStackLayout).Children)
                                             {
@@ -516,7 +516,7 @@ namespace FieldSeeker.Views.RecordActvity
                         {
                             var objID = data.ClassId;
                             var obj = objID == null ? "" : objID.Split('-')[0];
-                            var oflexlayout = data.Children;
+                            var oflexlayout = data.LogicalChildren;
                             switch (obj)
                             {
                                 case "HabitatType":
@@ -544,7 +544,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     // alone. A null AppSetting list skips them.
                                     if (value2 != null)
                                     {
-                                        foreach (var itemlayout in data.Children)
+                                        foreach (var itemlayout in data.LogicalChildren)
                                         {
                                             foreach (var layNext in (itemlayout as VerticalStackLayout).Children)
                                             {
@@ -629,7 +629,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     if (value != null)
                                     {
                                         string[] datalist = value.ToString().Split('|');
-                                        foreach (var itemlayout in data.Children)
+                                        foreach (var itemlayout in data.LogicalChildren)
                                         {
                                             foreach (var layNext in (itemlayout as VerticalStackLayout).Children)
                                             {

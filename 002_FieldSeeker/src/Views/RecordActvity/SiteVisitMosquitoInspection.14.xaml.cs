@@ -883,18 +883,18 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             else if (IsFieldScouting)
             {
                 MainFormStackLayout.IsEnabled = true;
-                BindInformationDataToForm(FielsScoutingAttributesValueDictionary, IsEditSiteVisit);
+                await togglecontrol(FielsScoutingAttributesValueDictionary, IsEditSiteVisit);
             }
             else if (AppSetting.IsPtaDraw || AppSetting.IsTreatmentDraw)
             {
-                BindInformationDataToForm(AppSetting._tempAttributes, true);
+                await togglecontrol(AppSetting._tempAttributes, true);
 
                 IsInfoMode = true;
                 MainFormStackLayout.IsEnabled = true;
             }
             else
             {
-                BindInformationDataToForm(ObjAttributesValueDictionary, false);
+                await togglecontrol(ObjAttributesValueDictionary, false);
             }
         }
         catch (Exception ex)

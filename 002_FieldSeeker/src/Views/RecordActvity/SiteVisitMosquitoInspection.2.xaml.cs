@@ -190,12 +190,14 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 	/// </summary>
 	public async void BindForm()
 	{
-		await CreateFeaturesForm();
+		CustomizeSiteVisitMosquitoInspection();
 		// IsUpdate is cleared once the form is built, so the form starts as unchanged. The change
 		// handlers set it back to true.
 		IsUpdate = false;
 	}
 
+	// Another code base's form builder/binder on a field model that exists nowhere; BindForm uses CustomizeSiteVisitMosquitoInspection (.14), binding uses togglecontrol (.13).
+#if OTHER_CODEBASE_FORM
 	/// <summary>
 	/// This method creates the form elements
 	/// </summary>
@@ -1081,6 +1083,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			LoginHelper.CloseLoadingBar(x);
 		}
 	}
+#endif
 
 	/// <summary>
 	/// This method handles the event when the user starts selecting time in the start date time picker.
@@ -1133,7 +1136,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 				if (EndData.IsDatePickerFocused && StartDateTimePicker.DateValue == EndDateTimePicker.DateValue && StartDateTimePicker.TimeValue > EndDateTimePicker.TimeValue)
 				{
 					await DisplayAlert("Information", "Finish Date can not be less than Start Date", "Ok");
-					EndDateTimePicker.DateValue = dateEvtArgs.OldDate;
+					EndDateTimePicker.DateValue = (DateTime)dateEvtArgs.OldDate;
 				}
 
 				// A finish date earlier than the start date is set to the start date, e.g. start
@@ -1250,6 +1253,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 		Common.AddOrUpdateControl(sender as CustomPicker);
 	}
 
+	// Another code base's binder, as above.
+#if OTHER_CODEBASE_FORM
 	/// <summary>
 	/// Binds information data to the Site Visit Mosquito Inspection form. Populates appropriate fields with the data, and sets their visibility and editability based on the provided parameters.
 	/// </summary>
@@ -1848,6 +1853,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			}
 		}
 	}
+#endif
 
 	/// <summary>
 	/// Checks whether the acres breeding value is valid or not by comparing the value with the total acres value.

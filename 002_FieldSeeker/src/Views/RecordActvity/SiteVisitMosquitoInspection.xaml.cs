@@ -306,9 +306,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                             string mltOptClassName = grp.ClassId;
                             string t1 = mltOptClassName?.Split('-')[0];
 
-                            var stacklayout1 = grp.Children;
+                            var stacklayout1 = grp.LogicalChildren;
                             if (HabitatList != null) {
-                                foreach (VerticalStackLayout view in grp.Children) {
+                                foreach (VerticalStackLayout view in grp.LogicalChildren) {
                                     foreach (View flxItmview1 in view.Children) {
                                         if (flxItmview1.GetType().Name == "FlexLayout") {
                                             FlexLayout flxLayinfo1 = (FlexLayout)flxItmview1;

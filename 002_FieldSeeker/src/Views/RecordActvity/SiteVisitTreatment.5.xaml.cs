@@ -515,7 +515,7 @@ public partial class SiteVisitTreatment : ContentPage
             if (EndData.IsDatePickerFocused && (StartDateTimePicker.DateValue == EndDateTimePicker.DateValue && StartDateTimePicker.TimeValue > EndDateTimePicker.TimeValue))
             {
                 await DisplayAlert("Information", "Finish Date can not be less than Start Date", "Ok");
-                this.EndDateTimePicker.DateValue = dateEvtArgs.OldDate;
+                this.EndDateTimePicker.DateValue = dateEvtArgs.OldDate.Value;
             }
             if (EndData.IsDatePickerFocused && StartDateTimePicker.DateValue > dateEvtArgs.NewDate)
             {

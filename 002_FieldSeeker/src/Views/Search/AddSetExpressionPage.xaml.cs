@@ -423,7 +423,7 @@ public partial class AddSetExpressionPage : ContentPage
         if (!string.IsNullOrEmpty(selectedText.ToString()))
         {
             var itemValue = datePicker.Date;
-            addSetExpressionViewModel.dateField1Value = itemValue.Date;
+            addSetExpressionViewModel.dateField1Value = itemValue.Value.Date;
             addSetExpressionViewModel.AssignSelectedItem(item, null);
         }
     }
@@ -491,7 +491,7 @@ public partial class AddSetExpressionPage : ContentPage
         if (!string.IsNullOrEmpty(selectedText.ToString()))
         {
             var itemValue = datePicker.Date;
-            addSetExpressionViewModel.dateField2Value = itemValue.Date;
+            addSetExpressionViewModel.dateField2Value = itemValue.Value.Date;
             addSetExpressionViewModel.AssignSelectedItem(item, null);
         }
     }

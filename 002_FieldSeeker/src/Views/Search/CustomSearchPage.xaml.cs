@@ -164,7 +164,7 @@ public partial class CustomSearchPage : ContentPage
                 {
                     FeatureLayer = "BarrierSpray";
                 }
-                ShapefileFeatureTable objShapefileTable = await Common.GetGeoDatabaseTableName(FeatureLayer, AppSetting.OfflineMapArea);
+                var objShapefileTable = await Common.GetGeoDatabaseTableName(FeatureLayer, AppSetting.OfflineMapArea);
                 FeatureQueryResult featureQueryResult = await objShapefileTable.QueryFeaturesAsync(queryParams);
                 this.QueryResult.Add(FeatureLayer, featureQueryResult);
             }
@@ -275,7 +275,7 @@ public partial class CustomSearchPage : ContentPage
 
                 if (AppSetting.IsOffline)
                 {
-                    ShapefileFeatureTable objShapefileTable = await Common.GetGeoDatabaseTableName(this.objLabel.Text + "Location", AppSetting.OfflineMapArea);
+                    var objShapefileTable = await Common.GetGeoDatabaseTableName(this.objLabel.Text + "Location", AppSetting.OfflineMapArea);
                     FeatureQueryResult featureQueryResult = await objShapefileTable.QueryFeaturesAsync(queryParams);
                     this.QueryResult.Add(this.objLabel.Text + "Location", featureQueryResult);
                 }

@@ -322,7 +322,7 @@ public partial class AcceptedService : ContentPage
 
         // Field notes
         var fieldNotesButton = CreateRoundButton("edit.png", RequestFieldNotes_Clicked);
-        fieldNotesButton.GestureRecognizers[0].AutomationId = "RequestFieldNotes_Clicked";
+        ((Element)fieldNotesButton.GestureRecognizers[0]).AutomationId = "RequestFieldNotes_Clicked";
         FieldNotesVisibility = new HorizontalStackLayout
         {
             AutomationId = "FieldNotesVisibility",

@@ -245,7 +245,7 @@ public partial class AcceptedService : ContentPage
                         // The field key is the ClassId text before the first '-'.
                         // "ISSUESREPORTED-x" gives "ISSUESREPORTED", and a null ClassId gives "".
                         var ClassIdValue = ClassId == null ? "" : ClassId.Split('-')[0];
-                        var ItemChildren = item.Children;
+                        var ItemChildren = item.LogicalChildren;
                         if (ClassIdValue == "ISSUESREPORTED")
                         {
                             object dd = "";
@@ -260,7 +260,7 @@ public partial class AcceptedService : ContentPage
                                 // before comparing, so "Leak | Odor" matches the chips "Leak" and
                                 // "Odor".
                                 var SplittedList = dd.ToString().Split('|');
-                                foreach (var row2 in item.Children)
+                                foreach (var row2 in item.LogicalChildren)
                                 {
                                     foreach (var element in ((VerticalStackLayout)row2).Children)
                                     {

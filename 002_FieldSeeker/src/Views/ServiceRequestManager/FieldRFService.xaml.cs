@@ -318,7 +318,7 @@ public partial class FieldRFService : ContentPage
                     {
                         var fieldName = element.ClassId;
                         string ctrlFldName = fieldName == null ? "" : fieldName.Split('-')[0];
-                        var ctrlname = element.Children;
+                        var ctrlname = element.LogicalChildren;
                         if (ctrlFldName == "ISSUESREPORTED")
                         {
                             object ISSUESREPORTED = "";
@@ -335,7 +335,7 @@ public partial class FieldRFService : ContentPage
                                 // and compared with the chip label text, so "A | B" marks the
                                 // chips labelled "A" and "B".
                                 string[] CheckedissuesArray = ISSUESREPORTED.ToString().Split('|');
-                                foreach (var child in Element.Children)
+                                foreach (var child in Element.LogicalChildren)
                                 {
                                     foreach (var vstackchild in ((VerticalStackLayout)child).Children)
                                     {

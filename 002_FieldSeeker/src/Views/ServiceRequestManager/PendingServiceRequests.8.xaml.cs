@@ -288,7 +288,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                     MainFormLayout.Children.Add(tblNotRequired);
                                     // A disabled entry with the same ClassId follows the switch
                                     // table.
-                                    MainFormLayout.Children.Add(Common.CreateEntry(prototypeField, isEnabled: false));
+                                    MainFormLayout.Children.Add(Common.CreateEntry(prototypeField, IsEnabled: false));
                                 }
                                 else
                                 {

@@ -325,7 +325,7 @@ public partial class PendingServiceRequests : ContentPage
                         var multiOptionlClassId = multiOptionsView.ClassId;
                         // A null ClassId gives an empty type, which never matches ISSUESREPORTED.
                         var type = multiOptionlClassId == null ? "" : multiOptionlClassId.Split('-')[0];
-                        var multiOptionChildrens = multiOptionsView.Children;
+                        var multiOptionChildrens = multiOptionsView.LogicalChildren;
                         if (type == "ISSUESREPORTED")
                         {
                             dynamic value = "";
@@ -342,7 +342,7 @@ public partial class PendingServiceRequests : ContentPage
                                 // highlights the chips labeled "Odor" and "Standing water" and
                                 // adds each name to IssueReportedList once.
                                 var kpis = value.ToString().Split('|');
-                                foreach (var items in multiOptionsView.Children)
+                                foreach (var items in multiOptionsView.LogicalChildren)
                                 {
                                     var a = items as VerticalStackLayout;
                                     foreach (var item in a.Children)

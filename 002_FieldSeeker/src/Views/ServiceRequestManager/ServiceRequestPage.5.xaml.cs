@@ -108,7 +108,7 @@ public partial class ServiceRequestPage : ContentPage
 		// the count text, while CountBGColor fills the badge and colours the status text and
 		// border.
 		tabFrame.SetBinding(VisualElement.BackgroundColorProperty, "ThemeColor");
-		tabFrame.SetBinding(Frame.BorderColorProperty, "CountBGColor");
+		tabFrame.SetBinding(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CountBGColor");
 		tabFrame.GestureRecognizers.Add(tabTapGesture);
 
 		var tabView = new ContentView { Content = tabFrame };

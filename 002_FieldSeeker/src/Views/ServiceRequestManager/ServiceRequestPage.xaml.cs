@@ -548,7 +548,7 @@ public partial class ServiceRequestPage : ContentPage
                 // The row's expanded state flips on every tap.
                 data.BottomVisible = !data.BottomVisible;
 
-                ObservableCollection<FeatureAttributesHelper>? currentCollection = serviceRequestPageViewModel.filteredList;
+                ObservableCollection<FeatureAttributesHelper>? currentCollection = serviceRequestPageViewModel.filteredObservableCollection;
                 var filter = serviceRequestPageViewModel.ImgFilterReset;
 
                 // Writing the item back to its own slot raises a Replace change on the

@@ -38,7 +38,7 @@ public partial class StormDrainTreatment : ContentView
                     // Every Frame on the main grid needs a ClassId, since a null one throws here.
                     if (frame.ClassId.Equals("TreatmentFrame"))
                     {
-                        foreach (var _secondChild in frame.Children)
+                        foreach (var _secondChild in frame.LogicalChildren)
                         {
                             if (_secondChild.GetType().Name == "Grid")
                             {
@@ -191,7 +191,7 @@ public partial class StormDrainTreatment : ContentView
                                 Frame frame = (Frame)_child;
                                 if (frame.ClassId.Equals("TreatmentFrame"))
                                 {
-                                    foreach (var _secondChild in frame.Children)
+                                    foreach (var _secondChild in frame.LogicalChildren)
                                     {
                                         if (_secondChild.GetType().Name == "Grid")
                                         {
@@ -465,7 +465,7 @@ public partial class StormDrainTreatment : ContentView
                                 Frame frame = (Frame)_child;
                                 if (frame.ClassId.Equals("TreatmentFrame"))
                                 {
-                                    foreach (var _secondChild in frame.Children)
+                                    foreach (var _secondChild in frame.LogicalChildren)
                                     {
                                         if (_secondChild.GetType().Name == "Grid")
                                         {

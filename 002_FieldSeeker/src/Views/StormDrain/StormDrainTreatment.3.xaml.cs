@@ -318,7 +318,7 @@ namespace FieldSeeker.Views.StormDrain
                     }
                     else
                     {
-                        await HandleSingleProduct(objSelectedProductDetails);
+                        await SingleProductSelectionChanged(objSelectedProductDetails);
                     }
 
                     // ✅ Load measurement conversion units

@@ -1,0 +1,88 @@
+using FieldSeeker.Controls;
+using FieldSeeker.Models;
+using FieldSeeker.ViewModels;
+using FieldSeeker.Views.ProductCalculator;
+using FieldSeeker.Views.ReviewTodayWork;
+using FieldSeeker.Views.TruckInventory;
+using FieldSeekerMAUI.Helpers;
+
+namespace FieldSeeker.Tests
+{
+    // J21 on-truck inventory, J22 today's work, J23 product calculator and the product unit rules.
+    [Collection("app")]
+    public class InventoryTests
+    {
+        public InventoryTests(AppHost host) { }
+
+        static async Task<double> Quantity(string product) => Convert.ToDouble((await Common.GetFeatureDetailsList(AppSetting.Layers.ProductInventory,
+            "INVLOC = '" + AppSetting.VehicleName + "' AND PRODUCT = '" + product + "'")).Single().GetAttributeValue("QTY"));
+
+        [Fact]
+        public async Task ReconcileSetsTheQuantityOnHand()
+        {
+            Ui.Tap(await Ui.Dashboard(), "OnTruckInventory_Tapped");
+            var truck = await Ui.Page<OnTruckInventory>();
+            ((OnTruckInventoryViewModel)truck.BindingContext).ActionCommand.Execute(null);
+            var reconcile = await Ui.Page<ReconcileInventory>();
+            var onHand = await Ui.WaitFor(() => Ui.All(reconcile).OfType<Entry>().FirstOrDefault(e => e.AutomationId == "QuantityOnHand"), "a product card");
+            var product = Ui.All(reconcile).OfType<Entry>().First(e => e.AutomationId == "Product").Text;
+            onHand.Text = "7";
+            Ui.Tap(reconcile, "Submit");
+            await Ui.WaitFor(async () => await Quantity(product) == 7, "the new quantity");
+            Assert.NotEmpty(await Common.GetFeatureDetailsList(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
+        }
+
+        [Fact]
+        public async Task TodaysWorkOpensOverTheMap()
+        {
+            Ui.Tap(await Ui.Dashboard(), "Review_Tapped");
+            var review = await Ui.Page<ReviewTodayWorkPage>();
+            Assert.Contains(Application.Current.MainPage.Navigation.NavigationStack, p => p is FieldSeeker.Views.Webmap.WebmapView);
+            Assert.NotNull(review.BindingContext);
+        }
+
+        static async Task<ProductCalculatorPage> Calculator(string area)
+        {
+            Ui.Tap(await Ui.Dashboard(), "Calculator_Tapped");
+            var page = await Ui.Page<ProductCalculatorPage>();
+            await Ui.Pick(page.FindByName<CustomPicker>("ProductPicker"), 1);
+            await Ui.WaitFor(() => !string.IsNullOrEmpty(page.FindByName<CustomEntryField>("TXTRatetoApply").Text), "the product's default rate");
+            page.FindByName<CustomEntryField>("TXTAreaTreated").Text = area;
+            return page;
+        }
+
+        [Fact]
+        public async Task CalculatorGivesQuantityAsAreaTimesRate()
+        {
+            var page = await Calculator("3");
+            var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
+            Ui.Tap(page, "Calculate");
+            Assert.EndsWith(": " + (3 * rate) + " " + page.FindByName<CustomEntryField>("TXTQuantityUnit").Text, page.FindByName<Label>("lblCalculatedResult").Text);
+        }
+
+        [Fact]
+        public async Task SwitchingAcresToSquareFeetConvertsAreaAndRate()
+        {
+            var page = await Calculator("2");
+            var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
+            Ui.Pick(page.FindByName<CustomPicker>("AreaTreatedUnitsPicker"), "sq ft");
+            Assert.Equal("87120", page.FindByName<CustomEntryField>("TXTAreaTreated").Text);
+            Assert.Equal(rate / 43560, Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text), 9);
+        }
+
+        [Fact]
+        public async Task ProductUnitRules()
+        {
+            Assert.Equal(2500d, Common.unitConversion("2.5", "ml"));
+            Assert.Equal(0.0025, Common.unitConversion("2.5", "Liter"));
+            Assert.Equal(256d, Common.unitConversion("2", "fl oz"));
+            Assert.Equal(0.5, Common.unitConversion("64", "gal"));
+            Assert.Equal(0d, Common.unitConversion("3", "lb"));
+            Assert.All(new[] { "Briquet", "each", "PACKET", "pouch" }, u => Assert.Equal(1, Common.CheckProductUnitType(u)));
+            Assert.Equal(0, Common.CheckProductUnitType("lb"));
+            await Ui.Dashboard();
+            Assert.Null(await ProductInventory.GetAllProductInventoryDataList("x' OR '1'='1"));
+            Assert.NotNull(await ProductInventory.GetAllProductInventoryDataList(AppSetting.VehicleName));
+        }
+    }
+}
