@@ -506,8 +506,10 @@ public partial class AddNewLocation : ContentPage
             }
         }
 
-        await CreateFeaturesForm();
+        await GetLayerFeatures();
     }
+    // Another code base's form builder on a field model that exists nowhere; BindForm uses GetLayerFeatures (.14).
+#if OTHER_CODEBASE_FORM
     public async Task CreateFeaturesForm()
     {
         // Both limits start at 0 on every build, so a field dropped from the metadata cannot keep
@@ -837,6 +839,7 @@ public partial class AddNewLocation : ContentPage
             SiteConditionItemLength = 500;
         }
     }
+#endif
 
     private async void IsssueMultiOptionSelect(object sender, object e)
     {
