@@ -4,6 +4,7 @@
 using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui.Authentication;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
@@ -69,7 +70,28 @@ namespace FieldSeekerHost
             };
             var window = (Window)app.CreateWindow(new ActivationState(context));
             ((IWindow)window).Created();
+            AnswerAlerts(window);
             return window;
+        }
+
+        // The answers the user gives to the app's alerts, action sheets and prompts, in order; with none queued an alert is
+        // accepted, a sheet takes its first choice and a prompt is left empty.
+        public static readonly Queue<string> Answers = new();
+
+        static string Next(string fallback) { lock (Answers) return Answers.Count > 0 ? Answers.Dequeue() : fallback; }
+
+        // No platform draws the page's DisplayAlert/DisplayActionSheet here, so the window's alert manager gets a subscription that answers them.
+        static void AnswerAlerts(Window window)
+        {
+            var manager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+            var subscription = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription").GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)[0].Invoke(new object[]
+            {
+                (Func<Page, AlertArguments, Task<bool>>)((page, a) => Task.FromResult(a.Cancel == null || Next(a.Accept) == a.Accept)),
+                (Func<Page, ActionSheetArguments, Task<string>>)((page, a) => Task.FromResult(Next(a.Buttons.FirstOrDefault() ?? a.Cancel))),
+                (Func<Page, PromptArguments, Task<string>>)((page, a) => Task.FromResult(Next(""))),
+                null,
+            });
+            manager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, subscription);
         }
 
         static void Call(Type type, string name, params object[] args) =>

@@ -27,8 +27,8 @@ namespace FieldSeeker.Tests
             var onHand = await Ui.WaitFor(() => Ui.All(reconcile).OfType<Entry>().FirstOrDefault(e => e.AutomationId == "QuantityOnHand"), "a product card");
             var product = Ui.All(reconcile).OfType<Entry>().First(e => e.AutomationId == "Product").Text;
             onHand.Text = "7";
-            Ui.Tap(reconcile, "Submit");
-            await Ui.WaitFor(async () => await Quantity(product) == 7, "the new quantity");
+            Ui.Press(reconcile, "Submit");
+            await Ui.WaitUntil(async () => await Quantity(product) == 7, "the new quantity");
             Assert.NotEmpty(await Common.GetFeatureDetailsList(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
         }
 
@@ -56,7 +56,7 @@ namespace FieldSeeker.Tests
         {
             var page = await Calculator("3");
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
-            Ui.Tap(page, "Calculate");
+            Ui.Press(page, "Calculate");
             Assert.EndsWith(": " + (3 * rate) + " " + page.FindByName<CustomEntryField>("TXTQuantityUnit").Text, page.FindByName<Label>("lblCalculatedResult").Text);
         }
 

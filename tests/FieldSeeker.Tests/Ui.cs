@@ -30,20 +30,26 @@ namespace FieldSeeker.Tests
             throw new TimeoutException("Waited in vain for " + what + "; top page: " + Top?.GetType().Name);
         }
 
+        public static async Task WaitUntil(Func<Task<bool>> probe, string what, int seconds = 60)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !await probe(); await Task.Delay(200))
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException("Waited in vain for " + what + "; top page: " + Top?.GetType().Name);
+                }
+            }
+        }
+
         public static Task<T> Page<T>(int seconds = 60) where T : Page => WaitFor(() => Top as T, typeof(T).Name, seconds);
 
         public static IEnumerable<Element> All(Element root) => root.GetVisualTreeDescendants().OfType<Element>().Prepend(root);
 
-        // Taps the element whose ClassId, AutomationId or text is id, as a finger does: a button clicks, otherwise the nearest tap gesture fires.
+        // Taps the element whose ClassId, AutomationId or label text is id, as a finger does: the nearest tap gesture fires.
         public static void Tap(Element root, string id)
         {
-            var target = All(root).FirstOrDefault(e => e.ClassId == id || e.AutomationId == id || (e as Label)?.Text == id || (e as Button)?.Text == id)
+            var target = All(root).FirstOrDefault(e => e.ClassId == id || e.AutomationId == id || (e as Label)?.Text == id)
                 ?? throw new InvalidOperationException("Nothing to tap named " + id + " on " + root.GetType().Name);
-            if (target is Button button)
-            {
-                ((IButtonController)button).SendClicked();
-                return;
-            }
             for (var e = target; e != null; e = e.Parent)
             {
                 if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
@@ -54,6 +60,10 @@ namespace FieldSeeker.Tests
             }
             throw new InvalidOperationException(id + " has no tap");
         }
+
+        // Presses the visible button with this text.
+        public static void Press(Element root, string text) =>
+            ((IButtonController)All(root).OfType<Button>().First(b => b.Text == text && b.IsVisible)).SendClicked();
 
         // Chooses an entry from the app's drop-down picker the way its list does.
         public static void Pick(CustomPicker picker, string item) => picker.FindByName<CollectionView>("CollectionView").SelectedItem = item;

@@ -173,7 +173,7 @@ public partial class AddNewLocation
             }
             else
             {
-                AddActivity(actionTitle);
+                BtnActivities_Clicked(actionTitle);
             }
         }
         else if (NewLocationType == NewLocationType.TrapLocation)
@@ -193,7 +193,7 @@ public partial class AddNewLocation
             }
             else
             {
-                AddActivity(actionTitle);
+                BtnActivities_Clicked(actionTitle);
             }
         }
         else if (NewLocationType == NewLocationType.ULVLocation)
@@ -213,7 +213,7 @@ public partial class AddNewLocation
                 }
                 else
                 {
-                    AddActivity(actionTitle);
+                    BtnActivities_Clicked(actionTitle);
                 }
 
             }
@@ -239,7 +239,7 @@ public partial class AddNewLocation
             }
             else
             {
-                AddActivity(actionTitle);
+                BtnActivities_Clicked(actionTitle);
             }
         }
         else if (NewLocationType == NewLocationType.TrapLocation)
@@ -259,7 +259,7 @@ public partial class AddNewLocation
             }
             else
             {
-                AddActivity(actionTitle);
+                BtnActivities_Clicked(actionTitle);
             }
         }
         else if (NewLocationType == NewLocationType.ServiceRequestLocation)
@@ -273,7 +273,7 @@ public partial class AddNewLocation
             actionTitle = await CurrentPage.Instance.DisplayActionSheet("Select your choice", "Cancel", null, list);
             if(actionTitle is not null)
             {
-                AddActivity(actionTitle);
+                BtnActivities_Clicked(actionTitle);
             }
         }
         else
@@ -380,11 +380,13 @@ public partial class AddNewLocation
             }
             else
             {
-                AddActivity(selectedActivityType);
+                BtnActivities_Clicked(selectedActivityType);
             }
         }
     }
 
+    // Another code base's activity routing by layer name; the Activity button uses BtnActivities_Clicked (.13).
+#if OTHER_CODEBASE_FORM
     /// <summary>
     /// Type is the action sheet title. It routes only when it equals one of the layer name
     /// constants. Any other title opens the generic editor with Type as the layer name.
@@ -623,6 +625,7 @@ public partial class AddNewLocation
         }
 
     }
+#endif
 
     /// <summary>
     /// Reloads the feature after a site visit is saved and rebuilds the form from the fresh
@@ -720,10 +723,10 @@ public partial class AddNewLocation
                     ReqStatus = Convert.ToString(ObjAttributesValueDictionary[AppSetting.Field.Status]);
                 }
             }
-            // Existing children are cleared first, so CreateFeaturesForm does not add a second
+            // Existing children are cleared first, so GetLayerFeatures does not add a second
             // copy of every field.
             MainFormLayout.Children.Clear();
-            await CreateFeaturesForm();
+            await GetLayerFeatures();
         }
     }
 

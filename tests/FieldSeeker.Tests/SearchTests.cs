@@ -1,0 +1,73 @@
+using System.Collections.ObjectModel;
+using FieldSeeker.Controls;
+using FieldSeeker.Models;
+using FieldSeeker.Views.Search;
+using FieldSeekerHost;
+
+namespace FieldSeeker.Tests
+{
+    // J17 search: a standard search from the bottom menu, saving a search and reading it back, and result paging.
+    [Collection("app")]
+    public class SearchTests
+    {
+        public SearchTests(AppHost host) { }
+
+        static async Task<SearchResultPage> SearchPointsNamed(string text)
+        {
+            Ui.Tap(await Ui.Dashboard(), "Search");
+            var search = await Ui.Page<StandardSearchPage>();
+            var layers = search.FindByName<CustomPicker>("FeatureLayerPicker");
+            await Ui.WaitFor(() => layers.Items.Contains(AppSetting.Layers.PointLocation), "the searchable layers");
+            Ui.Pick(layers, AppSetting.Layers.PointLocation);
+            var name = await Ui.WaitFor(() => Ui.All(search).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME-") == true), "the NAME field");
+            name.Text = text;
+            Ui.Press(search, "Search");
+            return await Ui.Page<SearchResultPage>();
+        }
+
+        [Fact]
+        public async Task StandardSearchFindsTheLocationByName()
+        {
+            var results = await SearchPointsNamed("Ivanhoe");
+            Assert.Equal("1 Result", results.SearchResultText);
+        }
+
+        [Fact]
+        public async Task AQuoteInTheSearchTextFindsNothingAndBreaksNothing()
+        {
+            var results = await SearchPointsNamed("Lake' OR '1'='1");
+            Assert.Equal("0 Results", results.SearchResultText);
+        }
+
+        [Fact]
+        public async Task ASavedSearchIsListedOnTheSavedSearchesPage()
+        {
+            var results = await SearchPointsNamed("Cemetery");
+            var name = "Urns " + Guid.NewGuid().ToString("N")[..6];
+            results.FindByName<Entry>("EnteredName").Text = name;
+            await Ui.Call(results, "OnOKSaveButtonClicked", null, EventArgs.Empty);
+            Assert.Contains(name + "#", File.ReadAllText(Path.Combine(PhoneHost.Home, "SaveSearch.txt")));
+            Ui.Tap(await Ui.Dashboard(), "Search");
+            Ui.Tap(await Ui.Page<StandardSearchPage>(), "Saved Searches");
+            var saved = await Ui.Page<SavedSearchesPage>();
+            var list = saved.FindByName<CollectionView>("SavedSearchListView");
+            var entry = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<SaveSearchInformation>)?.FirstOrDefault(s => s.DisplayName == name), "the saved search");
+            Assert.Contains("Cemetery", entry.SearchQuery);
+            Assert.Equal(AppSetting.Layers.PointLocation, entry.FeaturelayerName);
+        }
+
+        [Fact]
+        public async Task ResultsArePagedByFiveHundred()
+        {
+            var found = new ObservableCollection<SearchResultInformation>(Enumerable.Range(0, 1001).Select(i => new SearchResultInformation { Title = "r" + i }));
+            Assert.Equal(new[] { 500, 500, 1 }, SearchResultPage.SplitList(found.ToList()).Select(c => c.Count));
+            Assert.Empty(SearchResultPage.SplitList(new List<SearchResultInformation>()));
+            await Ui.Dashboard();
+            await Application.Current.MainPage.Navigation.PushAsync(new SearchResultPage(found, "1=1"));
+            var page = await Ui.Page<SearchResultPage>();
+            Assert.Equal("(1-500)", page.FindByName<Label>("pageNumber").Text);
+            Assert.Equal(500, ((IList<SearchResultInformation>)page.FindByName<CollectionView>("SearchResultCollection").ItemsSource).Count);
+            Assert.Equal("1001 Results", page.SearchResultText);
+        }
+    }
+}
