@@ -84,12 +84,14 @@ namespace FieldSeekerHost
         static void AnswerAlerts(Window window)
         {
             var manager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-            var subscription = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription").GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)[0].Invoke(new object[]
+            var create = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription").GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)[0];
+            var fallback = create.GetParameters()[3].ParameterType;
+            var subscription = create.Invoke(new object[]
             {
                 (Func<Page, AlertArguments, Task<bool>>)((page, a) => Task.FromResult(a.Cancel == null || Next(a.Accept) == a.Accept)),
                 (Func<Page, ActionSheetArguments, Task<string>>)((page, a) => Task.FromResult(Next(a.Buttons.FirstOrDefault() ?? a.Cancel))),
                 (Func<Page, PromptArguments, Task<string>>)((page, a) => Task.FromResult(Next(""))),
-                null,
+                System.Linq.Expressions.Expression.Lambda(fallback, System.Linq.Expressions.Expression.Default(fallback.GetGenericArguments()[0])).Compile(),
             });
             manager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, subscription);
         }

@@ -65,7 +65,7 @@ namespace FieldSeeker.Tests
         {
             var page = await Calculator("2");
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
-            Ui.Pick(page.FindByName<CustomPicker>("AreaTreatedUnitsPicker"), "sq ft");
+            await Ui.Pick(page.FindByName<CustomPicker>("AreaTreatedUnitsPicker"), "sq ft");
             Assert.Equal("87120", page.FindByName<CustomEntryField>("TXTAreaTreated").Text);
             Assert.Equal(rate / 43560, Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text), 9);
         }

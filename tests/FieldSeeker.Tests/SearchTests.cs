@@ -18,7 +18,7 @@ namespace FieldSeeker.Tests
             var search = await Ui.Page<StandardSearchPage>();
             var layers = search.FindByName<CustomPicker>("FeatureLayerPicker");
             await Ui.WaitFor(() => layers.Items.Contains(AppSetting.Layers.PointLocation), "the searchable layers");
-            Ui.Pick(layers, AppSetting.Layers.PointLocation);
+            await Ui.Pick(layers, AppSetting.Layers.PointLocation);
             var name = await Ui.WaitFor(() => Ui.All(search).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME-") == true), "the NAME field");
             name.Text = text;
             Ui.Press(search, "Search");

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using FieldSeeker.ValidationBehavior;
 using FieldSeeker.Controls;
 using Microsoft.Maui.Layouts;
-using AddExpressionData = FieldSeeker.ViewModels.AddSetExpressionViewModel;
 
 namespace FieldSeeker.Views.Search;
 

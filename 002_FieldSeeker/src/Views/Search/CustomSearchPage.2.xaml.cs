@@ -189,7 +189,7 @@ public partial class CustomSearchPage : ContentPage
             {
                 VerticalItemSpacing = 15d
             },
-            ItemTemplate = new DataTemplate(CreateExpressionSetTemplate)
+            ItemTemplate = new DataTemplate(LoadDataTemplate)
         };
         Grid.SetRow(AddExpressionsSetData, 2);
         searchScreenGrid.Children.Add(AddExpressionsSetData);

@@ -102,7 +102,7 @@ public partial class ServiceRequestPage : ContentPage
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepItemsInView,
 				HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
-				ItemTemplate = new DataTemplate(CreateStatusCountTemplate)
+				ItemTemplate = new DataTemplate(CreateServiceRequestTabTemplate)
 			};
 			SRCollectionView.SelectionChanged += SRCollectionViewSelectionChanged;
 			SRCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "SRLists");
@@ -278,7 +278,7 @@ public partial class ServiceRequestPage : ContentPage
 				AutomationId = "listViewFeatures",
 				EmptyView = "No Request Found.",
 				GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderTemplate),
-				ItemTemplate = new DataTemplate(CreateRequestItemTemplate),
+				ItemTemplate = new DataTemplate(LoadDataTemplate),
 				Footer = new BoxView { BackgroundColor = Colors.Transparent, Color = Colors.Transparent, HeightRequest = 100 }
 			};
 			listViewFeatures.SetBinding(GroupableItemsView.IsGroupedProperty, "GroupingEnable");

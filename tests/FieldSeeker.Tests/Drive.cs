@@ -1,0 +1,187 @@
+using System.Reflection;
+using Esri.ArcGISRuntime.Data;
+using FieldSeeker.Controls;
+using FieldSeeker.Models;
+using FieldSeeker.Views.Dashboard;
+using FieldSeeker.Views.ZoneAndVehicle;
+using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Views.LoginView;
+using MauiPopup;
+using MauiPopup.Views;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Storage;
+
+namespace FieldSeeker.Tests
+{
+    // testa's helpers: what a finger does on the app's pages, the waits, and the sign-in that most tests start from.
+    static class Drive
+    {
+        public const string SavedWebMap = "GroupId:fieldseeker-crew,GroupName:FieldSeeker Crew,WebMapId:fieldseeker-webmap,WebMapName:FieldSeeker";
+
+        public static NavigationPage Nav => (NavigationPage)Application.Current.Windows[0].Page;
+
+        public static BasePopupPage Popup => Nav.Navigation.ModalStack.LastOrDefault() as BasePopupPage;
+
+        public static async Task<T> Until<T>(Func<T> probe, int seconds = 20)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); ; await Task.Delay(50))
+            {
+                T value = probe();
+                if (!EqualityComparer<T>.Default.Equals(value, default) || DateTime.Now > end)
+                {
+                    return value;
+                }
+            }
+        }
+
+        public static async Task<T> Page<T>() where T : Page =>
+            await Until(() => Nav.CurrentPage as T) ?? throw new TimeoutException($"{typeof(T).Name} not shown; top is {Nav.CurrentPage?.GetType().Name}, popup {Popup?.GetType().Name}");
+
+        public static IEnumerable<T> All<T>(Element root) => root.GetVisualTreeDescendants().OfType<T>();
+
+        // Presses the button whose automation id, text or image file is `key`.
+        public static void Press(Element root, string key)
+        {
+            var view = All<View>(root).First(v => v.AutomationId == key || (v as Button)?.Text == key || ((v as Button)?.ImageSource as FileImageSource)?.File == key);
+            if (view is ImageButton image)
+            {
+                image.SendClicked();
+            }
+            else
+            {
+                ((Button)view).SendClicked();
+            }
+        }
+
+        // Taps the first element under `view` (itself included) that listens for taps.
+        public static void Tap(View view)
+        {
+            var target = new[] { view }.Concat(All<View>(view)).First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            foreach (var tap in target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            {
+                typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(tap, new object[] { target, null });
+            }
+        }
+
+        public static void Tap(Element root, Func<View, bool> which) => Tap(All<View>(root).First(which));
+
+        // Answers the popup on top with the button or option that reads `text`.
+        public static async Task Answer(string text)
+        {
+            var popup = await Until(() => Popup) ?? throw new TimeoutException("no popup for " + text);
+            var view = await Until(() => All<View>(popup).FirstOrDefault(v => (v as Button)?.Text == text || (v as Label)?.Text == text));
+            if (view is Button button)
+            {
+                button.SendClicked();
+            }
+            else
+            {
+                Tap(view);
+            }
+            await Until(() => Popup != popup);
+        }
+
+        public static async Task<string> PopupText() => string.Join("|", All<Label>((Element)await Until(() => Popup) ?? new Label()).Select(l => l.Text));
+
+        // Opens the drop-down of an app picker and chooses `item`.
+        public static async Task Pick(CustomPicker picker, string item)
+        {
+            await Until(() => picker.Items.Contains(item) && picker.IsEnabled);
+            for (int i = 0; i < 5 && picker.SelectedItem != item; i++)
+            {
+                Tap(picker);
+                All<CollectionView>(picker).Single().SelectedItem = item;
+                await Task.Delay(200);
+            }
+        }
+
+        public static string Read(string file) => File.Exists(PathOf(file)) ? File.ReadAllText(PathOf(file)) : null;
+
+        public static void Write(string file, string text)
+        {
+            if (text == null)
+            {
+                File.Delete(PathOf(file));
+            }
+            else
+            {
+                File.WriteAllText(PathOf(file), text);
+            }
+        }
+
+        static string PathOf(string file) => Path.Combine(FileSystem.AppDataDirectory, file);
+
+        // Closes what a test left open and starts again at a new login page, with online setup files.
+        public static async Task<LoginPageView> Login(string webMapFile = SavedWebMap)
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                await (Popup != null ? PopupAction.ClosePopup(string.Empty) : Task.Delay(25));
+            }
+            Write("OfflineStatus.txt", "false,fieldtech");
+            Write("MapArea.txt", "");
+            Write("WebMapId.txt", webMapFile);
+            Write("VehichleAndZone.txt", null);
+            var login = new LoginPageView();
+            Application.Current.Windows[0].Page = new NavigationPage(login);
+            await Until(() => !AppSetting.IsOffline);
+            return login;
+        }
+
+        public static async Task<ZoneAndVehicleView> SignIn()
+        {
+            Press(await Login(), "Login");
+            return await Page<ZoneAndVehicleView>();
+        }
+
+        public static async Task<DashboardView> Dashboard()
+        {
+            var zone = await SignIn();
+            var pickers = All<CustomPicker>(zone).ToList();
+            await Until(() => pickers.All(p => p.SelectedIndex > 0));
+            Press(zone, "GoMapBtn");
+            return await Page<DashboardView>();
+        }
+
+        // The core view behind the app's map view, made as the platform does when it shows the page.
+        public static Esri.ArcGISRuntime.UI.Controls.MapView Render(Esri.ArcGISRuntime.Maui.MapView view)
+        {
+            if (view.Handler == null)
+            {
+                var handler = new Esri.ArcGISRuntime.Maui.Handlers.MapViewHandler();
+                handler.SetMauiContext(new MauiContext(new ServiceCollection().BuildServiceProvider()));
+                view.Handler = handler;
+            }
+            return (Esri.ArcGISRuntime.UI.Controls.MapView)view.Handler.PlatformView;
+        }
+
+        // The web map's table or layer table named `name`, after signing in when no map is open.
+        public static async Task<ServiceFeatureTable> Table(string name)
+        {
+            if (await Common.GetWebMapTable(AppSetting.Layers.FieldSeekerConfig) == null)
+            {
+                await Dashboard();
+            }
+            return await Common.GetWebMapTable(name) ?? (ServiceFeatureTable)(await Common.GetFeatureLayerByName(name)).FeatureTable;
+        }
+
+        public static async Task<Feature> Add(ServiceFeatureTable table, Dictionary<string, object> attributes)
+        {
+            var feature = table.CreateFeature(attributes, null);
+            await table.AddFeatureAsync(feature);
+            await table.ApplyEditsAsync();
+            return feature;
+        }
+
+        public static async Task Delete(ServiceFeatureTable table, IEnumerable<Feature> features)
+        {
+            foreach (var feature in features)
+            {
+                await table.DeleteFeatureAsync(feature);
+            }
+            await table.ApplyEditsAsync();
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.Reflection;
+using Esri.ArcGISRuntime.Geometry;
+using Esri.ArcGISRuntime.UI;
+using FieldSeeker.Models;
+using FieldSeeker.ViewModels;
+using FieldSeeker.Views.LayerManage;
+using FieldSeeker.Views.ManageOffline;
+using FieldSeeker.Views.Webmap;
+using FieldSeekerHost;
+using FieldSeekerMAUI.Helpers;
+
+namespace FieldSeeker.Tests
+{
+    // J18 measure, J19 layer manager, J20 offline areas, and the geodetic length/area and unit look-up rules they rest on.
+    [Collection("app")]
+    public class MapToolTests
+    {
+        public MapToolTests(AppHost host) { }
+
+        // A line of 0.01 degree of longitude along 28.54 N is about 978 m; a 0.004 degree square there about 42.8 acres.
+        static MapPoint P(double x, double y) => new MapPoint(x, y, SpatialReferences.Wgs84);
+        static readonly MapPoint[] Line = { P(-81.39, 28.54), P(-81.38, 28.54) };
+        static readonly MapPoint[] Square = { P(-81.365, 28.53), P(-81.361, 28.53), P(-81.361, 28.534), P(-81.365, 28.534) };
+
+        [Fact]
+        public async Task MeasuringALineShowsItsLength()
+        {
+            PhoneHost.Answers.Enqueue("Line");
+            Ui.Tap(await Ui.Dashboard(), "Measure_Tapped");
+            var map = await Ui.Page<WebmapView>();
+            var model = (WebmapViewModel)map.BindingContext;
+            var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
+            await Ui.WaitFor(() => sketch.CompleteCommand.CanExecute(null) || sketch.CancelCommand.CanExecute(null), "the line sketch");
+            foreach (var point in Line)
+            {
+                // The finger on the map: no platform view draws it here, so the tap goes to the sketch as the map view hands it on.
+                typeof(SketchEditor).GetMethod("AddVertex", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sketch, new object[] { point });
+            }
+            var shown = await Ui.WaitFor(() => model.MeasurementValue?.Contains(' ') == true ? model.MeasurementValue.Split(' ') : null, "the length label");
+            var metres = Convert.ToDouble(shown[0]) * (shown[1] == "Feet" ? 0.3048 : shown[1] == "Miles" ? 1609.344 : 1);
+            Assert.InRange(metres, 970, 985);
+        }
+
+        [Fact]
+        public async Task GeodeticLengthAreaAndUnitLookUp()
+        {
+            var builder = new PolylineBuilder(SpatialReferences.Wgs84);
+            builder.AddPoints(Line);
+            Assert.InRange(Common.GetLineLengthByGeom(builder.ToGeometry()), 0.603, 0.612);
+            var ring = new PolygonBuilder(SpatialReferences.Wgs84);
+            ring.AddPoints(Square);
+            Assert.InRange(Common.GetPolygonAreaByGeom(ring.ToGeometry()), 42.0, 43.6);
+            Assert.Equal(0, Common.GetLineLengthByGeom(null));
+            await Ui.Dashboard();
+            Assert.Equal(43560, await Common.MeasurementConvertion("Area", "acre", "sq ft", "Imperial"));
+            Assert.Equal(0, await Common.MeasurementConvertion("Area", "acre' OR '1'='1", "sq ft", "Imperial"));
+        }
+
+        [Fact]
+        public async Task HidingALayerHidesItOnTheMap()
+        {
+            Ui.Tap(await Ui.Dashboard(), "LayerManager_Tapped");
+            Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
+            var page = await Ui.Page<LayersPage>();
+            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.ClassId?.Contains(AppSetting.Layers.PointLocation) == true), "the layer switch");
+            var layer = await Common.GetFeatureLayerByName(AppSetting.Layers.PointLocation);
+            try
+            {
+                toggle.IsToggled = false;
+                Assert.False(layer.IsVisible);
+            }
+            finally
+            {
+                toggle.IsToggled = true;
+            }
+            Assert.True(layer.IsVisible);
+        }
+
+        [Fact]
+        public async Task DownloadingAnAreaListsItAsOffline()
+        {
+            Ui.Tap(await Ui.Dashboard(), "ManageOffline_Tapped");
+            Ui.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
+            var download = await Ui.Page<DownloadOfflineMap>();
+            var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
+            zone.IsChecked = true;
+            ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
+            await Ui.WaitUntil(async () => (await Common.GetOfflineAreaList())?.Contains("Zone 1") == true, "Zone 1 in MapArea.txt", 180);
+        }
+    }
+}
