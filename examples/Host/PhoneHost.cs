@@ -69,6 +69,10 @@ namespace FieldSeekerHost
                 }
             };
             var window = (Window)app.CreateWindow(new ActivationState(context));
+            // The platform gives the window a handler; through it the views find the app's services (the animation manager).
+            var windowHandler = new WindowHandler();
+            windowHandler.SetMauiContext(context);
+            window.Handler = windowHandler;
             ((IWindow)window).Created();
             AnswerAlerts(window);
             return window;
@@ -98,6 +102,12 @@ namespace FieldSeekerHost
 
         static void Call(Type type, string name, params object[] args) =>
             type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
+
+        class WindowHandler : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>
+        {
+            public WindowHandler() : base(new PropertyMapper<IWindow, WindowHandler>()) { }
+            protected override object CreatePlatformElement() => new object();
+        }
 
         class InlineDispatcherProvider : IDispatcherProvider
         {

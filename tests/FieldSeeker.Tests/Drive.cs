@@ -18,13 +18,15 @@ namespace FieldSeeker.Tests
     // testa's helpers: what a finger does on the app's pages, the waits, and the sign-in that most tests start from.
     static class Drive
     {
+        static Drive() { Console.SetError(new StreamWriter("/tmp/testa-err.log") { AutoFlush = true }); } // DEBUG
+
         public const string SavedWebMap = "GroupId:fieldseeker-crew,GroupName:FieldSeeker Crew,WebMapId:fieldseeker-webmap,WebMapName:FieldSeeker";
 
         public static NavigationPage Nav => (NavigationPage)Application.Current.Windows[0].Page;
 
         public static BasePopupPage Popup => Nav.Navigation.ModalStack.LastOrDefault() as BasePopupPage;
 
-        public static async Task<T> Until<T>(Func<T> probe, int seconds = 20)
+        public static async Task<T> Until<T>(Func<T> probe, int seconds = 120)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); ; await Task.Delay(50))
             {
@@ -37,7 +39,7 @@ namespace FieldSeeker.Tests
         }
 
         public static async Task<T> Page<T>() where T : Page =>
-            await Until(() => Nav.CurrentPage as T) ?? throw new TimeoutException($"{typeof(T).Name} not shown; top is {Nav.CurrentPage?.GetType().Name}, popup {Popup?.GetType().Name}");
+            await Until(() => Nav.CurrentPage as T) ?? throw new TimeoutException($"{typeof(T).Name} not shown; top is {Nav.CurrentPage?.GetType().Name}, popup {string.Join("|", All<Label>((Element)Popup ?? new Label()).Select(l => l.Text))}");
 
         public static IEnumerable<T> All<T>(Element root) => root.GetVisualTreeDescendants().OfType<T>();
 

@@ -24,7 +24,13 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task OnlineSignInKeepsTheUserAndTheUnlicensedLevelAndOpensTheSavedMap()
         {
-            await Drive.SignIn();
+            var login = await Drive.Login();
+            if (PortalCredential is Credential old)
+            {
+                AuthenticationManager.Current.RemoveCredential(old);
+            }
+            Drive.Press(login, "Login");
+            await Drive.Page<ZoneAndVehicleView>();
             Assert.Equal(("fieldtech", "Field Tech"), (LoggedUser.UserName, LoggedUser.FullName));
             Assert.Equal("false,fieldtech", Drive.Read("OfflineStatus.txt"));
             Assert.Equal("{\"licenseLevel\":\"Developer\"}", Drive.Read("License.txt"));

@@ -1,0 +1,88 @@
+using Esri.ArcGISRuntime.Data;
+using Esri.ArcGISRuntime.Security;
+using FieldSeeker.Models;
+using FieldSeeker.ViewModels;
+using FieldSeeker.Views.Dashboard;
+using FieldSeeker.Views.Profile;
+using FieldSeeker.Views.ServiceRequestManager;
+using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Views.LoginView;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
+using Plugin.Firebase.CloudMessaging;
+
+namespace FieldSeeker.Tests
+{
+    // J5 dashboard counts, J16 push notification, J24 profile and logout.
+    [Collection("app")]
+    public class DashboardTests
+    {
+        public DashboardTests(AppHost host) { }
+
+        // Open, Assigned, Rectified, Closed, Rejected as the dashboard tiles show them.
+        static async Task<int[]> Counts(DashboardView dashboard)
+        {
+            var tiles = Drive.All<CollectionView>(dashboard).First();
+            var items = await Drive.Until(() => (tiles.ItemsSource as IEnumerable<SRList>)?.ToList());
+            return items.Select(x => x.Count).ToArray();
+        }
+
+        [Fact]
+        public async Task DashboardCountsOpenRequestsAndOnlyTheTechsAssignedAndRejectedOnes()
+        {
+            var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
+            var dashboard = await Drive.Dashboard();
+            var before = await Counts(dashboard);
+            var added = new List<Feature>();
+            foreach (var (status, tech) in new[] { ("Open", "x"), ("Assigned", AppSetting.FieldTech), ("Assigned", "Other"), ("Rejected", AppSetting.FieldTech), ("Rejected", "Other"), ("Closed", AppSetting.FieldTech) })
+            {
+                added.Add(await Drive.Add(requests, new() { ["STATUS"] = status, ["ASSIGNEDTECH"] = tech, ["ZONE"] = "Zone 1" }));
+            }
+            try
+            {
+                Drive.Tap(dashboard, v => v.ClassId == "Home");
+                var after = await Counts(await Drive.Until(() => Drive.Nav.CurrentPage is DashboardView d && d != dashboard ? d : null));
+                Assert.Equal(new[] { 1, 1, 0, 0, 1 }, after.Zip(before, (a, b) => a - b));
+            }
+            finally
+            {
+                await Drive.Delete(requests, added);
+            }
+        }
+
+        [Fact]
+        public async Task TappedNotificationOpensItsServiceRequest()
+        {
+            var tapped = new FCMNotification(new Dictionary<string, string> { ["SRNumber"] = "1001" });
+            try
+            {
+                Preferences.Set("LOGINSUCCESS", false);
+                CrossFirebaseCloudMessaging.Current.OnNotificationTapped(tapped);
+                Assert.True(Preferences.Get("NotificationTapped", false));
+                await Drive.Dashboard();
+                Assert.Contains("Do you want to Navigate?", await Drive.PopupText());
+                await Drive.Answer("Confirm");
+                var first = await Drive.Page<ServiceRequestPage>();
+                Assert.False(Preferences.Get("NotificationTapped", true));
+                CrossFirebaseCloudMessaging.Current.OnNotificationTapped(tapped);
+                Assert.NotNull(await Drive.Until(() => Drive.Nav.CurrentPage is ServiceRequestPage p && p != first ? p : null));
+            }
+            finally
+            {
+                Preferences.Set("NotificationTapped", false);
+            }
+        }
+
+        [Fact]
+        public async Task LogoutFromTheProfileSignsOutAndReturnsToLogin()
+        {
+            Drive.Press(await Drive.Dashboard(), "profile_icon");
+            var profile = await Drive.Page<ProfileView>();
+            Drive.Press(profile, "logout.png");
+            await Drive.Answer("Confirm");
+            await Drive.Page<LoginPageView>();
+            Assert.Null(AuthenticationManager.Current.FindCredential(new Uri(Common.ArcGISOnlineUrl)));
+            Assert.Null(Drive.Read("VehichleAndZone.txt"));
+        }
+    }
+}
