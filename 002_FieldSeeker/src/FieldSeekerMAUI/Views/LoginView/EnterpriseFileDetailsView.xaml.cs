@@ -183,7 +183,7 @@ public partial class EnterpriseFileDetailsView : ContentPage
                     _loginPageViewModel.SaveEnterpriseSettings(_loginPageViewModel.TxtAppID,
                         _loginPageViewModel.TxtSecret,
                         _loginPageViewModel.TxtRedirectedUrl,
-                        _loginPageViewModel.TxtRedirectedUrl,
+                        _loginPageViewModel.TxtPortalURL,
                         "");
 
                     //Updating authentication manager
@@ -196,7 +196,7 @@ public partial class EnterpriseFileDetailsView : ContentPage
                 _loginPageViewModel.SaveEnterpriseSettings(_loginPageViewModel.TxtAppID,
                     _loginPageViewModel.TxtSecret,
                     _loginPageViewModel.TxtRedirectedUrl,
-                    _loginPageViewModel.TxtRedirectedUrl,
+                    _loginPageViewModel.TxtPortalURL,
                     "");
 
                 //Updating authentication manager
