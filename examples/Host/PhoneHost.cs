@@ -51,6 +51,7 @@ namespace FieldSeekerHost
             Call(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
             Call(typeof(Geolocation), "SetDefault", new SettingGeolocation());
             Call(typeof(WebAuthenticator), "SetDefault", new PortalWebAuthenticator());
+            DependencyService.RegisterSingleton<IFontNamedSizeService>(new PhoneFontSizes());
         }
 
         // Builds the app as the platform does and returns its first window.
@@ -68,11 +69,11 @@ namespace FieldSeekerHost
                     mapView.ToHandler(context);
                 }
             };
+            // The platform gives the app a handler; through it the views find the app's services (the animation manager).
+            var appHandler = new AppHandler();
+            appHandler.SetMauiContext(context);
+            ((Application)app).Handler = appHandler;
             var window = (Window)app.CreateWindow(new ActivationState(context));
-            // The platform gives the window a handler; through it the views find the app's services (the animation manager).
-            var windowHandler = new WindowHandler();
-            windowHandler.SetMauiContext(context);
-            window.Handler = windowHandler;
             ((IWindow)window).Created();
             AnswerAlerts(window);
             return window;
@@ -95,17 +96,39 @@ namespace FieldSeekerHost
                 (Func<Page, AlertArguments, Task<bool>>)((page, a) => Task.FromResult(a.Cancel == null || Next(a.Accept) == a.Accept)),
                 (Func<Page, ActionSheetArguments, Task<string>>)((page, a) => Task.FromResult(Next(a.Buttons.FirstOrDefault() ?? a.Cancel))),
                 (Func<Page, PromptArguments, Task<string>>)((page, a) => Task.FromResult(Next(""))),
-                System.Linq.Expressions.Expression.Lambda(fallback, System.Linq.Expressions.Expression.Default(fallback.GetGenericArguments()[0])).Compile(),
+                // No busy indicator is drawn either: the fallback subscription takes the page's busy calls and ignores them.
+                System.Linq.Expressions.Expression.Lambda(fallback, System.Linq.Expressions.Expression.Convert(System.Linq.Expressions.Expression.Constant(DispatchProxy.Create(fallback.GetGenericArguments()[0], typeof(IgnoreCalls))), fallback.GetGenericArguments()[0])).Compile(),
             });
-            manager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, subscription);
+            var field = manager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(manager, subscription);
+            // A page only sends its alerts once a platform has taken it up; here every page is taken up as it joins the window
+            // (a new root page drops the window's subscription, so it is given back then).
+            var enabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            window.DescendantAdded += (s, e) =>
+            {
+                if (e.Element is Page page)
+                {
+                    enabled.SetValue(page, true);
+                    field.SetValue(manager, subscription);
+                }
+            };
+            foreach (var page in window.GetVisualTreeDescendants().OfType<Page>().Prepend(window.Page))
+            {
+                enabled.SetValue(page, true);
+            }
         }
 
         static void Call(Type type, string name, params object[] args) =>
             type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
 
-        class WindowHandler : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>
+        public class IgnoreCalls : DispatchProxy
         {
-            public WindowHandler() : base(new PropertyMapper<IWindow, WindowHandler>()) { }
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
+        }
+
+        class AppHandler : Microsoft.Maui.Handlers.ElementHandler<IApplication, object>
+        {
+            public AppHandler() : base(new PropertyMapper<IApplication, AppHandler>()) { }
             protected override object CreatePlatformElement() => new object();
         }
 
@@ -162,6 +185,16 @@ namespace FieldSeekerHost
             public string AppDataDirectory { get; }
             public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
             public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
+        }
+
+        // The phone's sizes for the XAML's named font sizes (FontSize="Medium").
+        class PhoneFontSizes : IFontNamedSizeService
+        {
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+            {
+                NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+                NamedSize.Caption => 12, NamedSize.Title => 24, NamedSize.Header => 96, _ => 16,
+            };
         }
 
         class OnlineConnectivity : IConnectivity

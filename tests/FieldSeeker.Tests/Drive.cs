@@ -26,7 +26,7 @@ namespace FieldSeeker.Tests
 
         public static BasePopupPage Popup => Nav.Navigation.ModalStack.LastOrDefault() as BasePopupPage;
 
-        public static async Task<T> Until<T>(Func<T> probe, int seconds = 120)
+        public static async Task<T> Until<T>(Func<T> probe, int seconds = 20)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); ; await Task.Delay(50))
             {

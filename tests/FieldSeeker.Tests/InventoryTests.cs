@@ -1,3 +1,4 @@
+using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
@@ -14,8 +15,11 @@ namespace FieldSeeker.Tests
     {
         public InventoryTests(AppHost host) { }
 
-        static async Task<double> Quantity(string product) => Convert.ToDouble((await Common.GetFeatureDetailsList(AppSetting.Layers.ProductInventory,
-            "INVLOC = '" + AppSetting.VehicleName + "' AND PRODUCT = '" + product + "'")).Single().GetAttributeValue("QTY"));
+        static async Task<List<Feature>> Rows(string table, string where) =>
+            (await (await Common.GetWebMapTable(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
+
+        static async Task<double> Quantity(string product) =>
+            Convert.ToDouble((await Rows(AppSetting.Layers.ProductInventory, "INVLOC = '" + AppSetting.VehicleName + "' AND PRODUCT = '" + product + "'")).Single().GetAttributeValue("QTY"));
 
         [Fact]
         public async Task ReconcileSetsTheQuantityOnHand()
@@ -29,7 +33,7 @@ namespace FieldSeeker.Tests
             onHand.Text = "7";
             Ui.Press(reconcile, "Submit");
             await Ui.WaitUntil(async () => await Quantity(product) == 7, "the new quantity");
-            Assert.NotEmpty(await Common.GetFeatureDetailsList(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
+            Assert.NotEmpty(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
         }
 
         [Fact]

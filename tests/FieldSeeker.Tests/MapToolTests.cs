@@ -62,7 +62,7 @@ namespace FieldSeeker.Tests
             Ui.Tap(await Ui.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
-            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.ClassId?.Contains(AppSetting.Layers.PointLocation) == true), "the layer switch");
+            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.ClassId?.Contains(AppSetting.Layers.PointLocation) == true), "the layer switch among " + string.Join(",", Ui.All(page).OfType<Switch>().Select(s => s.ClassId)));
             var layer = await Common.GetFeatureLayerByName(AppSetting.Layers.PointLocation);
             try
             {
@@ -85,6 +85,7 @@ namespace FieldSeeker.Tests
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
             zone.IsChecked = true;
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
+            await Drive.Answer("Confirm");
             await Ui.WaitUntil(async () => (await Common.GetOfflineAreaList())?.Contains("Zone 1") == true, "Zone 1 in MapArea.txt", 180);
         }
     }

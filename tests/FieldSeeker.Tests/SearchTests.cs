@@ -12,7 +12,7 @@ namespace FieldSeeker.Tests
     {
         public SearchTests(AppHost host) { }
 
-        static async Task<SearchResultPage> SearchPointsNamed(string text)
+        static async Task<StandardSearchPage> SearchFor(string text)
         {
             Ui.Tap(await Ui.Dashboard(), "Search");
             var search = await Ui.Page<StandardSearchPage>();
@@ -22,6 +22,12 @@ namespace FieldSeeker.Tests
             var name = await Ui.WaitFor(() => Ui.All(search).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME-") == true), "the NAME field");
             name.Text = text;
             Ui.Press(search, "Search");
+            return search;
+        }
+
+        static async Task<SearchResultPage> SearchPointsNamed(string text)
+        {
+            await SearchFor(text);
             return await Ui.Page<SearchResultPage>();
         }
 
@@ -33,10 +39,12 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task AQuoteInTheSearchTextFindsNothingAndBreaksNothing()
+        public async Task AQuoteInTheSearchTextStaysInsideTheLiteral()
         {
-            var results = await SearchPointsNamed("Lake' OR '1'='1");
-            Assert.Equal("0 Results", results.SearchResultText);
+            var search = await SearchFor("Lake' OR '1'='1");
+            await Task.Delay(2000);
+            Assert.Same(search, Ui.Top);
+            Assert.Equal("NAME LIKE '%Lake'' OR ''1''=''1%'", Ui.Field<string>(search.BindingContext, "StandardSearchQuery"));
         }
 
         [Fact]

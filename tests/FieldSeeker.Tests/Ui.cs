@@ -41,14 +41,14 @@ namespace FieldSeeker.Tests
 
         public static Task<T> Page<T>(int seconds = 60) where T : Page => WaitFor(() => Top as T, typeof(T).Name, seconds);
 
-        // Taps the element whose ClassId, AutomationId or label text is id, as a finger does: the nearest tap gesture up the tree fires.
+        // Taps the element whose ClassId, AutomationId or label text is id, as a finger does: the nearest tap gesture in it or up the tree fires.
         public static void Tap(Element root, string id)
         {
             var target = All(root).FirstOrDefault(e => e.ClassId == id || e.AutomationId == id || (e as Label)?.Text == id)
                 ?? throw new InvalidOperationException("Nothing to tap named " + id + " on " + root.GetType().Name);
             for (var e = target; e != null; e = e.Parent)
             {
-                if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                if (e is View view && Drive.All<View>(view).Prepend(view).Any(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
                 {
                     Drive.Tap(view);
                     return;
