@@ -8,9 +8,7 @@ using FieldSeekerMAUI.Helpers;
 using FieldSeekerMAUI.Views.LoginView;
 using MauiPopup;
 using MauiPopup.Views;
-using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
@@ -18,8 +16,6 @@ namespace FieldSeeker.Tests
     // testa's helpers: what a finger does on the app's pages, the waits, and the sign-in that most tests start from.
     static class Drive
     {
-        static Drive() { Console.SetError(new StreamWriter("/tmp/testa-err.log") { AutoFlush = true }); } // DEBUG
-
         public const string SavedWebMap = "GroupId:fieldseeker-crew,GroupName:FieldSeeker Crew,WebMapId:fieldseeker-webmap,WebMapName:FieldSeeker";
 
         public static NavigationPage Nav => (NavigationPage)Application.Current.Windows[0].Page;
@@ -126,6 +122,8 @@ namespace FieldSeeker.Tests
             Write("MapArea.txt", "");
             Write("WebMapId.txt", webMapFile);
             Write("VehichleAndZone.txt", null);
+            // A map left in a drawing mode by a test (as after a start, none is).
+            FieldSeeker.ViewModels.WebmapViewModel.GeometryType = null;
             var login = new LoginPageView();
             Application.Current.Windows[0].Page = new NavigationPage(login);
             await Until(() => !AppSetting.IsOffline);
@@ -144,19 +142,9 @@ namespace FieldSeeker.Tests
             var pickers = All<CustomPicker>(zone).ToList();
             await Until(() => pickers.All(p => p.SelectedIndex > 0));
             Press(zone, "GoMapBtn");
-            return await Page<DashboardView>();
-        }
-
-        // The core view behind the app's map view, made as the platform does when it shows the page.
-        public static Esri.ArcGISRuntime.UI.Controls.MapView Render(Esri.ArcGISRuntime.Maui.MapView view)
-        {
-            if (view.Handler == null)
-            {
-                var handler = new Esri.ArcGISRuntime.Maui.Handlers.MapViewHandler();
-                handler.SetMauiContext(new MauiContext(new ServiceCollection().BuildServiceProvider()));
-                view.Handler = handler;
-            }
-            return (Esri.ArcGISRuntime.UI.Controls.MapView)view.Handler.PlatformView;
+            var dashboard = await Page<DashboardView>();
+            await Until(() => All<CollectionView>(dashboard).First().ItemsSource);
+            return dashboard;
         }
 
         // The web map's table or layer table named `name`, after signing in when no map is open.

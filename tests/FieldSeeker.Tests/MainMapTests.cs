@@ -17,7 +17,7 @@ namespace FieldSeeker.Tests
             var page = await Drive.Page<WebmapView>();
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(page).Single();
             Assert.Equal("FieldSeeker", (await Drive.Until(() => mapView.Map)).Item.Title);
-            var view = Drive.Render(mapView);
+            var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var ditch = new MapPoint(-81.372, 28.566, SpatialReferences.Wgs84);
             await view.SetViewpointCenterAsync(ditch, 2000);
             view.OnGeoViewTapped(view.LocationToScreen(ditch));

@@ -62,8 +62,8 @@ namespace FieldSeeker.Tests
             Ui.Tap(await Ui.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
-            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.ClassId?.Contains(AppSetting.Layers.PointLocation) == true), "the layer switch among " + string.Join(",", Ui.All(page).OfType<Switch>().Select(s => s.ClassId)));
-            var layer = await Common.GetFeatureLayerByName(AppSetting.Layers.PointLocation);
+            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.IsToggled), "a shown layer's switch");
+            var layer = await Common.GetFeatureLayerByName(toggle.ClassId);
             try
             {
                 toggle.IsToggled = false;

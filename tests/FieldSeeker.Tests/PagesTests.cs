@@ -3,13 +3,6 @@ using System.Reflection;
 namespace FieldSeeker.Tests
 {
     // Issue 10: every page and view of the app can be created under the host without a missing-resource error.
-    class CountCtx : SynchronizationContext
-    {
-        public int N; public string Err;
-        public override void OperationStarted() => Interlocked.Increment(ref N);
-        public override void OperationCompleted() => Interlocked.Decrement(ref N);
-        public override void Post(SendOrPostCallback d, object state) => ThreadPool.QueueUserWorkItem(_ => { var o = Current; SetSynchronizationContext(this); try { d(state); } catch (Exception ex) { Err += ex.GetType().Name + ":" + ex.Message.Split('\n')[0] + ";"; } SetSynchronizationContext(o); });
-    }
     [Collection("app")]
     public class PagesTests
     {
@@ -22,10 +15,24 @@ namespace FieldSeeker.Tests
             [typeof(FieldSeeker.Views.Search.CustomSearchPage)] = "the app creates it only with the map; the parameterless constructor sets no view model",
         };
 
+        static readonly List<string> Failures = new();
+
+        // Pages start async loads that wait for alerts shown only on a window; this context lets them run without the test
+        // waiting for them, and reports their errors.
+        class Untracked : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => ThreadPool.QueueUserWorkItem(_ =>
+            {
+                SetSynchronizationContext(this);
+                try { d(state); } catch (Exception ex) { lock (Failures) Failures.Add("async: " + ex); }
+            });
+        }
+
         [Fact]
         public void EveryPageAndViewCanBeCreated()
         {
-            var failures = new List<string>();
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new Untracked());
             foreach (var type in typeof(FieldSeekerMAUI.MauiProgram).Assembly.GetTypes().Where(t => (typeof(Page).IsAssignableFrom(t) || typeof(ContentView).IsAssignableFrom(t)) && !t.IsAbstract && !t.ContainsGenericParameters))
             {
                 var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
@@ -33,20 +40,18 @@ namespace FieldSeeker.Tests
                 {
                     continue;
                 }
-                var ctx = new CountCtx(); var old = SynchronizationContext.Current; SynchronizationContext.SetSynchronizationContext(ctx);
                 try
                 {
-                    ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
-                    Thread.Sleep(3000);
-                    File.AppendAllText("/tmp/pages/trace.txt", type.FullName + " " + ctx.N + " " + ctx.Err + "\n");
+                    // The page is dropped at once: it must not answer the app's messages in later tests.
+                    CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.UnregisterAll(ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray()));
                 }
                 catch (Exception ex)
                 {
-                    failures.Add($"{type.FullName}: {(ex as TargetInvocationException)?.InnerException ?? ex}");
+                    lock (Failures) Failures.Add($"{type.FullName}: {(ex as TargetInvocationException)?.InnerException ?? ex}");
                 }
             }
-            SynchronizationContext.SetSynchronizationContext(null);
-            Assert.True(failures.Count == 0, string.Join("\n\n", failures));
+            SynchronizationContext.SetSynchronizationContext(context);
+            lock (Failures) Assert.True(Failures.Count == 0, string.Join("\n\n", Failures));
         }
     }
 }

@@ -1,0 +1,125 @@
+using System.Reflection;
+using Esri.ArcGISRuntime.Data;
+using Esri.ArcGISRuntime.Geometry;
+using Esri.ArcGISRuntime.UI;
+using FieldSeeker.Controls;
+using FieldSeeker.Models;
+using FieldSeeker.ViewModels;
+using FieldSeeker.Views.AddLocation;
+using FieldSeeker.Views.CreateFeature;
+using FieldSeeker.Views.RecordActvity;
+using FieldSeeker.Views.Webmap;
+using FieldSeekerMAUI.Helpers;
+
+namespace FieldSeeker.Tests
+{
+    // J7 new location, J9 site visit, J10 QA, J11 other activity records, J12 storm drain, J13 spray, J14 field scouting:
+    // each from the bottom menu or dashboard, through the app's own lists and forms, to what the job stores.
+    [Collection("app")]
+    public class ActivityTests
+    {
+        public ActivityTests(AppHost host) { }
+
+        static async Task<List<Feature>> Rows(string table, string where = "1=1") =>
+            (await (await Common.GetWebMapTable(table) ?? await Common.GetServiceFeatureTableByName(table, null)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
+
+        // The finger on the map: no platform draws it here, so the tap goes to the sketch as the map view hands it on.
+        static void TapMap(WebmapView map, double x, double y) =>
+            typeof(SketchEditor).GetMethod("AddVertex", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor, new object[] { new MapPoint(x, y, SpatialReferences.Wgs84) });
+
+        static async Task<RecordActivityList> RecordActivity()
+        {
+            Ui.Tap(await Ui.Dashboard(), "RecordActivity");
+            return await Ui.Page<RecordActivityList>();
+        }
+
+        // Chooses an activity, then the first location the form lists, as the user taps them.
+        static async Task<Page> Open(string activity)
+        {
+            await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs(activity));
+            var form = await Ui.Page<RecordActivityForm>();
+            var list = form.FindByName<ListView>("RecordActivityListView");
+            var first = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a location for " + activity);
+            list.SelectedItem = first;
+            return await Ui.WaitFor(() => Ui.Top != form ? Ui.Top : null, "the " + activity + " form");
+        }
+
+        [Fact]
+        public async Task ANewPointLocationIsStored()
+        {
+            Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
+            await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
+            var map = await Ui.Page<WebmapView>();
+            await Task.Delay(500);
+            TapMap(map, -81.37, 28.55);
+            Ui.Tap(map, "Apply");
+            var form = await Ui.Page<AddNewLocation>();
+            var name = "Test pool " + Guid.NewGuid().ToString("N")[..6];
+            (await Ui.WaitFor(() => Ui.All(form).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME") == true), "the NAME field")).Text = name;
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1, "the new location");
+        }
+
+        [Fact]
+        public async Task ASiteVisitInspectionIsStored()
+        {
+            var before = (await Rows("MosquitoInspection")).Count;
+            var form = await Open("Site Visit");
+            Assert.IsType<SiteVisitMosquitoInspection>(form);
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => (await Rows("MosquitoInspection")).Count > before, "a new inspection");
+        }
+
+        [Fact]
+        public async Task AQaInspectionIsStored()
+        {
+            var before = (await Rows("QAMosquitoInspection")).Count;
+            var form = await Open("QA Activity");
+            Assert.IsType<QAMosquitoInspection>(form);
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => (await Rows("QAMosquitoInspection")).Count > before, "a new QA inspection");
+        }
+
+        [Fact]
+        public async Task TrapDataComesBackThroughTheTrapsRelationship()
+        {
+            var traps = await Common.GetServiceFeatureTableByName(AppSetting.Layers.TrapLocation, null);
+            var trap = (ArcGISFeature)(await traps.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = 'Trap 1'" })).Single();
+            async Task<int> Related() => (await traps.QueryRelatedFeaturesAsync(trap)).Sum(r => r.Count());
+            var before = await Related();
+            var form = await Open("Trap Data");
+            Assert.IsType<RecordActivityUpdateForm>(form);
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => await Related() > before, "the trap's new record");
+        }
+
+        [Fact]
+        public async Task StormDrainTreatmentOpensTheMapInStormDrainMode()
+        {
+            await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
+            var map = await Ui.Page<WebmapView>();
+            Assert.True(AppSetting.IsStormDrainVisible);
+            await Ui.WaitFor(() => ((WebmapViewModel)map.BindingContext).StormDrainFloaterFrameVisibility, "the storm drain floater");
+        }
+
+        [Fact]
+        public async Task FieldScoutingShowsTheDipButtonsOnTheMap()
+        {
+            Ui.Tap(await Ui.Dashboard(), "field_scouting_Tapped");
+            var map = await Ui.Page<WebmapView>();
+            Assert.True(AppSetting.IsfieldSoutingVisible);
+            await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+        }
+
+        [Fact]
+        public async Task BarrierSprayIsOfferedAndStartsARoute()
+        {
+            Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
+            var create = await Ui.Page<CreateNewRecords>();
+            await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs("Barrier Spray Treatment"));
+            var map = await Ui.Page<WebmapView>();
+            await Ui.WaitFor(() => WebmapViewModel.GeometryType?.Contains("Barrier") == true || Ui.Top != map, "the barrier spray choice");
+        }
+    }
+}
