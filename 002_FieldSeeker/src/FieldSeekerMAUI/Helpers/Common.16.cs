@@ -119,7 +119,7 @@ namespace FieldSeekerMAUI.Helpers
             {
                 QueryParameters queryParams = new QueryParameters();
                 queryParams.ReturnGeometry = false;
-                queryParams.WhereClause = AppSetting.Field.UserName + " = '" + EscapeQueryValue(fieldTech) + "'";
+                queryParams.WhereClause = AppSetting.Field.Name + " = '" + EscapeQueryValue(fieldTech) + "'";
                 List<Feature> features = null;
                 if (AppSetting.IsOffline)
                 {
