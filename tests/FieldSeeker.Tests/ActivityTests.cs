@@ -21,7 +21,7 @@ namespace FieldSeeker.Tests
         public ActivityTests(AppHost host) { }
 
         static async Task<List<Feature>> Rows(string table, string where = "1=1") =>
-            (await (await Common.GetWebMapTable(table) ?? await Common.GetServiceFeatureTableByName(table, null)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
+            (await (await Drive.Table(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
 
         // The finger on the map: no platform draws it here, so the tap goes to the sketch as the map view hands it on.
         static void TapMap(WebmapView map, double x, double y) =>
@@ -42,7 +42,10 @@ namespace FieldSeeker.Tests
             var list = form.FindByName<ListView>("RecordActivityListView");
             var first = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a location for " + activity);
             list.SelectedItem = first;
-            return await Ui.WaitFor(() => Ui.Top != form ? Ui.Top : null, "the " + activity + " form");
+            var page = await Ui.WaitFor(() => Ui.Top != form ? Ui.Top : null, "the " + activity + " form");
+            // A user fills the form once it is built (the busy indicator is gone).
+            await Ui.WaitFor(() => !Ui.Field<bool>(page.BindingContext, "IsBusy"), "the " + activity + " form built");
+            return page;
         }
 
         [Fact]
@@ -53,11 +56,14 @@ namespace FieldSeeker.Tests
             var map = await Ui.Page<WebmapView>();
             await Task.Delay(500);
             TapMap(map, -81.37, 28.55);
-            Ui.Tap(map, "Apply");
+            // The Save floater opens the form; its Apply fills the submit model, the map's Apply stores it.
+            Ui.Tap(map, "Save");
             var form = await Ui.Page<AddNewLocation>();
             var name = "Test pool " + Guid.NewGuid().ToString("N")[..6];
             (await Ui.WaitFor(() => Ui.All(form).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME") == true), "the NAME field")).Text = name;
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<WebmapView>();
+            Ui.Press(map, "Apply");
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1, "the new location");
         }
 
@@ -84,7 +90,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task TrapDataComesBackThroughTheTrapsRelationship()
         {
-            var traps = await Common.GetServiceFeatureTableByName(AppSetting.Layers.TrapLocation, null);
+            var traps = await Drive.Table(AppSetting.Layers.TrapLocation);
             var trap = (ArcGISFeature)(await traps.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = 'Trap 1'" })).Single();
             async Task<int> Related() => (await traps.QueryRelatedFeaturesAsync(trap)).Sum(r => r.Count());
             var before = await Related();
@@ -99,7 +105,8 @@ namespace FieldSeeker.Tests
         {
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
             var map = await Ui.Page<WebmapView>();
-            Assert.True(AppSetting.IsStormDrainVisible);
+            // The map page takes the storm drain flag as it appears and asks which treatment to record.
+            await Drive.Answer(FieldSeekerMAUI.Constants.AppConstant.RecordActivityStromDrain[0]);
             await Ui.WaitFor(() => ((WebmapViewModel)map.BindingContext).StormDrainFloaterFrameVisibility, "the storm drain floater");
         }
 

@@ -156,7 +156,7 @@ public partial class ProductCalculatorPage : ContentPage
 
                 TXTQuantity.Text = TXTQuantity.Text == null ? "" : TXTQuantity.Text;
                 TXTAreaTreated.Text = TXTAreaTreated.Text == null ? "" : TXTAreaTreated.Text;
-                var AreaPickerText = list.ToArray()[AreaTreatedUnitsPicker.SelectedIndex];
+                var AreaPickerText = AreaTreatedUnitsPicker.Items[AreaTreatedUnitsPicker.SelectedIndex];
                 if ((e as CollectionView)!.SelectedItem != null)
                 {
                     AreaTreatedUnitsPicker.SelectedIndex = AreaTreatedUnitsPicker.Items.IndexOf((e as CollectionView)!.SelectedItem.ToString());
