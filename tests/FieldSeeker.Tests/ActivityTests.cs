@@ -124,9 +124,11 @@ namespace FieldSeeker.Tests
         {
             Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
             var create = await Ui.Page<CreateNewRecords>();
+            FieldSeekerHost.PhoneHost.Answers.Enqueue("Select Existing Barrier Spray Route");
             await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs("Barrier Spray Treatment"));
             var map = await Ui.Page<WebmapView>();
-            await Ui.WaitFor(() => WebmapViewModel.GeometryType?.Contains("Barrier") == true || Ui.Top != map, "the barrier spray choice");
+            try { await Ui.WaitFor(() => WebmapViewModel.GeometryType?.Contains("Barrier") == true || Ui.Top != map, "the barrier spray choice", 10); }
+            catch { Console.Error.WriteLine("DBG answers=" + FieldSeekerHost.PhoneHost.Answers.Count + " gt=" + WebmapViewModel.GeometryType + " stack=" + string.Join(",", Drive.Nav.Navigation.NavigationStack.Select(p => p.GetType().Name)) + " modal=" + string.Join(",", Drive.Nav.Navigation.ModalStack.Select(p => p.GetType().Name)) + " reg=" + CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.IsRegistered<FieldSeeker.Models.WeakReferences.WRCreateFeature>(CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default, map) + " mainpage=" + Application.Current.MainPage?.GetType().Name + " en=" + typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(Application.Current.MainPage)); throw; }
         }
     }
 }

@@ -205,10 +205,10 @@ public partial class QAMosquitoInspection : ContentPage
         }
     }
 
-    //Form Template data Binding to form UI
+    //Form Template data Binding to form UI: the web map's QA layer builds the form (InitMethod, .7).
     public async void BindForm () {
         qaMosquitoInspectionViewModel.IsBusy = true;
-        await CreateFeaturesForm();
+        InitMethod();
 
     }
 
