@@ -124,11 +124,13 @@ namespace FieldSeeker.Tests
         {
             Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
             var create = await Ui.Page<CreateNewRecords>();
-            FieldSeekerHost.PhoneHost.Answers.Enqueue("Select Existing Barrier Spray Route");
+            // The seed holds no route to pick, so the user draws one.
+            FieldSeekerHost.PhoneHost.Answers.Enqueue("Draw in Partial Area");
             await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs("Barrier Spray Treatment"));
             var map = await Ui.Page<WebmapView>();
-            try { await Ui.WaitFor(() => WebmapViewModel.GeometryType?.Contains("Barrier") == true || Ui.Top != map, "the barrier spray choice", 10); }
-            catch { Console.Error.WriteLine("DBG answers=" + FieldSeekerHost.PhoneHost.Answers.Count + " gt=" + WebmapViewModel.GeometryType + " stack=" + string.Join(",", Drive.Nav.Navigation.NavigationStack.Select(p => p.GetType().Name)) + " modal=" + string.Join(",", Drive.Nav.Navigation.ModalStack.Select(p => p.GetType().Name)) + " reg=" + CommunityToolkit.Mvvm.Messaging.IMessengerExtensions.IsRegistered<FieldSeeker.Models.WeakReferences.WRCreateFeature>(CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default, map) + " mainpage=" + Application.Current.MainPage?.GetType().Name + " en=" + typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(Application.Current.MainPage)); throw; }
+            await Ui.WaitFor(() => WebmapViewModel.GeometryType == "BarrierLine", "the barrier spray choice");
+            var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
+            await Ui.WaitFor(() => sketch.CancelCommand.CanExecute(null) && sketch.CreationMode == SketchCreationMode.Polyline, "the route sketch");
         }
     }
 }

@@ -33,7 +33,8 @@ namespace Esri.ArcGISRuntime.Geometry
             get
             {
                 var e = nts.EnvelopeInternal;
-                return e.IsNull ? null : new Envelope(e.MinX, e.MinY, e.MaxX, e.MaxY, SpatialReference);
+                // An empty geometry has an empty extent (NaN bounds), as the SDK gives, not none.
+                return e.IsNull ? new Envelope(double.NaN, double.NaN, double.NaN, double.NaN, SpatialReference) : new Envelope(e.MinX, e.MinY, e.MaxX, e.MaxY, SpatialReference);
             }
         }
 
@@ -77,7 +78,7 @@ namespace Esri.ArcGISRuntime.Geometry
     public partial class Envelope : Geometry
     {
         public Envelope(double xMin, double yMin, double xMax, double yMax, SpatialReference spatialReference)
-            : base(Factory.ToGeometry(new Nts.Envelope(xMin, xMax, yMin, yMax)), spatialReference)
+            : base(double.IsNaN(xMin + yMin + xMax + yMax) ? Factory.CreatePolygon() : Factory.ToGeometry(new Nts.Envelope(xMin, xMax, yMin, yMax)), spatialReference)
         {
             XMin = Math.Min(xMin, xMax);
             YMin = Math.Min(yMin, yMax);
