@@ -24,5 +24,26 @@ namespace FieldSeeker.Tests
             var form = await Drive.Page<AddNewLocation>();
             Assert.Equal("Lake Ivanhoe Ditch", form.ObjAttributesValueDictionary["NAME"]);
         }
+
+        // J8: a location opened from the map, edited and applied, is changed in its service table.
+        [Fact]
+        public async Task AnEditedLocationIsStoredInItsTable()
+        {
+            Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
+            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Drive.Page<WebmapView>()).Single();
+            await Drive.Until(() => mapView.Map);
+            var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
+            var urns = new MapPoint(-81.381, 28.552, SpatialReferences.Wgs84);
+            await view.SetViewpointCenterAsync(urns, 2000);
+            view.OnGeoViewTapped(view.LocationToScreen(urns));
+            var form = await Drive.Page<AddNewLocation>();
+            Ui.Tap(form, "Edit");
+            var comments = "Edited " + Guid.NewGuid().ToString("N")[..6];
+            var field = await Ui.WaitFor(() => Ui.All(form).FirstOrDefault(e => e.ClassId?.StartsWith("COMMENTS-") == true), "the COMMENTS field");
+            field.GetType().GetProperty("Text").SetValue(field, comments);
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            var table = await Drive.Table(FieldSeeker.Models.AppSetting.Layers.PointLocation);
+            await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new Esri.ArcGISRuntime.Data.QueryParameters { WhereClause = "COMMENTS = '" + comments + "'" })).Any(), "the edited location");
+        }
     }
 }
