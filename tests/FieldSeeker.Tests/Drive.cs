@@ -118,6 +118,8 @@ namespace FieldSeeker.Tests
             {
                 await (Popup != null ? PopupAction.ClosePopup(string.Empty) : Task.Delay(25));
             }
+            // Answers a test queued for alerts that never came.
+            lock (FieldSeekerHost.PhoneHost.Answers) FieldSeekerHost.PhoneHost.Answers.Clear();
             Write("OfflineStatus.txt", "false,fieldtech");
             Write("MapArea.txt", "");
             Write("WebMapId.txt", webMapFile);

@@ -29,9 +29,11 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
+            AppDomain.CurrentDomain.FirstChanceException += (s, e) => { if (e.Exception is ArgumentOutOfRangeException) Console.Error.WriteLine("FCE T" + Environment.CurrentManagedThreadId + " " + new System.Diagnostics.StackTrace(true)); };//TMPJF8
             Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Drive.Page<WebmapView>()).Single();
             await Drive.Until(() => mapView.Map);
+            await Drive.Until(() => mapView.Map?.OperationalLayers.Count > 0 && mapView.Map.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
             var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var urns = new MapPoint(-81.381, 28.552, SpatialReferences.Wgs84);
             await view.SetViewpointCenterAsync(urns, 2000);

@@ -25,8 +25,9 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task MeasuringALineShowsItsLength()
         {
+            var dashboard = await Ui.Dashboard();
             PhoneHost.Answers.Enqueue("Line");
-            Ui.Tap(await Ui.Dashboard(), "Measure_Tapped");
+            Ui.Tap(dashboard, "Measure_Tapped");
             var map = await Ui.Page<WebmapView>();
             var model = (WebmapViewModel)map.BindingContext;
             var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;

@@ -54,7 +54,9 @@ namespace FieldSeeker.Tests
             var name = "Urns " + Guid.NewGuid().ToString("N")[..6];
             results.FindByName<Entry>("EnteredName").Text = name;
             await Ui.Call(results, "OnOKSaveButtonClicked", null, EventArgs.Empty);
-            Assert.Contains(name + "#", File.ReadAllText(Path.Combine(PhoneHost.Home, "SaveSearch.txt")));
+            // The save handler runs on after the call returns (async void): wait for its write.
+            var file = Path.Combine(PhoneHost.Home, "SaveSearch.txt");
+            await Ui.WaitFor(() => File.Exists(file) && File.ReadAllText(file).Contains(name + "#"), "the saved search in SaveSearch.txt");
             Ui.Tap(await Ui.Dashboard(), "Search");
             Ui.Tap(await Ui.Page<StandardSearchPage>(), "Saved Searches");
             var saved = await Ui.Page<SavedSearchesPage>();
