@@ -29,8 +29,10 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
-            AppDomain.CurrentDomain.FirstChanceException += (s, e) => { if (e.Exception is ArgumentOutOfRangeException) Console.Error.WriteLine("FCE T" + Environment.CurrentManagedThreadId + " " + new System.Diagnostics.StackTrace(true)); };//TMPJF8
-            Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
+            var dashboard = await Drive.Dashboard();
+            // The dashboard preloads the map; a finger reaches the tile after that page has hooked its map view.
+            await Drive.Until(() => typeof(FieldSeeker.Models.AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+            Drive.Tap(dashboard, v => v.AutomationId == "Mainmap_Tapped");
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Drive.Page<WebmapView>()).Single();
             await Drive.Until(() => mapView.Map);
             await Drive.Until(() => mapView.Map?.OperationalLayers.Count > 0 && mapView.Map.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));

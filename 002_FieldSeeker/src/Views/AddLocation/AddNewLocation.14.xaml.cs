@@ -26,7 +26,6 @@ public partial class AddNewLocation
     /// </summary>
     private async Task GetLayerFeatures()
     {
-        Console.Error.WriteLine("GLF T" + Environment.CurrentManagedThreadId + " page " + GetHashCode() + " " + new System.Diagnostics.StackTrace().ToString().Replace("\n", " | ").Substring(0, 600));//TMPJF8
         try
         {
             addNewLocationViewModel.IsBusy = true;
