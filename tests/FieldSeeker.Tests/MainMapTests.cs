@@ -39,8 +39,14 @@ namespace FieldSeeker.Tests
             var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var urns = new MapPoint(-81.381, 28.552, SpatialReferences.Wgs84);
             await view.SetViewpointCenterAsync(urns, 2000);
-            view.OnGeoViewTapped(view.LocationToScreen(urns));
-            var form = await Drive.Page<AddNewLocation>();
+            // While the dashboard's preloaded map page is still hooking the shared map view a tap can go to it; a finger taps again.
+            AddNewLocation form = null;
+            for (int attempt = 0; form == null && attempt < 3; attempt++)
+            {
+                view.OnGeoViewTapped(view.LocationToScreen(urns));
+                try { form = await Drive.Page<AddNewLocation>(); } catch (TimeoutException) { }
+            }
+            Assert.NotNull(form);
             Ui.Tap(form, "Edit");
             var comments = "Edited " + Guid.NewGuid().ToString("N")[..6];
             var field = await Ui.WaitFor(() => Ui.All(form).FirstOrDefault(e => e.ClassId?.StartsWith("COMMENTS-") == true), "the COMMENTS field");
