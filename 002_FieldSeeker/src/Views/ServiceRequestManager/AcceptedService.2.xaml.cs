@@ -4,7 +4,6 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
-using FieldSeeker.Popup;
 using FieldSeeker.Views.RecordActvity;
 using FieldSeekerMAUI;
 using FieldSeekerMAUI.Constants;
