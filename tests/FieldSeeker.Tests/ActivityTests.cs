@@ -30,7 +30,7 @@ namespace FieldSeeker.Tests
 
         static async Task<RecordActivityList> RecordActivity()
         {
-            Ui.Tap(await Ui.Dashboard(), "RecordActivity");
+            Ui.Tap(await Drive.Dashboard(), "RecordActivity");
             return await Ui.Page<RecordActivityList>();
         }
 
@@ -51,7 +51,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ANewPointLocationIsStored()
         {
-            Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
+            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
             await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
             var map = await Ui.Page<WebmapView>();
             await Task.Delay(500);
@@ -63,7 +63,7 @@ namespace FieldSeeker.Tests
             (await Ui.WaitFor(() => Ui.All(form).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME") == true), "the NAME field")).Text = name;
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<WebmapView>();
-            Ui.Press(map, "Apply");
+            Drive.Press(map, "Apply");
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1, "the new location");
         }
 
@@ -113,7 +113,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task FieldScoutingShowsTheDipButtonsOnTheMap()
         {
-            Ui.Tap(await Ui.Dashboard(), "field_scouting_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "field_scouting_Tapped");
             var map = await Ui.Page<WebmapView>();
             Assert.True(AppSetting.IsfieldSoutingVisible);
             await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
@@ -122,7 +122,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task BarrierSprayIsOfferedAndStartsARoute()
         {
-            Ui.Tap(await Ui.Dashboard(), "CreateNewLocation");
+            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
             var create = await Ui.Page<CreateNewRecords>();
             // The seed holds no route to pick, so the user draws one.
             FieldSeekerHost.PhoneHost.Answers.Enqueue("Draw in Partial Area");

@@ -24,14 +24,14 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ReconcileSetsTheQuantityOnHand()
         {
-            Ui.Tap(await Ui.Dashboard(), "OnTruckInventory_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
             var truck = await Ui.Page<OnTruckInventory>();
             ((OnTruckInventoryViewModel)truck.BindingContext).ActionCommand.Execute(null);
             var reconcile = await Ui.Page<ReconcileInventory>();
             var onHand = await Ui.WaitFor(() => Ui.All(reconcile).OfType<Entry>().FirstOrDefault(e => e.AutomationId == "QuantityOnHand"), "a product card");
             var product = Ui.All(reconcile).OfType<Entry>().First(e => e.AutomationId == "Product").Text;
             onHand.Text = "7";
-            Ui.Press(reconcile, "Submit");
+            Drive.Press(reconcile, "Submit");
             await Ui.WaitUntil(async () => await Quantity(product) == 7, "the new quantity");
             Assert.NotEmpty(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
         }
@@ -39,7 +39,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task TodaysWorkOpensOverTheMap()
         {
-            Ui.Tap(await Ui.Dashboard(), "Review_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "Review_Tapped");
             var review = await Ui.Page<ReviewTodayWorkPage>();
             Assert.Contains(Application.Current.MainPage.Navigation.NavigationStack, p => p is FieldSeeker.Views.Webmap.WebmapView);
             Assert.NotNull(review.BindingContext);
@@ -47,7 +47,7 @@ namespace FieldSeeker.Tests
 
         static async Task<ProductCalculatorPage> Calculator(string area)
         {
-            Ui.Tap(await Ui.Dashboard(), "Calculator_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "Calculator_Tapped");
             var page = await Ui.Page<ProductCalculatorPage>();
             await Ui.Pick(page.FindByName<CustomPicker>("ProductPicker"), 1);
             await Ui.WaitFor(() => !string.IsNullOrEmpty(page.FindByName<CustomEntryField>("TXTRatetoApply").Text), "the product's default rate");
@@ -60,7 +60,7 @@ namespace FieldSeeker.Tests
         {
             var page = await Calculator("3");
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
-            Ui.Press(page, "Calculate");
+            Drive.Press(page, "Calculate");
             Assert.EndsWith(": " + (3 * rate) + " " + page.FindByName<CustomEntryField>("TXTQuantityUnit").Text, page.FindByName<Label>("lblCalculatedResult").Text);
         }
 
@@ -84,7 +84,7 @@ namespace FieldSeeker.Tests
             Assert.Equal(0d, Common.unitConversion("3", "lb"));
             Assert.All(new[] { "Briquet", "each", "PACKET", "pouch" }, u => Assert.Equal(1, Common.CheckProductUnitType(u)));
             Assert.Equal(0, Common.CheckProductUnitType("lb"));
-            await Ui.Dashboard();
+            await Drive.Dashboard();
             Assert.Null(await ProductInventory.GetAllProductInventoryDataList("x' OR '1'='1"));
             Assert.NotNull(await ProductInventory.GetAllProductInventoryDataList(AppSetting.VehicleName));
         }

@@ -25,7 +25,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task MeasuringALineShowsItsLength()
         {
-            var dashboard = await Ui.Dashboard();
+            var dashboard = await Drive.Dashboard();
             PhoneHost.Answers.Enqueue("Line");
             Ui.Tap(dashboard, "Measure_Tapped");
             var map = await Ui.Page<WebmapView>();
@@ -52,7 +52,7 @@ namespace FieldSeeker.Tests
             ring.AddPoints(Square);
             Assert.InRange(Common.GetPolygonAreaByGeom(ring.ToGeometry()), 42.0, 43.6);
             Assert.Equal(0, Common.GetLineLengthByGeom(null));
-            await Ui.Dashboard();
+            await Drive.Dashboard();
             Assert.Equal(43560, await Common.MeasurementConvertion("Area", "acre", "sq ft", "Imperial"));
             Assert.Equal(0, await Common.MeasurementConvertion("Area", "acre' OR '1'='1", "sq ft", "Imperial"));
         }
@@ -60,7 +60,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task HidingALayerHidesItOnTheMap()
         {
-            Ui.Tap(await Ui.Dashboard(), "LayerManager_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
             var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.IsToggled), "a shown layer's switch");
@@ -80,8 +80,8 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task DownloadingAnAreaListsItAsOffline()
         {
-            Ui.Tap(await Ui.Dashboard(), "ManageOffline_Tapped");
-            Ui.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
+            Ui.Tap(await Drive.Dashboard(), "ManageOffline_Tapped");
+            Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
             var download = await Ui.Page<DownloadOfflineMap>();
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
             zone.IsChecked = true;

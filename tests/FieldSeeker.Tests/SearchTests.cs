@@ -14,14 +14,14 @@ namespace FieldSeeker.Tests
 
         static async Task<StandardSearchPage> SearchFor(string text)
         {
-            Ui.Tap(await Ui.Dashboard(), "Search");
+            Ui.Tap(await Drive.Dashboard(), "Search");
             var search = await Ui.Page<StandardSearchPage>();
             var layers = search.FindByName<CustomPicker>("FeatureLayerPicker");
             await Ui.WaitFor(() => layers.Items.Contains(AppSetting.Layers.PointLocation), "the searchable layers");
             await Ui.Pick(layers, AppSetting.Layers.PointLocation);
             var name = await Ui.WaitFor(() => Ui.All(search).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME-") == true), "the NAME field");
             name.Text = text;
-            Ui.Press(search, "Search");
+            Drive.Press(search, "Search");
             return search;
         }
 
@@ -57,7 +57,7 @@ namespace FieldSeeker.Tests
             // The save handler runs on after the call returns (async void): wait for its write.
             var file = Path.Combine(PhoneHost.Home, "SaveSearch.txt");
             await Ui.WaitFor(() => File.Exists(file) && File.ReadAllText(file).Contains(name + "#"), "the saved search in SaveSearch.txt");
-            Ui.Tap(await Ui.Dashboard(), "Search");
+            Ui.Tap(await Drive.Dashboard(), "Search");
             Ui.Tap(await Ui.Page<StandardSearchPage>(), "Saved Searches");
             var saved = await Ui.Page<SavedSearchesPage>();
             var list = saved.FindByName<CollectionView>("SavedSearchListView");
@@ -72,7 +72,7 @@ namespace FieldSeeker.Tests
             var found = new ObservableCollection<SearchResultInformation>(Enumerable.Range(0, 1001).Select(i => new SearchResultInformation { Title = "r" + i }));
             Assert.Equal(new[] { 500, 500, 1 }, SearchResultPage.SplitList(found.ToList()).Select(c => c.Count));
             Assert.Empty(SearchResultPage.SplitList(new List<SearchResultInformation>()));
-            await Ui.Dashboard();
+            await Drive.Dashboard();
             await Application.Current.MainPage.Navigation.PushAsync(new SearchResultPage(found, "1=1"));
             var page = await Ui.Page<SearchResultPage>();
             Assert.Equal("(1-500)", page.FindByName<Label>("pageNumber").Text);

@@ -15,7 +15,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AcceptingAnOpenRequestChangesItsStatus()
         {
-            Ui.Tap(await Ui.Dashboard(), "ServiceRequest");
+            Ui.Tap(await Drive.Dashboard(), "ServiceRequest");
             var page = await Ui.Page<ServiceRequestPage>();
             var model = (ServiceRequestPageViewModel)page.BindingContext;
             var open = await Ui.WaitFor(() => model.FeatureAttributesOpenRequests?.FirstOrDefault(), "an open request");

@@ -1,6 +1,5 @@
 using System.Reflection;
 using FieldSeeker.Controls;
-using FieldSeeker.Views.Dashboard;
 
 namespace FieldSeeker.Tests
 {
@@ -10,8 +9,6 @@ namespace FieldSeeker.Tests
         static INavigation Nav => Application.Current.Windows[0].Page.Navigation;
 
         public static Page Top => Nav.ModalStack.LastOrDefault() ?? Nav.NavigationStack.LastOrDefault();
-
-        public static Task<DashboardView> Dashboard() => Drive.Dashboard();
 
         public static IEnumerable<Element> All(Element root) => Drive.All<Element>(root).Prepend(root);
 
@@ -56,8 +53,6 @@ namespace FieldSeeker.Tests
             }
             throw new InvalidOperationException(id + " has no tap");
         }
-
-        public static void Press(Element root, string text) => Drive.Press(root, text);
 
         public static Task Pick(CustomPicker picker, string item) => Drive.Pick(picker, item);
 

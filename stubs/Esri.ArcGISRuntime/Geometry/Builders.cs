@@ -3,11 +3,12 @@ using Nts = NetTopologySuite.Geometries;
 
 namespace Esri.ArcGISRuntime.Geometry
 {
-    public partial class PolylineBuilder
+    // The vertices and spatial reference that both builders collect.
+    public abstract partial class MultipartBuilder
     {
-        private readonly List<Nts.Coordinate> points = new List<Nts.Coordinate>();
+        protected readonly List<Nts.Coordinate> points = new List<Nts.Coordinate>();
 
-        public PolylineBuilder(SpatialReference spatialReference)
+        protected MultipartBuilder(SpatialReference spatialReference)
         {
             SpatialReference = spatialReference;
         }
@@ -17,6 +18,14 @@ namespace Esri.ArcGISRuntime.Geometry
         public void AddPoints(IEnumerable<MapPoint> points)
         {
             this.points.AddRange(points.Select(p => new Nts.Coordinate(p.X, p.Y)));
+        }
+    }
+
+    public partial class PolylineBuilder : MultipartBuilder
+    {
+        public PolylineBuilder(SpatialReference spatialReference)
+            : base(spatialReference)
+        {
         }
 
         public Polyline ToGeometry()
@@ -30,20 +39,11 @@ namespace Esri.ArcGISRuntime.Geometry
         }
     }
 
-    public partial class PolygonBuilder
+    public partial class PolygonBuilder : MultipartBuilder
     {
-        private readonly List<Nts.Coordinate> points = new List<Nts.Coordinate>();
-
         public PolygonBuilder(SpatialReference spatialReference)
+            : base(spatialReference)
         {
-            SpatialReference = spatialReference;
-        }
-
-        public SpatialReference SpatialReference { get; }
-
-        public void AddPoints(IEnumerable<MapPoint> points)
-        {
-            this.points.AddRange(points.Select(p => new Nts.Coordinate(p.X, p.Y)));
         }
 
         public Polygon ToGeometry()
