@@ -1,7 +1,9 @@
-// The phone's part that no platform gives here: a dispatcher, the Essentials services that the app calls
+// The phone's part that no platform gives here: a main thread and its dispatcher, the Essentials services that the app calls
 // (preferences and files in a folder of this machine, connectivity on, device info, a position from a setting,
 // sign-in through the portal stand-in), then the app's own start, MauiProgram.CreateMauiApp().
+using System.Collections.Concurrent;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Microsoft.Maui.Authentication;
 using Microsoft.Maui.Controls.Internals;
@@ -24,6 +26,9 @@ namespace FieldSeekerHost
         // FIELDSEEKER_DATA_DIR / FIELDSEEKER_PORTAL_DIR: where the feature service and portal stand-ins keep and find their data.
         public static string Home { get; private set; }
 
+        // The phone's main thread: the app's pages, handlers and awaits run there in turn.
+        public static readonly MainLoop Main = new MainLoop();
+
         public static void Start()
         {
             if (started)
@@ -43,8 +48,8 @@ namespace FieldSeekerHost
                 // No notification service runs here: its address points at this machine.
                 Environment.SetEnvironmentVariable("FIELDSEEKER_NOTIFICATION_URL", "http://127.0.0.1:9/api/");
             }
-            DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
-            Call(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => true), (Action<Action>)(a => a()));
+            DispatcherProvider.SetCurrent(new MainLoopDispatcherProvider());
+            Call(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => Main.IsCurrent), (Action<Action>)(a => Main.Post(_ => a(), null)));
             Call(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(Home, "preferences.json")));
             Call(typeof(FileSystem), "SetCurrent", new FolderFileSystem(Home));
             Call(typeof(Connectivity), "SetCurrent", new OnlineConnectivity());
@@ -54,10 +59,16 @@ namespace FieldSeekerHost
             DependencyService.RegisterSingleton<IFontNamedSizeService>(new PhoneFontSizes());
         }
 
-        // Builds the app as the platform does and returns its first window.
+        // Builds the app on the main thread as the platform does and returns its first window.
         public static Window CreateWindow()
         {
             Start();
+            if (!Main.IsCurrent)
+            {
+                var created = new TaskCompletionSource<Window>();
+                Main.Post(_ => { try { created.SetResult(CreateWindow()); } catch (Exception e) { created.SetException(e); } }, null);
+                return created.Task.GetAwaiter().GetResult();
+            }
             var mauiApp = FieldSeekerMAUI.MauiProgram.CreateMauiApp();
             var context = new MauiContext(mauiApp.Services);
             var app = mauiApp.Services.GetService(typeof(IApplication)) as IApplication;
@@ -132,28 +143,57 @@ namespace FieldSeekerHost
             protected override object CreatePlatformElement() => new object();
         }
 
-        class InlineDispatcherProvider : IDispatcherProvider
+        // One thread that runs what is posted to it in turn, as the platform's main loop does; `await PhoneHost.Main` goes on there.
+        public sealed class MainLoop : SynchronizationContext, INotifyCompletion
         {
-            readonly InlineDispatcher dispatcher = new InlineDispatcher();
+            readonly BlockingCollection<Action> queue = new();
+            readonly Thread thread;
+
+            public MainLoop()
+            {
+                thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var work in queue.GetConsumingEnumerable())
+                    {
+                        try { work(); }
+                        catch (Exception e) { Console.Error.WriteLine(e); }
+                    }
+                }) { IsBackground = true, Name = "main" };
+                thread.Start();
+            }
+
+            public bool IsCurrent => Thread.CurrentThread == thread;
+            public override void Post(SendOrPostCallback work, object state) => queue.Add(() => work(state));
+            public override SynchronizationContext CreateCopy() => this;
+            public MainLoop GetAwaiter() => this;
+            public bool IsCompleted => IsCurrent;
+            public void OnCompleted(Action continuation) => Post(_ => continuation(), null);
+            public void GetResult() { }
+        }
+
+        class MainLoopDispatcherProvider : IDispatcherProvider
+        {
+            readonly MainLoopDispatcher dispatcher = new MainLoopDispatcher();
             public IDispatcher GetForCurrentThread() => dispatcher;
         }
 
-        class InlineDispatcher : IDispatcher
+        class MainLoopDispatcher : IDispatcher
         {
-            public bool IsDispatchRequired => false;
-            public bool Dispatch(Action action) { action(); return true; }
-            public bool DispatchDelayed(TimeSpan delay, Action action) { Task.Delay(delay).ContinueWith(_ => action()); return true; }
-            public IDispatcherTimer CreateTimer() => new ThreadTimer();
+            public bool IsDispatchRequired => !Main.IsCurrent;
+            public bool Dispatch(Action action) { Main.Post(_ => action(), null); return true; }
+            public bool DispatchDelayed(TimeSpan delay, Action action) { Task.Delay(delay).ContinueWith(_ => Dispatch(action)); return true; }
+            public IDispatcherTimer CreateTimer() => new MainLoopTimer();
         }
 
-        class ThreadTimer : IDispatcherTimer
+        class MainLoopTimer : IDispatcherTimer
         {
             System.Threading.Timer timer;
             public TimeSpan Interval { get; set; }
             public bool IsRepeating { get; set; } = true;
             public bool IsRunning => timer != null;
             public event EventHandler Tick;
-            public void Start() => timer ??= new System.Threading.Timer(_ => { if (!IsRepeating) Stop(); Tick?.Invoke(this, EventArgs.Empty); }, null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
+            public void Start() => timer ??= new System.Threading.Timer(_ => Main.Post(_ => { if (!IsRepeating) Stop(); Tick?.Invoke(this, EventArgs.Empty); }, null), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
             public void Stop() { timer?.Dispose(); timer = null; }
         }
 

@@ -10,6 +10,7 @@ using FieldSeeker.Views.CreateFeature;
 using FieldSeeker.Views.RecordActvity;
 using FieldSeeker.Views.Webmap;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -51,6 +52,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ANewPointLocationIsStored()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
             await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
             var map = await Ui.Page<WebmapView>();
@@ -70,6 +72,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ASiteVisitInspectionIsStored()
         {
+            await PhoneHost.Main;
             var before = (await Rows("MosquitoInspection")).Count;
             var form = await Open("Site Visit");
             Assert.IsType<SiteVisitMosquitoInspection>(form);
@@ -80,6 +83,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AQaInspectionIsStored()
         {
+            await PhoneHost.Main;
             var before = (await Rows("QAMosquitoInspection")).Count;
             var form = await Open("QA Activity");
             Assert.IsType<QAMosquitoInspection>(form);
@@ -90,6 +94,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task TrapDataComesBackThroughTheTrapsRelationship()
         {
+            await PhoneHost.Main;
             var traps = await Drive.Table(AppSetting.Layers.TrapLocation);
             var trap = (ArcGISFeature)(await traps.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = 'Trap 1'" })).Single();
             async Task<int> Related() => (await traps.QueryRelatedFeaturesAsync(trap)).Sum(r => r.Count());
@@ -103,6 +108,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task StormDrainTreatmentOpensTheMapInStormDrainMode()
         {
+            await PhoneHost.Main;
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
             var map = await Ui.Page<WebmapView>();
             // The map page takes the storm drain flag as it appears and asks which treatment to record.
@@ -113,6 +119,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task FieldScoutingShowsTheDipButtonsOnTheMap()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "field_scouting_Tapped");
             var map = await Ui.Page<WebmapView>();
             Assert.True(AppSetting.IsfieldSoutingVisible);
@@ -122,6 +129,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task BarrierSprayIsOfferedAndStartsARoute()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
             var create = await Ui.Page<CreateNewRecords>();
             // The seed holds no route to pick, so the user draws one.

@@ -10,6 +10,7 @@ using FieldSeekerMAUI.Views.LoginView;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
 using Plugin.Firebase.CloudMessaging;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -30,6 +31,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task DashboardCountsOpenRequestsAndOnlyTheTechsAssignedAndRejectedOnes()
         {
+            await PhoneHost.Main;
             var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
             var dashboard = await Drive.Dashboard();
             var before = await Counts(dashboard);
@@ -53,6 +55,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task TappedNotificationOpensItsServiceRequest()
         {
+            await PhoneHost.Main;
             var tapped = new FCMNotification(new Dictionary<string, string> { ["SRNumber"] = "1001" });
             try
             {
@@ -76,6 +79,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task LogoutFromTheProfileSignsOutAndReturnsToLogin()
         {
+            await PhoneHost.Main;
             Drive.Press(await Drive.Dashboard(), "profile_icon");
             var profile = await Drive.Page<ProfileView>();
             Drive.Press(profile, "logout.png");

@@ -1,5 +1,6 @@
 using FieldSeeker.Models;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -12,6 +13,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task SiteVisitsAreEditableByAnyoneWithinTheLimitThenOnlyByTheirTech()
         {
+            await PhoneHost.Main;
             var table = await Drive.Table(AppSetting.Layers.MosquitoInspection);
             string created = table.LayerInfo.EditFieldsInfo.CreationDateField;
             Dictionary<string, object> Made(int daysAgo, string by) => new() { [created] = DateTimeOffset.UtcNow.AddDays(-daysAgo), [AppSetting.Field.FieldTech] = by };

@@ -6,6 +6,7 @@ using FieldSeeker.Views.ProductCalculator;
 using FieldSeeker.Views.ReviewTodayWork;
 using FieldSeeker.Views.TruckInventory;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -24,6 +25,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ReconcileSetsTheQuantityOnHand()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
             var truck = await Ui.Page<OnTruckInventory>();
             ((OnTruckInventoryViewModel)truck.BindingContext).ActionCommand.Execute(null);
@@ -39,6 +41,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task TodaysWorkOpensOverTheMap()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "Review_Tapped");
             var review = await Ui.Page<ReviewTodayWorkPage>();
             Assert.Contains(Application.Current.MainPage.Navigation.NavigationStack, p => p is FieldSeeker.Views.Webmap.WebmapView);
@@ -58,6 +61,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task CalculatorGivesQuantityAsAreaTimesRate()
         {
+            await PhoneHost.Main;
             var page = await Calculator("3");
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
             Drive.Press(page, "Calculate");
@@ -67,6 +71,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task SwitchingAcresToSquareFeetConvertsAreaAndRate()
         {
+            await PhoneHost.Main;
             var page = await Calculator("2");
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
             await Ui.Pick(page.FindByName<CustomPicker>("AreaTreatedUnitsPicker"), "sq ft");
@@ -77,6 +82,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ProductUnitRules()
         {
+            await PhoneHost.Main;
             Assert.Equal(2500d, Common.unitConversion("2.5", "ml"));
             Assert.Equal(0.0025, Common.unitConversion("2.5", "Liter"));
             Assert.Equal(256d, Common.unitConversion("2", "fl oz"));

@@ -8,6 +8,7 @@ using FieldSeekerMAUI.ViewModels;
 using FieldSeekerMAUI.Views.LoginView;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -24,6 +25,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task OnlineSignInKeepsTheUserAndTheUnlicensedLevelAndOpensTheSavedMap()
         {
+            await PhoneHost.Main;
             var login = await Drive.Login();
             if (PortalCredential is Credential old)
             {
@@ -41,6 +43,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task OfflineSignInWithADownloadedAreaSkipsThePortal()
         {
+            await PhoneHost.Main;
             await Drive.SignIn();
             var login = await Drive.Login();
             Drive.Write("MapArea.txt", "Zone 1:zone-1-area");
@@ -62,6 +65,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task SavedMapOfAGroupThatIsNotTheUsersLeadsToGroupChoice()
         {
+            await PhoneHost.Main;
             Drive.Press(await Drive.Login("GroupId:other-group,GroupName:Other,WebMapId:fieldseeker-webmap,WebMapName:FieldSeeker"), "Login");
             await Drive.Page<GroupAndWebmapPage>();
             Assert.Equal(("other-group", "Other", "fieldseeker-webmap", "FieldSeeker"), (AppPreFillData.GroupId, AppPreFillData.GroupName, AppPreFillData.BaseMapId, AppPreFillData.BaseMapName));
@@ -70,6 +74,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task OfflineStatusFileSetsModeAndUserOnlyWhenWellFormed()
         {
+            await PhoneHost.Main;
             try
             {
                 Drive.Write("OfflineStatus.txt", "true,alice");
@@ -94,6 +99,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task EnterpriseSettingsAreSavedAndReadBackByTheLoginPage()
         {
+            await PhoneHost.Main;
             var login = await Drive.Login();
             try
             {

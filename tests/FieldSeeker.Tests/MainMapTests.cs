@@ -1,6 +1,7 @@
 using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Views.AddLocation;
 using FieldSeeker.Views.Webmap;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -13,6 +14,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task MainMapTileShowsTheWebMapAndATapOnALocationOpensItsForm()
         {
+            await PhoneHost.Main;
             Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
             var page = await Drive.Page<WebmapView>();
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(page).Single();
@@ -29,6 +31,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
+            await PhoneHost.Main;
             var dashboard = await Drive.Dashboard();
             // The dashboard preloads the map; a finger reaches the tile after that page has hooked its map view.
             await Drive.Until(() => typeof(FieldSeeker.Models.AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
@@ -39,14 +42,8 @@ namespace FieldSeeker.Tests
             var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var urns = new MapPoint(-81.381, 28.552, SpatialReferences.Wgs84);
             await view.SetViewpointCenterAsync(urns, 2000);
-            // While the dashboard's preloaded map page is still hooking the shared map view a tap can go to it; a finger taps again.
-            AddNewLocation form = null;
-            for (int attempt = 0; form == null && attempt < 3; attempt++)
-            {
-                view.OnGeoViewTapped(view.LocationToScreen(urns));
-                try { form = await Drive.Page<AddNewLocation>(); } catch (TimeoutException) { }
-            }
-            Assert.NotNull(form);
+            view.OnGeoViewTapped(view.LocationToScreen(urns));
+            var form = await Drive.Page<AddNewLocation>();
             Ui.Tap(form, "Edit");
             var comments = "Edited " + Guid.NewGuid().ToString("N")[..6];
             var field = await Ui.WaitFor(() => Ui.All(form).FirstOrDefault(e => e.ClassId?.StartsWith("COMMENTS-") == true), "the COMMENTS field");

@@ -25,6 +25,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task MeasuringALineShowsItsLength()
         {
+            await PhoneHost.Main;
             var dashboard = await Drive.Dashboard();
             PhoneHost.Answers.Enqueue("Line");
             Ui.Tap(dashboard, "Measure_Tapped");
@@ -45,6 +46,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task GeodeticLengthAreaAndUnitLookUp()
         {
+            await PhoneHost.Main;
             var builder = new PolylineBuilder(SpatialReferences.Wgs84);
             builder.AddPoints(Line);
             Assert.InRange(Common.GetLineLengthByGeom(builder.ToGeometry()), 0.603, 0.612);
@@ -60,6 +62,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task HidingALayerHidesItOnTheMap()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
@@ -80,6 +83,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task DownloadingAnAreaListsItAsOffline()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "ManageOffline_Tapped");
             Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
             var download = await Ui.Page<DownloadOfflineMap>();

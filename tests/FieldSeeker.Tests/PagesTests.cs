@@ -1,4 +1,5 @@
 using System.Reflection;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -29,8 +30,9 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public void EveryPageAndViewCanBeCreated()
+        public async Task EveryPageAndViewCanBeCreated()
         {
+            await PhoneHost.Main;
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new Untracked());
             foreach (var type in typeof(FieldSeekerMAUI.MauiProgram).Assembly.GetTypes().Where(t => (typeof(Page).IsAssignableFrom(t) || typeof(ContentView).IsAssignableFrom(t)) && !t.IsAbstract && !t.ContainsGenericParameters))

@@ -34,6 +34,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task StandardSearchFindsTheLocationByName()
         {
+            await PhoneHost.Main;
             var results = await SearchPointsNamed("Ivanhoe");
             Assert.Equal("1 Result", results.SearchResultText);
         }
@@ -41,6 +42,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AQuoteInTheSearchTextStaysInsideTheLiteral()
         {
+            await PhoneHost.Main;
             var search = await SearchFor("Lake' OR '1'='1");
             await Task.Delay(2000);
             Assert.Same(search, Ui.Top);
@@ -50,6 +52,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ASavedSearchIsListedOnTheSavedSearchesPage()
         {
+            await PhoneHost.Main;
             var results = await SearchPointsNamed("Cemetery");
             var name = "Urns " + Guid.NewGuid().ToString("N")[..6];
             results.FindByName<Entry>("EnteredName").Text = name;
@@ -69,6 +72,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ResultsArePagedByFiveHundred()
         {
+            await PhoneHost.Main;
             var found = new ObservableCollection<SearchResultInformation>(Enumerable.Range(0, 1001).Select(i => new SearchResultInformation { Title = "r" + i }));
             Assert.Equal(new[] { 500, 500, 1 }, SearchResultPage.SplitList(found.ToList()).Select(c => c.Count));
             Assert.Empty(SearchResultPage.SplitList(new List<SearchResultInformation>()));

@@ -3,6 +3,7 @@ using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.ServiceRequestManager;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -15,6 +16,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AcceptingAnOpenRequestChangesItsStatus()
         {
+            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "ServiceRequest");
             var page = await Ui.Page<ServiceRequestPage>();
             var model = (ServiceRequestPageViewModel)page.BindingContext;

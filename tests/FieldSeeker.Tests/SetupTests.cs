@@ -5,6 +5,7 @@ using FieldSeeker.Models;
 using FieldSeeker.Views.Dashboard;
 using FieldSeeker.Views.GroupAndWebmap;
 using FieldSeeker.Views.ZoneAndVehicle;
+using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
@@ -17,6 +18,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ChosenGroupAndWebMapAreOpenedAndSaved()
         {
+            await PhoneHost.Main;
             Drive.Press(await Drive.Login(null), "Login");
             var page = await Drive.Page<GroupAndWebmapPage>();
             var pickers = Drive.All<CustomPicker>(page).ToList();
@@ -30,6 +32,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AssignedZoneAndTruckAreOfferedAndGoOpensTheDashboard()
         {
+            await PhoneHost.Main;
             var zone = await Drive.SignIn();
             var pickers = Drive.All<CustomPicker>(zone).ToList();
             Assert.Equal("Zone 1", await Drive.Until(() => pickers[0].SelectedItem));
@@ -42,6 +45,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task AnotherTruckThanTheAssignedOneAsksFirst()
         {
+            await PhoneHost.Main;
             var zone = await Drive.SignIn();
             var pickers = Drive.All<CustomPicker>(zone).ToList();
             await Drive.Until(() => pickers[1].SelectedItem);
@@ -56,6 +60,7 @@ namespace FieldSeeker.Tests
         [Fact]
         public async Task ConfigRowsFallBackToDefaultsAndSplitTheirLists()
         {
+            await PhoneHost.Main;
             var config = await Drive.Table(AppSetting.Layers.FieldSeekerConfig);
             var added = new List<Feature>();
             foreach (var (name, value) in new[] { ("restrictedinterval", "0"), ("sdcustomretreat", "Dry:7|Wet:3:x"), ("addactivitylayer", "Bees|Pools") })

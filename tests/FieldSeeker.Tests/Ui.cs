@@ -14,15 +14,8 @@ namespace FieldSeeker.Tests
 
         public static async Task<T> WaitFor<T>(Func<T> probe, string what, int seconds = 60)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; await Task.Delay(100))
-            {
-                var value = probe();
-                if (value is bool b ? b : value != null)
-                {
-                    return value;
-                }
-            }
-            throw new TimeoutException("Waited in vain for " + what + "; top page: " + Top?.GetType().Name);
+            var value = await Drive.Until(probe, seconds);
+            return EqualityComparer<T>.Default.Equals(value, default) ? throw new TimeoutException("Waited in vain for " + what + "; top page: " + Top?.GetType().Name) : value;
         }
 
         public static async Task WaitUntil(Func<Task<bool>> probe, string what, int seconds = 60)
