@@ -213,7 +213,15 @@ namespace FieldSeekerHost
             public void Set<T>(string key, T value, string sharedName) { lock (values) { values[Key(key, sharedName)] = JsonSerializer.SerializeToElement(value); Save(); } }
             public T Get<T>(string key, T defaultValue, string sharedName)
             {
-                lock (values) return values.TryGetValue(Key(key, sharedName), out var value) ? value.Deserialize<T>() : defaultValue;
+                lock (values)
+                {
+                    if (!values.TryGetValue(Key(key, sharedName), out var value))
+                    {
+                        return defaultValue;
+                    }
+                    // As on a phone, a date kept as a number is read back as the DateTime it encodes.
+                    return typeof(T) == typeof(DateTime) && value.ValueKind == JsonValueKind.Number ? (T)(object)DateTime.FromBinary(value.GetInt64()) : value.Deserialize<T>();
+                }
             }
             void Save() => File.WriteAllText(file, JsonSerializer.Serialize(values));
         }

@@ -3,6 +3,7 @@ using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.UI;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
+using FieldSeeker.Views.Dashboard;
 using FieldSeeker.Views.LayerManage;
 using FieldSeeker.Views.ManageOffline;
 using FieldSeeker.Views.Webmap;
@@ -90,8 +91,11 @@ namespace FieldSeeker.Tests
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
             zone.IsChecked = true;
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
+            // The app offers to sync the new area, reports the sync and goes to the dashboard.
             await Drive.Answer("Confirm");
-            await Ui.WaitUntil(async () => (await Common.GetOfflineAreaList())?.Contains("Zone 1") == true, "Zone 1 in MapArea.txt", 180);
+            await Drive.Answer("OK");
+            await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
+            Assert.Contains("Zone 1", await Common.GetOfflineAreaList());
         }
     }
 }
