@@ -76,6 +76,26 @@ namespace FieldSeeker.Tests
             }
         }
 
+        // Opened after the truck's Transfer page, which lists the vehicles with a placeholder first.
+        [Fact]
+        public async Task SaveSettingsStoresTheChosenVehicle()
+        {
+            await PhoneHost.Main;
+            Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
+            Drive.Press(await Drive.Page<FieldSeeker.Views.TruckInventory.OnTruckInventory>(), "TransferCommandID");
+            await Drive.Page<FieldSeeker.Views.TruckInventory.TransferInventory>();
+            await Drive.Nav.PopAsync();
+            await Drive.Nav.PopAsync();
+            Drive.Press(await Drive.Page<DashboardView>(), "profile_icon");
+            var profile = await Drive.Page<ProfileView>();
+            await Ui.Pick(profile.FindByName<FieldSeeker.Controls.CustomPicker>("vehiclePicker"), "Truck 2");
+            Drive.Press(profile, "SaveSettingCommandID");
+            await Drive.Answer("OK");
+            await Drive.Page<DashboardView>();
+            Assert.Equal("Truck 2", AppSetting.VehicleName);
+            Assert.EndsWith("|Selected Vehichle:Truck 2", Drive.Read("VehichleAndZone.txt"));
+        }
+
         [Fact]
         public async Task LogoutFromTheProfileSignsOutAndReturnsToLogin()
         {

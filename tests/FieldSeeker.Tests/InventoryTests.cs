@@ -39,13 +39,41 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task TodaysWorkOpensOverTheMap()
+        public async Task TransferFromTheWarehouseRaisesTheTruck()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "Review_Tapped");
+            Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
+            var truck = await Ui.Page<OnTruckInventory>();
+            var before = await Quantity("BTI");
+            Drive.Press(truck, "TransferCommandID");
+            var transfer = await Ui.Page<TransferInventory>();
+            var product = transfer.FindByName<CustomPicker>("ProductPicker");
+            await Ui.WaitFor(() => product.Items?.Contains("BTI"), "the warehouse's products");
+            await Ui.Pick(product, "BTI");
+            await Ui.WaitFor(() => transfer.FindByName<CustomEntryField>("UnitsEntry").Text == "lb", "the warehouse's BTI");
+            transfer.FindByName<CustomEntryField>("QuantityEntry").Text = "5";
+            Drive.Press(transfer, "Submit");
+            await Drive.Answer("OK");
+            Assert.Same(truck, await Ui.Page<OnTruckInventory>());
+            Assert.Equal(before + 5, await Quantity("BTI"));
+            Assert.Single(await Rows(AppSetting.Layers.ProductInventory, "INVLOC = 'WH-1' AND PRODUCT = 'BTI' AND QTY = 495"));
+            Assert.Single(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'TRANSFER' AND INVFROM = 'WH-1' AND INVTO = '" + AppSetting.VehicleName + "' AND QTY = 5"));
+        }
+
+        [Fact]
+        public async Task TodaysWorkListsARecordMadeTodayAndOpensItsForm()
+        {
+            await PhoneHost.Main;
+            var dashboard = await Drive.Dashboard();
+            var name = "Today " + Guid.NewGuid().ToString("N")[..6];
+            var point = await Drive.Add(await Drive.Table(AppSetting.Layers.PointLocation), new Dictionary<string, object> { ["NAME"] = name });
+            Ui.Tap(dashboard, "Review_Tapped");
             var review = await Ui.Page<ReviewTodayWorkPage>();
             Assert.Contains(Application.Current.MainPage.Navigation.NavigationStack, p => p is FieldSeeker.Views.Webmap.WebmapView);
-            Assert.NotNull(review.BindingContext);
+            var row = await Ui.WaitFor(() => review.FindByName<StackLayout>("MainFormStackLayout1").Children.OfType<Frame>().FirstOrDefault(f => f.ClassId == "Point_" + point.GetAttributeValue("OBJECTID")), "today's point location");
+            Assert.Equal(name, ((Label)row.Content).Text);
+            Drive.Tap(row);
+            Assert.Equal(name, (await Ui.Page<FieldSeeker.Views.AddLocation.AddNewLocation>()).ObjAttributesValueDictionary["NAME"]);
         }
 
         static async Task<ProductCalculatorPage> Calculator(string area)

@@ -28,6 +28,7 @@ namespace FieldSeeker.ViewModels
                 {
                     var (type, layer, list) = groups[i];
                     list.Clear();
+                    layouts[i].Children.Clear();
                     ArcGISFeatureTable table = AppSetting.IsOffline ? await Common.GetGeoDatabaseTableName(layer, AppSetting.OfflineMapArea) : await Common.GetServiceFeatureTableByName(layer, WebMapModel.Webmap);
                     var info = table?.LayerInfo?.EditFieldsInfo;
                     if (info == null)
@@ -45,6 +46,11 @@ namespace FieldSeeker.ViewModels
                         var item = new FeatureAttributesHelper { FeatureAttributeDictionary = new Dictionary<string, object>(feature.Attributes), FeatureGeometry = feature.Geometry, ObjcetID = Convert.ToInt32(feature.GetAttributeValue("OBJECTID")), TableName = table.TableName, ArcGISFeature = feature as ArcGISFeature };
                         item.Title = CreateLocationTitle(item, info);
                         list.Add(item);
+                        if (type == "Mosquito")
+                        {
+                            // The site visit's form opens from what this gathers (its related treatments, samples and location).
+                            await Site_ItemSelected(item.ObjcetID.ToString());
+                        }
                     }
                     if (list.Count == 0)
                     {

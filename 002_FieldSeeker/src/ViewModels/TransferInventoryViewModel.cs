@@ -1017,7 +1017,8 @@ namespace FieldSeeker.ViewModels
                 {
                     if (!VehicleInventoryListData.Where(x => x.NAME == ObjVehicle.NAME).Any())
                     {
-                        VehicleInventory.VehicleInventoryList.Insert(0, ObjVehicle);
+                        // A copy: the profile maps its vehicle picker onto the shared list by position.
+                        VehicleInventoryListData = new ObservableCollection<VehicleInventory>(VehicleInventoryListData.Prepend(ObjVehicle));
                     }
                 }
                 #endregion
