@@ -24,10 +24,13 @@ namespace FieldSeeker.Tests
         static async Task<List<Feature>> Rows(string table, string where = "1=1") =>
             (await (await Drive.Table(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
 
-        // The finger on the map: no platform draws it here, so the tap goes to the sketch as the map view hands it on.
-        static void TapMap(WebmapView map, double x, double y) =>
+        // The finger on the map: no platform draws it here, so the tap goes to the sketch as the map view hands it on (in the map's spatial reference).
+        static void TapMap(WebmapView map, double x, double y)
+        {
+            var view = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView");
             typeof(SketchEditor).GetMethod("AddVertex", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor, new object[] { new MapPoint(x, y, SpatialReferences.Wgs84) });
+                .Invoke(view.SketchEditor, new object[] { GeometryEngine.Project(new MapPoint(x, y, SpatialReferences.Wgs84), view.Map.SpatialReference) });
+        }
 
         static async Task<RecordActivityList> RecordActivity()
         {
@@ -66,7 +69,7 @@ namespace FieldSeeker.Tests
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<WebmapView>();
             Drive.Press(map, "Apply");
-            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1, "the new location");
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1'")).Count == 1, "the new location in its zone");
         }
 
         [Fact]

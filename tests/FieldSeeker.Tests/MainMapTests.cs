@@ -27,7 +27,7 @@ namespace FieldSeeker.Tests
             Assert.Equal("Lake Ivanhoe Ditch", form.ObjAttributesValueDictionary["NAME"]);
         }
 
-        // J8: a location opened from the map, edited and applied, is changed in its service table.
+        // J8: a location opened from the map, edited and applied, is changed in its service table and keeps its place on the map.
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
@@ -50,7 +50,7 @@ namespace FieldSeeker.Tests
             field.GetType().GetProperty("Text").SetValue(field, comments);
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
             var table = await Drive.Table(FieldSeeker.Models.AppSetting.Layers.PointLocation);
-            await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new Esri.ArcGISRuntime.Data.QueryParameters { WhereClause = "COMMENTS = '" + comments + "'" })).Any(), "the edited location");
+            await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new Esri.ArcGISRuntime.Data.QueryParameters { WhereClause = "COMMENTS = '" + comments + "'", Geometry = urns })).Any(), "the edited location at its place");
         }
     }
 }

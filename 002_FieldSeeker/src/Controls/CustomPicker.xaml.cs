@@ -158,15 +158,11 @@ public partial class CustomPicker : ContentView
     }
 
 
-    /// <summary>
-    /// The default collection is created once, with the static field, so every picker that never
-    /// assigns Items shares the same instance.
-    /// </summary>
     public static readonly BindableProperty ItemsProperty = BindableProperty.Create(
                                     propertyName: "Items",
                                     returnType: typeof(ObservableCollection<string>),
                                     declaringType: typeof(CustomPicker),
-                                    defaultValue: new ObservableCollection<string>(),
+                                    defaultValueCreator: bindable => new ObservableCollection<string>(),
                                     defaultBindingMode: BindingMode.OneWay);
     public ObservableCollection<string> Items
     {

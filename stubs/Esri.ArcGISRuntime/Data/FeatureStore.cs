@@ -302,7 +302,11 @@ namespace Esri.ArcGISRuntime.Data
             values.Remove(def.GidField);
             values[def.EditFields.EditDateField] = ToDb(DateTimeOffset.UtcNow, FieldType.Date);
             values[def.EditFields.EditorField] = StandIn.UserName;
-            values["SHAPE"] = wkt;
+            // A feature read without its geometry keeps the stored one, as a feature service does.
+            if (wkt != null)
+            {
+                values["SHAPE"] = wkt;
+            }
             if (edited)
             {
                 values["__edited"] = 1;

@@ -59,19 +59,23 @@ namespace Esri.ArcGISRuntime.Geometry
 
         public static Geometry Boundary(Geometry geometry) => Geometry.FromNts(geometry.ToNts().Boundary, geometry.SpatialReference);
 
-        public static bool Contains(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Contains(geometry2.ToNts());
+        public static bool Contains(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Contains(Like(geometry1, geometry2));
 
-        public static bool Intersects(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Intersects(geometry2.ToNts());
+        public static bool Intersects(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Intersects(Like(geometry1, geometry2));
 
-        public static Geometry Union(Geometry geometry1, Geometry geometry2) => Geometry.FromNts(geometry1.ToNts().Union(geometry2.ToNts()), geometry1.SpatialReference);
+        public static Geometry Union(Geometry geometry1, Geometry geometry2) => Geometry.FromNts(geometry1.ToNts().Union(Like(geometry1, geometry2)), geometry1.SpatialReference);
 
-        public static double Distance(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Distance(geometry2.ToNts());
+        public static double Distance(Geometry geometry1, Geometry geometry2) => geometry1.ToNts().Distance(Like(geometry1, geometry2));
 
         public static ProximityResult NearestCoordinate(Geometry geometry, MapPoint inputPoint)
         {
-            var c = DistanceOp.NearestPoints(geometry.ToNts(), inputPoint.ToNts())[0];
-            return new ProximityResult(new MapPoint(c.X, c.Y, geometry.SpatialReference), c.Distance(new Nts.Coordinate(inputPoint.X, inputPoint.Y)));
+            var p = Like(geometry, inputPoint);
+            var c = DistanceOp.NearestPoints(geometry.ToNts(), p)[0];
+            return new ProximityResult(new MapPoint(c.X, c.Y, geometry.SpatialReference), c.Distance(p.Coordinate));
         }
+
+        // The second geometry in the first one's spatial reference, so that two geometries compare on one plane.
+        private static Nts.Geometry Like(Geometry geometry1, Geometry geometry2) => Project(geometry2, geometry1.SpatialReference).ToNts();
 
         public static GeodeticDistanceResult DistanceGeodetic(MapPoint point1, MapPoint point2, LinearUnit distanceUnit, AngularUnit azimuthUnit, GeodeticCurveType curveType)
         {
