@@ -35,7 +35,7 @@ namespace FieldSeeker.Tests
             onHand.Text = "7";
             Drive.Press(reconcile, "Submit");
             await Ui.WaitUntil(async () => await Quantity(product) == 7, "the new quantity");
-            Assert.NotEmpty(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND PRODUCT = '" + product + "'"));
+            Assert.NotEmpty(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND DATETIMESTAMP IS NOT NULL AND PRODUCT = '" + product + "'"));
         }
 
         [Fact]
