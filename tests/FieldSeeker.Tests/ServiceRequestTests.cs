@@ -1,4 +1,7 @@
+using System.Text.Json;
 using Esri.ArcGISRuntime.Data;
+using FieldSeeker.Controls;
+using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.ServiceRequestManager;
@@ -7,31 +10,50 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J15 service requests: the open request accepted from the bottom menu's list is no longer open in the service table.
+    // J15 service requests: the bottom menu's list searched by address; the open request accepted is assigned, then rectified with
+    // a comment it is listed under Rectified with its status timestamp stored.
     [Collection("app")]
     public class ServiceRequestTests
     {
         public ServiceRequestTests(AppHost host) { }
 
         [Fact]
-        public async Task AcceptingAnOpenRequestChangesItsStatus()
+        public async Task AcceptingAndRectifyingARequestChangesItsStatus()
         {
             await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "ServiceRequest");
             var page = await Ui.Page<ServiceRequestPage>();
             var model = (ServiceRequestPageViewModel)page.BindingContext;
             var open = await Ui.WaitFor(() => model.FeatureAttributesOpenRequests?.FirstOrDefault(), "an open request");
+            var bar = Drive.All<CustomSearchBar>(page).Single();
+            var list = Drive.All<CollectionView>(page).Single(c => c.AutomationId == "listViewFeatures");
+            bar.Text = "Elm St";
+            await Ui.WaitFor(() => list.ItemsSource == null, "no request on Elm St");
+            bar.Text = "Main";
+            await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.Single().ObjcetID == open.ObjcetID, "the request on Main St");
+            bar.Text = string.Empty;
             open.IsChecked = true;
             model.AcceptCommand.Execute(null);
             var table = await Common.GetWebMapTable(AppSetting.Layers.ServiceRequest) ?? await Common.GetServiceFeatureTableByName(AppSetting.Layers.ServiceRequest, null);
-            string status = null;
-            await Ui.WaitUntil(async () =>
+            Feature row = null;
+            async Task<string> Status()
             {
-                var row = (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "OBJECTID = " + open.ObjcetID })).Single();
-                status = row.GetAttributeValue("STATUS")?.ToString();
-                return status != "Open";
-            }, "a new status");
-            Assert.Equal("Assigned", status);
+                row = (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "OBJECTID = " + open.ObjcetID })).Single();
+                return row.GetAttributeValue("STATUS")?.ToString();
+            }
+            await Ui.WaitUntil(async () => await Status() != "Open", "a new status");
+            Assert.Equal("Assigned", await Status());
+
+            var assigned = await Ui.WaitFor(() => model.FeatureAttributesAssignedRequests?.FirstOrDefault(r => r.ObjcetID == open.ObjcetID), "the request under Assigned");
+            assigned.IsChecked = true;
+            Drive.Press(page, "Rectify");
+            Drive.All<CustomEntryField>(page).Single(e => e.AutomationId == "TxtComments").Text = "Drained the bird bath";
+            Drive.Press(page, "btnCloseRequest");
+            await Ui.WaitFor(() => model.FeatureAttributesRectifiedRequests?.FirstOrDefault(r => r.ObjcetID == open.ObjcetID), "the request under Rectified");
+            Assert.Equal("FieldRectified", await Status());
+            var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
+            Assert.True(stamp.statusUpdateTimestamp > 0);
+            await Drive.Answer("OK");
         }
     }
 }

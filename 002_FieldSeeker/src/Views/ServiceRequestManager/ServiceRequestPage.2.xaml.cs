@@ -1,3 +1,4 @@
+using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
@@ -291,12 +292,12 @@ namespace FieldSeeker.Views.ServiceRequestManager
         {
             if (!HasSrNumber)
             {
-                serviceRequestPageViewModel.SRNUMBER = (sender as SearchBar).Text;
+                serviceRequestPageViewModel.SRNUMBER = (sender as CustomSearchBar).Text;
                 HasSrNumber = true;
             }
             else
             {
-                serviceRequestPageViewModel.SRNUMBER = (sender as SearchBar).Text;
+                serviceRequestPageViewModel.SRNUMBER = (sender as CustomSearchBar).Text;
             }
 
             // Suffixes are normalised before the search: "_RC" becomes "_R", "_VC" becomes "_V"
@@ -328,8 +329,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
 
         /// <summary>
         /// Only reacts when the text becomes empty, restoring the full cached list and count for
-        /// the active tab. Typing does not filter; the search runs when the search button is
-        /// pressed.
+        /// the active tab. Typed text is searched by SearchTextbox_TextChanged.
         /// </summary>
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {

@@ -251,6 +251,7 @@ public partial class ServiceRequestPage : ContentPage
 			searchBar = new CustomSearchBar { IsVisible = true };
 			searchBar.SearchButtonPressed += SearchBar_SearchButtonPressed;
 			searchBar.TextChanged += SearchBar_TextChanged;
+			searchBar.TextChanged += SearchTextbox_TextChanged;
 
 			// Select all
 			CheckBoxCheck = new CheckBox { HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Center };
