@@ -11,6 +11,7 @@ namespace Esri.ArcGISRuntime.Data
         public long Id;
         public string Name = "";
         public string DisplayName = "";
+        public string PopupTitle;
         public string GeometryType;
         public bool HasAttachments;
         public List<Field> Fields = new List<Field>();
@@ -99,6 +100,7 @@ namespace Esri.ArcGISRuntime.Data
                     Features = json["features"]?.AsArray() ?? new JsonArray(),
                 };
                 def.DisplayName = (string)json["title"] ?? def.Name;
+                def.PopupTitle = (string)json["popupTitle"];
                 def.EditFields = new EditFieldsInfo { CreationDateField = "CreationDate", CreatorField = "Creator", EditDateField = "EditDate", EditorField = "Editor" };
                 var specs = new List<string> { "OBJECTID|OID", "GlobalID|GlobalID", "CreationDate|Date", "Creator|Text|128", "EditDate|Date", "Editor|Text|128" };
                 specs.AddRange(json["fields"].AsArray().Select(x => (string)x));

@@ -7,7 +7,7 @@ namespace Esri.ArcGISRuntime.Mapping.Popups
     {
         internal PopupDefinition(FeatureTable table)
         {
-            Title = table.DisplayName;
+            Title = table.Def.PopupTitle ?? table.DisplayName;
             foreach (Field field in table.Fields)
             {
                 Fields.Add(new PopupField { FieldName = field.Name, Label = field.Alias, IsEditable = field.IsEditable, IsVisible = field.IsEditable });
