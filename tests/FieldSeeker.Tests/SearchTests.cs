@@ -1,12 +1,17 @@
 using System.Collections.ObjectModel;
+using Esri.ArcGISRuntime.Geometry;
+using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
+using FieldSeeker.ViewModels;
 using FieldSeeker.Views.Search;
+using FieldSeeker.Views.Webmap;
 using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J17 search: a standard search from the bottom menu, saving a search and reading it back, and result paging.
+    // J17 search: a standard search from the bottom menu, zooming the map to a result, saving a search and reading it back, and
+    // result paging.
     [Collection("app")]
     public class SearchTests
     {
@@ -37,6 +42,29 @@ namespace FieldSeeker.Tests
             await PhoneHost.Main;
             var results = await SearchPointsNamed("Ivanhoe");
             Assert.Equal("1 Result", results.SearchResultText);
+        }
+
+        [Fact]
+        public async Task ZoomToLocationCentresTheMapOnTheResult()
+        {
+            await PhoneHost.Main;
+            var results = await SearchPointsNamed("Ivanhoe");
+            var list = results.FindByName<CollectionView>("SearchResultCollection");
+            var found = ((IEnumerable<SearchResultInformation>)list.ItemsSource).Single();
+            // No platform draws the list's rows: the row is made from its template inside the list, and its menu tapped
+            // (the first choice of the sheet, Zoom to Location, is taken).
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = found;
+            row.Parent = list;
+            Drive.Tap(row, v => v is Image && v.GestureRecognizers.Count > 0);
+            var target = (MapPoint)found.FeatureGeometry;
+            await Ui.WaitFor(() => WebmapViewModel.WebMapView.GetCurrentViewpoint(ViewpointType.CenterAndScale)?.TargetGeometry is MapPoint centre
+                && GeometryEngine.Distance(GeometryEngine.Project(centre, target.SpatialReference), target) < 1e-6, "the map centred on the result");
+            // The search bar shown on the map ends the search and gives the layers back.
+            var bar = (await Ui.Page<WebmapView>()).FindByName<Frame>("filterFrame");
+            Assert.True(bar.IsVisible);
+            Ui.Tap(bar, "Discard search");
+            Assert.False(bar.IsVisible);
         }
 
         [Fact]
