@@ -1,4 +1,5 @@
 using System.Reflection;
+using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.UI;
 using FieldSeeker.Models;
@@ -9,6 +10,7 @@ using FieldSeeker.Views.ManageOffline;
 using FieldSeeker.Views.Webmap;
 using FieldSeekerHost;
 using FieldSeekerMAUI.Helpers;
+using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
@@ -82,7 +84,7 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task DownloadingAnAreaListsItAsOffline()
+        public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
         {
             await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "ManageOffline_Tapped");
@@ -95,7 +97,44 @@ namespace FieldSeeker.Tests
             await Drive.Answer("Confirm");
             await Drive.Answer("OK");
             await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
-            Assert.Contains("Zone 1", await Common.GetOfflineAreaList());
+            string folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
+            // An edit made offline, in the area's local copy.
+            var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, folder));
+            string note = "offline " + Guid.NewGuid();
+            var table = local.GetGeodatabaseFeatureTable(AppSetting.Layers.ServiceRequest);
+            await table.AddFeatureAsync(table.CreateFeature(new Dictionary<string, object> { ["REQDESCR"] = note, ["STATUS"] = "Open" }, null));
+
+            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
+            var manage = await Ui.Page<ManageOfflineMapArea>();
+            var model = (DownloadOfflineMapViewModel)manage.BindingContext;
+            var list = manage.FindByName<CollectionView>("ManageOfflineCollection");
+            var area = await Ui.WaitFor(() => list.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
+            // No platform draws the list's rows here, so the row is made from the list's own template, as the list does.
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = area;
+            row.Parent = list;
+            // Each tap here ends in the app's busy loader; the next tap waits for it to go.
+            async Task Tap(View view)
+            {
+                Drive.Tap(view);
+                await Ui.WaitFor(() => !model.IsBusy, "the loader to go");
+            }
+            // The download made the area the default; a tap clears that and the next sets it again.
+            var setDefault = Ui.All(row).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "defaultmap.png");
+            await Tap(setDefault);
+            Assert.Equal("", Preferences.Get("defaultMap", null));
+            await Tap(setDefault);
+            Assert.Equal("Zone 1", Preferences.Get("defaultMap", null));
+            await Tap(Ui.All(row).OfType<Label>().First(l => l.Text == "Upward Sync"));
+            var sent = await (await Drive.Table(AppSetting.Layers.ServiceRequest)).QueryFeaturesAsync(new QueryParameters { WhereClause = "REQDESCR = '" + note + "'" });
+            Assert.Single(sent);
+            Assert.False(local.HasLocalEdits());
+            // Delete asks only to confirm: a second question (about unsynced edits) would be cancelled here.
+            lock (PhoneHost.Answers) { PhoneHost.Answers.Enqueue("Delete"); PhoneHost.Answers.Enqueue("Cancel"); }
+            Drive.Press(row, "Delete");
+            await Ui.WaitFor(() => !Directory.Exists(folder), "the area folder removed");
+            await Ui.WaitFor(() => !model.IsBusy, "the list again");
+            Assert.Equal("", Drive.Read("MapArea.txt"));
         }
     }
 }

@@ -1107,6 +1107,8 @@ namespace FieldSeeker.ViewModels
                             var jobstatus = job.Status;
                             if (jobstatus == JobStatus.Succeeded)
                             {
+                                // The listed area's flag follows its local copy: a sync that sent the edits cleared them.
+                                ObjOfflineInformation?.IsSynced = !gdb.HasLocalEdits();
                                 IsExecute = true;
                                 Messsage = "Sync task completed";
                                 JobCount++;

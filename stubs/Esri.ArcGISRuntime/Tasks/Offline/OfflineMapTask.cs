@@ -52,13 +52,15 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
 
     internal static partial class OfflinePackage
     {
-        /// <summary>Writes package.info, a map file and the tables' local copy into the folder, then opens it.</summary>
+        /// <summary>Writes package.info, a map file, the basemap's tile package and the tables' local copy into the folder, then opens it.</summary>
         public static MobileMapPackage Write(string directory, string title, Item item, Job job)
         {
             string data = Path.Combine(directory, "p13");
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(directory, "package.info"), JsonSerializer.Serialize(new { itemId = item?.ItemId, title }));
             File.WriteAllText(Path.Combine(data, "map.mmap"), JsonSerializer.Serialize(new { title, tables = StandIn.Tables.Select(x => x.Name) }));
+            // The basemap's tiles for the area: nothing is drawn here, so the package is an empty placeholder.
+            File.WriteAllBytes(Path.Combine(data, "basemap.vtpk"), Array.Empty<byte>());
             var geodatabase = Geodatabase.Create(Path.Combine(data, "data.geodatabase"));
             Sync(geodatabase, SyncDirection.Download);
             return MobileMapPackage.Open(directory);
