@@ -129,18 +129,21 @@ namespace FieldSeeker.Tests
             var login = new LoginPageView();
             Application.Current.Windows[0].Page = new NavigationPage(login);
             await Until(() => !AppSetting.IsOffline);
+            // The page reads the enterprise settings in the background; a finger comes after they show.
+            await Until(() => Read("MapConfiguration.txt") == null || ((FieldSeekerMAUI.ViewModels.LoginPageViewModel)login.BindingContext).TxtPortalURL != null);
             return login;
         }
 
-        public static async Task<ZoneAndVehicleView> SignIn()
+        // `button` is the login page's "Login" or its "EnterpriseLogin".
+        public static async Task<ZoneAndVehicleView> SignIn(string button = "Login")
         {
-            Press(await Login(), "Login");
+            Press(await Login(), button);
             return await Page<ZoneAndVehicleView>();
         }
 
-        public static async Task<DashboardView> Dashboard()
+        public static async Task<DashboardView> Dashboard(string button = "Login")
         {
-            var zone = await SignIn();
+            var zone = await SignIn(button);
             var pickers = All<CustomPicker>(zone).ToList();
             await Until(() => pickers.All(p => p.SelectedIndex > 0));
             Press(zone, "GoMapBtn");

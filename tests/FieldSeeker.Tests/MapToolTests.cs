@@ -2,6 +2,7 @@ using System.Reflection;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.UI;
+using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.Dashboard;
@@ -83,23 +84,29 @@ namespace FieldSeeker.Tests
             Assert.True(layer.IsVisible);
         }
 
-        [Fact]
-        public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
+        static readonly string Folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
+
+        // Downloads the Zone 1 area from Manage Offline; the app offers to sync the new area, reports the sync and goes to the dashboard.
+        static async Task DownloadZone1(DashboardView dashboard)
         {
-            await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "ManageOffline_Tapped");
+            Ui.Tap(dashboard, "ManageOffline_Tapped");
             Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
             var download = await Ui.Page<DownloadOfflineMap>();
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
             zone.IsChecked = true;
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
-            // The app offers to sync the new area, reports the sync and goes to the dashboard.
             await Drive.Answer("Confirm");
             await Drive.Answer("OK");
             await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
-            string folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
+        }
+
+        [Fact]
+        public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
+        {
+            await PhoneHost.Main;
+            await DownloadZone1(await Drive.Dashboard());
             // An edit made offline, in the area's local copy.
-            var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, folder));
+            var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
             string note = "offline " + Guid.NewGuid();
             var table = local.GetGeodatabaseFeatureTable(AppSetting.Layers.ServiceRequest);
             await table.AddFeatureAsync(table.CreateFeature(new Dictionary<string, object> { ["REQDESCR"] = note, ["STATUS"] = "Open" }, null));
@@ -132,9 +139,34 @@ namespace FieldSeeker.Tests
             // Delete asks only to confirm: a second question (about unsynced edits) would be cancelled here.
             lock (PhoneHost.Answers) { PhoneHost.Answers.Enqueue("Delete"); PhoneHost.Answers.Enqueue("Cancel"); }
             Drive.Press(row, "Delete");
-            await Ui.WaitFor(() => !Directory.Exists(folder), "the area folder removed");
+            await Ui.WaitFor(() => !Directory.Exists(Folder), "the area folder removed");
             await Ui.WaitFor(() => !model.IsBusy, "the list again");
             Assert.Equal("", Drive.Read("MapArea.txt"));
+        }
+
+        [Fact]
+        public async Task AnEnterpriseSignInDownloadsTheAreaFromItsPortal()
+        {
+            await PhoneHost.Main;
+            const string portal = "https://localhost/portal/sharing/rest";
+            // The enterprise settings as the settings page saves them.
+            Drive.Write("MapConfiguration.txt", "RedirectedURL|fieldseeker-app://auth,AppClientID|client-1,Client Secret|secret-1,Portal URL|" + portal);
+            Preferences.Set("EnterpriseloginVisibility", true);
+            try
+            {
+                await DownloadZone1(await Drive.Dashboard("EnterpriseLogin"));
+                Assert.Equal(portal, LoggedUser.ServiceUri);
+                // The enterprise branch generates the map over the area, titled as the portal's web map.
+                Assert.Contains("FieldSeeker (Central)", File.ReadAllText(Path.Combine(Folder, "package.info")));
+                Assert.Contains("Zone 1", await Common.GetOfflineAreaList());
+            }
+            finally
+            {
+                Drive.Write("MapConfiguration.txt", null);
+                Preferences.Set("EnterpriseloginVisibility", false);
+                AppSetting.EnterPriseLogin = false;
+                if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            }
         }
     }
 }

@@ -439,7 +439,7 @@ namespace FieldSeeker.ViewModels
                                         generateParams.ReturnSchemaOnlyForEditableLayers = false;
                                         generateParams.IncludeBasemap = true;
                                         generateParams.ItemInfo.Title = generateParams.ItemInfo.Title + " (Central)";
-                                        var job = task.GenerateOfflineMap(generateParams, maps.ToString());
+                                        var job = task.GenerateOfflineMap(generateParams, Path.Combine(maps, FolderName));
                                         job.ProgressChanged += (s, d) =>
                                         {
                                             MainThread.BeginInvokeOnMainThread(() =>

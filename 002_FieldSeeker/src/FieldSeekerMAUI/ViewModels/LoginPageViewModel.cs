@@ -514,6 +514,7 @@ namespace FieldSeekerMAUI.ViewModels
                                     LoggedUser.PortalUser = portalUser;
                                     LoggedUser.FullName = portalUser.FullName;
                                     LoggedUser.UserName = portalUser.UserName;
+                                    LoggedUser.ServiceUri = Common.ArcGISOnlineUrl;
                                     AppSetting.OrganizationID = portalUser.OrganizationId;
                                     AppPreFillData.LoggedUserDetails = loggedUserDetails;
                                     // Marks the next start as online for this user.
