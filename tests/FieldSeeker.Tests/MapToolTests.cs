@@ -15,7 +15,7 @@ using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
-    // J18 measure, J19 layer manager, J20 offline areas, and the geodetic length/area and unit look-up rules they rest on.
+    // J18 measure, J19 layer manager, J20 offline areas (and its enterprise download), and the geodetic length/area and unit look-up rules they rest on.
     [Collection("app")]
     public class MapToolTests
     {
@@ -64,13 +64,17 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task HidingALayerHidesItOnTheMap()
+        public async Task EveryLayerHasASwitchThatHidesItOnTheMap()
         {
             await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
-            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.IsToggled), "a shown layer's switch");
+            var layers = ((LayerManagerViewModel)page.BindingContext).MainMap.OperationalLayers.Where(l => l.ShowInLegend).Select(l => l.Name).OrderBy(n => n).ToList();
+            var switches = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().Select(s => s.ClassId).ToList() is var ids && ids.Count == layers.Count ? ids : null, "a switch for every layer");
+            Assert.Equal(layers, switches);
+            // Listed after LineLocation, whose symbology sub-list comes first.
+            var toggle = Ui.All(page).OfType<Switch>().Single(s => s.ClassId == AppSetting.Layers.TrapLocation);
             var layer = await Common.GetFeatureLayerByName(toggle.ClassId);
             try
             {
@@ -82,6 +86,30 @@ namespace FieldSeeker.Tests
                 toggle.IsToggled = true;
             }
             Assert.True(layer.IsVisible);
+        }
+
+        [Fact]
+        public async Task FromTheMapABasemapIsChosenAndLegendsShowTheRenderersClasses()
+        {
+            await PhoneHost.Main;
+            Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
+            var map = await Ui.Page<WebmapView>();
+            await Ui.Call(map, "LayerManager_Tapped", null, null);
+            var basemaps = (await Ui.Page<BaseLayerPage>()).FindByName<CollectionView>("BaseMapCollectionView");
+            var listed = await Ui.WaitFor(() => basemaps.ItemsSource?.Cast<BaseMapSelectorModel>().ToList(), "the basemaps");
+            Assert.Equal(new[] { "Streets", "Imagery", "Topographic" }, listed.Select(b => b.BaseMapName));
+            await Ui.Call(Ui.Top, "BaseLayer_Tapped", null, new TappedEventArgs(listed[1]));
+            await Drive.Answer("OK");
+            await Ui.Page<WebmapView>();
+            Assert.Equal("Imagery", map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").Map.Basemap.Item.Title);
+
+            await Ui.Call(map, "LayerManager_Tapped", null, null);
+            Ui.Tap(await Ui.Page<BaseLayerPage>(), "Legends");
+            var legends = await Ui.Page<LegendPageNew>();
+            string[] statuses = { "Open", "Assigned", "Accepted", "FieldRectified", "Rejected", "Closed", "Unverified", "Transfer" };
+            await Ui.WaitFor(() => statuses.All(s => Ui.All(legends).OfType<Label>().Any(l => l.Text == s)), "the ServiceRequest renderer's classes");
+            legends.SendBackButtonPressed();
+            Assert.Same(map, Ui.Top);
         }
 
         static readonly string Folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");

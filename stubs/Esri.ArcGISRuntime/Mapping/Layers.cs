@@ -1,5 +1,6 @@
-// Stand-in for the map SDK core (Esri.ArcGISRuntime.Mapping): layers hold their table, state and selection; nothing is drawn.
+// Stand-in for the map SDK core (Esri.ArcGISRuntime.Mapping): layers hold their table, state and selection, and give their renderer's legend; nothing is drawn.
 using System.Collections.ObjectModel;
+using System.Text.Json.Nodes;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Mapping.Popups;
 using Esri.ArcGISRuntime.Symbology;
@@ -30,9 +31,10 @@ namespace Esri.ArcGISRuntime.Mapping
 
         public Task RetryLoadAsync() => LoadAsync();
 
+        /// <summary>A layer without a renderer has no legend entries.</summary>
         public virtual Task<IReadOnlyList<LegendInfo>> GetLegendInfosAsync()
         {
-            return Task.FromResult<IReadOnlyList<LegendInfo>>(new[] { new LegendInfo(Name, new SimpleMarkerSymbol()) });
+            return Task.FromResult<IReadOnlyList<LegendInfo>>(Array.Empty<LegendInfo>());
         }
     }
 
@@ -68,6 +70,18 @@ namespace Esri.ArcGISRuntime.Mapping
         public string DefinitionExpression { get; set; }
         public PopupDefinition PopupDefinition { get => _popupDefinition ?? FeatureTable?.PopupDefinition; set => _popupDefinition = value; }
         public bool IsPopupEnabled { get; set; } = true;
+
+        /// <summary>
+        /// One entry per class of the layer's unique-value renderer in stubs/portal (portal.json "renderers", by table name); a layer the
+        /// portal gives no renderer draws with one symbol, an entry without a label. The symbol follows the geometry; nothing is drawn.
+        /// </summary>
+        public override Task<IReadOnlyList<LegendInfo>> GetLegendInfosAsync() => Task.Run(() =>
+        {
+            Symbol symbol = FeatureTable.GeometryType == Geometry.GeometryType.Polygon ? new SimpleFillSymbol() : FeatureTable.GeometryType == Geometry.GeometryType.Polyline ? new SimpleLineSymbol() : new SimpleMarkerSymbol();
+            JsonArray classes = StandIn.Json("portal.json")["renderers"]?[FeatureTable.TableName]?["classes"]?.AsArray();
+            var labels = classes?.Select(x => (string)x) ?? new[] { "" };
+            return (IReadOnlyList<LegendInfo>)labels.Select(x => new LegendInfo(x, symbol)).ToList();
+        });
 
         public override async Task LoadAsync()
         {

@@ -32,7 +32,8 @@ namespace Esri.ArcGISRuntime.Portal
         /// <summary>No licence key is handed out: the answer is the unlicensed default level.</summary>
         public Task<LicenseInfo> GetLicenseInfoAsync() => Task.FromResult(new LicenseInfo());
 
-        public Task<IReadOnlyList<Basemap>> GetVectorBasemapsAsync() => Task.FromResult((IReadOnlyList<Basemap>)Array.Empty<Basemap>());
+        /// <summary>The basemaps that stubs/portal lists (portal.json "basemaps").</summary>
+        public Task<IReadOnlyList<Basemap>> GetVectorBasemapsAsync() => Task.Run(() => (IReadOnlyList<Basemap>)(StandIn.Json("portal.json")["basemaps"]?.AsArray() ?? new JsonArray()).Select(x => new Basemap(new PortalItem { Portal = this, ItemId = (string)x["id"], Title = (string)x["title"] })).ToList());
 
         internal IEnumerable<PortalGroup> Groups() => StandIn.Json("portal.json")["groups"].AsArray().Select(x => new PortalGroup { GroupId = (string)x["id"], Title = (string)x["title"] });
 

@@ -56,10 +56,10 @@ public partial class LegendPageNew : ContentPage
         else if (Route == "WebMapView")
         {
 
-            var page = Application.Current.MainPage.Navigation.NavigationStack.FirstOrDefault(page => page is DashboardView);
+            var page = Application.Current.MainPage.Navigation.NavigationStack.FirstOrDefault(page => page is Webmap.WebmapView);
             if (page is not null)
             {
-                // Walk the stack from the top down, removing each page until the dashboard is
+                // Walk the stack from the top down, removing each page until the map is
                 // reached so it shows again. ToList snapshots the stack so the removals don't
                 // alter the loop.
                 foreach (var p in Application.Current.MainPage.Navigation.NavigationStack.Reverse().ToList())
