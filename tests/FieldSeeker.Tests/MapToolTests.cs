@@ -1,6 +1,8 @@
 using System.Reflection;
+using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.UI;
+using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeeker.Views.Dashboard;
@@ -9,10 +11,11 @@ using FieldSeeker.Views.ManageOffline;
 using FieldSeeker.Views.Webmap;
 using FieldSeekerHost;
 using FieldSeekerMAUI.Helpers;
+using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
-    // J18 measure, J19 layer manager, J20 offline areas, and the geodetic length/area and unit look-up rules they rest on.
+    // J18 measure, J19 layer manager, J20 offline areas (and its enterprise download), and the geodetic length/area and unit look-up rules they rest on.
     [Collection("app")]
     public class MapToolTests
     {
@@ -61,13 +64,17 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task HidingALayerHidesItOnTheMap()
+        public async Task EveryLayerHasASwitchThatHidesItOnTheMap()
         {
             await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "LayerManager_Tapped");
             Ui.Tap(await Ui.Page<BaseLayerPage>(), "Layers");
             var page = await Ui.Page<LayersPage>();
-            var toggle = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().FirstOrDefault(s => s.IsToggled), "a shown layer's switch");
+            var layers = ((LayerManagerViewModel)page.BindingContext).MainMap.OperationalLayers.Where(l => l.ShowInLegend).Select(l => l.Name).OrderBy(n => n).ToList();
+            var switches = await Ui.WaitFor(() => Ui.All(page).OfType<Switch>().Select(s => s.ClassId).ToList() is var ids && ids.Count == layers.Count ? ids : null, "a switch for every layer");
+            Assert.Equal(layers, switches);
+            // Listed after LineLocation, whose symbology sub-list comes first.
+            var toggle = Ui.All(page).OfType<Switch>().Single(s => s.ClassId == AppSetting.Layers.TrapLocation);
             var layer = await Common.GetFeatureLayerByName(toggle.ClassId);
             try
             {
@@ -82,20 +89,112 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task DownloadingAnAreaListsItAsOffline()
+        public async Task FromTheMapABasemapIsChosenAndLegendsShowTheRenderersClasses()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "ManageOffline_Tapped");
+            Drive.Tap(await Drive.Dashboard(), v => v.AutomationId == "Mainmap_Tapped");
+            var map = await Ui.Page<WebmapView>();
+            await Ui.Call(map, "LayerManager_Tapped", null, null);
+            var basemaps = (await Ui.Page<BaseLayerPage>()).FindByName<CollectionView>("BaseMapCollectionView");
+            var listed = await Ui.WaitFor(() => basemaps.ItemsSource?.Cast<BaseMapSelectorModel>().ToList(), "the basemaps");
+            Assert.Equal(new[] { "Streets", "Imagery", "Topographic" }, listed.Select(b => b.BaseMapName));
+            await Ui.Call(Ui.Top, "BaseLayer_Tapped", null, new TappedEventArgs(listed[1]));
+            await Drive.Answer("OK");
+            await Ui.Page<WebmapView>();
+            Assert.Equal("Imagery", map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").Map.Basemap.Item.Title);
+
+            await Ui.Call(map, "LayerManager_Tapped", null, null);
+            Ui.Tap(await Ui.Page<BaseLayerPage>(), "Legends");
+            var legends = await Ui.Page<LegendPageNew>();
+            string[] statuses = { "Open", "Assigned", "Accepted", "FieldRectified", "Rejected", "Closed", "Unverified", "Transfer" };
+            await Ui.WaitFor(() => statuses.All(s => Ui.All(legends).OfType<Label>().Any(l => l.Text == s)), "the ServiceRequest renderer's classes");
+            legends.SendBackButtonPressed();
+            Assert.Same(map, Ui.Top);
+        }
+
+        static readonly string Folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
+
+        // Downloads the Zone 1 area from Manage Offline; the app offers to sync the new area, reports the sync and goes to the dashboard.
+        static async Task DownloadZone1(DashboardView dashboard)
+        {
+            Ui.Tap(dashboard, "ManageOffline_Tapped");
             Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
             var download = await Ui.Page<DownloadOfflineMap>();
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
             zone.IsChecked = true;
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
-            // The app offers to sync the new area, reports the sync and goes to the dashboard.
             await Drive.Answer("Confirm");
             await Drive.Answer("OK");
             await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
-            Assert.Contains("Zone 1", await Common.GetOfflineAreaList());
+        }
+
+        [Fact]
+        public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
+        {
+            await PhoneHost.Main;
+            await DownloadZone1(await Drive.Dashboard());
+            // An edit made offline, in the area's local copy.
+            var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
+            string note = "offline " + Guid.NewGuid();
+            var table = local.GetGeodatabaseFeatureTable(AppSetting.Layers.ServiceRequest);
+            await table.AddFeatureAsync(table.CreateFeature(new Dictionary<string, object> { ["REQDESCR"] = note, ["STATUS"] = "Open" }, null));
+
+            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
+            var manage = await Ui.Page<ManageOfflineMapArea>();
+            var model = (DownloadOfflineMapViewModel)manage.BindingContext;
+            var list = manage.FindByName<CollectionView>("ManageOfflineCollection");
+            var area = await Ui.WaitFor(() => list.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
+            // No platform draws the list's rows here, so the row is made from the list's own template, as the list does.
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = area;
+            row.Parent = list;
+            // Each tap here ends in the app's busy loader; the next tap waits for it to go.
+            async Task Tap(View view)
+            {
+                Drive.Tap(view);
+                await Ui.WaitFor(() => !model.IsBusy, "the loader to go");
+            }
+            // The download made the area the default; a tap clears that and the next sets it again.
+            var setDefault = Ui.All(row).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "defaultmap.png");
+            await Tap(setDefault);
+            Assert.Equal("", Preferences.Get("defaultMap", null));
+            await Tap(setDefault);
+            Assert.Equal("Zone 1", Preferences.Get("defaultMap", null));
+            await Tap(Ui.All(row).OfType<Label>().First(l => l.Text == "Upward Sync"));
+            var sent = await (await Drive.Table(AppSetting.Layers.ServiceRequest)).QueryFeaturesAsync(new QueryParameters { WhereClause = "REQDESCR = '" + note + "'" });
+            Assert.Single(sent);
+            Assert.False(local.HasLocalEdits());
+            // Delete asks only to confirm: a second question (about unsynced edits) would be cancelled here.
+            lock (PhoneHost.Answers) { PhoneHost.Answers.Enqueue("Delete"); PhoneHost.Answers.Enqueue("Cancel"); }
+            Drive.Press(row, "Delete");
+            await Ui.WaitFor(() => !Directory.Exists(Folder), "the area folder removed");
+            await Ui.WaitFor(() => !model.IsBusy, "the list again");
+            Assert.Equal("", Drive.Read("MapArea.txt"));
+        }
+
+        [Fact]
+        public async Task AnEnterpriseSignInDownloadsTheAreaFromItsPortal()
+        {
+            await PhoneHost.Main;
+            const string portal = "https://localhost/portal/sharing/rest";
+            // The enterprise settings as the settings page saves them.
+            Drive.Write("MapConfiguration.txt", "RedirectedURL|fieldseeker-app://auth,AppClientID|client-1,Client Secret|secret-1,Portal URL|" + portal);
+            Preferences.Set("EnterpriseloginVisibility", true);
+            try
+            {
+                await DownloadZone1(await Drive.Dashboard("EnterpriseLogin"));
+                Assert.Equal(portal, LoggedUser.ServiceUri);
+                // The enterprise branch generates the map over the area, titled as the portal's web map.
+                Assert.Contains("FieldSeeker (Central)", File.ReadAllText(Path.Combine(Folder, "package.info")));
+                Assert.Contains("Zone 1", await Common.GetOfflineAreaList());
+            }
+            finally
+            {
+                Drive.Write("MapConfiguration.txt", null);
+                Preferences.Set("EnterpriseloginVisibility", false);
+                AppSetting.EnterPriseLogin = false;
+                if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            }
         }
     }
 }

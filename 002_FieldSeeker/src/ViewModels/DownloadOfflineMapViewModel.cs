@@ -439,7 +439,7 @@ namespace FieldSeeker.ViewModels
                                         generateParams.ReturnSchemaOnlyForEditableLayers = false;
                                         generateParams.IncludeBasemap = true;
                                         generateParams.ItemInfo.Title = generateParams.ItemInfo.Title + " (Central)";
-                                        var job = task.GenerateOfflineMap(generateParams, maps.ToString());
+                                        var job = task.GenerateOfflineMap(generateParams, Path.Combine(maps, FolderName));
                                         job.ProgressChanged += (s, d) =>
                                         {
                                             MainThread.BeginInvokeOnMainThread(() =>
@@ -1107,6 +1107,8 @@ namespace FieldSeeker.ViewModels
                             var jobstatus = job.Status;
                             if (jobstatus == JobStatus.Succeeded)
                             {
+                                // The listed area's flag follows its local copy: a sync that sent the edits cleared them.
+                                ObjOfflineInformation?.IsSynced = !gdb.HasLocalEdits();
                                 IsExecute = true;
                                 Messsage = "Sync task completed";
                                 JobCount++;
