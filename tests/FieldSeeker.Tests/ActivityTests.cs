@@ -126,19 +126,99 @@ namespace FieldSeeker.Tests
             await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
         }
 
-        [Fact]
-        public async Task BarrierSprayIsOfferedAndStartsARoute()
+        // The truck's stock of the spray product, as the treatments lower it.
+        static async Task<double> Stock() => Convert.ToDouble((await Rows("ProductInventory", "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single().GetAttributeValue("QTY"));
+
+        // Create New Location, a spray tool and the way to give its route, as the user taps them.
+        static async Task StartSpray(string tool, string choice)
         {
-            await PhoneHost.Main;
             Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
             var create = await Ui.Page<CreateNewRecords>();
-            // The seed holds no route to pick, so the user draws one.
-            FieldSeekerHost.PhoneHost.Answers.Enqueue("Draw in Partial Area");
-            await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs("Barrier Spray Treatment"));
+            FieldSeekerHost.PhoneHost.Answers.Enqueue(choice);
+            await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs(tool));
+        }
+
+        // Draws the route or area on the map from its corners and opens the spray form.
+        static async Task<AddSprayLocation> Draw(SketchCreationMode mode, params double[] corners)
+        {
             var map = await Ui.Page<WebmapView>();
-            await Ui.WaitFor(() => WebmapViewModel.GeometryType == "BarrierLine", "the barrier spray choice");
             var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
-            await Ui.WaitFor(() => sketch.CancelCommand.CanExecute(null) && sketch.CreationMode == SketchCreationMode.Polyline, "the route sketch");
+            await Ui.WaitFor(() => sketch.CancelCommand.CanExecute(null) && sketch.CreationMode == mode, "the sketch");
+            for (int i = 0; i < corners.Length; i += 2)
+            {
+                TapMap(map, corners[i], corners[i + 1]);
+            }
+            Ui.Tap(map, "Save");
+            return await Ui.Page<AddSprayLocation>();
+        }
+
+        // Fills the spray form as the user does (equipment, the truck's product, then `fill`) and applies it.
+        static async Task ApplySpray(AddSprayLocation form, Action<Func<string, CustomEntryField>> fill)
+        {
+            var pickers = Ui.All(form).OfType<CustomPicker>().ToList();
+            await Ui.Pick(pickers.First(p => p.ClassId == "EQUIPTYPE-Text"), 1);
+            await Ui.Pick(pickers.First(p => p.ClassId == "PRODUCT-Text"), "Permethrin");
+            fill(id => Ui.All(form).OfType<CustomEntryField>().First(e => e.ClassId == id));
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+        }
+
+        // The treatment stored last for `activity` with its quantity; its route or area row and its stock transaction link to it.
+        static async Task<Feature> Treated(string activity, double qty, string secondary, double stock)
+        {
+            await Ui.WaitUntil(async () => await Stock() == stock - qty, "the truck's stock lowered by " + qty);
+            var treatment = (await Rows("Treatment", "ACTIVITY = '" + activity + "'")).Last();
+            Assert.Equal(qty, Convert.ToDouble(treatment.GetAttributeValue("QTY")));
+            Assert.Equal("Permethrin", treatment.GetAttributeValue("PRODUCT"));
+            var id = treatment.GetAttributeValue("GlobalID");
+            Assert.Single((await Rows(secondary)).Where(r => Equals(r.GetAttributeValue("TREAT_ID"), id) && r.Geometry != null));
+            Assert.Single((await Rows("ProductInventoryTransactions")).Where(r => Equals(r.GetAttributeValue("TREAT_ID"), id)));
+            return treatment;
+        }
+
+        [Fact]
+        public async Task BarrierSprayOnADrawnRouteIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("Barrier Spray Treatment", "Draw in Partial Area");
+            var form = await Draw(SketchCreationMode.Polyline, -81.37, 28.55, -81.368, 28.55);
+            await ApplySpray(form, field => field("QTY-Text").Text = "1.5");
+            // The form fills the submit model; the map's Apply stores it.
+            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+            var treatment = await Treated("Barrier spray", 1.5, "BarrierSpray", stock);
+            Assert.True(Convert.ToDouble(treatment.GetAttributeValue("TREATMENTLENGTH")) > 0);
+        }
+
+        [Fact]
+        public async Task BarrierSprayOnAnExistingRouteIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("Barrier Spray Treatment", "Select Existing Barrier Spray Route");
+            var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
+            list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a barrier spray route");
+            await ApplySpray(await Ui.Page<AddSprayLocation>(), field => field("QTY-Text").Text = "2");
+            var treatment = await Treated("Barrier spray", 2, "BarrierSpray", stock);
+            var route = (await Rows("BarrierSprayRoute", "NAME = 'Barrier Route 1'")).Single();
+            Assert.Equal(route.GetAttributeValue("GlobalID"), treatment.GetAttributeValue("BARRIERROUTEID"));
+            await Ui.Page<WebmapView>();
+        }
+
+        [Fact]
+        public async Task UlvSprayIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
+            var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
+            // The fog hours must fit between start and finish: the spray started two hours ago.
+            var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
+            var started = DateTime.Now.AddHours(-2);
+            (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
+            // Quantity = fog hours x flow rate x 60.
+            await ApplySpray(form, field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
+            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+            await Treated("ULV", 3, "TreatmentArea", stock);
         }
     }
 }

@@ -16,8 +16,9 @@ namespace FieldSeeker.Views.AddLocation;
 public partial class AddSprayLocation : ContentPage
 {
     // Another version of these two methods, on a treatment-location layer (fixed locations,
-    // nearby treatment ids, saved locations) that exists nowhere. OnAppearing recalculates the
-    // area with TreatAreaCalculation and BindForm builds the form with loadEditableTreatmentForm.
+    // nearby treatment ids, saved locations) that exists nowhere. OnAppearing sets the units,
+    // length and area with setDafaultData, and BindForm builds the form with
+    // loadEditableTreatmentForm and BindMainAndSecondaryDataToForm.
     /// <summary>
     /// Sets TreatmentLength from the line geometry, shows it in TxtTreatmentLength and records it
     /// in ObjAttributesValueDictionary, then recalculates the area.

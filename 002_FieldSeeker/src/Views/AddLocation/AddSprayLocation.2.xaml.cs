@@ -501,6 +501,7 @@ public partial class AddSprayLocation : ContentPage
     public async void BindForm()
     {
         loadEditableTreatmentForm();
+        await BindMainAndSecondaryDataToForm();
     }
 
     private void OnDateFrameTapped()

@@ -324,10 +324,9 @@ public partial class AddSprayLocation : ContentPage
             }
         }
 
-        // This is reset before the area is recalculated, so each appearance starts from
-        // false. Defaults are set before the form is bound.
+        // This is reset before the defaults are set, so each appearance starts from
+        // false. Defaults (units, length and area) are set before the form is bound.
         AppSetting.TreatAcresHectaresBothPresent = false;
-        this.TreatAreaCalculation();
 
         this.setDafaultData();
 
