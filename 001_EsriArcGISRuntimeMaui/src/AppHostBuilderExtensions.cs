@@ -38,12 +38,20 @@ public static class AppHostBuilderExtensions
 #endif
 		});
 
-		// The core's location source reports the position that the device's geolocation gives.
-		Location.SystemLocationDataSource.PositionProvider ??= async () =>
+		// The core's location source reports the position that the device's geolocation gives, then each new one while it listens.
+		if (Location.SystemLocationDataSource.PositionProvider == null)
 		{
-			var location = await Geolocation.Default.GetLastKnownLocationAsync() ?? await Geolocation.Default.GetLocationAsync();
-			return location == null ? null : (location.Latitude, location.Longitude);
-		};
+			Geolocation.Default.LocationChanged += (sender, e) => Location.SystemLocationDataSource.ReportPosition(e.Location.Latitude, e.Location.Longitude);
+			Location.SystemLocationDataSource.PositionProvider = async () =>
+			{
+				if (!Geolocation.Default.IsListeningForeground)
+				{
+					await Geolocation.Default.StartListeningForegroundAsync(new GeolocationListeningRequest());
+				}
+				var location = await Geolocation.Default.GetLastKnownLocationAsync() ?? await Geolocation.Default.GetLocationAsync();
+				return location == null ? null : (location.Latitude, location.Longitude);
+			};
+		}
 		ArcGISRuntimeEnvironment.Initialize(configure);
 		return builder;
 	}

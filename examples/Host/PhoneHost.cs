@@ -21,7 +21,7 @@ namespace FieldSeekerHost
         static bool started;
 
         // FIELDSEEKER_HOME: the folder that holds the app's files and preferences (default: a folder under the temp path).
-        // FIELDSEEKER_POSITION: "latitude,longitude" that the GPS reports.
+        // FIELDSEEKER_POSITION: "latitude,longitude" that the GPS reports (MoveTo changes it while the app runs).
         // FIELDSEEKER_NOTIFICATION_URL: the notification service's base address (default: this machine).
         // FIELDSEEKER_DATA_DIR / FIELDSEEKER_PORTAL_DIR: where the feature service and portal stand-ins keep and find their data.
         public static string Home { get; private set; }
@@ -54,7 +54,7 @@ namespace FieldSeekerHost
             Call(typeof(FileSystem), "SetCurrent", new FolderFileSystem(Home));
             Call(typeof(Connectivity), "SetCurrent", new OnlineConnectivity());
             Call(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
-            Call(typeof(Geolocation), "SetDefault", new SettingGeolocation());
+            Call(typeof(Geolocation), "SetDefault", Gps);
             Call(typeof(WebAuthenticator), "SetDefault", new PortalWebAuthenticator());
             DependencyService.RegisterSingleton<IFontNamedSizeService>(new PhoneFontSizes());
         }
@@ -264,12 +264,29 @@ namespace FieldSeekerHost
             public DeviceType DeviceType => DeviceType.Virtual;
         }
 
+        // The phone moves: from now on the GPS gives `latitude,longitude` (the FIELDSEEKER_POSITION setting), and tells it at once
+        // to those listening, as a phone's GPS reports each new fix.
+        public static void MoveTo(double latitude, double longitude)
+        {
+            Environment.SetEnvironmentVariable("FIELDSEEKER_POSITION", FormattableString.Invariant($"{latitude},{longitude}"));
+            Gps.Report();
+        }
+
+        static readonly SettingGeolocation Gps = new();
+
         class SettingGeolocation : IGeolocation
         {
             static Location Position()
             {
                 var parts = (Environment.GetEnvironmentVariable("FIELDSEEKER_POSITION") ?? "27.9506,-82.4572").Split(',');
                 return new Location(double.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)) { Timestamp = DateTimeOffset.Now };
+            }
+            public void Report()
+            {
+                if (IsListeningForeground)
+                {
+                    LocationChanged?.Invoke(this, new GeolocationLocationChangedEventArgs(Position()));
+                }
             }
             public Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Position());
             public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken) => Task.FromResult(Position());
@@ -280,7 +297,7 @@ namespace FieldSeekerHost
             public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request)
             {
                 IsListeningForeground = true;
-                LocationChanged?.Invoke(this, new GeolocationLocationChangedEventArgs(Position()));
+                Report();
                 return Task.FromResult(true);
             }
             public void StopListeningForeground() => IsListeningForeground = false;

@@ -105,15 +105,59 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => await Related() > before, "the trap's new record");
         }
 
+        static async Task<Feature> Drain(string id) => (await Rows("StormDrain", "SDID = '" + id + "'")).Single();
+
+        // The crew walks to the drain: the phone's GPS reports its position, and the map takes it up.
+        static async Task WalkTo(Feature drain)
+        {
+            var at = (MapPoint)GeometryEngine.Project(drain.Geometry, SpatialReferences.Wgs84);
+            PhoneHost.MoveTo(at.Y, at.X);
+            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), at) < 1e-7, "the GPS at " + drain.GetAttributeValue("SDID"));
+        }
+
+        static async Task Marked(Feature drain, string symbology) =>
+            await Ui.WaitUntil(async () => (await Drain(drain.GetAttributeValue("SDID").ToString())).GetAttributeValue("SYMBOLOGY") as string == symbology, drain.GetAttributeValue("SDID") + " " + symbology);
+
         [Fact]
-        public async Task StormDrainTreatmentOpensTheMapInStormDrainMode()
+        public async Task StormDrainsAreTreatedOneByOneWhereTheCrewStands()
         {
             await PhoneHost.Main;
+            var start = await Microsoft.Maui.Devices.Sensors.Geolocation.Default.GetLastKnownLocationAsync();
+            var drains = new[] { await Drain("SD-001"), await Drain("SD-002"), await Drain("SD-003") };
+            var count = (await Rows("StormDrain")).Count;
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
             var map = await Ui.Page<WebmapView>();
-            // The map page takes the storm drain flag as it appears and asks which treatment to record.
             await Drive.Answer(FieldSeekerMAUI.Constants.AppConstant.RecordActivityStromDrain[0]);
             await Ui.WaitFor(() => ((WebmapViewModel)map.BindingContext).StormDrainFloaterFrameVisibility, "the storm drain floater");
+            // The first treatment asks for the product and quantity; the one at the next drain reuses them.
+            await WalkTo(drains[0]);
+            // The bar's buttons take taps, as on the phone.
+            Drive.Tap(map, v => v is Button { ClassId: "Treatment" });
+            var form = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.StormDrain.StormDrainTreatment>().FirstOrDefault(), "the product form");
+            await Ui.Pick(Ui.Field<CustomPicker>(form, "ProductPicker"), "BTI");
+            Ui.Field<CustomEntryField>(form, "TxtQuantity").Text = "0.5";
+            Ui.Field<CustomEntryField>(form, "TxtTreatArea").Text = "1";
+            Drive.Press(form, "Submit");
+            await Marked(drains[0], "Treated");
+            await WalkTo(drains[1]);
+            Drive.Tap(map, v => v is Button { ClassId: "Treatment" });
+            await Marked(drains[1], "Treated");
+            await WalkTo(drains[2]);
+            Ui.Tap(map, "Dry");
+            await Marked(drains[2], "Dry");
+            // The red ring around the crew shows where drains are looked for.
+            Assert.Contains(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").GraphicsOverlays.SelectMany(o => o.Graphics), g => (g.Symbol as Esri.ArcGISRuntime.Symbology.SimpleFillSymbol)?.Outline.Color == System.Drawing.Color.Red);
+            Drive.Tap(map, v => v is Button { ClassId: "Cancel" });
+            PhoneHost.MoveTo(start.Latitude, start.Longitude);
+            // No drain was added; each treatment, stored where its drain stands, and the dry inspection are related to their drain.
+            Assert.Equal(count, (await Rows("StormDrain")).Count);
+            var table = await Drive.Table("StormDrain");
+            foreach (var drain in drains)
+            {
+                var related = await table.QueryRelatedFeaturesAsync((ArcGISFeature)await Drain(drain.GetAttributeValue("SDID").ToString()));
+                var row = Assert.Single(related.Single(r => r.RelatedTable.TableName == (drain == drains[2] ? "MosquitoInspection" : "Treatment")));
+                Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-9);
+            }
         }
 
         [Fact]

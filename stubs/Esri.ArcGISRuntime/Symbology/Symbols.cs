@@ -74,7 +74,8 @@ namespace Esri.ArcGISRuntime.Symbology
 
         public SimpleFillSymbolStyle Style { get; set; }
 
-        public SimpleLineSymbol Outline { get; set; }
+        // A new fill symbol has an outline, which a nested initializer (Outline = { ... }) fills.
+        public SimpleLineSymbol Outline { get; set; } = new SimpleLineSymbol();
     }
 
     public abstract partial class Renderer
