@@ -122,7 +122,6 @@ namespace FieldSeeker.Tests
         public async Task StormDrainsAreTreatedOneByOneWhereTheCrewStands()
         {
             await PhoneHost.Main;
-            var start = await Microsoft.Maui.Devices.Sensors.Geolocation.Default.GetLastKnownLocationAsync();
             var drains = new[] { await Drain("SD-001"), await Drain("SD-002"), await Drain("SD-003") };
             var count = (await Rows("StormDrain")).Count;
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
@@ -148,7 +147,6 @@ namespace FieldSeeker.Tests
             // The red ring around the crew shows where drains are looked for.
             Assert.Contains(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").GraphicsOverlays.SelectMany(o => o.Graphics), g => (g.Symbol as Esri.ArcGISRuntime.Symbology.SimpleFillSymbol)?.Outline.Color == System.Drawing.Color.Red);
             Drive.Tap(map, v => v is Button { ClassId: "Cancel" });
-            PhoneHost.MoveTo(start.Latitude, start.Longitude);
             // No drain was added; each treatment, stored where its drain stands, and the dry inspection are related to their drain.
             Assert.Equal(count, (await Rows("StormDrain")).Count);
             var table = await Drive.Table("StormDrain");
@@ -161,13 +159,40 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task FieldScoutingShowsTheDipButtonsOnTheMap()
+        public async Task FieldScoutingDipsAreStoredAndOnlyTheInsideOnesCounted()
         {
             await PhoneHost.Main;
+            var pond = (await Rows(AppSetting.Layers.PolygonLocation, "NAME = 'Retention Pond 12'")).Single();
+            var logs = (await Rows("FieldScoutingLog")).Count;
             Ui.Tap(await Drive.Dashboard(), "field_scouting_Tapped");
             var map = await Ui.Page<WebmapView>();
-            Assert.True(AppSetting.IsfieldSoutingVisible);
-            await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+            var scouting = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+            // Larvae and no larvae in the pond, then dry well outside it; each dip is taken where the crew stands.
+            var dips = new[] { (28.531, -81.364, "Larvae", 2), (28.533, -81.362, "Wet No Larvae", 1), (28.545, -81.35, "Dry", 3) };
+            foreach (var (lat, lon, dip, _) in dips)
+            {
+                PhoneHost.MoveTo(lat, lon);
+                var count = FieldSeeker.Helpers.FieldScoutingIdentity.FieldScoutingList.Count;
+                Ui.Tap(scouting, dip);
+                await Ui.WaitFor(() => FieldSeeker.Helpers.FieldScoutingIdentity.FieldScoutingList.Count > count, "the " + dip + " dip");
+            }
+            Ui.Tap(scouting, "Finish");
+            var summary = await Ui.Page<FieldSeeker.Views.FieldScouting.ScoutingDipsSummary>();
+            // The pond's inspection counts its two dips, one with larvae; the third is out of its area.
+            Feature inspection = null;
+            await Ui.WaitUntil(async () => (inspection = (await Rows("MosquitoInspection")).SingleOrDefault(r => Equals(r.GetAttributeValue("POLYGONLOCID"), pond.GetAttributeValue("GlobalID")))) != null, "the pond's inspection");
+            Assert.Equal((short)2, inspection.GetAttributeValue("NUMDIPS"));
+            Assert.Equal((short)1, inspection.GetAttributeValue("POSDIPS"));
+            Assert.Equal("1", Ui.All(summary).OfType<Label>().SkipWhile(l => l.Text != "Out of Area").ElementAt(1).Text);
+            Drive.Press(summary, "Submit");
+            await Ui.WaitUntil(async () => (await Rows("FieldScoutingLog")).Count == logs + 3, "the three dips stored");
+            foreach (var ((lat, lon, _, type), row) in dips.Zip((await Rows("FieldScoutingLog")).Skip(logs)))
+            {
+                Assert.Equal((short)type, row.GetAttributeValue("STATUS"));
+                Assert.NotNull(row.GetAttributeValue("DATETIMESTAMP"));
+                Assert.True(GeometryEngine.Distance(GeometryEngine.Project(row.Geometry, SpatialReferences.Wgs84), new MapPoint(lon, lat, SpatialReferences.Wgs84)) < 1e-7);
+            }
+            await Ui.Page<WebmapView>();
         }
 
         // The truck's stock of the spray product, as the treatments lower it.

@@ -44,10 +44,10 @@ namespace FieldSeekerMAUI.Helpers
                         // goes to the one with the higher ObjectID.
                         foreach (var ObjPolygon in DelineationPolygonsGPSInfo.OrderByDescending(x => x.ObjectID).ToList())
                         {
-                            bool IsAssigned = false;
                             PolygonGpsList = new List<PolygonsByGPSInfo>();
                             foreach (var GpsPoint in FieldScoutingIdentity.FieldScoutingList)
                             {
+                                bool IsAssigned = false;
                                 ObjFinalFieldScoting = new FinalFieldScoting();
                                 // The point and the polygon are both projected to the web map's
                                 // spatial reference so that Contains compares geometries in one
