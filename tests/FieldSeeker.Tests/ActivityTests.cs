@@ -108,40 +108,189 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => await Related() > before, "the trap's new record");
         }
 
+        static async Task<Feature> Drain(string id) => (await Rows("StormDrain", "SDID = '" + id + "'")).Single();
+
+        // The crew walks to the drain: the phone's GPS reports its position, and the map takes it up.
+        static async Task WalkTo(Feature drain)
+        {
+            var at = (MapPoint)GeometryEngine.Project(drain.Geometry, SpatialReferences.Wgs84);
+            PhoneHost.MoveTo(at.Y, at.X);
+            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), at) < 1e-7, "the GPS at " + drain.GetAttributeValue("SDID"));
+        }
+
+        static async Task Marked(Feature drain, string symbology) =>
+            await Ui.WaitUntil(async () => (await Drain(drain.GetAttributeValue("SDID").ToString())).GetAttributeValue("SYMBOLOGY") as string == symbology, drain.GetAttributeValue("SDID") + " " + symbology);
+
         [Fact]
-        public async Task StormDrainTreatmentOpensTheMapInStormDrainMode()
+        public async Task StormDrainsAreTreatedOneByOneWhereTheCrewStands()
         {
             await PhoneHost.Main;
+            var drains = new[] { await Drain("SD-001"), await Drain("SD-002"), await Drain("SD-003") };
+            var count = (await Rows("StormDrain")).Count;
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Storm Drain Treatment"));
             var map = await Ui.Page<WebmapView>();
-            // The map page takes the storm drain flag as it appears and asks which treatment to record.
             await Drive.Answer(FieldSeekerMAUI.Constants.AppConstant.RecordActivityStromDrain[0]);
             await Ui.WaitFor(() => ((WebmapViewModel)map.BindingContext).StormDrainFloaterFrameVisibility, "the storm drain floater");
+            // The first treatment asks for the product and quantity; the one at the next drain reuses them.
+            await WalkTo(drains[0]);
+            // The bar's buttons take taps, as on the phone.
+            Drive.Tap(map, v => v is Button { ClassId: "Treatment" });
+            var form = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.StormDrain.StormDrainTreatment>().FirstOrDefault(), "the product form");
+            await Ui.Pick(Ui.Field<CustomPicker>(form, "ProductPicker"), "BTI");
+            Ui.Field<CustomEntryField>(form, "TxtQuantity").Text = "0.5";
+            Ui.Field<CustomEntryField>(form, "TxtTreatArea").Text = "1";
+            Drive.Press(form, "Submit");
+            await Marked(drains[0], "Treated");
+            await WalkTo(drains[1]);
+            Drive.Tap(map, v => v is Button { ClassId: "Treatment" });
+            await Marked(drains[1], "Treated");
+            await WalkTo(drains[2]);
+            Ui.Tap(map, "Dry");
+            await Marked(drains[2], "Dry");
+            // The red ring around the crew shows where drains are looked for.
+            Assert.Contains(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").GraphicsOverlays.SelectMany(o => o.Graphics), g => (g.Symbol as Esri.ArcGISRuntime.Symbology.SimpleFillSymbol)?.Outline.Color == System.Drawing.Color.Red);
+            Drive.Tap(map, v => v is Button { ClassId: "Cancel" });
+            // No drain was added; each treatment, stored where its drain stands, and the dry inspection are related to their drain.
+            Assert.Equal(count, (await Rows("StormDrain")).Count);
+            var table = await Drive.Table("StormDrain");
+            foreach (var drain in drains)
+            {
+                var related = await table.QueryRelatedFeaturesAsync((ArcGISFeature)await Drain(drain.GetAttributeValue("SDID").ToString()));
+                var row = Assert.Single(related.Single(r => r.RelatedTable.TableName == (drain == drains[2] ? "MosquitoInspection" : "Treatment")));
+                Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-9);
+            }
         }
 
         [Fact]
-        public async Task FieldScoutingShowsTheDipButtonsOnTheMap()
+        public async Task FieldScoutingDipsAreStoredAndOnlyTheInsideOnesCounted()
         {
             await PhoneHost.Main;
+            var pond = (await Rows(AppSetting.Layers.PolygonLocation, "NAME = 'Retention Pond 12'")).Single();
+            var logs = (await Rows("FieldScoutingLog")).Count;
             Ui.Tap(await Drive.Dashboard(), "field_scouting_Tapped");
             var map = await Ui.Page<WebmapView>();
-            Assert.True(AppSetting.IsfieldSoutingVisible);
-            await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+            var scouting = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+            // Larvae and no larvae in the pond, then dry well outside it; each dip is taken where the crew stands.
+            var dips = new[] { (28.531, -81.364, "Larvae", 2), (28.533, -81.362, "Wet No Larvae", 1), (28.545, -81.35, "Dry", 3) };
+            foreach (var (lat, lon, dip, _) in dips)
+            {
+                PhoneHost.MoveTo(lat, lon);
+                var count = FieldSeeker.Helpers.FieldScoutingIdentity.FieldScoutingList.Count;
+                Ui.Tap(scouting, dip);
+                await Ui.WaitFor(() => FieldSeeker.Helpers.FieldScoutingIdentity.FieldScoutingList.Count > count, "the " + dip + " dip");
+            }
+            Ui.Tap(scouting, "Finish");
+            var summary = await Ui.Page<FieldSeeker.Views.FieldScouting.ScoutingDipsSummary>();
+            // The pond's inspection counts its two dips, one with larvae; the third is out of its area.
+            Feature inspection = null;
+            await Ui.WaitUntil(async () => (inspection = (await Rows("MosquitoInspection")).SingleOrDefault(r => Equals(r.GetAttributeValue("POLYGONLOCID"), pond.GetAttributeValue("GlobalID")))) != null, "the pond's inspection");
+            Assert.Equal((short)2, inspection.GetAttributeValue("NUMDIPS"));
+            Assert.Equal((short)1, inspection.GetAttributeValue("POSDIPS"));
+            Assert.Equal("1", Ui.All(summary).OfType<Label>().SkipWhile(l => l.Text != "Out of Area").ElementAt(1).Text);
+            Drive.Press(summary, "Submit");
+            await Ui.WaitUntil(async () => (await Rows("FieldScoutingLog")).Count == logs + 3, "the three dips stored");
+            foreach (var ((lat, lon, _, type), row) in dips.Zip((await Rows("FieldScoutingLog")).Skip(logs)))
+            {
+                Assert.Equal((short)type, row.GetAttributeValue("STATUS"));
+                Assert.NotNull(row.GetAttributeValue("DATETIMESTAMP"));
+                Assert.True(GeometryEngine.Distance(GeometryEngine.Project(row.Geometry, SpatialReferences.Wgs84), new MapPoint(lon, lat, SpatialReferences.Wgs84)) < 1e-7);
+            }
+            await Ui.Page<WebmapView>();
+        }
+
+        // The truck's stock of the spray product, as the treatments lower it.
+        static async Task<double> Stock() => Convert.ToDouble((await Rows("ProductInventory", "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single().GetAttributeValue("QTY"));
+
+        // Create New Location, a spray tool and the way to give its route, as the user taps them.
+        static async Task StartSpray(string tool, string choice)
+        {
+            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
+            var create = await Ui.Page<CreateNewRecords>();
+            FieldSeekerHost.PhoneHost.Answers.Enqueue(choice);
+            await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs(tool));
+        }
+
+        // Draws the route or area on the map from its corners and opens the spray form.
+        static async Task<AddSprayLocation> Draw(SketchCreationMode mode, params double[] corners)
+        {
+            var map = await Ui.Page<WebmapView>();
+            var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
+            await Ui.WaitFor(() => sketch.CancelCommand.CanExecute(null) && sketch.CreationMode == mode, "the sketch");
+            for (int i = 0; i < corners.Length; i += 2)
+            {
+                TapMap(map, corners[i], corners[i + 1]);
+            }
+            Ui.Tap(map, "Save");
+            return await Ui.Page<AddSprayLocation>();
+        }
+
+        // Fills the spray form as the user does (equipment, the truck's product, then `fill`) and applies it.
+        static async Task ApplySpray(AddSprayLocation form, Action<Func<string, CustomEntryField>> fill)
+        {
+            var pickers = Ui.All(form).OfType<CustomPicker>().ToList();
+            await Ui.Pick(pickers.First(p => p.ClassId == "EQUIPTYPE-Text"), 1);
+            await Ui.Pick(pickers.First(p => p.ClassId == "PRODUCT-Text"), "Permethrin");
+            fill(id => Ui.All(form).OfType<CustomEntryField>().First(e => e.ClassId == id));
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+        }
+
+        // The treatment stored last for `activity` with its quantity; its route or area row and its stock transaction link to it.
+        static async Task<Feature> Treated(string activity, double qty, string secondary, double stock)
+        {
+            await Ui.WaitUntil(async () => await Stock() == stock - qty, "the truck's stock lowered by " + qty);
+            var treatment = (await Rows("Treatment", "ACTIVITY = '" + activity + "'")).Last();
+            Assert.Equal(qty, Convert.ToDouble(treatment.GetAttributeValue("QTY")));
+            Assert.Equal("Permethrin", treatment.GetAttributeValue("PRODUCT"));
+            var id = treatment.GetAttributeValue("GlobalID");
+            Assert.Single((await Rows(secondary)).Where(r => Equals(r.GetAttributeValue("TREAT_ID"), id) && r.Geometry != null));
+            Assert.Single((await Rows("ProductInventoryTransactions")).Where(r => Equals(r.GetAttributeValue("TREAT_ID"), id)));
+            return treatment;
         }
 
         [Fact]
-        public async Task BarrierSprayIsOfferedAndStartsARoute()
+        public async Task BarrierSprayOnADrawnRouteIsStored()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
-            var create = await Ui.Page<CreateNewRecords>();
-            // The seed holds no route to pick, so the user draws one.
-            FieldSeekerHost.PhoneHost.Answers.Enqueue("Draw in Partial Area");
-            await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs("Barrier Spray Treatment"));
-            var map = await Ui.Page<WebmapView>();
-            await Ui.WaitFor(() => WebmapViewModel.GeometryType == "BarrierLine", "the barrier spray choice");
-            var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
-            await Ui.WaitFor(() => sketch.CancelCommand.CanExecute(null) && sketch.CreationMode == SketchCreationMode.Polyline, "the route sketch");
+            var stock = await Stock();
+            await StartSpray("Barrier Spray Treatment", "Draw in Partial Area");
+            var form = await Draw(SketchCreationMode.Polyline, -81.37, 28.55, -81.368, 28.55);
+            await ApplySpray(form, field => field("QTY-Text").Text = "1.5");
+            // The form fills the submit model; the map's Apply stores it.
+            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+            var treatment = await Treated("Barrier spray", 1.5, "BarrierSpray", stock);
+            Assert.True(Convert.ToDouble(treatment.GetAttributeValue("TREATMENTLENGTH")) > 0);
+        }
+
+        [Fact]
+        public async Task BarrierSprayOnAnExistingRouteIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("Barrier Spray Treatment", "Select Existing Barrier Spray Route");
+            var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
+            list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a barrier spray route");
+            await ApplySpray(await Ui.Page<AddSprayLocation>(), field => field("QTY-Text").Text = "2");
+            var treatment = await Treated("Barrier spray", 2, "BarrierSpray", stock);
+            var route = (await Rows("BarrierSprayRoute", "NAME = 'Barrier Route 1'")).Single();
+            Assert.Equal(route.GetAttributeValue("GlobalID"), treatment.GetAttributeValue("BARRIERROUTEID"));
+            await Ui.Page<WebmapView>();
+        }
+
+        [Fact]
+        public async Task UlvSprayIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
+            var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
+            // The fog hours must fit between start and finish: the spray started two hours ago.
+            var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
+            var started = DateTime.Now.AddHours(-2);
+            (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
+            // Quantity = fog hours x flow rate x 60.
+            await ApplySpray(form, field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
+            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+            await Treated("ULV", 3, "TreatmentArea", stock);
         }
     }
 }
