@@ -150,12 +150,15 @@ namespace FieldSeeker.Tests
             // The red ring around the crew shows where drains are looked for.
             Assert.Contains(map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").GraphicsOverlays.SelectMany(o => o.Graphics), g => (g.Symbol as Esri.ArcGISRuntime.Symbology.SimpleFillSymbol)?.Outline.Color == System.Drawing.Color.Red);
             Drive.Tap(map, v => v is Button { ClassId: "Cancel" });
-            // No drain was added; each treatment, stored where its drain stands, and the dry inspection are related to their drain.
+            // No drain was added; each drain stays where it stands, and its treatment (stored there) or dry inspection is related to it.
             Assert.Equal(count, (await Rows("StormDrain")).Count);
             var table = await Drive.Table("StormDrain");
             foreach (var drain in drains)
             {
-                var related = await table.QueryRelatedFeaturesAsync((ArcGISFeature)await Drain(drain.GetAttributeValue("SDID").ToString()));
+                // The drain keeps its place after its treatment or dry mark.
+                var stored = await Drain(drain.GetAttributeValue("SDID").ToString());
+                Assert.True(GeometryEngine.Distance(stored.Geometry, drain.Geometry) < 1e-9);
+                var related = await table.QueryRelatedFeaturesAsync((ArcGISFeature)stored);
                 var row = Assert.Single(related.Single(r => r.RelatedTable.TableName == (drain == drains[2] ? "MosquitoInspection" : "Treatment")));
                 Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-9);
             }
