@@ -69,40 +69,133 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1, "the new location");
         }
 
+        static async Task<T> Built<T>(T page, string field) where T : Page
+        {
+            await Ui.WaitFor(() => Ui.All(page).OfType<View>().FirstOrDefault(v => v.ClassId?.StartsWith(field) == true), field + " on " + typeof(T).Name);
+            return page;
+        }
+
+        static T Input<T>(Page page, string field) where T : View => Ui.All(page).OfType<T>().First(v => v.ClassId.StartsWith(field));
+
+        static bool Links(Feature child, string key, Feature parent) => child.Attributes[key]?.ToString() == parent.Attributes["GlobalID"].ToString();
+
         [Fact]
-        public async Task ASiteVisitInspectionIsStored()
+        public async Task ASiteVisitStoresItsTreatmentStockAreaAndSample()
         {
             await PhoneHost.Main;
-            var before = (await Rows("MosquitoInspection")).Count;
+            const string bti = "INVLOC = 'Truck 1' AND PRODUCT = 'BTI'";
+            var transactions = (await Rows("ProductInventoryTransactions")).Count;
+            var stock = (double)(await Rows("ProductInventory", bti)).Single().Attributes["QTY"];
             var form = await Open("Site Visit");
             Assert.IsType<SiteVisitMosquitoInspection>(form);
+            // Add Treatment, then draw its area on the map (the config asks) and fill the treatment form that opens.
+            await Ui.Call(form, "AddTreatment_Tapped", null, null);
+            await Drive.Answer("Yes");
+            var map = await Ui.Page<WebmapView>();
+            await Task.Delay(500);
+            TapMap(map, -81.373, 28.565);
+            TapMap(map, -81.371, 28.565);
+            TapMap(map, -81.371, 28.567);
+            Drive.Press(map, "Apply");
+            var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
+            await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
+            Input<CustomEntryField>(treatment, "QTY-").Text = "2.5";
+            await Ui.Call(treatment, "SubmitButton_Clicked", null, EventArgs.Empty);
+            // Back on the site visit (the treatment form put it under itself), a sample with its detail.
+            form = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
+            await Ui.Call(form, "AddSample_Tapped", null, null);
+            var sample = await Built(await Ui.Page<SiteVisitInspectionSampleDetail>(), "SPECIES-");
+            await Ui.Pick(Input<CustomPicker>(sample, "SPECIES-"), 1);
+            Input<CustomEntryField>(sample, "QTY-").Text = "12";
+            await Ui.Call(sample, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<SiteVisitMosquitoInspection>();
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
-            await Ui.WaitUntil(async () => (await Rows("MosquitoInspection")).Count > before, "a new inspection");
+            // The inspection, its sample, the treatment with its area, the stock and last the stock's transaction are stored.
+            await Ui.WaitUntil(async () => (await Rows("ProductInventoryTransactions")).Count > transactions, "the treatment's transaction");
+            var inspection = (await Rows("MosquitoInspection")).MaxBy(r => (long)r.Attributes["OBJECTID"]);
+            var treated = (await Rows("Treatment")).Single(r => Links(r, "INSP_ID", inspection));
+            Assert.Equal(2.5, treated.Attributes["QTY"]);
+            Assert.Equal(stock - 2.5, (await Rows("ProductInventory", bti)).Single().Attributes["QTY"]);
+            var transaction = (await Rows("ProductInventoryTransactions")).Single(r => Links(r, "TREAT_ID", treated));
+            Assert.Equal((stock, stock - 2.5), ((double)transaction.Attributes["STARTINGBALANCE"], (double)transaction.Attributes["ENDINGBALANCE"]));
+            Assert.IsType<Polygon>((await Rows("TreatmentArea")).Single(r => Links(r, "TREAT_ID", treated)).Geometry);
+            var stored = (await Rows("InspectionSample")).Single(r => Links(r, "INSP_ID", inspection));
+            Assert.Equal(12, (await Rows("InspectionSampleDetail")).Single(r => Links(r, "INSPSAMPLE_ID", stored)).Attributes["QTY"]);
+        }
+
+        // J8 -> Activity -> Site Visit: once the visit is stored, the location's form shows the location again.
+        [Fact]
+        public async Task ASiteVisitFromALocationsActivityButtonReturnsToTheLocation()
+        {
+            await PhoneHost.Main;
+            var dashboard = await Drive.Dashboard();
+            await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+            Drive.Tap(dashboard, v => v.AutomationId == "Mainmap_Tapped");
+            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Ui.Page<WebmapView>()).Single();
+            await Drive.Until(() => mapView.Map?.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
+            var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
+            var ditch = new MapPoint(-81.372, 28.566, SpatialReferences.Wgs84);
+            await view.SetViewpointCenterAsync(ditch, 2000);
+            view.OnGeoViewTapped(view.LocationToScreen(ditch));
+            var location = await Ui.Page<AddNewLocation>();
+            var shown = location.ObjAttributesValueDictionary;
+            FieldSeekerHost.PhoneHost.Answers.Enqueue("Site Visit");
+            await Ui.Call(location, "ActivityButton_Clicked", null, null);
+            var form = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitFor(() => location.ObjAttributesValueDictionary != shown, "the location shown again from its stored row");
         }
 
         [Fact]
-        public async Task AQaInspectionIsStored()
+        public async Task AQaInspectionStoresItsCommentsLarvaeCountAndProductObservation()
         {
             await PhoneHost.Main;
             var before = (await Rows("QAMosquitoInspection")).Count;
             var form = await Open("QA Activity");
             Assert.IsType<QAMosquitoInspection>(form);
+            Input<CustomEditor>(form, "COMMENTS-").Text = "Larvae gone";
+            foreach (var (tap, field) in new[] { ("LarvaeCount_Tapped", "QTY-"), ("ProductObservation_Tapped", "PRODUCT-") })
+            {
+                await Ui.Call(form, tap, null, null);
+                var record = await Built(await Ui.Page<RecordActivityUpdateForm>(), field);
+                if (field == "QTY-")
+                {
+                    Input<CustomEntryField>(record, field).Text = "7";
+                }
+                else
+                {
+                    await Ui.Pick(Input<CustomPicker>(record, field), "BTI");
+                }
+                await Ui.Call(record, "SubmitButton_Clicked", null, EventArgs.Empty);
+                await Ui.WaitFor(() => Ui.Top == form, "the QA form again");
+                // The form takes its values back as it appears again.
+                await Task.Delay(500);
+            }
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.WaitUntil(async () => (await Rows("QAMosquitoInspection")).Count > before, "a new QA inspection");
+            var qa = (await Rows("QAMosquitoInspection")).MaxBy(r => (long)r.Attributes["OBJECTID"]);
+            Assert.Equal("Larvae gone", qa.Attributes["COMMENTS"]);
+            await Ui.WaitUntil(async () => (await Rows("QALarvCount")).Any(r => Links(r, "QAINSP_ID", qa) && (int)r.Attributes["QTY"] == 7), "the larvae count");
+            await Ui.WaitUntil(async () => (await Rows("QAProductObservation")).Any(r => Links(r, "QAINSP_ID", qa) && (string)r.Attributes["PRODUCT"] == "BTI"), "the product observation");
         }
 
         [Fact]
-        public async Task TrapDataComesBackThroughTheTrapsRelationship()
+        public async Task TrapDataAndRodentInspectionsComeBackThroughTheirLocations()
         {
             await PhoneHost.Main;
-            var traps = await Drive.Table(AppSetting.Layers.TrapLocation);
-            var trap = (ArcGISFeature)(await traps.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = 'Trap 1'" })).Single();
-            async Task<int> Related() => (await traps.QueryRelatedFeaturesAsync(trap)).Sum(r => r.Count());
-            var before = await Related();
-            var form = await Open("Trap Data");
-            Assert.IsType<RecordActivityUpdateForm>(form);
-            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
-            await Ui.WaitUntil(async () => await Related() > before, "the trap's new record");
+            foreach (var (activity, layer, name) in new[] { ("Trap Data", AppSetting.Layers.TrapLocation, "Trap 1"), ("Rodent Inspection", AppSetting.Layers.RodentLocation, "Rodent Site 1") })
+            {
+                var locations = await Drive.Table(layer);
+                var location = (ArcGISFeature)(await locations.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = '" + name + "'" })).Single();
+                async Task<int> Related() => (await locations.QueryRelatedFeaturesAsync(location)).Sum(r => r.Count());
+                var before = await Related();
+                var form = await Open(activity);
+                Assert.IsType<RecordActivityUpdateForm>(form);
+                await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+                await Ui.WaitUntil(async () => await Related() > before, "the new record of " + name);
+            }
         }
 
         [Fact]

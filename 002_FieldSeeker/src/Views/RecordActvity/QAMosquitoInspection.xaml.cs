@@ -780,6 +780,7 @@ public partial class QAMosquitoInspection : ContentPage
     private void ObjEditor_TextChanged(object sender, object e)
     {
         IsUpdate = true;
+        FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl((CustomEditor)sender);
     }
 
     /// <summary>

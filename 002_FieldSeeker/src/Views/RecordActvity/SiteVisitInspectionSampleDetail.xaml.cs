@@ -983,7 +983,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
 
             if (value.Text.Length > 0)
             {
-                var OldText = ((Entry)sender).Text;
+                var OldText = ((CustomEntryField)sender).Text;
                 // Parsing into a long lets values just past the Int32 range be detected instead of
                 // throwing.
                 long intValue = Convert.ToInt64(value.Text);

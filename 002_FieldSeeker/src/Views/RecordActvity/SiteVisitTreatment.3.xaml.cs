@@ -210,9 +210,6 @@ public partial class SiteVisitTreatment : ContentPage
                     }
                     if (targetIndex >= 0)
                     {
-                        // Both removals use the same index, so the matched entry goes first and
-                        // then whichever child had moved up into its place.
-                        MainFormLayout.Children.RemoveAt(targetIndex);
                         MainFormLayout.Children.RemoveAt(targetIndex);
                     }
                 }
