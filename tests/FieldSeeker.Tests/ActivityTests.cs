@@ -93,9 +93,9 @@ namespace FieldSeeker.Tests
             await Drive.Answer("Yes");
             var map = await Ui.Page<WebmapView>();
             await Task.Delay(500);
-            TapMap(map, -81.373, 28.565);
-            TapMap(map, -81.371, 28.565);
-            TapMap(map, -81.371, 28.567);
+            TapMap(map, -81.356, 28.585);
+            TapMap(map, -81.354, 28.585);
+            TapMap(map, -81.354, 28.587);
             Drive.Press(map, "Apply");
             var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
             await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
@@ -133,7 +133,7 @@ namespace FieldSeeker.Tests
             await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
             Drive.Tap(dashboard, v => v.AutomationId == "Mainmap_Tapped");
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Ui.Page<WebmapView>()).Single();
-            await Drive.Until(() => mapView.Map?.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
+            await Drive.Until(() => mapView.Map?.OperationalLayers.Count > 0 && mapView.Map.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
             var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var ditch = new MapPoint(-81.372, 28.566, SpatialReferences.Wgs84);
             await view.SetViewpointCenterAsync(ditch, 2000);
