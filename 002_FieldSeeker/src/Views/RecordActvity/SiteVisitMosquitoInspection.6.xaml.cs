@@ -28,13 +28,13 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 {
 
                     string LocationLayerNameStr = string.Empty;
-                    // If a feature was selected, its table's name becomes the layer name in every
-                    // branch below. The defaults per location type apply only when no feature was
-                    // passed.
+                    // If a feature was selected, its table's display name becomes the layer name
+                    // in every branch below. The defaults per location type apply only when no
+                    // feature was passed.
                     if (objAttributesValueDictionary.ContainsKey("SelectedArcGISFeature") && objAttributesValueDictionary["SelectedArcGISFeature"] != null)
                     {
                         var locationFeature = (objAttributesValueDictionary["SelectedArcGISFeature"] as ArcGISFeature);
-                        LocationLayerNameStr = locationFeature.FeatureTable.TableName.ToString();
+                        LocationLayerNameStr = locationFeature.FeatureTable.DisplayName.ToString();
                         if (locType == "PT")
                         {
                             if (LocationLayerNameStr == AppSetting.Layers.PointLocation)
