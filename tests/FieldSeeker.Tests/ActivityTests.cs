@@ -25,7 +25,7 @@ namespace FieldSeeker.Tests
             (await (await Drive.Table(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
 
         // The finger on the map: no platform draws it here, so the tap goes to the sketch as the map view hands it on (in the map's spatial reference).
-        static void TapMap(WebmapView map, double x, double y)
+        internal static void TapMap(WebmapView map, double x, double y)
         {
             var view = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView");
             typeof(SketchEditor).GetMethod("AddVertex", BindingFlags.Instance | BindingFlags.NonPublic)

@@ -130,7 +130,7 @@ namespace FieldSeeker.Tests
             Application.Current.Windows[0].Page = new NavigationPage(login);
             await Until(() => !AppSetting.IsOffline);
             // The page reads the enterprise settings in the background; a finger comes after they show.
-            await Until(() => Read("MapConfiguration.txt") == null || ((FieldSeekerMAUI.ViewModels.LoginPageViewModel)login.BindingContext).TxtPortalURL != null);
+            await Until(() => Read("MapConfiguration.txt") == null || ((FieldSeekerMAUI.ViewModels.LoginPageViewModel)login.BindingContext).TxtPortalURL != "");
             return login;
         }
 
@@ -162,9 +162,9 @@ namespace FieldSeeker.Tests
             return await Common.GetWebMapTable(name) ?? (ServiceFeatureTable)(await Common.GetFeatureLayerByName(name)).FeatureTable;
         }
 
-        public static async Task<Feature> Add(ServiceFeatureTable table, Dictionary<string, object> attributes)
+        public static async Task<Feature> Add(ServiceFeatureTable table, Dictionary<string, object> attributes, Esri.ArcGISRuntime.Geometry.Geometry geometry = null)
         {
-            var feature = table.CreateFeature(attributes, null);
+            var feature = table.CreateFeature(attributes, geometry);
             await table.AddFeatureAsync(feature);
             await table.ApplyEditsAsync();
             return feature;

@@ -1,11 +1,19 @@
+using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
+using FieldSeeker.Models;
+using FieldSeeker.Views.ActivityHistory;
 using FieldSeeker.Views.AddLocation;
+using FieldSeeker.Views.CreateFeature;
+using FieldSeeker.Views.Dashboard;
+using FieldSeeker.Views.RecordActvity;
 using FieldSeeker.Views.Webmap;
+using FieldSeekerMAUI.Helpers;
 using FieldSeekerHost;
+using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
-    // J6 the main map: opened from the dashboard tile, a tap on a location opens its form.
+    // J6 the main map: opened from the dashboard tile, a tap on a location opens its form; the Online/Offline switch. J8 a location's edit, history, delete and move.
     [Collection("app")]
     public class MainMapTests
     {
@@ -27,30 +35,141 @@ namespace FieldSeeker.Tests
             Assert.Equal("Lake Ivanhoe Ditch", form.ObjAttributesValueDictionary["NAME"]);
         }
 
+        // The Main Map tile's page, once its layers have loaded.
+        static async Task<WebmapView> OpenMap(DashboardView dashboard)
+        {
+            // The dashboard preloads the map; a finger reaches the tile after that page has hooked its map view.
+            await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+            Drive.Tap(dashboard, v => v.AutomationId == "Mainmap_Tapped");
+            var map = await Drive.Page<WebmapView>();
+            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
+            await Drive.Until(() => mapView.Map?.OperationalLayers.Count > 0 && mapView.Map.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
+            return map;
+        }
+
+        // Signs in, opens the map and taps the feature at `at`; its form opens.
+        static async Task<AddNewLocation> OpenOnMap(MapPoint at)
+        {
+            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await OpenMap(await Drive.Dashboard())).Single();
+            var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
+            await view.SetViewpointCenterAsync(at, 2000);
+            view.OnGeoViewTapped(view.LocationToScreen(at));
+            return await Drive.Page<AddNewLocation>();
+        }
+
+        static async Task<List<Feature>> Rows(string table, string where) =>
+            (await (await Drive.Table(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
+
         // J8: a location opened from the map, edited and applied, is changed in its service table and keeps its place on the map.
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
             await PhoneHost.Main;
-            var dashboard = await Drive.Dashboard();
-            // The dashboard preloads the map; a finger reaches the tile after that page has hooked its map view.
-            await Drive.Until(() => typeof(FieldSeeker.Models.AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
-            Drive.Tap(dashboard, v => v.AutomationId == "Mainmap_Tapped");
-            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await Drive.Page<WebmapView>()).Single();
-            await Drive.Until(() => mapView.Map);
-            await Drive.Until(() => mapView.Map?.OperationalLayers.Count > 0 && mapView.Map.OperationalLayers.All(l => l.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded));
-            var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             var urns = new MapPoint(-81.381, 28.552, SpatialReferences.Wgs84);
-            await view.SetViewpointCenterAsync(urns, 2000);
-            view.OnGeoViewTapped(view.LocationToScreen(urns));
-            var form = await Drive.Page<AddNewLocation>();
+            var form = await OpenOnMap(urns);
             Ui.Tap(form, "Edit");
             var comments = "Edited " + Guid.NewGuid().ToString("N")[..6];
             var field = await Ui.WaitFor(() => Ui.All(form).FirstOrDefault(e => e.ClassId?.StartsWith("COMMENTS-") == true), "the COMMENTS field");
             field.GetType().GetProperty("Text").SetValue(field, comments);
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
-            var table = await Drive.Table(FieldSeeker.Models.AppSetting.Layers.PointLocation);
-            await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new Esri.ArcGISRuntime.Data.QueryParameters { WhereClause = "COMMENTS = '" + comments + "'", Geometry = urns })).Any(), "the edited location at its place");
+            var table = await Drive.Table(AppSetting.Layers.PointLocation);
+            await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "COMMENTS = '" + comments + "'", Geometry = urns })).Any(), "the edited location at its place");
+        }
+
+        // J8: History lists the site visit made on a location and opens it; Delete (the technician may delete) removes the location and its visit.
+        [Fact]
+        public async Task ALocationsHistoryOpensItsSiteVisitAndDeleteRemovesBoth()
+        {
+            await PhoneHost.Main;
+            var name = "Visited pool " + Guid.NewGuid().ToString("N")[..6];
+            var at = new MapPoint(-81.35, 28.58, SpatialReferences.Wgs84);
+            var pool = await Drive.Add(await Drive.Table(AppSetting.Layers.PointLocation), new Dictionary<string, object> { ["NAME"] = name, ["HABITAT"] = "Ditch", ["ZONE"] = "Zone 1" }, at);
+            var where = "POINTLOCID = UPPER('{" + pool.GetAttributeValue("GlobalID") + "}')";
+            Ui.Tap(await Drive.Dashboard(), "RecordActivity");
+            await Ui.Call(await Ui.Page<RecordActivityList>(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Site Visit"));
+            var sites = (await Ui.Page<RecordActivityForm>()).FindByName<ListView>("RecordActivityListView");
+            sites.SelectedItem = await Ui.WaitFor(() => (sites.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelper>)?.FirstOrDefault(s => s.Title == name), name + " in the site list");
+            var visit = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(visit.BindingContext, "IsBusy"), "the site visit form built");
+            await Ui.Call(visit, "SubmitButton_Clicked", null, EventArgs.Empty);
+            Feature inspection = null;
+            await Ui.WaitUntil(async () => (inspection = (await Rows("MosquitoInspection", where)).SingleOrDefault()) != null, "the site visit");
+
+            Ui.Tap(await OpenOnMap(at), "History");
+            var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
+            var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the location's history");
+            list.SelectedItem = Assert.Single(listed);
+            var opened = await Ui.Page<SiteVisitMosquitoInspection>();
+            Assert.Equal(inspection.GetAttributeValue("GlobalID").ToString(), Ui.Field<Dictionary<string, object>>(opened, "ObjAttributesValueDictionary")["GlobalID"].ToString());
+
+            // The host answers "Delete" to the app's confirm.
+            Ui.Tap(await OpenOnMap(at), "Delete");
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count == 0, "the location and its visit deleted");
+        }
+
+        // J8: Move To of a storm drain (the technician may move drains) stores it where the finger puts it, with the zone it lands in.
+        [Fact]
+        public async Task AStormDrainMovedIntoAnotherZoneIsStoredThereWithThatZone()
+        {
+            await PhoneHost.Main;
+            var sdid = "SD-" + Guid.NewGuid().ToString("N")[..4];
+            var drains = await Drive.Table("StormDrain");
+            await Drive.Add(drains, new Dictionary<string, object> { ["SDID"] = sdid, ["Symbology"] = "Needs Treatment", ["ZONE"] = "Zone 1" }, new MapPoint(-81.345, 28.585, SpatialReferences.Wgs84));
+            try
+            {
+                Ui.Tap(await OpenOnMap(new MapPoint(-81.345, 28.585, SpatialReferences.Wgs84)), "Move To");
+                var map = await Ui.Page<WebmapView>();
+                ActivityTests.TapMap(map, -81.25, 28.59);
+                Drive.Press(map, "Apply");
+                var there = new MapPoint(-81.25, 28.59, SpatialReferences.Wgs84);
+                await Ui.WaitUntil(async () => (await Rows("StormDrain", "SDID = '" + sdid + "'")).Single() is var d && (string)d.GetAttributeValue("ZONE") == "Zone 2" && GeometryEngine.Distance(GeometryEngine.Project(d.Geometry, SpatialReferences.Wgs84), there) < 1e-7, "the drain in Zone 2");
+            }
+            finally
+            {
+                await Drive.Delete(drains, await Rows("StormDrain", "SDID = '" + sdid + "'"));
+            }
+        }
+
+        // J6: with an area downloaded, the map's switch goes offline on the area's local copy; a point made offline stays there, and back online it is synced up.
+        [Fact]
+        public async Task OfflineTheMapEditsTheAreasCopyAndOnlineSyncsTheEditUp()
+        {
+            await PhoneHost.Main;
+            await MapToolTests.DownloadZone1(await Drive.Dashboard());
+            var name = "Offline pool " + Guid.NewGuid().ToString("N")[..6];
+            try
+            {
+                var map = await OpenMap((DashboardView)Drive.Nav.CurrentPage);
+                var mapView = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView");
+                var toggle = Ui.All(map).OfType<Switch>().Single();
+                toggle.IsToggled = false;
+                await Ui.WaitFor(() => Drive.Read("OfflineStatus.txt") == "true,fieldtech" && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                // A new point from the map's bottom menu, as J7 makes one.
+                Ui.Tap(map, "CreateNewLocation");
+                await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
+                await Ui.Page<WebmapView>();
+                await Task.Delay(500);
+                ActivityTests.TapMap(map, -81.36, 28.575);
+                Ui.Tap(map, "Save");
+                var form = await Ui.Page<AddNewLocation>();
+                (await Ui.WaitFor(() => Ui.All(form).OfType<FieldSeeker.Controls.CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME") == true), "the NAME field")).Text = name;
+                await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+                await Ui.Page<WebmapView>();
+                Drive.Press(map, "Apply");
+                var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.PointLocation, "Zone 1");
+                await Ui.WaitUntil(async () => (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = '" + name + "'" })).Any(), "the point in the area's copy");
+                Assert.Empty(await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'"));
+
+                toggle.IsToggled = true;
+                await Ui.WaitFor(() => Drive.Read("OfflineStatus.txt") == "false" && !AppSetting.IsOffline && !((FieldSeeker.ViewModels.WebmapViewModel)map.BindingContext).IsBusy, "the map online again");
+                // The point and the activity-log row written offline are synced up.
+                await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count == 1 && (await Rows("TimeCard", "ACTIVITY = 'OFFLINE'")).Any(), "the offline edits synced up");
+            }
+            finally
+            {
+                await Drive.Delete(await Drive.Table(AppSetting.Layers.PointLocation), await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'"));
+                if (Directory.Exists(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"))) Directory.Delete(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"), true);
+            }
         }
     }
 }

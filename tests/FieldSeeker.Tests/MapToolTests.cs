@@ -115,7 +115,7 @@ namespace FieldSeeker.Tests
         static readonly string Folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
 
         // Downloads the Zone 1 area from Manage Offline; the app offers to sync the new area, reports the sync and goes to the dashboard.
-        static async Task DownloadZone1(DashboardView dashboard)
+        internal static async Task DownloadZone1(DashboardView dashboard)
         {
             Ui.Tap(dashboard, "ManageOffline_Tapped");
             Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");

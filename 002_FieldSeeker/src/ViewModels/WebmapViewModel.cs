@@ -642,6 +642,7 @@ public partial class WebmapViewModel : FieldSeekerMAUI.ViewModels.BaseViewModel
         // adds its own handler.
         AddNewLocation.CreateTreatment += AddNewLocation_CreateTreatment;
         AcceptedService.OnMoveServiceRequest += AcceptedService_OnMoveServiceRequest;
+        AddNewLocation.OnMoveStormDrain += AddNewLocation_OnMoveStormDrain;
 
         // The map is set up here only when the caller says it is not already initialized.
         // Otherwise the existing map state is reused.

@@ -13,6 +13,7 @@ namespace Esri.ArcGISRuntime.Data
         public string DisplayName = "";
         public string PopupTitle;
         public string GeometryType;
+        public string Service;
         public bool HasAttachments;
         public List<Field> Fields = new List<Field>();
         public List<RelationshipInfo> Relationships = new List<RelationshipInfo>();
@@ -96,6 +97,8 @@ namespace Esri.ArcGISRuntime.Data
                     Id = (long)json["id"],
                     Name = Path.GetFileNameWithoutExtension(file),
                     GeometryType = (string)json["geometry"],
+                    // A table of another feature service than the app's own ("data").
+                    Service = (string)json["service"] ?? "data",
                     HasAttachments = (bool?)json["attachments"] ?? false,
                     Features = json["features"]?.AsArray() ?? new JsonArray(),
                 };

@@ -267,7 +267,7 @@ namespace Esri.ArcGISRuntime.Data
         }
     }
 
-    /// <summary>A local copy of the service's tables in its own SQLite file (made by the offline tasks).</summary>
+    /// <summary>A local copy of one feature service's tables in its own SQLite file named after the service (made by the offline tasks).</summary>
     public partial class Geodatabase
     {
         private readonly List<GeodatabaseFeatureTable> _tables = new List<GeodatabaseFeatureTable>();
@@ -276,7 +276,7 @@ namespace Esri.ArcGISRuntime.Data
         {
             Path = path;
             Store = new FeatureStore(path, false);
-            foreach (TableDef def in StandIn.Tables)
+            foreach (TableDef def in StandIn.Tables.Where(x => x.Service == System.IO.Path.GetFileNameWithoutExtension(path)))
             {
                 _tables.Add(new GeodatabaseFeatureTable(def, this));
             }

@@ -11,13 +11,13 @@ namespace Esri.ArcGISRuntime.Mapping
         {
         }
 
-        internal Map(Item item, Geodatabase geodatabase) : this()
+        internal Map(Item item, IReadOnlyList<Geodatabase> geodatabases) : this()
         {
             Item = item;
-            Geodatabase = geodatabase;
+            Geodatabase = geodatabases?.FirstOrDefault();
             foreach (TableDef def in StandIn.Tables)
             {
-                ArcGISFeatureTable table = geodatabase == null ? ServiceFeatureTable.ForId(def.Id) : geodatabase.GetGeodatabaseFeatureTable(def.Id);
+                ArcGISFeatureTable table = geodatabases == null ? ServiceFeatureTable.ForId(def.Id) : geodatabases.Select(x => x.GetGeodatabaseFeatureTable(def.Id)).First(x => x != null);
                 if (def.GeometryType == null)
                 {
                     Tables.Add(table);

@@ -1,4 +1,4 @@
-// Stand-in for the map SDK core (mobile map package): a folder written by the offline tasks, read back as maps over its local tables.
+// Stand-in for the map SDK core (mobile map package): a folder written by the offline tasks, read back as one map over its local tables.
 using System.Text.Json.Nodes;
 using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Portal;
@@ -16,8 +16,8 @@ namespace Esri.ArcGISRuntime.Mapping
         {
             JsonNode info = JsonNode.Parse(File.ReadAllText(System.IO.Path.Combine(path, "package.info")));
             var item = new PortalItem { ItemId = (string)info["itemId"], Title = (string)info["title"], Type = PortalItemType.MobileMapPackage };
-            var maps = Directory.GetFiles(path, "*.geodatabase", SearchOption.AllDirectories).Select(x => new Map(item, Geodatabase.Create(x))).ToList();
-            return new MobileMapPackage { Path = path, Maps = maps };
+            var geodatabases = Directory.GetFiles(path, "*.geodatabase", SearchOption.AllDirectories).Select(Geodatabase.Create).ToList();
+            return new MobileMapPackage { Path = path, Maps = new List<Map> { new Map(item, geodatabases) } };
         }
 
         public void Close()

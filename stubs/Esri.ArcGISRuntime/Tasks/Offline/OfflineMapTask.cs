@@ -1,4 +1,4 @@
-// Stand-in for the map SDK core (offline tasks): a package is a folder holding a SQLite copy of the web map's tables; sync moves edits both ways.
+// Stand-in for the map SDK core (offline tasks): a package is a folder holding a SQLite copy of each feature service's tables; sync moves edits both ways.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Esri.ArcGISRuntime.Data;
@@ -52,7 +52,7 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
 
     internal static partial class OfflinePackage
     {
-        /// <summary>Writes package.info, a map file, the basemap's tile package and the tables' local copy into the folder, then opens it.</summary>
+        /// <summary>Writes package.info, a map file, the basemap's tile package and each feature service's local copy into the folder, then opens it.</summary>
         public static MobileMapPackage Write(string directory, string title, Item item, Job job)
         {
             string data = Path.Combine(directory, "p13");
@@ -61,8 +61,10 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
             File.WriteAllText(Path.Combine(data, "map.mmap"), JsonSerializer.Serialize(new { title, tables = StandIn.Tables.Select(x => x.Name) }));
             // The basemap's tiles for the area: nothing is drawn here, so the package is an empty placeholder.
             File.WriteAllBytes(Path.Combine(data, "basemap.vtpk"), Array.Empty<byte>());
-            var geodatabase = Geodatabase.Create(Path.Combine(data, "data.geodatabase"));
-            Sync(geodatabase, SyncDirection.Download);
+            foreach (string service in StandIn.Tables.Select(x => x.Service).Distinct())
+            {
+                Sync(Geodatabase.Create(Path.Combine(data, service + ".geodatabase")), SyncDirection.Download);
+            }
             return MobileMapPackage.Open(directory);
         }
 
@@ -71,7 +73,7 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
         {
             using var connection = geodatabase.Store.Open();
             FeatureStore.Execute(connection, "ATTACH DATABASE @p0 AS svc", FeatureStore.Service.FilePath);
-            foreach (TableDef def in StandIn.Tables)
+            foreach (TableDef def in geodatabase.GeodatabaseFeatureTables.Select(x => x.Def))
             {
                 string t = $"\"{def.Name}\"";
                 string columns = string.Join(", ", def.Fields.Where(x => x.FieldType != FieldType.OID).Select(x => $"\"{x.Name}\"").Append("SHAPE"));
