@@ -99,6 +99,8 @@ namespace FieldSeeker.Tests
             var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
             var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the location's history");
             list.SelectedItem = Assert.Single(listed);
+            // Its title runs from the visit's start to its end.
+            Assert.Equal(2, listed[0].Title.Split(" to ").Length);
             var opened = await Ui.Page<SiteVisitMosquitoInspection>();
             Assert.Equal(inspection.GetAttributeValue("GlobalID").ToString(), Ui.Field<Dictionary<string, object>>(opened, "ObjAttributesValueDictionary")["GlobalID"].ToString());
 

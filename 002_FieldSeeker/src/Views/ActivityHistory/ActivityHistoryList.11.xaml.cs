@@ -174,7 +174,6 @@ public partial class ActivityHistoryList : ContentPage
                                         {
                                             var createdDate = ((DateTimeOffset)(geoElement.GetAttributeValue(AppSetting.Field.StartDateTimeKey))).DateTime.ToLocalTime() ;
                                             dateRange = createdDate.ToString("MM-dd-yyyy HH:mm:ss");
-                                            dateRange = dateRange + " to " + createdDate.ToString("MM-dd-yyyy HH:mm:ss");
                                             objFeatureAttributesHelper.StartDateTime = createdDate.ToString("MM-dd-yyyy HH:mm:ss");
                                         }
                                         else if (geoElement.Attributes.ContainsKey(AppSetting.Field.RECDATETIME) && geoElement.GetAttributeValue(AppSetting.Field.RECDATETIME) != null)
