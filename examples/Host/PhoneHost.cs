@@ -1,10 +1,12 @@
 // The phone's part that no platform gives here: a main thread and its dispatcher, the Essentials services that the app calls
 // (preferences and files in a folder of this machine, connectivity on, device info, a position from a setting,
-// sign-in through the portal stand-in), then the app's own start, MauiProgram.CreateMauiApp().
+// sign-in through the portal stand-in, a file picker and a share sheet), then the app's own start, MauiProgram.CreateMauiApp().
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
+using System.Reflection.Emit;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Authentication;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices;
@@ -56,6 +58,8 @@ namespace FieldSeekerHost
             Call(typeof(DeviceInfo), "SetCurrent", new PhoneDeviceInfo());
             Call(typeof(Geolocation), "SetDefault", Gps);
             Call(typeof(WebAuthenticator), "SetDefault", new PortalWebAuthenticator());
+            Call(typeof(FilePicker), "SetDefault", new QueuedFilePicker());
+            Call(typeof(Share), "SetDefault", new FolderShare());
             DependencyService.RegisterSingleton<IFontNamedSizeService>(new PhoneFontSizes());
         }
 
@@ -301,6 +305,67 @@ namespace FieldSeekerHost
                 return Task.FromResult(true);
             }
             public void StopListeningForeground() => IsListeningForeground = false;
+        }
+
+        // The files the user picks in the phone's file picker, in order; with none queued the pick is cancelled.
+        public static readonly Queue<string> PickedFiles = new();
+
+        class QueuedFilePicker : IFilePicker
+        {
+            public Task<FileResult> PickAsync(PickOptions options) { lock (PickedFiles) return Task.FromResult(PickedFiles.Count > 0 ? PickedFile(PickedFiles.Dequeue()) : null); }
+            public async Task<IEnumerable<FileResult>> PickMultipleAsync(PickOptions options) => await PickAsync(options) is FileResult file ? new[] { file } : null;
+        }
+
+        // Essentials' portable FileResult can't open its file: its platform read is internal, and a type outside Essentials may
+        // override it only when it ignores Essentials' access checks. So the picked file's type is made at run time, with the
+        // platform read that a phone's file has (open the path).
+        static readonly Func<string, FileResult> PickedFile = MakePickedFile();
+
+        static Func<string, FileResult> MakePickedFile()
+        {
+            var module = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PickedFiles"), AssemblyBuilderAccess.Run).DefineDynamicModule("PickedFiles");
+            var ignore = module.DefineType("System.Runtime.CompilerServices.IgnoresAccessChecksToAttribute", TypeAttributes.Public, typeof(Attribute));
+            var code = ignore.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(string) }).GetILGenerator();
+            code.Emit(OpCodes.Ldarg_0);
+            code.Emit(OpCodes.Call, typeof(Attribute).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes));
+            code.Emit(OpCodes.Ret);
+            ((AssemblyBuilder)module.Assembly).SetCustomAttribute(new CustomAttributeBuilder(ignore.CreateType().GetConstructor(new[] { typeof(string) }), new object[] { typeof(FileBase).Assembly.GetName().Name }));
+            var type = module.DefineType("PickedFile", TypeAttributes.Public, typeof(FileResult));
+            code = type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(string) }).GetILGenerator();
+            code.Emit(OpCodes.Ldarg_0);
+            code.Emit(OpCodes.Ldarg_1);
+            code.Emit(OpCodes.Call, typeof(FileResult).GetConstructor(new[] { typeof(string) }));
+            code.Emit(OpCodes.Ret);
+            var read = typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic);
+            var open = type.DefineMethod(read.Name, MethodAttributes.Assembly | MethodAttributes.Virtual | MethodAttributes.HideBySig, read.ReturnType, Type.EmptyTypes);
+            code = open.GetILGenerator();
+            code.Emit(OpCodes.Ldarg_0);
+            code.Emit(OpCodes.Call, typeof(FileBase).GetProperty(nameof(FileBase.FullPath)).GetMethod);
+            code.Emit(OpCodes.Call, typeof(File).GetMethod(nameof(File.OpenRead)));
+            code.Emit(OpCodes.Call, typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(typeof(Stream)));
+            code.Emit(OpCodes.Ret);
+            type.DefineMethodOverride(open, read);
+            var made = type.CreateType();
+            return path => (FileResult)Activator.CreateInstance(made, path);
+        }
+
+        // The share sheet hands each shared file on to another app; here that app is a folder of this machine.
+        public static string SharedFolder => Path.Combine(Home, "shared");
+
+        class FolderShare : IShare
+        {
+            public Task RequestAsync(ShareTextRequest request) => throw new NotSupportedException("The app shares files only.");
+            public Task RequestAsync(ShareFileRequest request) => Keep(new[] { request.File });
+            public Task RequestAsync(ShareMultipleFilesRequest request) => Keep(request.Files);
+            static Task Keep(IEnumerable<ShareFile> files)
+            {
+                Directory.CreateDirectory(SharedFolder);
+                foreach (var file in files)
+                {
+                    File.Copy(file.FullPath, Path.Combine(SharedFolder, file.FileName), true);
+                }
+                return Task.CompletedTask;
+            }
         }
 
         // Sign-in is a plain stand-in: the browser step answers with an authorization code at once.

@@ -26,25 +26,40 @@ namespace FieldSeeker.Tests
         static readonly MapPoint[] Line = { P(-81.39, 28.54), P(-81.38, 28.54) };
         static readonly MapPoint[] Square = { P(-81.365, 28.53), P(-81.361, 28.53), P(-81.361, 28.534), P(-81.365, 28.534) };
 
-        [Fact]
-        public async Task MeasuringALineShowsItsLength()
+        [Theory]
+        [InlineData("Line")]
+        [InlineData("Polygon")]
+        public async Task MeasuringShowsTheLineLengthOrPolygonArea(string kind)
         {
             await PhoneHost.Main;
             var dashboard = await Drive.Dashboard();
-            PhoneHost.Answers.Enqueue("Line");
+            PhoneHost.Answers.Enqueue(kind);
             Ui.Tap(dashboard, "Measure_Tapped");
             var map = await Ui.Page<WebmapView>();
             var model = (WebmapViewModel)map.BindingContext;
             var sketch = map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").SketchEditor;
-            await Ui.WaitFor(() => sketch.CompleteCommand.CanExecute(null) || sketch.CancelCommand.CanExecute(null), "the line sketch");
-            foreach (var point in Line)
+            await Ui.WaitFor(() => sketch.CompleteCommand.CanExecute(null) || sketch.CancelCommand.CanExecute(null), "the sketch");
+            // A tenth of the square's side: about 0.428 acres, shown in sq ft.
+            foreach (var point in kind == "Line" ? Line : Square.Select(p => P(-81.365 + (p.X + 81.365) / 10, 28.53 + (p.Y - 28.53) / 10)))
             {
                 // The finger on the map: no platform view draws it here, so the tap goes to the sketch as the map view hands it on.
+                // A finger taps at a pace the label keeps up with (the area label awaits a unit look-up): the next tap comes
+                // once the label shows this one.
+                model.MeasurementValue = null;
                 typeof(SketchEditor).GetMethod("AddVertex", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sketch, new object[] { point });
+                await Ui.WaitFor(() => model.MeasurementValue, "the measurement label");
             }
-            var shown = await Ui.WaitFor(() => model.MeasurementValue?.Contains(' ') == true ? model.MeasurementValue.Split(' ') : null, "the length label");
-            var metres = Convert.ToDouble(shown[0]) * (shown[1] == "Feet" ? 0.3048 : shown[1] == "Miles" ? 1609.344 : 1);
-            Assert.InRange(metres, 970, 985);
+            var shown = model.MeasurementValue.Split(' ', 2);
+            var value = Convert.ToDouble(shown[0]);
+            if (kind == "Line")
+            {
+                Assert.InRange(value * (shown[1] == "Feet" ? 0.3048 : shown[1] == "Miles" ? 1609.344 : 1), 970, 985);
+            }
+            else
+            {
+                Assert.Equal("Sq. Feet", shown[1]);
+                Assert.InRange(value, 0.420 * 43560, 0.436 * 43560);
+            }
         }
 
         [Fact]

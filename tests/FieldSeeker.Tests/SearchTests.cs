@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using FieldSeeker.Controls;
@@ -78,7 +79,7 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task ASavedSearchIsListedOnTheSavedSearchesPage()
+        public async Task ASavedSearchIsListedRunExportedDeletedAndImported()
         {
             await PhoneHost.Main;
             var results = await SearchPointsNamed("Cemetery");
@@ -95,6 +96,112 @@ namespace FieldSeeker.Tests
             var entry = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<SaveSearchInformation>)?.FirstOrDefault(s => s.DisplayName == name), "the saved search");
             Assert.Contains("Cemetery", entry.SearchQuery);
             Assert.Equal(AppSetting.Layers.PointLocation, entry.FeaturelayerName);
+
+            // Run: the saved search lists its result; back returns to the saved searches.
+            var before = list.ItemsSource;
+            list.SelectedItem = entry;
+            var rerun = await Ui.Page<SearchResultPage>();
+            Assert.Equal("Cemetery Urns", ((IEnumerable<SearchResultInformation>)rerun.FindByName<CollectionView>("SearchResultCollection").ItemsSource).Single().LocationName);
+            Drive.Nav.SendBackButtonPressed();
+            await Ui.WaitFor(() => Ui.Top == saved, "the saved searches again");
+            string record = name + "#" + entry.SearchQuery + "#" + entry.FeaturelayerName;
+            SaveSearchInformation Listed() => (list.ItemsSource as IEnumerable<SaveSearchInformation>)?.FirstOrDefault(s => s.DisplayName == name);
+            // Export: the ticked search goes to the share sheet as a file.
+            // Back on the page, the list is read again; the search is ticked in the new list.
+            (await Ui.WaitFor(() => list.ItemsSource != before ? Listed() : null, "the saved searches read again")).IsSearchSelect = true;
+            Drive.Press(saved, "Export");
+            var shared = Path.Combine(PhoneHost.SharedFolder, "SaveSearch.txt");
+            await Ui.WaitFor(() => File.Exists(shared) && File.ReadAllText(shared) == record, "the exported search");
+            // Delete: a swipe on the row takes the search out of the list and the file.
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = Listed();
+            row.Parent = list;
+            ((Microsoft.Maui.ISwipeItem)((SwipeView)row).RightItems.Single()).OnInvoked();
+            await Ui.WaitFor(() => Listed() == null, "the search deleted");
+            Assert.DoesNotContain(record, File.ReadAllText(file));
+            // Import: the exported file, picked, brings the search back.
+            lock (PhoneHost.PickedFiles) PhoneHost.PickedFiles.Enqueue(shared);
+            Drive.Press(saved, "Import");
+            Assert.Equal(entry.SearchQuery, (await Ui.WaitFor(Listed, "the imported search")).SearchQuery);
+            Assert.Contains(record, File.ReadAllText(file));
+        }
+
+        // From the Custom tab: the search source is chosen (a layer, or area types), "Add Expression" or "Add Set" opens the
+        // expression page, each row gets NAME, an operator and a value (a set's rows all true), and Apply lists the names found.
+        static async Task<IEnumerable<string>> CustomSearch(Func<CustomSearchPage, Task> choose, string add, params (string Operator, string Value)[] rows)
+        {
+            Ui.Tap(await Drive.Dashboard(), "Search");
+            Ui.Tap(await Ui.Page<StandardSearchPage>(), "Custom");
+            var custom = await Ui.Page<CustomSearchPage>();
+            await choose(custom);
+            Drive.Press(custom, add);
+            var set = await Ui.Page<AddSetExpressionPage>();
+            // No platform draws the expression list here: its rows are made from the list's own template.
+            var list = Ui.All(set).OfType<CollectionView>().Single();
+            foreach (var (model, (op, value)) in ((IEnumerable<QueryModel>)list.ItemsSource).Zip(rows))
+            {
+                var row = (View)list.ItemTemplate.CreateContent();
+                row.BindingContext = model;
+                row.Parent = list;
+                await Ui.Pick(row.FindByName<CustomPicker>("ExpressionPicker"), "NAME");
+                await Ui.Pick(row.FindByName<CustomPicker>("StatusPicker"), op);
+                row.FindByName<CustomEntryField>("StringValueEntry").Text = value;
+            }
+            if (rows.Length > 1)
+            {
+                Drive.All<Button>(Ui.All(set).OfType<BoolValueControl>().First(b => b.AutomationId == "AllAnycontrollerID")).First().SendClicked();
+            }
+            Drive.Press(set, "Ok");
+            await Ui.WaitFor(() => Ui.Top == custom, "the custom search page again");
+            Drive.Press(custom, "Apply");
+            var results = await Ui.Page<SearchResultPage>();
+            return ((IEnumerable<SearchResultInformation>)results.FindByName<CollectionView>("SearchResultCollection").ItemsSource).Select(r => r.LocationName).OrderBy(n => n);
+        }
+
+        [Fact]
+        public async Task ACustomSearchListsExactlyTheMatchingFeatures()
+        {
+            await PhoneHost.Main;
+            var token = Guid.NewGuid().ToString("N")[..6];
+            var point = new MapPoint(-81.37, 28.55, SpatialReferences.Wgs84);
+            var corners = new[] { point, new MapPoint(-81.36, 28.55, SpatialReferences.Wgs84), new MapPoint(-81.36, 28.56, SpatialReferences.Wgs84) };
+            var line = new PolylineBuilder(SpatialReferences.Wgs84);
+            var area = new PolygonBuilder(SpatialReferences.Wgs84);
+            line.AddPoints(corners);
+            area.AddPoints(corners);
+            var seeds = new (string Layer, string Name, Geometry Shape)[]
+            {
+                (AppSetting.Layers.TrapLocation, "Trap A" + token, point), (AppSetting.Layers.TrapLocation, "Trap B" + token, point),
+                (AppSetting.Layers.PointLocation, "Pond" + token, point), (AppSetting.Layers.LineLocation, "Ditch" + token, line.ToGeometry()),
+                (AppSetting.Layers.PolygonLocation, "Marsh" + token, area.ToGeometry()),
+            };
+            var added = new List<(ServiceFeatureTable, Feature)>();
+            try
+            {
+                foreach (var seed in seeds)
+                {
+                    var table = await Drive.Table(seed.Layer);
+                    added.Add((table, await Drive.Add(table, new Dictionary<string, object> { ["NAME"] = seed.Name, ["ZONE"] = "Zone 1" }, seed.Shape)));
+                }
+                Assert.Equal(new[] { "Trap A" + token }, await CustomSearch(custom => Ui.Pick(Ui.All(custom).OfType<CustomPicker>().Single(p => p.AutomationId == "SELECTLAYERID"),
+                    AppSetting.Layers.TrapLocation), "Add Set", ("contains", token), ("does not contain", "B")));
+                // The area filter: the Point and Line types instead of a layer.
+                Assert.Equal(new[] { "Ditch" + token, "Pond" + token }, await CustomSearch(async custom =>
+                {
+                    foreach (var type in new[] { "Point", "Line" })
+                    {
+                        Drive.Tap(Ui.All(custom).OfType<Frame>().Single(f => f.ClassId == type));
+                        await Ui.WaitFor(() => !((CustomSearchViewModel)custom.BindingContext).IsBusy, type + " features");
+                    }
+                }, "Add Expression", ("contains", token)));
+            }
+            finally
+            {
+                foreach (var (table, feature) in added)
+                {
+                    await Drive.Delete(table, new[] { feature });
+                }
+            }
         }
 
         [Fact]
