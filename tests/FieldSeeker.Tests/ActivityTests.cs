@@ -38,13 +38,13 @@ namespace FieldSeeker.Tests
             return await Ui.Page<RecordActivityList>();
         }
 
-        // Chooses an activity, then the first location the form lists, as the user taps them.
-        static async Task<Page> Open(string activity)
+        // Chooses an activity, then the location the form lists first (or the one titled `title`), as the user taps them.
+        static async Task<Page> Open(string activity, string title = null)
         {
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs(activity));
             var form = await Ui.Page<RecordActivityForm>();
             var list = form.FindByName<ListView>("RecordActivityListView");
-            var first = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a location for " + activity);
+            var first = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(o => title == null || Ui.Field<string>(o, "Title") == title), "a location for " + activity);
             list.SelectedItem = first;
             var page = await Ui.WaitFor(() => Ui.Top != form ? Ui.Top : null, "the " + activity + " form");
             // A user fills the form once it is built (the busy indicator is gone).
@@ -82,6 +82,17 @@ namespace FieldSeeker.Tests
 
         static bool Links(Feature child, string key, Feature parent) => child.Attributes[key]?.ToString() == parent.Attributes["GlobalID"].ToString();
 
+        // The area a site visit sends the user to draw on the map (a treatment's or a PTA's).
+        static async Task<WebmapView> DrawArea()
+        {
+            var map = await Ui.Page<WebmapView>();
+            await Task.Delay(500);
+            TapMap(map, -81.356, 28.585);
+            TapMap(map, -81.354, 28.585);
+            TapMap(map, -81.354, 28.587);
+            return map;
+        }
+
         [Fact]
         public async Task ASiteVisitStoresItsTreatmentStockAreaAndSample()
         {
@@ -94,12 +105,7 @@ namespace FieldSeeker.Tests
             // Add Treatment, then draw its area on the map (the config asks) and fill the treatment form that opens.
             await Ui.Call(form, "AddTreatment_Tapped", null, null);
             await Drive.Answer("Yes");
-            var map = await Ui.Page<WebmapView>();
-            await Task.Delay(500);
-            TapMap(map, -81.356, 28.585);
-            TapMap(map, -81.354, 28.585);
-            TapMap(map, -81.354, 28.587);
-            Drive.Press(map, "Apply");
+            Drive.Press(await DrawArea(), "Apply");
             var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
             await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
             Input<CustomEntryField>(treatment, "QTY-").Text = "2.5";
@@ -151,6 +157,58 @@ namespace FieldSeeker.Tests
             await Ui.WaitFor(() => location.ObjAttributesValueDictionary != shown, "the location shown again from its stored row");
         }
 
+        // J9 Add PTA both ways in one visit: a drawn one is stored in its zone when the map applies it and the visit opens again;
+        // one from a nearby polygon takes the polygon's shape and is stored when the map shows again after the visit.
+        [Fact]
+        public async Task ProposedTreatmentAreasAreDrawnOrTakenFromANearbyPolygon()
+        {
+            await PhoneHost.Main;
+            var pond = (await Rows(AppSetting.Layers.PolygonLocation, "NAME = 'Retention Pond 12'")).Single();
+            var form = await Open("Site Visit");
+            foreach (var way in new[] { "Draw in Partial Area", "Select Existing Nearby Polygons" })
+            {
+                PhoneHost.Answers.Enqueue(way);
+                await Ui.Call(form, "AddPTA_Tapped", null, null);
+                if (way == "Draw in Partial Area")
+                {
+                    Ui.Tap(await DrawArea(), "Save");
+                }
+                else
+                {
+                    var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
+                    list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a nearby polygon");
+                }
+                var pta = await Built(await Ui.Page<AddNewLocation>(), "NAME-");
+                Input<CustomEntryField>(pta, "NAME-").Text = way;
+                await Ui.Call(pta, "ApplyButton_Clicked", null, EventArgs.Empty);
+                if (way == "Draw in Partial Area")
+                {
+                    Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+                    await Ui.WaitUntil(async () => (await Rows("ProposedTreatmentArea", "NAME = '" + way + "' AND ZONE = 'Zone 1'")).Count == 1, "the drawn PTA");
+                }
+                form = await Ui.Page<SiteVisitMosquitoInspection>();
+                await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
+            }
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<WebmapView>();
+            Feature taken = null;
+            await Ui.WaitUntil(async () => (taken = (await Rows("ProposedTreatmentArea", "NAME = 'Select Existing Nearby Polygons'")).SingleOrDefault()) != null, "the pond's PTA");
+            await Ui.WaitFor(() => !FieldSeeker.Helpers.AppPreFillData.IsExistingPTALocation, "the map done with the PTA");
+            Assert.True(GeometryEngine.Distance(taken.Geometry.Extent.GetCenter(), pond.Geometry.Extent.GetCenter()) < 1e-9);
+        }
+
+        // A feature service gives null for an empty habitat: the site visit form still builds on such a location.
+        [Fact]
+        public async Task ASiteVisitFormBuildsOnALocationWithNoHabitat()
+        {
+            await PhoneHost.Main;
+            var name = "Pool " + Guid.NewGuid().ToString("N")[..6];
+            var points = await Drive.Table(AppSetting.Layers.PointLocation);
+            var pool = await Drive.Add(points, new Dictionary<string, object> { ["NAME"] = name, ["ZONE"] = "Zone 1" }, new MapPoint(-81.376, 28.57, SpatialReferences.Wgs84));
+            await Built(await Open("Site Visit", name), "COMMENTS-");
+            await Drive.Delete(points, new[] { pool });
+        }
+
         [Fact]
         public async Task AQaInspectionStoresItsCommentsLarvaeCountAndProductObservation()
         {
@@ -184,21 +242,28 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows("QAProductObservation")).Any(r => Links(r, "QAINSP_ID", qa) && (string)r.Attributes["PRODUCT"] == "BTI"), "the product observation");
         }
 
+        // Each record comes back through its location with the comment typed; Activities and Time opens its form directly and stores a time card.
         [Fact]
-        public async Task TrapDataAndRodentInspectionsComeBackThroughTheirLocations()
+        public async Task ActivityRecordsComeBackThroughTheirLocationsWithWhatWasTyped()
         {
             await PhoneHost.Main;
-            foreach (var (activity, layer, name) in new[] { ("Trap Data", AppSetting.Layers.TrapLocation, "Trap 1"), ("Rodent Inspection", AppSetting.Layers.RodentLocation, "Rodent Site 1") })
+            foreach (var (activity, layer, name) in new[] { ("Trap Data", AppSetting.Layers.TrapLocation, "Trap 1"), ("Rodent Inspection", AppSetting.Layers.RodentLocation, "Rodent Site 1"),
+                ("Landing Count", AppSetting.Layers.LandingCountLocation, "Landing Site 1"), ("Sample Activity", AppSetting.Layers.SampleLocation, "Sample Site 1") })
             {
                 var locations = await Drive.Table(layer);
                 var location = (ArcGISFeature)(await locations.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = '" + name + "'" })).Single();
-                async Task<int> Related() => (await locations.QueryRelatedFeaturesAsync(location)).Sum(r => r.Count());
-                var before = await Related();
                 var form = await Open(activity);
                 Assert.IsType<RecordActivityUpdateForm>(form);
+                Input<CustomEditor>(form, "COMMENTS-").Text = activity + " seen";
                 await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
-                await Ui.WaitUntil(async () => await Related() > before, "the new record of " + name);
+                await Ui.WaitUntil(async () => (await locations.QueryRelatedFeaturesAsync(location)).SelectMany(r => r).Any(r => r.GetAttributeValue("COMMENTS") as string == activity + " seen"), "the new record of " + name);
             }
+            await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Activities and Time"));
+            var card = await Built(await Ui.Page<RecordActivityUpdateForm>(), "COMMENTS-");
+            Input<CustomEditor>(card, "COMMENTS-").Text = "Truck washed";
+            await Ui.Call(card, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => (await Rows("TimeCard", "COMMENTS = 'Truck washed'")).Count == 1, "the time card");
+            await Ui.Page<RecordActivityList>();
         }
 
         static async Task<Feature> Drain(string id) => (await Rows("StormDrain", "SDID = '" + id + "'")).Single();

@@ -283,7 +283,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             // Skip the habitat highlight when returning from a PTA or treatment draw. That path
             // restores its state in the info-mode branch instead.
             if (!AppSetting.IsPtaDraw && !AppSetting.IsTreatmentDraw && ObjAttributesValueDictionary.ContainsKey("HABITAT")) {
-                var habitateStr = ObjAttributesValueDictionary["HABITAT"].ToString();
+                var habitateStr = ObjAttributesValueDictionary["HABITAT"]?.ToString();
                 if (!string.IsNullOrEmpty(habitateStr)) {
                     HabitatList.Add(habitateStr);
                 }
@@ -356,7 +356,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             }
             if (IsInfoMode) {
                 if (AppSetting.IsTreatmentDraw && ObjAttributesValueDictionary.ContainsKey("HABITAT")) {
-                    var habitateStr = ObjAttributesValueDictionary["HABITAT"].ToString();
+                    var habitateStr = ObjAttributesValueDictionary["HABITAT"]?.ToString();
                     if (!string.IsNullOrEmpty(habitateStr)) {
                         HabitatList.Add(habitateStr);
                     }
