@@ -134,6 +134,8 @@ namespace FieldSeeker.Tests
             Ui.Tap(await Ui.Page<StandardSearchPage>(), "Custom");
             var custom = await Ui.Page<CustomSearchPage>();
             await choose(custom);
+            // The chosen features are read behind the page's loader; Add Expression/Add Set do nothing while it shows.
+            await Ui.WaitFor(() => !((CustomSearchViewModel)custom.BindingContext).IsBusy, "the chosen features");
             Drive.Press(custom, add);
             var set = await Ui.Page<AddSetExpressionPage>();
             // No platform draws the expression list here: its rows are made from the list's own template.
@@ -183,8 +185,9 @@ namespace FieldSeeker.Tests
                     var table = await Drive.Table(seed.Layer);
                     added.Add((table, await Drive.Add(table, new Dictionary<string, object> { ["NAME"] = seed.Name, ["ZONE"] = "Zone 1" }, seed.Shape)));
                 }
+                // LIKE ignores case and the token is hex, so the set excludes "Trap B", not a bare "B" the token may hold.
                 Assert.Equal(new[] { "Trap A" + token }, await CustomSearch(custom => Ui.Pick(Ui.All(custom).OfType<CustomPicker>().Single(p => p.AutomationId == "SELECTLAYERID"),
-                    AppSetting.Layers.TrapLocation), "Add Set", ("contains", token), ("does not contain", "B")));
+                    AppSetting.Layers.TrapLocation), "Add Set", ("contains", token), ("does not contain", "Trap B")));
                 // The area filter: the Point and Line types instead of a layer.
                 Assert.Equal(new[] { "Ditch" + token, "Pond" + token }, await CustomSearch(async custom =>
                 {
