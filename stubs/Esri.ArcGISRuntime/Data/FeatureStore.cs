@@ -102,7 +102,7 @@ namespace Esri.ArcGISRuntime.Data
                     HasAttachments = (bool?)json["attachments"] ?? false,
                     Features = json["features"]?.AsArray() ?? new JsonArray(),
                 };
-                def.DisplayName = (string)json["title"] ?? def.Name;
+                def.DisplayName = def.Name;
                 def.PopupTitle = (string)json["popupTitle"];
                 def.EditFields = new EditFieldsInfo { CreationDateField = "CreationDate", CreatorField = "Creator", EditDateField = "EditDate", EditorField = "Editor" };
                 var specs = new List<string> { "OBJECTID|OID", "GlobalID|GlobalID", "CreationDate|Date", "Creator|Text|128", "EditDate|Date", "Editor|Text|128" };
