@@ -119,6 +119,8 @@ namespace FieldSeeker.Tests
             Input<CustomEntryField>(sample, "QTY-").Text = "12";
             await Ui.Call(sample, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<SiteVisitMosquitoInspection>();
+            // The visit ends showing its next inspection date, which is stored on its location.
+            var next = Input<CustomDateTimePicker>(form, "NEXTACTIONDATESCHEDULED-").DateValue.Date;
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
             // The inspection, its sample, the treatment with its area, the stock and last the stock's transaction are stored.
             await Ui.WaitUntil(async () => (await Rows("ProductInventoryTransactions")).Count > transactions, "the treatment's transaction");
@@ -131,6 +133,11 @@ namespace FieldSeeker.Tests
             Assert.IsType<Polygon>((await Rows("TreatmentArea")).Single(r => Links(r, "TREAT_ID", treated)).Geometry);
             var stored = (await Rows("InspectionSample")).Single(r => Links(r, "INSP_ID", inspection));
             Assert.Equal(12, (await Rows("InspectionSampleDetail")).Single(r => Links(r, "INSPSAMPLE_ID", stored)).Attributes["QTY"]);
+            // The visited location, of whichever kind the list gave first.
+            async Task<Feature> Location() => (await Task.WhenAll(new[] { "Point", "Line", "Polygon" }.Select(async kind => (await Rows(kind + "Location")).SingleOrDefault(r => Links(inspection, kind.ToUpper() + "LOCID", r))))).Single(r => r != null);
+            // The treated product's duration schedules the next inspection.
+            Assert.Equal(DateTime.Today.AddDays(Convert.ToDouble((await Rows("Product", "NAME = 'BTI'")).Single().Attributes["DURATION"])), next);
+            await Ui.WaitUntil(async () => ((await Location()).Attributes["NEXTACTIONDATESCHEDULED"] as DateTimeOffset?)?.LocalDateTime.Date == next, "the location's next inspection date");
         }
 
         // J8 -> Activity -> Site Visit: once the visit is stored, the location's form shows the location again.
@@ -194,7 +201,7 @@ namespace FieldSeeker.Tests
             Feature taken = null;
             await Ui.WaitUntil(async () => (taken = (await Rows("ProposedTreatmentArea", "NAME = 'Select Existing Nearby Polygons'")).SingleOrDefault()) != null, "the pond's PTA");
             await Ui.WaitFor(() => !FieldSeeker.Helpers.AppPreFillData.IsExistingPTALocation, "the map done with the PTA");
-            Assert.True(GeometryEngine.Distance(taken.Geometry.Extent.GetCenter(), pond.Geometry.Extent.GetCenter()) < 1e-9);
+            Assert.True(GeometryEngine.Distance(taken.Geometry.Extent.GetCenter(), pond.Geometry.Extent.GetCenter()) < 1e-6);
         }
 
         // A feature service gives null for an empty habitat: the site visit form still builds on such a location.
@@ -315,10 +322,10 @@ namespace FieldSeeker.Tests
             {
                 // The drain keeps its place after its treatment or dry mark.
                 var stored = await Drain(drain.GetAttributeValue("SDID").ToString());
-                Assert.True(GeometryEngine.Distance(stored.Geometry, drain.Geometry) < 1e-9);
+                Assert.True(GeometryEngine.Distance(stored.Geometry, drain.Geometry) < 1e-6);
                 var related = await table.QueryRelatedFeaturesAsync((ArcGISFeature)stored);
                 var row = Assert.Single(related.Single(r => r.RelatedTable.TableName == (drain == drains[2] ? "MosquitoInspection" : "Treatment")));
-                Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-9);
+                Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-6);
             }
         }
 

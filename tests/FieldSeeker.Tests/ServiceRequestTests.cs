@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Esri.ArcGISRuntime.Data;
+using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
@@ -10,7 +11,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J15 service requests: the bottom menu's list searched by address; the open request accepted is assigned, then rectified with
+    // J15 service requests: the bottom menu's list searched by address and reloaded, a request's distance from the crew; the open request accepted is assigned, then rectified with
     // a comment it is listed under Rectified with its status timestamp stored.
     [Collection("app")]
     public class ServiceRequestTests
@@ -54,6 +55,16 @@ namespace FieldSeeker.Tests
             var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
             Assert.True(stamp.statusUpdateTimestamp > 0);
             await Drive.Answer("OK");
+
+            // A request filed since the list was read, about 1 km north of the crew: the reload icon lists it, with its distance.
+            var crew = new MapPoint(-81.379, 28.532, SpatialReferences.Wgs84);
+            PhoneHost.MoveTo(crew.Y, crew.X);
+            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), crew) < 1e-7, "the GPS at the crew");
+            var filed = await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "7 Oak Ave", ["STATUS"] = "Open", ["ASSIGNEDTECH"] = "fieldtech", ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
+            Ui.Tap(page, "imgReloadRequests");
+            var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.FirstOrDefault(r => r.ObjcetID.ToString() == filed.GetAttributeValue("OBJECTID").ToString()), "the new request after the reload");
+            Assert.InRange(listed.DistanceMiles.EndsWith(" mi") ? listed.Distance * 1.609344 : listed.Distance, 0.97, 1.03);
+            await Drive.Delete(table, new[] { filed });
         }
     }
 }

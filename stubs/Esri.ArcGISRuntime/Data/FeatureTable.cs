@@ -24,7 +24,9 @@ namespace Esri.ArcGISRuntime.Data
         public IReadOnlyList<Field> EditableAttributeFields => Def.Fields.Where(x => x.IsEditable).ToList();
         public bool HasAttachments => Def.HasAttachments;
         public GeometryType GeometryType => Def.GeometryType == null ? GeometryType.Unknown : Enum.Parse<GeometryType>(Def.GeometryType);
-        public SpatialReference SpatialReference => SpatialReferences.Wgs84;
+        /// <summary>Features are given and taken in Web Mercator, as a hosted feature service keeps them; the store holds SHAPE in degrees.</summary>
+        public SpatialReference SpatialReference => SpatialReferences.WebMercator;
+        private static SpatialReference Stored => SpatialReferences.Wgs84;
         public long NumberOfFeatures => Store == null ? 0 : Store.Count(Def);
         public Layer Layer { get; internal set; }
         public PopupDefinition PopupDefinition => _popupDefinition ??= new PopupDefinition(this);
@@ -58,8 +60,7 @@ namespace Esri.ArcGISRuntime.Data
             NetTopologySuite.Geometries.Geometry filter = null;
             if (parameters.Geometry != null)
             {
-                var geometry = parameters.Geometry.SpatialReference != null && parameters.Geometry.SpatialReference.Wkid != SpatialReference.Wkid ? GeometryEngine.Project(parameters.Geometry, SpatialReference) : parameters.Geometry;
-                filter = geometry.ToNts();
+                filter = InStore(parameters.Geometry).ToNts();
             }
             var rows = Store.Select(Def, parameters.WhereClause, parameters.OrderByFields, filter == null ? parameters.MaxFeatures : 0, extraWhere, values ?? Array.Empty<object>());
             var features = new List<Feature>();
@@ -73,11 +74,7 @@ namespace Esri.ArcGISRuntime.Data
                 Geometry.Geometry geometry = null;
                 if (shape != null && parameters.ReturnGeometry)
                 {
-                    geometry = Geometry.Geometry.FromNts(shape, SpatialReference);
-                    if (parameters.OutSpatialReference != null && parameters.OutSpatialReference.Wkid != SpatialReference.Wkid)
-                    {
-                        geometry = GeometryEngine.Project(geometry, parameters.OutSpatialReference);
-                    }
+                    geometry = GeometryEngine.Project(Geometry.Geometry.FromNts(shape, Stored), parameters.OutSpatialReference ?? SpatialReference);
                 }
                 features.Add(NewFeature(row.Attributes, geometry));
                 if (parameters.MaxFeatures > 0 && features.Count >= parameters.MaxFeatures)
@@ -94,9 +91,11 @@ namespace Esri.ArcGISRuntime.Data
             {
                 return null;
             }
-            var geometry = feature.Geometry.SpatialReference != null && feature.Geometry.SpatialReference.Wkid != SpatialReference.Wkid ? GeometryEngine.Project(feature.Geometry, SpatialReference) : feature.Geometry;
-            return new WKTWriter().Write(geometry.ToNts());
+            return new WKTWriter().Write(InStore(feature.Geometry).ToNts());
         }
+
+        /// <summary>A geometry with no spatial reference is taken as the table's.</summary>
+        private Geometry.Geometry InStore(Geometry.Geometry geometry) => GeometryEngine.Project(geometry.SpatialReference == null ? Geometry.Geometry.FromNts(geometry.ToNts(), SpatialReference) : geometry, Stored);
 
         internal virtual void Staged(EditResult result)
         {

@@ -626,7 +626,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
 
         private void OnReloadRequestIconTapped(object sender, TappedEventArgs e)
         {
-
+            OnReloadRequestIconTapped(sender, (EventArgs)e);
         }
     }
 }
