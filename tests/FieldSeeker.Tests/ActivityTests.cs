@@ -338,8 +338,9 @@ namespace FieldSeeker.Tests
             Ui.Tap(await Drive.Dashboard(), "field_scouting_Tapped");
             var map = await Ui.Page<WebmapView>();
             var scouting = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
-            // Larvae and no larvae in the pond, then dry well outside it; each dip is taken where the crew stands.
-            var dips = new[] { (28.531, -81.364, "Larvae", 2), (28.533, -81.362, "Wet No Larvae", 1), (28.545, -81.35, "Dry", 3) };
+            // Larvae and no larvae in the pond, no larvae on its bank (4 m out, within the 10 m proximity), then dry well outside it;
+            // each dip is taken where the crew stands.
+            var dips = new[] { (28.531, -81.364, "Larvae", 2), (28.533, -81.362, "Wet No Larvae", 1), (28.53404, -81.363, "Wet No Larvae", 1), (28.545, -81.35, "Dry", 3) };
             foreach (var (lat, lon, dip, _) in dips)
             {
                 PhoneHost.MoveTo(lat, lon);
@@ -349,14 +350,14 @@ namespace FieldSeeker.Tests
             }
             Ui.Tap(scouting, "Finish");
             var summary = await Ui.Page<FieldSeeker.Views.FieldScouting.ScoutingDipsSummary>();
-            // The pond's inspection counts its two dips, one with larvae; the third is out of its area.
+            // The pond's inspection counts its three dips (the bank's too), one with larvae; the last is out of its area.
             Feature inspection = null;
             await Ui.WaitUntil(async () => (inspection = (await Rows("MosquitoInspection")).SingleOrDefault(r => Equals(r.GetAttributeValue("POLYGONLOCID"), pond.GetAttributeValue("GlobalID")))) != null, "the pond's inspection");
-            Assert.Equal((short)2, inspection.GetAttributeValue("NUMDIPS"));
+            Assert.Equal((short)3, inspection.GetAttributeValue("NUMDIPS"));
             Assert.Equal((short)1, inspection.GetAttributeValue("POSDIPS"));
             Assert.Equal("1", Ui.All(summary).OfType<Label>().SkipWhile(l => l.Text != "Out of Area").ElementAt(1).Text);
             Drive.Press(summary, "Submit");
-            await Ui.WaitUntil(async () => (await Rows("FieldScoutingLog")).Count == logs + 3, "the three dips stored");
+            await Ui.WaitUntil(async () => (await Rows("FieldScoutingLog")).Count == logs + 4, "the four dips stored");
             foreach (var ((lat, lon, _, type), row) in dips.Zip((await Rows("FieldScoutingLog")).Skip(logs)))
             {
                 Assert.Equal((short)type, row.GetAttributeValue("STATUS"));

@@ -1126,18 +1126,17 @@ namespace FieldSeeker.ViewModels
                                                     this.LblZone2Val = this.ObjAttributeValueDictionary[AppSetting.Field.Zone2] == null ? string.Empty : this.ObjAttributeValueDictionary[AppSetting.Field.Zone2].ToString();
                                                     var lineMiles = FieldSeekerMAUI.Helpers.Common.GetLineLengthByGeom(feature.Geometry);
                                                     var unit = string.Empty;
-                                                    // Lengths over one mile stay in miles, and one mile
-                                                    // or less is shown in feet. For example, 0.25 gives
-                                                    // about 1320 feet, and exactly 1 gives about 5280
-                                                    // feet.
-                                                    if (lineMiles > 1)
-                                                    {
-                                                        unit = "Miles";
-                                                    }
-                                                    else
+                                                    // The spray form takes the length in feet (US) or
+                                                    // metres, as for a drawn barrier line.
+                                                    if (AppSetting.MeasureMentType.ToLower().Equals("US".ToLower()))
                                                     {
                                                         lineMiles = lineMiles * 5279.998366494719;
                                                         unit = "Feet";
+                                                    }
+                                                    else
+                                                    {
+                                                        lineMiles = lineMiles * 1609.344;
+                                                        unit = "m";
                                                     }
                                                     this.ObjAttributeValueDictionary.Add("LineLength", lineMiles);
                                                     this.ObjAttributeValueDictionary.Add(AppSetting.Field.Unit, unit);

@@ -295,18 +295,15 @@ namespace FieldSeeker.ViewModels
                     if (PointArrayList.Count > 0)
                     {
                         double MeasurementValue = FieldSeekerMAUI.Helpers.Common.GetPolygonAreaByGeom(WebmapViewModel.GetPolygonGeometry);
-                        // This branch ignores MeasureMentType, so its units are always acres or
-                        // square feet. Exactly 1 acre is not greater than 1 and is shown as 43560
-                        // Sq. Feet.
-                        if (MeasurementValue > 1)
+                        // The form takes the area as acres (US) or hectares, as in the sketch branch.
+                        if (AppSetting.MeasureMentType.ToLower().Equals("US".ToLower()))
                         {
                             MeasurementUnit = "Acres";
                         }
                         else
                         {
-                            // Acres to square feet, for example 0.25 * 43560 = 10890 Sq. Feet.
-                            MeasurementValue = MeasurementValue * 43560;
-                            MeasurementUnit = "Sq. Feet";
+                            MeasurementUnit = "ha";
+                            MeasurementValue = MeasurementValue * 0.404686;
                         }
                         if (GeometryType == FieldSeekerMAUI.Constants.AppConstant.GeomType.Polygon.ToString())
                         {

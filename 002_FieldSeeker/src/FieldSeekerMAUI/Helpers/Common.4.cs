@@ -95,7 +95,7 @@ namespace FieldSeekerMAUI.Helpers
 
                                         if (GeometryEngine.Contains(PolyGeom, PointGeom))
                                         {
-                                            var Dist = GeometryEngine.Distance(PolyGeom, PointGeom);
+                                            var Dist = GeometryEngine.Distance(GeometryEngine.Project(BufferArea.FinalPolygonsByGPSInfo.PolygonGeomtry, WebMapModel.Webmap.SpatialReference), PointGeom);
 
                                         // A Distance of 0 stands for "no buffer matched yet". The
                                         // first hit is taken as is, and later hits replace it only

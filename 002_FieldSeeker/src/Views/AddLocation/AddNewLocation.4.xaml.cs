@@ -127,7 +127,7 @@ public partial class AddNewLocation
                     {
                         var WidhMath = Convert.ToDouble(ACTGMterWth[0].Text);
                         var LenMath = Convert.ToDouble(ACTGMterLn[0].Text);
-                        if (Lenth_Unit == "Feet") { AcresData = ((WidhMath * LenMath) / (0.00024710516301527604)).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { AcresData = ((WidhMath * LenMath) * (0.00024710516301527604)).ToString() ?? ""; }
                         else if (Lenth_Unit == "Miles") { AcresData = ((WidhMath * LenMath * 5280d) / (0.00024710516301527604)).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {
@@ -279,7 +279,7 @@ public partial class AddNewLocation
                     {
                         var WidhMath = Convert.ToDouble(ACTGMterWth[0].Text);
                         var LenMath = Convert.ToDouble(ACTGMterLn[0].Text);
-                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((WidhMath * LenMath) / (0.00024710516301527604)).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((WidhMath * LenMath) * (0.00024710516301527604)).ToString() ?? ""; }
                         else if (Lenth_Unit == "Miles") { FL_Acres[0].Text = ((WidhMath * LenMath * 5280d) / (0.00024710516301527604)).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {

@@ -229,7 +229,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
     public void Done()
     {
-
+        Navigation.PopAsync();
     }
 
     /// <summary>

@@ -149,6 +149,7 @@ public partial class ServiceRequestPage : ContentPage
 
 			showCrewOnlyCheckbox = new CheckBox { IsChecked = false, VerticalOptions = LayoutOptions.Center };
 			showCrewOnlyCheckbox.CheckedChanged += showCrewOnlyCheckbox_CheckedChanged;
+			showCrewOnlyCheckbox.CheckedChanged += IsAllServiceRequest_CheckedChanged;
 
 			ShowCrewOnlyStackLayout = new StackLayout
 			{

@@ -34,7 +34,7 @@ public partial class ServiceRequestPage : ContentPage
         checkBox.SetBinding(Element.ClassIdProperty, "ObjcetID");
         // Visibility follows the page's multi-selection switch, not the item. The switch is looked
         // up when the card is built, so it must already be loaded by then.
-        checkBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsToggled", source: this.FindByName<Switch>("MultiSelectionSwitch")));
+        checkBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsToggled", source: MultiSelectionSwitch));
         checkBox.SetBinding(Element.AutomationIdProperty, "ObjcetID");
 
         var listIcon = new Image
