@@ -147,11 +147,16 @@ namespace FieldSeeker.Tests
         public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
         {
             await PhoneHost.Main;
+            var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
+            var outside = await Drive.Add(requests, new() { ["REQDESCR"] = "in Zone 2 " + Guid.NewGuid() }, P(-81.25, 28.59));
             await DownloadZone1(await Drive.Dashboard());
             // An edit made offline, in the area's local copy.
             var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
             string note = "offline " + Guid.NewGuid();
             var table = local.GetGeodatabaseFeatureTable(AppSetting.Layers.ServiceRequest);
+            // The copy holds the area's seeded request, not the one outside it.
+            Assert.Equal(new[] { "Biting during the day" }, (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "REQDESCR IN ('Biting during the day', '" + outside.GetAttributeValue("REQDESCR") + "')" })).Select(f => f.GetAttributeValue("REQDESCR")));
+            await Drive.Delete(requests, new[] { outside });
             await table.AddFeatureAsync(table.CreateFeature(new Dictionary<string, object> { ["REQDESCR"] = note, ["STATUS"] = "Open" }, null));
 
             Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");

@@ -5,6 +5,7 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.Portal;
+using WKTReader = NetTopologySuite.IO.WKTReader;
 
 namespace Esri.ArcGISRuntime.Tasks.Offline
 {
@@ -37,7 +38,7 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
 
         public GenerateOfflineMapJob GenerateOfflineMap(GenerateOfflineMapParameters parameters, string downloadDirectory) => new GenerateOfflineMapJob(job =>
         {
-            var package = OfflinePackage.Write(downloadDirectory, parameters.ItemInfo.Title, _map.Item, job);
+            var package = OfflinePackage.Write(downloadDirectory, parameters.ItemInfo.Title, _map.Item, parameters.AreaOfInterest, job);
             return new GenerateOfflineMapResult { OfflineMap = package.Maps.First(), MobileMapPackage = package };
         });
 
@@ -45,15 +46,15 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
 
         public DownloadPreplannedOfflineMapJob DownloadPreplannedOfflineMap(DownloadPreplannedOfflineMapParameters parameters, string downloadDirectory) => new DownloadPreplannedOfflineMapJob(job =>
         {
-            var package = OfflinePackage.Write(downloadDirectory, parameters.PreplannedMapArea.PortalItem.Title, parameters.PreplannedMapArea.PortalItem, job);
+            var package = OfflinePackage.Write(downloadDirectory, parameters.PreplannedMapArea.PortalItem.Title, parameters.PreplannedMapArea.PortalItem, parameters.PreplannedMapArea.AreaOfInterest, job);
             return new DownloadPreplannedOfflineMapResult { OfflineMap = package.Maps.First(), MobileMapPackage = package };
         });
     }
 
     internal static partial class OfflinePackage
     {
-        /// <summary>Writes package.info, a map file, the basemap's tile package and each feature service's local copy into the folder, then opens it.</summary>
-        public static MobileMapPackage Write(string directory, string title, Item item, Job job)
+        /// <summary>Writes package.info, a map file, the basemap's tile package and each feature service's local copy of the area (kept in its __meta, in degrees) into the folder, then opens it.</summary>
+        public static MobileMapPackage Write(string directory, string title, Item item, Geometry.Geometry areaOfInterest, Job job)
         {
             string data = Path.Combine(directory, "p13");
             Directory.CreateDirectory(data);
@@ -63,16 +64,23 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
             File.WriteAllBytes(Path.Combine(data, "basemap.vtpk"), Array.Empty<byte>());
             foreach (string service in StandIn.Tables.Select(x => x.Service).Distinct())
             {
-                Sync(Geodatabase.Create(Path.Combine(data, service + ".geodatabase")), SyncDirection.Download);
+                var geodatabase = Geodatabase.Create(Path.Combine(data, service + ".geodatabase"));
+                using (var connection = geodatabase.Store.Open())
+                {
+                    FeatureStore.Execute(connection, "INSERT OR REPLACE INTO __meta (key, value) VALUES ('area', @p0)", areaOfInterest == null ? null : GeometryEngine.Project(areaOfInterest, SpatialReferences.Wgs84).ToNts().AsText());
+                }
+                Sync(geodatabase, SyncDirection.Download);
             }
             return MobileMapPackage.Open(directory);
         }
 
-        /// <summary>Uploads the local copy's edits (by GlobalID) and/or refreshes it from the service.</summary>
+        /// <summary>Uploads the local copy's edits (by GlobalID) and/or refreshes it from the service, keeping of a geometry table only the rows that intersect the area.</summary>
         public static void Sync(Geodatabase geodatabase, SyncDirection direction)
         {
             using var connection = geodatabase.Store.Open();
             FeatureStore.Execute(connection, "ATTACH DATABASE @p0 AS svc", FeatureStore.Service.FilePath);
+            var area = FeatureStore.Scalar(connection, "SELECT value FROM main.__meta WHERE key = 'area'") is string wkt ? new WKTReader().Read(wkt) : null;
+            connection.CreateFunction("inarea", (string shape) => area == null || (shape != null && area.Intersects(new WKTReader().Read(shape))));
             foreach (TableDef def in geodatabase.GeodatabaseFeatureTables.Select(x => x.Def))
             {
                 string t = $"\"{def.Name}\"";
@@ -92,6 +100,7 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
                     FeatureStore.Execute(connection, $"DELETE FROM main.__attachments WHERE tbl = @p0 AND oid NOT IN (SELECT OBJECTID FROM main.{t} WHERE __edited = 1)", def.Name);
                     FeatureStore.Execute(connection, $"DELETE FROM main.{t} WHERE __edited = 0");
                     FeatureStore.Execute(connection, $"INSERT INTO main.{t} SELECT * FROM svc.{t} WHERE GlobalID NOT IN (SELECT GlobalID FROM main.{t})");
+                    FeatureStore.Execute(connection, $"DELETE FROM main.{t} WHERE __edited = 0 AND @p0 AND NOT inarea(SHAPE)", def.GeometryType != null);
                     FeatureStore.Execute(connection, $"INSERT INTO main.__attachments (tbl, oid, name, contenttype, data) SELECT tbl, oid, name, contenttype, data FROM svc.__attachments WHERE tbl = @p0 AND oid IN (SELECT m.OBJECTID FROM main.{t} m WHERE m.__edited = 0)", def.Name);
                 }
             }
