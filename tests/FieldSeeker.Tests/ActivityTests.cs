@@ -69,7 +69,8 @@ namespace FieldSeeker.Tests
             await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<WebmapView>();
             Drive.Press(map, "Apply");
-            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1'")).Count == 1, "the new location in its zone");
+            // Its symbology defaults to the ACTION code and its inspection interval to the config's.
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1' AND SYMBOLOGY = 'ACTION' AND LARVINSPECTINTERVAL = 7")).Count == 1, "the new location in its zone");
         }
 
         static async Task<T> Built<T>(T page, string field) where T : Page
@@ -119,6 +120,7 @@ namespace FieldSeeker.Tests
             Input<CustomEntryField>(sample, "QTY-").Text = "12";
             await Ui.Call(sample, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<SiteVisitMosquitoInspection>();
+            Ui.Tap(form, "Tire");
             // The visit ends showing its next inspection date, which is stored on its location.
             var next = Input<CustomDateTimePicker>(form, "NEXTACTIONDATESCHEDULED-").DateValue.Date;
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
@@ -133,6 +135,7 @@ namespace FieldSeeker.Tests
             Assert.IsType<Polygon>((await Rows("TreatmentArea")).Single(r => Links(r, "TREAT_ID", treated)).Geometry);
             var stored = (await Rows("InspectionSample")).Single(r => Links(r, "INSP_ID", inspection));
             Assert.Equal(12, (await Rows("InspectionSampleDetail")).Single(r => Links(r, "INSPSAMPLE_ID", stored)).Attributes["QTY"]);
+            Assert.Equal("Tire", (await Rows("ContainerRelate")).Single(r => Links(r, "MOSQUITOINSPID", inspection)).Attributes["CONTAINERTYPE"]);
             // The visited location, of whichever kind the list gave first.
             async Task<Feature> Location() => (await Task.WhenAll(new[] { "Point", "Line", "Polygon" }.Select(async kind => (await Rows(kind + "Location")).SingleOrDefault(r => Links(inspection, kind.ToUpper() + "LOCID", r))))).Single(r => r != null);
             // The treated product's duration schedules the next inspection.
