@@ -268,6 +268,8 @@ namespace FieldSeeker.Tests
                 await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
                 await Ui.WaitUntil(async () => (await locations.QueryRelatedFeaturesAsync(location)).SelectMany(r => r).Any(r => r.GetAttributeValue("COMMENTS") as string == activity + " seen"), "the new record of " + name);
             }
+            // The landing count's dominant species is the config's default.
+            Assert.Equal(AppSetting.LCDefaultSpecies, (await Rows("LandingCount", "COMMENTS = 'Landing Count seen'")).Single().Attributes["DOMSPECIES"]);
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("Activities and Time"));
             var card = await Built(await Ui.Page<RecordActivityUpdateForm>(), "COMMENTS-");
             Input<CustomEditor>(card, "COMMENTS-").Text = "Truck washed";

@@ -443,10 +443,7 @@ public partial class AddNewLocation : ContentPage
 
                     if (index >= 0)
                     {
-                        // The first RemoveAt drops the matched field, and the child after it
-                        // slides into the same slot, so the second RemoveAt drops that following
-                        // child too. Two adjacent children always go together.
-                        ObjStackLayout.Children.RemoveAt(index);
+                        // Each field is one child of the layout, so only the matched field goes.
                         ObjStackLayout.Children.RemoveAt(index);
                     }
                 }
@@ -467,7 +464,6 @@ public partial class AddNewLocation : ContentPage
                         if (index >= 0)
                         {
                             ObjStackLayout.Children.RemoveAt(index);
-                            ObjStackLayout.Children.RemoveAt(index);
                         }
                         // The WIDTH_FT search runs after LENGTH_FT has been removed, so IndexOf
                         // reflects the shortened layout.
@@ -482,7 +478,6 @@ public partial class AddNewLocation : ContentPage
                         }
                         if (index >= 0)
                         {
-                            ObjStackLayout.Children.RemoveAt(index);
                             ObjStackLayout.Children.RemoveAt(index);
                         }
 
@@ -501,7 +496,6 @@ public partial class AddNewLocation : ContentPage
                         if (index >= 0)
                         {
                             ObjStackLayout.Children.RemoveAt(index);
-                            ObjStackLayout.Children.RemoveAt(index);
                         }
 
                         // The WIDTH_METERS search runs after LENGTH_METERS has been removed, so
@@ -517,7 +511,6 @@ public partial class AddNewLocation : ContentPage
                         }
                         if (index >= 0)
                         {
-                            ObjStackLayout.Children.RemoveAt(index);
                             ObjStackLayout.Children.RemoveAt(index);
                         }
                     }

@@ -504,7 +504,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 {
                                     if (obj.Name.ToString() == AppSetting.LCDefaultSpecies)
                                     {
-                                        multi_picker.SelectedIndex = cvDomainObservableCollcetions.IndexOf(obj.Name.ToString()) + 1;
+                                        multi_picker.SelectedIndex = cvDomainObservableCollcetions.IndexOf(obj.Name.ToString());
                                         break;
                                     }
                                 }
