@@ -73,6 +73,37 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1' AND SYMBOLOGY = 'ACTION' AND LARVINSPECTINTERVAL = 7")).Count == 1, "the new location in its zone");
         }
 
+        [Fact]
+        public async Task ANewLineLocationStoresItsDrawnLength()
+        {
+            await PhoneHost.Main;
+            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
+            await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Line"));
+            var map = await Ui.Page<WebmapView>();
+            await Task.Delay(500);
+            var vertices = new[] { new MapPoint(-81.372, 28.548, SpatialReferences.Wgs84), new MapPoint(-81.370, 28.550, SpatialReferences.Wgs84), new MapPoint(-81.367, 28.551, SpatialReferences.Wgs84) };
+            foreach (var v in vertices) TapMap(map, v.X, v.Y);
+            Ui.Tap(map, "Save");
+            // In US units the form shows the drawn length in feet and asks for the width in feet (the metre boxes are hidden).
+            var form = await Built(await Ui.Page<AddNewLocation>(), "NAME");
+            var name = "Test ditch " + Guid.NewGuid().ToString("N")[..6];
+            Input<CustomEntryField>(form, "NAME").Text = name;
+            Input<CustomEntryField>(form, "WIDTH_FT").Text = "6";
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<WebmapView>();
+            Drive.Press(map, "Apply");
+            var where = "NAME = '" + name + "' AND ZONE = 'Zone 1'";
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.LineLocation, where)).Count == 1, "the new line in its zone");
+            var row = (await Rows(AppSetting.Layers.LineLocation, where)).Single().Attributes;
+            // The length is the drawn line's geodesic length, in feet and (save fills the hidden unit) in metres.
+            var line = new PolylineBuilder(SpatialReferences.Wgs84);
+            line.AddPoints(vertices);
+            var feet = GeometryEngine.LengthGeodetic(line.ToGeometry(), LinearUnits.Feet, GeodeticCurveType.Geodesic);
+            Assert.InRange(Convert.ToDouble(row["LENGTH_FT"]), feet * 0.995, feet * 1.005);
+            Assert.InRange(Convert.ToDouble(row["LENGTH_METERS"]), feet * 0.3048 * 0.995, feet * 0.3048 * 1.005);
+            Assert.Equal(6d, Convert.ToDouble(row["WIDTH_FT"]));
+        }
+
         static async Task<T> Built<T>(T page, string field) where T : Page
         {
             await Ui.WaitFor(() => Ui.All(page).OfType<View>().FirstOrDefault(v => v.ClassId?.StartsWith(field) == true), field + " on " + typeof(T).Name);
