@@ -10,7 +10,6 @@ namespace Esri.ArcGISRuntime.Data
     {
         public long Id;
         public string Name = "";
-        public string DisplayName = "";
         public string PopupTitle;
         public string GeometryType;
         public string Service;
@@ -102,7 +101,6 @@ namespace Esri.ArcGISRuntime.Data
                     HasAttachments = (bool?)json["attachments"] ?? false,
                     Features = json["features"]?.AsArray() ?? new JsonArray(),
                 };
-                def.DisplayName = def.Name;
                 def.PopupTitle = (string)json["popupTitle"];
                 def.EditFields = new EditFieldsInfo { CreationDateField = "CreationDate", CreatorField = "Creator", EditDateField = "EditDate", EditorField = "Editor" };
                 var specs = new List<string> { "OBJECTID|OID", "GlobalID|GlobalID", "CreationDate|Date", "Creator|Text|128", "EditDate|Date", "Editor|Text|128" };
@@ -143,8 +141,8 @@ namespace Esri.ArcGISRuntime.Data
                 {
                     TableDef destination = defs.First(x => x.Name == origin.Name);
                     origin.RelatedTableId = destination.Id;
-                    origin.Description = destination.DisplayName;
-                    destination.Relationships.Add(new RelationshipInfo { Id = destination.Relationships.Count, Name = def.Name, Description = def.DisplayName, RelatedTableId = def.Id, KeyField = origin.RelatedKeyField, RelatedKeyField = origin.KeyField, Role = RelationshipRole.Destination });
+                    origin.Description = destination.Name;
+                    destination.Relationships.Add(new RelationshipInfo { Id = destination.Relationships.Count, Name = def.Name, Description = def.Name, RelatedTableId = def.Id, KeyField = origin.RelatedKeyField, RelatedKeyField = origin.KeyField, Role = RelationshipRole.Destination });
                 }
             }
             return defs;

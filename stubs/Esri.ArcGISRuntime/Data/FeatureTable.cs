@@ -19,7 +19,7 @@ namespace Esri.ArcGISRuntime.Data
         internal TableDef Def { get; }
         internal FeatureStore Store { get; }
         public string TableName => Def.Name;
-        public string DisplayName => Def.DisplayName;
+        public string DisplayName => Def.Name;
         public IReadOnlyList<Field> Fields => Def.Fields;
         public IReadOnlyList<Field> EditableAttributeFields => Def.Fields.Where(x => x.IsEditable).ToList();
         public bool HasAttachments => Def.HasAttachments;

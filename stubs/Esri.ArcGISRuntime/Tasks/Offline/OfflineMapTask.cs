@@ -79,8 +79,9 @@ namespace Esri.ArcGISRuntime.Tasks.Offline
         {
             using var connection = geodatabase.Store.Open();
             FeatureStore.Execute(connection, "ATTACH DATABASE @p0 AS svc", FeatureStore.Service.FilePath);
-            var area = FeatureStore.Scalar(connection, "SELECT value FROM main.__meta WHERE key = 'area'") is string wkt ? new WKTReader().Read(wkt) : null;
-            connection.CreateFunction("inarea", (string shape) => area == null || (shape != null && area.Intersects(new WKTReader().Read(shape))));
+            var reader = new WKTReader();
+            var area = FeatureStore.Scalar(connection, "SELECT value FROM main.__meta WHERE key = 'area'") is string wkt ? reader.Read(wkt) : null;
+            connection.CreateFunction("inarea", (string shape) => area == null || (shape != null && area.Intersects(reader.Read(shape))));
             foreach (TableDef def in geodatabase.GeodatabaseFeatureTables.Select(x => x.Def))
             {
                 string t = $"\"{def.Name}\"";
