@@ -311,13 +311,8 @@ namespace FieldSeeker.Tests
 
         static async Task<Feature> Drain(string id) => (await Rows("StormDrain", "SDID = '" + id + "'")).Single();
 
-        // The crew walks to the drain: the phone's GPS reports its position, and the map takes it up.
-        static async Task WalkTo(Feature drain)
-        {
-            var at = (MapPoint)GeometryEngine.Project(drain.Geometry, SpatialReferences.Wgs84);
-            PhoneHost.MoveTo(at.Y, at.X);
-            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), at) < 1e-7, "the GPS at " + drain.GetAttributeValue("SDID"));
-        }
+        // The crew walks to the drain.
+        static Task WalkTo(Feature drain) => Drive.WalkTo((MapPoint)GeometryEngine.Project(drain.Geometry, SpatialReferences.Wgs84), drain.GetAttributeValue("SDID").ToString());
 
         static async Task Marked(Feature drain, string symbology) =>
             await Ui.WaitUntil(async () => (await Drain(drain.GetAttributeValue("SDID").ToString())).GetAttributeValue("SYMBOLOGY") as string == symbology, drain.GetAttributeValue("SDID") + " " + symbology);

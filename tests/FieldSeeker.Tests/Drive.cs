@@ -1,5 +1,6 @@
 using System.Reflection;
 using Esri.ArcGISRuntime.Data;
+using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
 using FieldSeeker.Views.Dashboard;
@@ -160,6 +161,13 @@ namespace FieldSeeker.Tests
                 await Dashboard();
             }
             return await Common.GetWebMapTable(name) ?? (ServiceFeatureTable)(await Common.GetFeatureLayerByName(name)).FeatureTable;
+        }
+
+        // The crew walks to `at` (WGS84): the phone's GPS reports the position, and the map takes it up in its own spatial reference.
+        public static async Task WalkTo(MapPoint at, string what)
+        {
+            FieldSeekerHost.PhoneHost.MoveTo(at.Y, at.X);
+            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), at) < 1e-7, "the GPS at " + what);
         }
 
         public static async Task<Feature> Add(ServiceFeatureTable table, Dictionary<string, object> attributes, Esri.ArcGISRuntime.Geometry.Geometry geometry = null)

@@ -58,8 +58,7 @@ namespace FieldSeeker.Tests
 
             // A request filed since the list was read, about 1 km north of the crew: the reload icon lists it, with its distance.
             var crew = new MapPoint(-81.379, 28.532, SpatialReferences.Wgs84);
-            PhoneHost.MoveTo(crew.Y, crew.X);
-            await Ui.WaitFor(() => GeometryEngine.Distance(GeometryEngine.Project(new MapPoint(Common.CurrentXLat, Common.CurrentYLon, SpatialReferences.WebMercator), SpatialReferences.Wgs84), crew) < 1e-7, "the GPS at the crew");
+            await Drive.WalkTo(crew, "the crew");
             var filed = await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "7 Oak Ave", ["STATUS"] = "Open", ["ASSIGNEDTECH"] = "fieldtech", ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
             Ui.Tap(page, "imgReloadRequests");
             var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.FirstOrDefault(r => r.ObjcetID.ToString() == filed.GetAttributeValue("OBJECTID").ToString()), "the new request after the reload");
