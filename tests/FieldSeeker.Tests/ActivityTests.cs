@@ -196,6 +196,8 @@ namespace FieldSeeker.Tests
             await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.WaitFor(() => location.ObjAttributesValueDictionary != shown, "the location shown again from its stored row");
+            // The ditch has no inspection interval of its own, so the config's larv_inspect_intrval (7) schedules its next one.
+            Assert.Equal(DateTime.Today.AddDays(7), ((await Rows(AppSetting.Layers.PointLocation, "NAME = 'Lake Ivanhoe Ditch'")).Single().Attributes["NEXTACTIONDATESCHEDULED"] as DateTimeOffset?)?.LocalDateTime.Date);
         }
 
         // J9 Add PTA both ways in one visit: a drawn one is stored in its zone when the map applies it and the visit opens again;

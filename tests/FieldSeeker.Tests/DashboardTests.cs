@@ -66,6 +66,7 @@ namespace FieldSeeker.Tests
                 Assert.Contains("Do you want to Navigate?", await Drive.PopupText());
                 await Drive.Answer("Confirm");
                 var first = await Drive.Page<ServiceRequestPage>();
+                Assert.Null(Drive.Popup);
                 Assert.False(Preferences.Get("NotificationTapped", true));
                 CrossFirebaseCloudMessaging.Current.OnNotificationTapped(tapped);
                 Assert.NotNull(await Drive.Until(() => Drive.Nav.CurrentPage is ServiceRequestPage p && p != first ? p : null));

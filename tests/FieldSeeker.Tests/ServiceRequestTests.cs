@@ -52,6 +52,7 @@ namespace FieldSeeker.Tests
             Drive.Press(page, "btnCloseRequest");
             await Ui.WaitFor(() => model.FeatureAttributesRectifiedRequests?.FirstOrDefault(r => r.ObjcetID == open.ObjcetID), "the request under Rectified");
             Assert.Equal("FieldRectified", await Status());
+            Assert.Equal("Drained the bird bath", row.GetAttributeValue("COMMENTS"));
             var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
             Assert.True(stamp.statusUpdateTimestamp > 0);
             await Drive.Answer("OK");

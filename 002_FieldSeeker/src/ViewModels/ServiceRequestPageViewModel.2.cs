@@ -398,8 +398,8 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
     /// <summary>
     /// Marks the requests in ObjectIDSList as FieldRectified and records AppSetting.FieldTech as
     /// the closing technician. This method does not rebuild the list, so it acts on whatever IDs
-    /// the last selection step stored. A non-empty TComments is required before anything runs, but
-    /// TComments itself is not written here.
+    /// the last selection step stored. A non-empty TComments is required before anything runs and
+    /// is stored as the requests' COMMENTS.
     /// </summary>
     public async void OnRectifyRequest()
     {
@@ -447,6 +447,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                         ObjAttributes.Add(AppSetting.Field.Status, "FieldRectified");
                         ObjAttributes.Add(AppSetting.Field.TECHCLOSED, AppSetting.FieldTech);
                         ObjAttributes.Add(AppSetting.Field.DATETIMECLOSED, DateTime.UtcNow);
+                        ObjAttributes.Add(AppSetting.Field.Comments, TComments);
                         if (await Common.EditFeatures(ObjectIDSList, false, null, null, ObjAttributes, AppSetting.Layers.ServiceRequest, null, true))
                         {
                             var _data = await GetServiceRequestAllDataList(null, true);
@@ -462,8 +463,8 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     else
                     {
                         // Online closing is done entirely by Common.UpdateClosedStatus, which
-                        // receives only the IDs.
-                        var status = await Common.UpdateClosedStatus(ObjectIDSList);
+                        // receives the IDs and the typed comment.
+                        var status = await Common.UpdateClosedStatus(ObjectIDSList, TComments);
                         if (status == true)
                         {
                             var _data = await GetServiceRequestAllDataList(null, true);

@@ -71,6 +71,9 @@ public partial class DashboardView : ContentPage
         // notification.
         if (Preferences.ContainsKey("NotificationTapped") && Preferences.Get("NotificationTapped", false))
         {
+            // The flag is cleared before the prompt is awaited, so one tap asks only once even
+            // when closing the prompt raises Appearing again.
+            Preferences.Set("NotificationTapped", false);
             var isNavigate = await PopupAction.DisplayPopup<bool>(new DisplayActionSheetPopup(Icon.Info, "Notification", "  Do you want to Navigate?  "));
 
             if (isNavigate && !string.IsNullOrEmpty(App.SrNumber))
@@ -87,9 +90,7 @@ public partial class DashboardView : ContentPage
                     Application.Current.MainPage = new NavigationPage(new ServiceRequestPage(App.SrNumber));
                 }
             }
-            // The flag and the request number are cleared whatever the answer, so one tap asks
-            // only once.
-            Preferences.Set("NotificationTapped", false);
+            // The request number is cleared whatever the answer.
             App.SrNumber = string.Empty;
         }
     }

@@ -339,10 +339,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 if (item.Name == AppSetting.Field.ENDDATETIME && ObjAttributesValueDictionary.ContainsKey("PageTitle") && ObjAttributesValueDictionary["PageTitle"] != null && ObjAttributesValueDictionary["PageTitle"].ToString().ToLower() != "history" && ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.NEXTACTIONDATESCHEDULED))
                 {
                     var nextLarvalInterval = AppSetting.LarvInspectIntrval;
-                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.LARVINSPECTINTERVAL))
+                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.LARVINSPECTINTERVAL) && ObjAttributesValueDictionary[AppSetting.Field.LARVINSPECTINTERVAL] != null)
                     {
-                        // A stored interval overrides the app default. Convert.ToInt32 turns a
-                        // null value into 0, which schedules today, and a non-numeric string
+                        // Only a stored interval overrides the app default. A non-numeric string
                         // throws FormatException into the outer catch.
                         nextLarvalInterval = Convert.ToInt32(ObjAttributesValueDictionary[AppSetting.Field.LARVINSPECTINTERVAL]);
                     }
