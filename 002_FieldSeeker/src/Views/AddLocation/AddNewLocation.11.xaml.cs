@@ -358,4 +358,186 @@ public partial class AddNewLocation : ContentPage
         });
         return row;
     }
+
+    // Another code base's panel and edit handlers, on a view model and services that exist nowhere (GlobalSettings, locationViewModel, AttemptAndFetchService); the built page has its own (.4, .6, .8, .9).
+#if OTHER_CODEBASE_FORM
+    /// <summary>
+    /// This does nothing unless a location is selected. Active navigation is stopped first, and the
+    /// geometry and feature are passed keyed by their property names.
+    /// </summary>
+    private void NavigationFrame_Tapped(object sender, TappedEventArgs e)
+    {
+        if (viewModel.IsLocationSelected)
+        {
+            if (GlobalSettings.NavigationStatus == true)
+            {
+                homeMapViewModel.Navigation_Commannd.Execute(false);
+            }
+            var extras = new Dictionary<string, object>()
+            {
+                { nameof(viewModel.SelectedGeometry),viewModel.SelectedGeometry},
+                { nameof(viewModel.SelectedFeature),viewModel.SelectedFeature},
+
+            };
+            Shell.Current.GoToAsync($"//{nameof(HomeMapPage)}", extras);
+        }
+    }
+
+    /// <summary>
+    /// Each panel button shows its own row and hides the other two. Activity and History also clear
+    /// SelectedFeature first.
+    /// </summary>
+    private void MoveToButton_Clicked(object sender, TappedEventArgs e)
+    {
+        MoveToFrameVisibility.IsVisible = true;
+        ActivityFrameVisibility.IsVisible = false;
+        HistoryFrameVisibility.IsVisible = false;
+    }
+
+    private void ActivityButton_Clicked(object sender, TappedEventArgs e)
+    {
+        viewModel.SelectedFeature = null;
+        ActivityFrameVisibility.IsVisible = true;
+        HistoryFrameVisibility.IsVisible = false;
+        MoveToFrameVisibility.IsVisible = false;
+    }
+
+    private void HistoryButton_Clicked(object sender, TappedEventArgs e)
+    {
+        viewModel.SelectedFeature = null;
+        HistoryFrameVisibility.IsVisible = true;
+        MoveToFrameVisibility.IsVisible = false;
+        ActivityFrameVisibility.IsVisible = false;
+    }
+
+    /// <summary>
+    /// The local variable shadows the image field and holds the Expander that raised the event, so
+    /// the 1.2 scale and the -5,-5 offset move the whole menu, header and rows together, and are
+    /// undone when it collapses.
+    /// </summary>
+    private void dynamicFloater_ExpandedChanged(object sender, CommunityToolkit.Maui.Core.ExpandedChangedEventArgs e)
+    {
+        var expanderImage = sender as Expander;
+
+        if (expanderImage is not null)
+        {
+            if (expanderImage.IsExpanded)
+            {
+                expanderImage.Scale = 1.2;
+                expanderImage.TranslationX = -5;
+                expanderImage.TranslationY = -5;
+            }
+            else
+            {
+                expanderImage.Scale = 1.0;
+                expanderImage.TranslationX = 0;
+                expanderImage.TranslationY = 0;
+            }
+        }
+    }
+
+    private async void AddAttachment_Tapped(object sender, TappedEventArgs e)
+    {
+        // The count is read from GlobalSettings after the popup closes. A false result then
+        // discards the captured images through DeleteImages.
+        var result = await captureMediaPopup.ShowPopupAsync(resultBar);
+        CountBtn.Text = GlobalSettings.SavedLocationImages.Count().ToString();
+        if (!result)
+        {
+            await viewModel.DeleteImages();
+        }
+    }
+
+    private void CancelButton_Clicked(object sender, EventArgs e)
+    {
+            // Unlike Directions, Cancel does not check whether a location is selected. In project
+            // mode it jumps to the map root; otherwise it pops one level. Both routes carry the
+            // same parameters.
+            if (GlobalSettings.NavigationStatus == true)
+            {
+                homeMapViewModel.Navigation_Commannd.Execute(false);
+            }
+            var extras = new Dictionary<string, object>()
+            {
+                { nameof(viewModel.SelectedGeometry),viewModel.SelectedGeometry},
+                { nameof(viewModel.SelectedFeature),viewModel.SelectedFeature},
+
+            };
+            if (GlobalSettings.IsProject)
+                Shell.Current.GoToAsync($"//{nameof(HomeMapPage)}", extras);
+            else
+                Shell.Current.GoToAsync($"..", extras);
+    }
+
+    private async void EditButton_Clicked(object sender, TappedEventArgs e)
+    {
+        if (viewModel.IsLocationSelected)
+        {
+            locationViewModel.IsEnterLocation = false;
+            locationViewModel.IsRouteStatus = false;
+
+            // The completion source goes to the result bar before the work starts, so the bar can
+            // stay pending and then pick its success or failure text once SetResult passes the
+            // outcome.
+            var responseStatus = new TaskCompletionSource<bool>();
+
+            resultBar.DisplayResultBar("Attachments & Inspection form", responseStatus, $"Edit operation", "sucessfully updated", 3, $"updation failed, while updating ", $"Cancelling updation");
+
+            var result = await viewModel.InitateAddLocationRecord(locationViewModel);
+
+            responseStatus.SetResult(result);
+        }
+    }
+
+    private async void CancelUpdatation()
+    {
+        // IsSubmitting is reset only when ClosePopup reports true.
+        var result = await locationViewModel.PopUpPage.ClosePopup();
+        if (result)
+        {
+            viewModel.IsSubmitting = false;
+        }
+    }
+
+    private async void DeleteButton_Clicked(object sender, TappedEventArgs e)
+    {
+        if (viewModel.IsLocationSelected)
+        {
+            // Delete and Apply also clear IsRefresh, but Edit leaves it as it was.
+            locationViewModel.IsEnterLocation = false;
+            locationViewModel.IsRouteStatus = false;
+            locationViewModel.IsRefresh = false;
+            var responseStatus = new TaskCompletionSource<bool>();
+
+            resultBar.DisplayResultBar("Attachments & Inspection form", responseStatus, $"Delete operation", "sucessfully deleted", 3, $"deletion failed, while deleting ", $"Cancelling updation");
+
+            // Delete passes DeleteFeature directly and uses the same token-renewal fallback as
+            // Apply.
+            var result = await AttemptAndFetchService.ExecuteWithRetryAndFallback(viewModel.DeleteFeature,async () => { await locationViewModel.RenewToken(); });
+
+            responseStatus.SetResult(result);
+        }
+
+    }
+
+    private async void ApplyButton_Clicked(object sender, EventArgs e)
+    {
+        if (viewModel.IsLocationSelected)
+        {
+            locationViewModel.IsEnterLocation = false;
+            locationViewModel.IsRouteStatus = false;
+            locationViewModel.IsRefresh = false;
+
+            // The record call is wrapped in a lambda because AddRecord needs the location view
+            // model, and the second delegate renews the token as the fallback. A message is shown
+            // only when the result is true, with no completion source; a false result shows
+            // nothing.
+            var result = await AttemptAndFetchService.ExecuteWithRetryAndFallback(() => viewModel.AddRecord(locationViewModel), async () => { await locationViewModel.RenewToken(); });
+            if (result)
+            {
+                resultBar.DisplayResultBar("Attachments & Inspection form", null, $"", "sucessfully added", 3, $"save failed, while saving ", $"Cancelling save");
+            }
+        }
+    }
+#endif
 }

@@ -34,7 +34,7 @@ public partial class AddSprayLocation : ContentPage
 
                 // TreatmentLength and LineLength start equal. TreatMentLengthTextChanged later
                 // raises TreatmentLength, while LineLength keeps the geometry length.
-                TreatmentLength = LineLength = Common.GetLineLengthByGeom(GetTreatmentPoints);
+                TreatmentLength = LineLength = Common.GetGeometryLength(GetTreatmentPoints);
                 if (Featuresmode == AppConstant.FeaturesMode.Edit.ToString())
                 {
 
@@ -49,7 +49,7 @@ public partial class AddSprayLocation : ContentPage
                     // contains the field name, ignoring case, supplies it.
                     TxtTreatmentLength.Text = editFeature.FirstOrDefault(z => z.Key
                             .ToLower()
-                            .Contains(AppSetting.Field.TreatmentLengthInUpperCase.ToLower()))
+                            .Contains(AppSetting.Field.TREATMENTLENGTH.ToLower()))
                         .Value.ToString();
                 }
 
@@ -60,7 +60,7 @@ public partial class AddSprayLocation : ContentPage
 
                 // The dictionary receives the geometry length even when the text box shows the
                 // stored value.
-                ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
+                ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
             }
             else
             {
@@ -69,11 +69,11 @@ public partial class AddSprayLocation : ContentPage
                 if (SelectedTreatementId != null && SelectedTreatementId != 0)
                 {
                     FixedLocation = await  addNewLocationViewModel.GetFixedLocationbyId(AppSetting.WorkOrderCleanupStatusLocalDb.LocatingUnitTable.ToString(), new ObjectId("FIXEDLOCATIONID"), SelectedTreatementId??0);
-                    TreatmentLength =  LineLength = Common.GetLineLengthByGeom((MapPoint)FixedLocation.Geometry);
+                    TreatmentLength =  LineLength = Common.GetGeometryLength((MapPoint)FixedLocation.Geometry);
                     if (Featuresmode == AppConstant.FeaturesMode.Edit.ToString())
                     {
                         TxtTreatmentLength.Text = Math.Round((decimal)TreatmentLength, 2).ToString();
-                        ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
+                        ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
 
                     }
                     else if (Featuresmode == AppConstant.FeaturesMode.Information.ToString() && editFeature != null &&
@@ -81,9 +81,9 @@ public partial class AddSprayLocation : ContentPage
                     {
                         TxtTreatmentLength.Text = editFeature.FirstOrDefault(z => z.Key
                                 .ToLower()
-                                .Contains(AppSetting.Field.TreatmentLengthInUpperCase.ToLower()))
+                                .Contains(AppSetting.Field.TREATMENTLENGTH.ToLower()))
                             .Value.ToString();
-                        ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthInUpperCase] = TreatmentLength;
+                        ObjAttributesValueDictionary[AppSetting.Field.TREATMENTLENGTH] = TreatmentLength;
 
                     }
                 }

@@ -293,6 +293,51 @@ namespace FieldSeeker.Views.RecordActvity
 
         #region execution logic
 
+        // Another code base's Cancel/Submit, on a repository that exists nowhere (App.WebRepo, MosquitoInspection); the built ones are in .3.
+#if OTHER_CODEBASE_FORM
+        /// <summary>
+        /// ".." pops one level back to the previous screen, with animation.
+        /// </summary>
+        private void CancelButton_Clicked(object sender, EventArgs e)
+        {
+            Microsoft.Maui.Controls.Shell.Current.GoToAsync("..", true);
+        }
+
+        private async void SubmitButton_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                // The finally block clears this even when the save throws.
+                IsBusy = true;
+
+                // Every part is created empty before the save, so none of them is null when it is
+                // passed on.
+                var rmi = new MosquitoInspection { P1 = new(), P2 = new(), S1 = new(), S2 = new(), L1 = new(), L2 = new(), L3 = new(), L4 = new(), D1 = new() };
+
+               
+
+                await App.WebRepo.SaveRecordAsync(rmi, 2);
+
+                // An absolute route reached only after the save returns. A failed save stays on
+                // this page and shows the exception message.
+                Microsoft.Maui.Controls.Shell.Current.GoToAsync("//MapPage", true);
+
+
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
+
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+
+
+        }
+#endif
+
         #endregion
 
         #region Helper Method
@@ -320,6 +365,73 @@ namespace FieldSeeker.Views.RecordActvity
             dynamicFloater.IsExpanded = false;
 
         }
+
+        // Another code base's option handlers, routing to pages that exist nowhere; the built ones are in QAMosquitoInspection.cs.
+#if OTHER_CODEBASE_FORM
+        private void EditOption_Tapped(object? sender, TappedEventArgs e)
+        {
+            // Passes this page under "DynamicDHis" so the edit page can reach back to it.
+            Dictionary<string, object> keyValuePairs = new()
+            {
+                { "DynamicDHis", this }
+            };
+
+            // There is nothing to edit while both counts are zero, so no navigation happens.
+            if (ProductObservationCount <= 0 && LarvaeCount <= 0)
+            {
+                return;
+            }
+
+            Microsoft.Maui.Controls.Shell.Current.GoToAsync(nameof(EditMosquitoInspetion), true, keyValuePairs);
+        }
+
+        private async void DeleteOption_Tapped(object? sender, TappedEventArgs e)
+        {
+
+            // Nothing is cleared unless the user answers "yes".
+            bool answer = await DisplayAlert("Warning !", "Do you want to delete ?", "yes", "no");
+
+            if (!answer)
+            {
+                return;
+            }
+
+            ProductObservationCount = 0;
+            LarvaeCount = 0;
+
+            EditFrameVisibility.IsVisible = false;
+            DeleteFrameVisibility.IsVisible = false;
+            dynamicFloater.IsExpanded = false;
+
+        }
+
+        private void ProductObservation_Tapped(object? sender, TappedEventArgs e)
+        {
+          
+
+            // The template name picks the record form, and this page is passed so that form can
+            // reach back.
+            Dictionary<string, object> keyValuePairs = new()
+            {
+                { "RecordTemplates", nameof(MosquitoProd1) },
+                { "MosquitoInspection", this }
+            };
+
+            Microsoft.Maui.Controls.Shell.Current.GoToAsync(nameof(RecordTemplatePage), true, keyValuePairs);
+        }
+
+        private void LarvaeCount_Tapped(object? sender, TappedEventArgs e)
+        {
+
+            Dictionary<string, object> keyValuePairs = new()
+            {
+                { "RecordTemplates", nameof(MosquitoLarva1) },
+                { "MosquitoInspection", this }
+            };
+
+            Microsoft.Maui.Controls.Shell.Current.GoToAsync(nameof(RecordTemplatePage), true, keyValuePairs);
+        }
+#endif
         #endregion
 
         /// <summary>

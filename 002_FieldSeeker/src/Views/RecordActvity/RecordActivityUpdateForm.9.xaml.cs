@@ -332,4 +332,84 @@ public partial class RecordActivityUpdateForm : ContentPage
 
         Content = mainAbsoluteLayout;
     }
+
+    // Another code base's option and Cancel/Submit handlers, on a view model that exists nowhere (RecordActivityUpdateFormVwiewmodel); the built ones are in .4 and .6.
+#if OTHER_CODEBASE_FORM
+    void EditOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+    {
+        // Showing only this row marks Edit as the action Submit runs. The Delete and Attachments
+        // handlers follow the same pattern.
+        EditFrameVisibility.IsVisible = true;
+        DeleteFrameVisibility.IsVisible = false;
+        AttachmentFrameVisibility.IsVisible = false;
+        // Collapse the menu and show the plus icon again once a choice is made.
+        dynamicFloater.IsExpanded = false;
+        expanderImage.Source = "expander_plus.png";
+    }
+
+    void DeleteOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+    {
+        EditFrameVisibility.IsVisible = false;
+        DeleteFrameVisibility.IsVisible = true;
+        AttachmentFrameVisibility.IsVisible = false;
+        dynamicFloater.IsExpanded = false;
+        expanderImage.Source = "expander_plus.png";
+    }
+
+    void AttachmentOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+    {
+        EditFrameVisibility.IsVisible = false;
+        DeleteFrameVisibility.IsVisible = false;
+        AttachmentFrameVisibility.IsVisible = true;
+        dynamicFloater.IsExpanded = false;
+        expanderImage.Source = "expander_plus.png";
+    }
+
+    void CancelButton_Clicked(System.Object sender, System.EventArgs e)
+    {
+        Shell.Current.GoToAsync("..");
+    }
+
+    async void SubmitButton_Clicked(System.Object sender, System.EventArgs e)
+    {
+        RecordActivityUpdateFormVwiewmodel recordActivityFormVwiewmodel = BindingContext as RecordActivityUpdateFormVwiewmodel;
+        try
+        {
+            // The option rows' visibility is the selected action: a branch runs only when exactly
+            // one row is visible. All three rows start visible, so Submit does nothing until an
+            // option is tapped.
+            if (EditFrameVisibility.IsVisible == true && DeleteFrameVisibility.IsVisible == false && AttachmentFrameVisibility.IsVisible == false)
+            {
+               
+                if (recordActivityFormVwiewmodel != null)
+                {
+                    await recordActivityFormVwiewmodel.UpdateRecord();
+                }
+            }
+            else if (EditFrameVisibility.IsVisible == false && DeleteFrameVisibility.IsVisible == true && AttachmentFrameVisibility.IsVisible == false)
+            {
+               
+                if (recordActivityFormVwiewmodel != null)
+                {
+                    await recordActivityFormVwiewmodel.DeleteRecord();
+                }
+            }
+            else if (EditFrameVisibility.IsVisible == false && DeleteFrameVisibility.IsVisible == false && AttachmentFrameVisibility.IsVisible == true)
+            {
+                if (recordActivityFormVwiewmodel != null)
+                {
+                    await recordActivityFormVwiewmodel.CreateAttachment();
+                }
+
+            }
+        }
+        catch(Exception ex)
+        {
+           // An exception from the chosen action is shown as an alert instead of escaping this
+           // async void handler.
+           await recordActivityFormVwiewmodel.ShowAlert("Error", ex.Message, "Ok");
+        }
+       
+    }
+#endif
 }

@@ -223,4 +223,58 @@ public partial class SiteVisitTreatment : ContentPage
         Content = mainAbsoluteLayout;
     }
 
+    // Another code base's Delete/Cancel/Submit, on a view model that exists nowhere (SiteVisitTreatmentViewModel, MapViewModel); the built ones are in .5.
+#if OTHER_CODEBASE_FORM
+    public void DeleteButton_Clicked(object sender, EventArgs e)
+    {
+        try
+        {
+            var viewModel = BindingContext as SiteVisitTreatmentViewModel;
+            ViewModels.MapViewModel.presentDialog = false;
+            viewModel?.DeleteCommand.Execute(null);
+        }
+        catch (Exception ex)
+        {
+            FieldSeeker.AppCenter.Crashes.TrackError(ex, new Dictionary<string, string> {
+        { "Page", "SiteVisitTreatment" },
+        { "Method", "DeleteButton_Clicked" }
+    });
+        }
+    }
+
+    public async void CancelButton_Clicked(object sender, EventArgs e)
+    {
+        bool answer = await DisplayAlert("Cancel", "Do you want to cancel your input?", "Yes", "No");
+        if (answer)
+        {
+            ViewModels.MapViewModel.presentDialog = false;
+            await NavigateToPreviousPageAsync();
+        }
+    }
+
+    public async void SubmitButton_Clicked(object sender, EventArgs e)
+    {
+        try
+        {
+
+            var viewModel = BindingContext as SiteVisitTreatmentViewModel;
+            ViewModels.MapViewModel.presentDialog = false;
+            if (viewModel?.SubmitCommand != null && viewModel.SubmitCommand.CanExecute(null))
+            {
+                await viewModel.SubmitCommand.ExecuteAsync(null);
+                var resultSub = await LogDictionary(viewModel.editResults.First().Values);
+                Microsoft.Maui.Controls.Application.Current.MainPage = new NavigationPage(new MapMenu());
+                await (Application.Current.MainPage as NavigationPage).Navigation.PopToRootAsync();
+            }
+        }
+        catch (Exception ex)
+        {
+            FieldSeeker.AppCenter.Crashes.TrackError(ex, new Dictionary<string, string> {
+        { "Page", "SiteVisitTreatment" },
+        { "Method", "SubmitButton_Clicked" }
+    });
+        }
+    }
+#endif
+
 }

@@ -230,4 +230,31 @@ public partial class AddSetExpressionPage : ContentPage
         }
         return false;
     }
+
+    // Another code base's handlers, on a PopupService that exists nowhere; the built ones are in AddSetExpressionPage.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    /// <summary>
+    /// Recomputes the set values and rebinds the all/any section to the same view model.
+    /// </summary>
+    public void AllAnycontroller_EventClicked(object? sender, object e)
+    {
+        AddSetExpressionViewModel.SetExpressionsValues();
+        if (BoolController is not null)
+            BoolController.BindingContext = AddSetExpressionViewModel;
+    }
+
+    
+    public void OnCancelButtonClicked(object? sender, EventArgs e)
+    {
+        _ = PopupService.Current.PopAsync();
+    }
+
+    /// <summary>
+    /// Does the same as Cancel: closes the popup without awaiting it.
+    /// </summary>
+    public void OnOkButtonClicked(object? sender, EventArgs e)
+    {
+        _ = PopupService.Current.PopAsync();
+    }
+#endif
 }

@@ -30,6 +30,11 @@ public partial class CustomSearchPage : ContentPage
     private Button CustomSearchCancelButton;
     private Button CustomSearchApplyButton;
 
+    // Another form of the parameterless constructor; the built one is in CustomSearchPage.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    public CustomSearchPage() { InitializeComponent(); }
+#endif
+
 
     public CustomSearchPage(CreateQueryVM CreateQueryVM, Layer? selectedLayer, List<Layer> layersList)
     {
@@ -267,4 +272,13 @@ public partial class CustomSearchPage : ContentPage
         return default!;
     }
 
+    // Empty repeats of the handlers in CustomSearchPage.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    private void LayerPicker_SelectionChanged(object sender, object parameter)
+    {
+    }
+    private void AllAnycontroller_EventClicked(object sender, object e)
+    {
+    }
+#endif
 }

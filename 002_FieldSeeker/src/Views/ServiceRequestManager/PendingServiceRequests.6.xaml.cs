@@ -31,6 +31,14 @@ public partial class PendingServiceRequests : ContentPage
     private Button RejectButton;
     private Button AcceptButton;
 
+    // A repeat of the parameterless constructor in PendingServiceRequests.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    public PendingServiceRequests()
+    {
+        InitializeComponent();
+    }
+#endif
+
     /// <summary>
     /// Builds the whole page in code. The loader is added after the form, so it draws on top and
     /// covers it whenever the bound IsBusy is true.

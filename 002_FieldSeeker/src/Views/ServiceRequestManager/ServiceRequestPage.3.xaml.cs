@@ -13,6 +13,10 @@ using ServiceRequestStatus = FieldSeekerMAUI.Constants.AppConstant.ServiceReques
 namespace FieldSeeker.Views.ServiceRequestManager;
 public partial class ServiceRequestPage : ContentPage
 	{
+		// Another code base's view model, which exists nowhere; the page binds ServiceRequestPageViewModel (ServiceRequestPage.xaml.cs).
+#if OTHER_CODEBASE_FORM
+		ServiceRequestViewModel ViewModel { get; set; }
+#endif
     Dictionary<ServiceRequestFilter, bool> ServiceRequestFiltersSelected = new Dictionary<ServiceRequestFilter, bool>();
     Dictionary<ServiceRequestPriority, bool> ServiceRequestPriotitiesSelected = new Dictionary<ServiceRequestPriority, bool>();
     Dictionary<ServiceRequestStatus, bool> ServiceRequestStatusesSelected = new Dictionary<ServiceRequestStatus, bool>();
@@ -40,6 +44,33 @@ public partial class ServiceRequestPage : ContentPage
 		CustomEntryField TxtComments;
 		Button btnCloseRequest;
 		Button btnCloseOverlay;
+
+    // Another code base's constructor, on ServiceRequestViewModel and Strings, which exist nowhere; the page is made by the constructor in ServiceRequestPage.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    public ServiceRequestPage()
+		{
+			InitializeComponent();
+
+			// The field is only assigned inside InitializeComponent, so this line must come after
+			// that call.
+			pendingBottomButtonsLayout.IsVisible = false;
+
+            ViewModel = new ServiceRequestViewModel();
+
+			PopulateServiceRequestsStatusCountCollectionView();
+
+			BindingContext = ViewModel;
+			SRCollectionView.ItemsSource = ViewModel.SRLists;
+
+			Title = Strings.ServiceRequestPageTitle;
+
+
+			// Both controls start unchecked, so these assignments change nothing and raise no
+			// CheckedChanged or Toggled event.
+			CheckBoxCheck.IsChecked = false;
+			MultiSelectionSwitch.IsToggled = false;
+		}
+#endif
 
 		/// <summary>
 		/// Builds the whole page in code on a four-row grid of 67, 80, star and 80 units. The three

@@ -8,6 +8,14 @@ namespace FieldSeeker.Views.StormDrain;
 
 public partial class StormDrainTreatment : ContentView
 {
+    // A repeat of the parameterless constructor in StormDrainTreatment.xaml.cs.
+#if OTHER_CODEBASE_FORM
+    public StormDrainTreatment()
+    {
+        InitializeComponent();
+    }
+#endif
+
     private static void ShowLayerMissingAlert()
     {
         Application.Current.MainPage.DisplayAlert("Info!", AppSetting.Layers.Treatment  + "  feature layer doesn't exist", "OK");

@@ -21,6 +21,10 @@ using Map = Esri.ArcGISRuntime.Mapping.Map;
 #pragma warning restore CS0105
 namespace FieldSeeker.Views.ZoneAndVehicle;
 
+// The XAML build writes this attribute for ZoneAndVehicleView.xaml itself.
+#if OTHER_CODEBASE_FORM
+[global::Microsoft.Maui.Controls.Xaml.XamlFilePath("Views/ZoneAndVehicle/ZoneAndVehicleView.xaml")]
+#endif
 public partial class ZoneAndVehicleView : ContentPage
 {
     private string Logintoken;
