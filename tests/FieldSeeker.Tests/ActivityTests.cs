@@ -473,6 +473,9 @@ namespace FieldSeeker.Tests
             var treatment = await Treated("Barrier spray", 2, "BarrierSpray", stock);
             var route = (await Rows("BarrierSprayRoute", "NAME = 'Barrier Route 1'")).Single();
             Assert.Equal(route.GetAttributeValue("GlobalID"), treatment.GetAttributeValue("BARRIERROUTEID"));
+            // The treatment carries the tapped route's name.
+            Assert.Equal("Barrier Route 1", route.GetAttributeValue("ROUTENAME"));
+            Assert.Equal(route.GetAttributeValue("ROUTENAME"), treatment.GetAttributeValue("LOCATIONNAME"));
             await Ui.Page<WebmapView>();
         }
 
@@ -481,16 +484,41 @@ namespace FieldSeeker.Tests
         {
             await PhoneHost.Main;
             var stock = await Stock();
-            await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
-            var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
-            // The fog hours must fit between start and finish: the spray started two hours ago.
-            var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
-            var started = DateTime.Now.AddHours(-2);
-            (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
-            // Quantity = fog hours x flow rate x 60.
-            await ApplySpray(form, field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
-            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
-            await Treated("ULV", 3, "TreatmentArea", stock);
+            // The crew works in Metric: the truck's ULV product is stocked in liters, areas are in hectares.
+            var config = await Drive.Table(AppSetting.Layers.FieldSeekerConfig);
+            var metric = await Drive.Add(config, new() { ["NAME"] = "measurement_system", ["VALUE"] = "Metric" });
+            await Stocked("liter");
+            try
+            {
+                await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
+                var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
+                // The fog hours must fit between start and finish: the spray started two hours ago.
+                var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
+                var started = DateTime.Now.AddHours(-2);
+                (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
+                // Quantity = fog hours x flow rate x 60.
+                await ApplySpray(form, field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
+                Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+                var treatment = await Treated("ULV", 3, "TreatmentArea", stock);
+                // The Treatment table has both TREATACRES and TREATHECTARES: the hectares are the drawn area's (m² / 10000).
+                var area = (await Rows("TreatmentArea")).Single(r => Equals(r.GetAttributeValue("TREAT_ID"), treatment.GetAttributeValue("GlobalID")));
+                Assert.Equal(GeometryEngine.AreaGeodetic(area.Geometry) / 10000, Convert.ToDouble(treatment.GetAttributeValue("TREATHECTARES")), 0.001);
+            }
+            finally
+            {
+                await Drive.Delete(config, new[] { metric });
+                await Stocked("gal");
+                AppSetting.MeasureMentType = "US";
+            }
+
+            static async Task Stocked(string unit)
+            {
+                var inventory = await Drive.Table(AppSetting.Layers.ProductInventory);
+                var row = (await Rows(AppSetting.Layers.ProductInventory, "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single();
+                row.SetAttributeValue("QTYUNIT", unit);
+                await inventory.UpdateFeatureAsync(row);
+                await inventory.ApplyEditsAsync();
+            }
         }
     }
 }

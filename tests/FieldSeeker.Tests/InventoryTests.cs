@@ -91,6 +91,8 @@ namespace FieldSeeker.Tests
         {
             await PhoneHost.Main;
             var page = await Calculator("3");
+            // The product's own area unit is shown (BTI is rated per acre).
+            Assert.Equal("acre", page.FindByName<CustomPicker>("AreaTreatedUnitsPicker").SelectedItem);
             var rate = Convert.ToDouble(page.FindByName<CustomEntryField>("TXTRatetoApply").Text);
             Drive.Press(page, "Calculate");
             Assert.EndsWith(": " + (3 * rate) + " " + page.FindByName<CustomEntryField>("TXTQuantityUnit").Text, page.FindByName<Label>("lblCalculatedResult").Text);

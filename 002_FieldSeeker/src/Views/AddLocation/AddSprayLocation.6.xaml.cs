@@ -324,9 +324,10 @@ public partial class AddSprayLocation : ContentPage
             }
         }
 
-        // This is reset before the defaults are set, so each appearance starts from
-        // false. Defaults (units, length and area) are set before the form is bound.
-        AppSetting.TreatAcresHectaresBothPresent = false;
+        // The flag is decided from the Treatment table's fields before the defaults are set, so
+        // the defaults fill the hectares when the table has both TREATACRES and TREATHECTARES.
+        // Defaults (units, length and area) are set before the form is bound.
+        AppSetting.TreatAcresHectaresBothPresent = (await Common.GetFieldsByLayerName(AppSetting.Layers.Treatment, WebMapModel.Webmap))?.Count(f => f.Name.ToLower() == AppSetting.Field.TreatAcresInUpperCase.ToLower() || f.Name.ToLower() == AppSetting.Field.TreatHectaresInUpperCase.ToLower()) == 2;
 
         this.setDafaultData();
 

@@ -540,7 +540,7 @@ public partial class AddSprayLocation : ContentPage
             if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) // for Us
                 littlespraydotmile = Math.Round((FogHours * 10.5), 0);
             else
-                littlespraydotmile = Math.Round((FogHours * 10.5 * 1.608344), 6);
+                littlespraydotmile = Math.Round((FogHours * 10.5 * 1.609344), 6);
             #endregion
             TxtTotalSprayMiles.Text = littlespraydotmile.ToString() ?? "";
             if (Featuresmode == AppConstant.FeaturesMode.ListMode.ToString())

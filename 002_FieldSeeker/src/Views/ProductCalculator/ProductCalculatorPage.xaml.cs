@@ -384,14 +384,14 @@ public partial class ProductCalculatorPage : ContentPage
                                 // The handler is detached so that choosing the default unit does
                                 // not rescale the native-unit ranges just loaded.
                                 AreaTreatedUnitsPicker.SelectionChanged -= OnAreaTreatedUnitsPicker;
-                                AreaTreatedUnitsPicker.SelectedIndex = 1;
+                                AreaTreatedUnitsPicker.SelectedIndex = 2;
                                 AreaTreatedUnitsPicker.SelectionChanged += OnAreaTreatedUnitsPicker;
                                 return;
                             }
                             else
                             {
                                 AreaTreatedUnitsPicker.SelectionChanged -= OnAreaTreatedUnitsPicker;
-                                AreaTreatedUnitsPicker.SelectedIndex = 0;
+                                AreaTreatedUnitsPicker.SelectedIndex = 1;
                                 AreaTreatedUnitsPicker.SelectionChanged += OnAreaTreatedUnitsPicker;
                                 return;
                             }
@@ -400,20 +400,18 @@ public partial class ProductCalculatorPage : ContentPage
                         {
                             if ((AreaTreatedUnits).ToString().Trim().ToLower() == ("sq m"))
                             {
-
-                                // Unlike the US branch, the handler is re-attached before the
-                                // index is set, so this selection change does run
-                                // OnAreaTreatedUnitsPicker.
+                                // As in the US branch, the handler is detached while the
+                                // product's own unit is chosen, so its ranges are not rescaled.
                                 AreaTreatedUnitsPicker.SelectionChanged -= OnAreaTreatedUnitsPicker;
+                                AreaTreatedUnitsPicker.SelectedIndex = 1;
                                 AreaTreatedUnitsPicker.SelectionChanged += OnAreaTreatedUnitsPicker;
-                                AreaTreatedUnitsPicker.SelectedIndex = 0;
                                 return;
                             }
                             else
                             {
                                 AreaTreatedUnitsPicker.SelectionChanged -= OnAreaTreatedUnitsPicker;
+                                AreaTreatedUnitsPicker.SelectedIndex = 2;
                                 AreaTreatedUnitsPicker.SelectionChanged += OnAreaTreatedUnitsPicker;
-                                AreaTreatedUnitsPicker.SelectedIndex = 1;
                                 return;
                             }
                         }
