@@ -52,14 +52,21 @@ namespace FieldSeeker.Tests
             return page;
         }
 
+        // J7: Create New Location of the given kind, from the dashboard; the map waits for its vertices.
+        static async Task<WebmapView> NewLocationMap(string kind)
+        {
+            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
+            await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs(kind));
+            var map = await Ui.Page<WebmapView>();
+            await Task.Delay(500);
+            return map;
+        }
+
         [Fact]
         public async Task ANewPointLocationIsStored()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
-            await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
-            var map = await Ui.Page<WebmapView>();
-            await Task.Delay(500);
+            var map = await NewLocationMap("Point");
             TapMap(map, -81.37, 28.55);
             // The Save floater opens the form; its Apply fills the submit model, the map's Apply stores it.
             Ui.Tap(map, "Save");
@@ -77,10 +84,7 @@ namespace FieldSeeker.Tests
         public async Task ANewLineLocationStoresItsDrawnLength()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
-            await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Line"));
-            var map = await Ui.Page<WebmapView>();
-            await Task.Delay(500);
+            var map = await NewLocationMap("Line");
             var vertices = new[] { new MapPoint(-81.372, 28.548, SpatialReferences.Wgs84), new MapPoint(-81.370, 28.550, SpatialReferences.Wgs84), new MapPoint(-81.367, 28.551, SpatialReferences.Wgs84) };
             foreach (var v in vertices) TapMap(map, v.X, v.Y);
             Ui.Tap(map, "Save");
