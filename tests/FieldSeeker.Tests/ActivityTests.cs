@@ -416,6 +416,15 @@ namespace FieldSeeker.Tests
             await Ui.Call(create, "CreateLocationItem_Tapped", null, new TappedEventArgs(tool));
         }
 
+        // Create New Location, a spray tool and its first existing route, as the user taps them; the spray form opens.
+        static async Task<AddSprayLocation> ExistingRoute(string tool, string choice)
+        {
+            await StartSpray(tool, choice);
+            var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
+            list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a spray route");
+            return await Ui.Page<AddSprayLocation>();
+        }
+
         // Draws the route or area on the map from its corners and opens the spray form.
         static async Task<AddSprayLocation> Draw(SketchCreationMode mode, params double[] corners)
         {
@@ -472,10 +481,7 @@ namespace FieldSeeker.Tests
         {
             await PhoneHost.Main;
             var stock = await Stock();
-            await StartSpray("Barrier Spray Treatment", "Select Existing Barrier Spray Route");
-            var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
-            list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a barrier spray route");
-            await ApplySpray(await Ui.Page<AddSprayLocation>(), field => field("QTY-Text").Text = "2");
+            await ApplySpray(await ExistingRoute("Barrier Spray Treatment", "Select Existing Barrier Spray Route"), field => field("QTY-Text").Text = "2");
             var treatment = await Treated("Barrier spray", 2, "BarrierSpray", stock);
             var route = (await Rows("BarrierSprayRoute", "NAME = 'Barrier Route 1'")).Single();
             Assert.Equal(route.GetAttributeValue("GlobalID"), treatment.GetAttributeValue("BARRIERROUTEID"));
@@ -490,25 +496,55 @@ namespace FieldSeeker.Tests
         {
             await PhoneHost.Main;
             var stock = await Stock();
-            // The crew works in Metric: the truck's ULV product is stocked in liters, areas are in hectares.
-            var config = await Drive.Table(AppSetting.Layers.FieldSeekerConfig);
-            var metric = await Drive.Add(config, new() { ["NAME"] = "measurement_system", ["VALUE"] = "Metric" });
-            await Stocked("liter");
-            try
+            await UnderMetric(async () =>
             {
                 await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
                 var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
-                // The fog hours must fit between start and finish: the spray started two hours ago.
-                var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
-                var started = DateTime.Now.AddHours(-2);
-                (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
                 // Quantity = fog hours x flow rate x 60.
-                await ApplySpray(form, field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
+                await ApplySpray(await StartedHoursAgo(form, 2), field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
                 Drive.Press(await Ui.Page<WebmapView>(), "Apply");
                 var treatment = await Treated("ULV", 3, "TreatmentArea", stock);
                 // The Treatment table has both TREATACRES and TREATHECTARES: the hectares are the drawn area's (m² / 10000).
                 var area = (await Rows("TreatmentArea")).Single(r => Equals(r.GetAttributeValue("TREAT_ID"), treatment.GetAttributeValue("GlobalID")));
                 Assert.Equal(GeometryEngine.AreaGeodetic(area.Geometry) / 10000, Convert.ToDouble(treatment.GetAttributeValue("TREATHECTARES")), 0.001);
+            });
+        }
+
+        [Fact]
+        public async Task UlvSprayOnAnExistingRouteIsStored()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await UnderMetric(async () =>
+            {
+                // The hectares are not typed: 2 fog hours at 10.5 mph sprays 21 miles (33.8 km), a 300 ft swath.
+                await ApplySpray(await StartedHoursAgo(await ExistingRoute("ULV Spray Treatment", "Select Existing ULV Spray Route"), 3), field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("2", "0.025"));
+                var treatment = await Treated("ULV", 3, "TreatmentArea", stock);
+                Assert.Equal(2 * 10.5 * 36.363636 * 0.40468564, Convert.ToDouble(treatment.GetAttributeValue("TREATHECTARES")), 0.001);
+                Assert.Equal(2 * 10.5 * 36.363636, Convert.ToDouble(treatment.GetAttributeValue("TREATACRES")), 0.001);
+                Assert.Equal("ULV Route 1", treatment.GetAttributeValue("LOCATIONNAME"));
+                await Ui.Page<WebmapView>();
+            });
+        }
+
+        // The fog hours must fit between start and finish: the spray started `hours` ago.
+        static async Task<AddSprayLocation> StartedHoursAgo(AddSprayLocation form, int hours)
+        {
+            var start = await Ui.WaitFor(() => Ui.Field<CustomDateTimePicker>(form, "StartDateTimePicker"), "the start time");
+            var started = DateTime.Now.AddHours(-hours);
+            (start.DateValue, start.TimeValue) = (started.Date, started.TimeOfDay);
+            return form;
+        }
+
+        // Runs `spray` with the crew working in Metric: the truck's ULV product is stocked in liters, areas are in hectares.
+        static async Task UnderMetric(Func<Task> spray)
+        {
+            var config = await Drive.Table(AppSetting.Layers.FieldSeekerConfig);
+            var metric = await Drive.Add(config, new() { ["NAME"] = "measurement_system", ["VALUE"] = "Metric" });
+            await Stocked("liter");
+            try
+            {
+                await spray();
             }
             finally
             {

@@ -160,6 +160,11 @@ namespace FieldSeeker.Tests
                 Drive.Press(map, "Apply");
                 var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.PointLocation, "Zone 1");
                 await Ui.WaitUntil(async () => (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = '" + name + "'" })).Any(), "the point in the area's copy");
+                // Home, then Main Map again: the new map page shows it is offline, and one flip goes online.
+                Drive.Tap(map, v => v.ClassId == "Home");
+                map = await OpenMap(await Drive.Until(() => Drive.Nav.CurrentPage as DashboardView));
+                toggle = Ui.All(map).OfType<Switch>().Single();
+                Assert.Equal((false, "Offline"), (toggle.IsToggled, map.FindByName<Label>("OnlineToggleText").Text));
                 Assert.Empty(await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'"));
 
                 toggle.IsToggled = true;

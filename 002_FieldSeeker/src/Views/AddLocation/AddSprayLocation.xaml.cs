@@ -554,9 +554,17 @@ public partial class AddSprayLocation : ContentPage
                 }
                 else
                 {
-                    // 36.363636 is the per-mile acre factor above and 0.40468564 turns acres into
-                    // hectares, so 1 gives 14.715841.
-                    acress = Math.Round(littlespraydotmile * 36.363636 * 0.40468564, 6);
+                    // The distance is in km here, so it is turned back into miles first. 36.363636
+                    // is the per-mile acre factor above and 0.40468564 turns acres into hectares,
+                    // so 1 km gives 9.144 ha.
+                    acress = Math.Round(littlespraydotmile / 1.609344 * 36.363636 * 0.40468564, 6);
+                    if (AppSetting.TreatAcresHectaresBothPresent)
+                    {
+                        // The acres field is hidden under Metric, so the hectares go to the visible
+                        // field and the acres field gets the same area in acres, as setDafaultData does.
+                        TxtTreatedHectares.Text = acress.ToString();
+                        acress = Math.Round(acress / 0.40468564, 6);
+                    }
                 }
                 TxtTreatedAcres.Text = acress.ToString() ?? "";
             }

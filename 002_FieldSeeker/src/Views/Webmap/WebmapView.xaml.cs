@@ -86,6 +86,15 @@ public partial class WebmapView : ContentPage
             }
             webmapViewModel = new WebmapViewModel(WebMapView, mainScreenGrid, filterFrame, isMainMapInitialized);
             BindingContext = webmapViewModel;
+            if (AppSetting.IsOffline)
+            {
+                // The page opens offline: the switch and its label say so, and toggle keeps this
+                // setting from starting an offline switch.
+                toggle = true;
+                OnlineToggleSwitch.IsToggled = false;
+                OnlineToggleText.Text = "Offline";
+                OnlineToggleText.TextColor = (Color)App.ResourceDictionary["Colors"]["SecondaryGrey"];
+            }
             AddBottomBar();
             Time = AppSetting.TimeInterval;
             if (Time > 0 && !isPreload)
