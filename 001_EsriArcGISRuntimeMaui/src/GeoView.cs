@@ -129,7 +129,15 @@ public abstract class GeoView : View, IGeoView
 		var tcs = pendingViewpointTCS = new TaskCompletionSource<bool>();
 		pendingViewpointAction = () =>
 		{
-			operation().ContinueWith(t => tcs.TrySetResult(t.Result));
+			operation().ContinueWith(t =>
+			{
+				if (t.IsFaulted)
+					tcs.TrySetException(t.Exception!.InnerExceptions);
+				else if (t.IsCanceled)
+					tcs.TrySetCanceled();
+				else
+					tcs.TrySetResult(t.Result);
+			});
 			pendingViewpointTCS = null;
 			pendingViewpointAction = null;
 		};
