@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Microsoft.Maui.Controls;
 
 namespace FieldSeeker.Controls;
@@ -10,6 +11,12 @@ public partial class AttachmentButton : ContentView, INotifyPropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
 
     public event EventHandler<object> Tapped;
+
+    protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+    {
+        base.OnPropertyChanged(propertyName);
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
     #endregion
 
     #region Bindable properties
@@ -51,9 +58,8 @@ public partial class AttachmentButton : ContentView, INotifyPropertyChanged
 	{
 		InitializeComponent();
         // The control binds its own template to its own bindable properties. Any binding a page
-        // puts on this control then resolves against the control itself, not against the page's
-        // view model.
-        BindingContext = this;
+        // puts on this control still resolves against the page's view model.
+        Content.BindingContext = this;
 
     }
 
