@@ -11,7 +11,7 @@ public partial class BoolValueControl : ContentView
         set => SetValue(ShowBoolTextOnOptionProperty, value);
     }
 
-    public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(BoolValueControl), false, BindingMode.TwoWay);
+    public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(BoolValueControl), false, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((BoolValueControl)b).SelectedTrueBoolOptionPropertychaged(b, o, n));
 
     public bool IsToggled
     {
@@ -19,8 +19,8 @@ public partial class BoolValueControl : ContentView
         {
             return (bool)GetValue(IsToggledProperty);
         }
-        // Only assignments through this property repaint the buttons, before the value is stored.
-        // A binding writes through SetValue and does not reach this setter.
+        // Assignments through this property repaint the buttons, before the value is stored.
+        // A binding writes through SetValue and repaints through the property-changed callback.
         set
         {
             SelectedTrueBoolOptionPropertychaged(this, null, value);
