@@ -41,7 +41,7 @@ public partial class CustomEditor : ContentView
     public float EditorFontSize
     {
         get => (float)GetValue(EditorFontSizeProperty);
-        set => SetValue(EditorFontSizeProperty, 14);
+        set => SetValue(EditorFontSizeProperty, value);
 
     }
 
