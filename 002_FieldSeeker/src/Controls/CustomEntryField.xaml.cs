@@ -95,7 +95,7 @@ public partial class CustomEntryField : ContentView
     public float EntryFontSize
     {
         get { return (float)GetValue(EntryFontSizeProperty); }
-        set { SetValue(EntryFontSizeProperty, 14); }
+        set { SetValue(EntryFontSizeProperty, value); }
     }
 
     public static readonly BindableProperty isEnabledProperty = BindableProperty.Create
@@ -130,7 +130,7 @@ public partial class CustomEntryField : ContentView
     public float LabelFontsize
     {
         get => (float)GetValue(LabelFontsizeProperty);
-        set => SetValue(LabelFontsizeProperty, 12);
+        set => SetValue(LabelFontsizeProperty, value);
     }
 
     public Color BorderColor { get => Entryframe.BorderColor; set => Entryframe.BorderColor = value; }

@@ -136,7 +136,7 @@ public partial class CustomPicker : ContentView
         get => (float)GetValue(LabelFontsizeProperty);
         set
         {
-            SetValue(LabelFontsizeProperty, 12);
+            SetValue(LabelFontsizeProperty, value);
         }
     }
 
@@ -154,7 +154,7 @@ public partial class CustomPicker : ContentView
     public float EntryFontSize
     {
         get => (float)GetValue(EntryFontSizeProperty);
-        set { SetValue(EntryFontSizeProperty, 14); }
+        set { SetValue(EntryFontSizeProperty, value); }
     }
 
 
