@@ -64,7 +64,7 @@ public partial class CustomEntryField : ContentView
     }
 
     public static readonly BindableProperty BehaviorsProperty = BindableProperty.Create
-        (nameof(Behaviors), typeof(List<Behavior<Entry>>), typeof(CustomEntryField), new List<Behavior<Entry>>(), BindingMode.TwoWay);
+        (nameof(Behaviors), typeof(List<Behavior<Entry>>), typeof(CustomEntryField), null, BindingMode.TwoWay, defaultValueCreator: bindable => new List<Behavior<Entry>>());
 
     public List<Behavior<Entry>> Behaviors
     {

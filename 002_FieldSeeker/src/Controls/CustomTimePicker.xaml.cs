@@ -31,8 +31,9 @@ public partial class CustomTimePicker : ContentView
             nameof(Behaviors),
             typeof(List<Behavior<Entry>>),
             typeof(CustomTimePicker),
-            new List<Behavior<Entry>>(),
-            BindingMode.TwoWay
+            null,
+            BindingMode.TwoWay,
+            defaultValueCreator: bindable => new List<Behavior<Entry>>()
         );
 
     public CustomTimePicker()
