@@ -44,6 +44,7 @@ public partial class MultiOption : ContentView
         // not follow later theme switches.
         LabelHeader.TextColor = (Application.Current.RequestedTheme == AppTheme.Dark) ? Color.FromArgb("#FFFFFF") : Color.FromArgb("#000000");
         CodedValues = _CodedValues;
+        this.SelectedOptions = SelectedOptions;
         // Chips are built once per instance. A null or empty list leaves the FlexLayout empty.
         if (!isLoaded && CodedValues != null && CodedValues.Count > 0)
         {
@@ -51,6 +52,11 @@ public partial class MultiOption : ContentView
             {
                 BgColor = Color.FromArgb("#FFE5E7");
                 Txtcolor = Color.FromArgb("#D2121F");
+                if (SelectedOptions != null && SelectedOptions.Contains(codedvalue))
+                {
+                    BgColor = Color.FromArgb("#D2121F");
+                    Txtcolor = Colors.White;
+                }
                 var objLabeltemp = new Label{Text = codedvalue,TextColor = Txtcolor };
                 var image = new Image {Source = ImageSource.FromFile("dropdown_icon.png")};
                 image.HeightRequest = 20;
