@@ -272,17 +272,17 @@ namespace FieldSeeker.Controls
 
         private static void OnSelectedItemChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            CustomPicker picker = (CustomPicker)bindable;
+            TestCustomPicker picker = (TestCustomPicker)bindable;
             picker.SelectedItem = (string)newValue;
         }
 
         private static void OnSelectedIndexChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            CustomPicker picker = (CustomPicker)bindable;
+            TestCustomPicker picker = (TestCustomPicker)bindable;
             picker.SelectedIndex = (int)newValue;
 
-            if (picker.SelectedIndex > 0 && picker.SelectedIndex < picker.Items.Count)
-                picker.SelectedItem = picker.Items[picker.SelectedIndex];
+            if (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Cast<object>().Count())
+                picker.SelectedItem = picker.Items.Cast<object>().ElementAt(picker.SelectedIndex)?.ToString();
             else picker.SelectedItem = null;
         }
 
