@@ -84,7 +84,7 @@ public static partial class AppConstant
     /// Square metres to square miles: 1,000,000 sq m × 3.861006e-7 ≈ 0.3861 sq mi.
     /// </summary>
     public const double SQMETRS_TO_SQMILES = 3.861006141829883E-07;
-    public const double SQKILOMETRS_TO_ACRES = 0.00404686;
+    public const double SQKILOMETRS_TO_ACRES = 247.10538146716533;
     /// <summary>
     /// Square metres to acres: 10,000 sq m × 0.000247105 ≈ 2.4711 acres.
     /// </summary>
@@ -98,7 +98,7 @@ public static partial class AppConstant
     /// One acre is 43,560 sq ft, so 0.5 acre × 43560 = 21,780 sq ft.
     /// </summary>
     public const double ACRES_TO_SQFEETS = 43560.0;
-    public const double SQMILES_TO_ACRES = 0.0015625;
+    public const double SQMILES_TO_ACRES = 640.0;
     /// <summary>
     /// Unit labels are matched as exact text. Several spellings of one unit exist ("Acres", "acre",
     /// "acres"), and they don't match each other under ordinal comparison.
