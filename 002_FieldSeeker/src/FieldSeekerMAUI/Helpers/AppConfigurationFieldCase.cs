@@ -103,8 +103,8 @@ namespace FieldSeekerMAUI.Helpers
         public string LOCTYPE { get; set; } = "loctype";
         public string Unit { get; set; } = "unit";
         public string POINTLOCID { get; set; } = "pointlocid";
-        public string LINELOCID { get; set; } = "linelocid ";
-        public string POLYGONLOCID { get; set; } = "polygonlocid ";
+        public string LINELOCID { get; set; } = "linelocid";
+        public string POLYGONLOCID { get; set; } = "polygonlocid";
         public string SRID { get; set; } = "srid";
         public string SAMPLELOCID { get; set; } = "samplelocid";
         public string TRAPLOCID { get; set; } = "traplocid";
