@@ -44,10 +44,11 @@ namespace FieldSeekerMAUI.Helpers
                             bool shouldUpdateDate = Attributes.Where(x => x.Key == CDatePicker.ClassId.Split('-')[0]).Count() > 0 ? true : false;
                             if (shouldUpdateDate)
                                 UpdateDate(view);
-                            // This runs even when the date was just updated. It appends another
-                            // Dates entry each time, but it adds to Attributes only when the key
-                            // is missing, so the update above is what changes an existing entry.
-                            AddDateAndTimeToAttributes(view as CustomDatePick);                           
+                            // A Dates entry is appended only when none exists for this key yet,
+                            // and it adds to Attributes only when the key is missing, so the
+                            // update above is what changes an existing entry.
+                            if (!DateAndTimeList.Any(x => x.Key == CDatePicker.ClassId.Split('-')[0]))
+                                AddDateAndTimeToAttributes(view as CustomDatePick);                           
                             break;
                         case "CustomTimePick":
                             CustomTimePick CTimePicker = view as CustomTimePick;
