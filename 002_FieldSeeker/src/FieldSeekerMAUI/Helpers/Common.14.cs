@@ -140,8 +140,19 @@ namespace FieldSeekerMAUI.Helpers
                     };
                 }
                 // When both EntryText and Placeholder are non-null, no branch above matches, so
-                // ObjEntry is still null here. The resulting exception is tracked and the method
-                // returns null.
+                // the entry is created here with both values.
+                if (ObjEntry == null)
+                {
+                    ObjEntry = new Microsoft.Maui.Controls.Entry()
+                    {
+                        ClassId = ClassID,
+                        Text = EntryText,
+                        Placeholder = Placeholder,
+                        IsPassword = IsPassword,
+                        IsEnabled = IsEnabled,
+                        Keyboard = (IsNumeric && !IsPassword) ? Keyboard.Numeric : Keyboard.Default
+                    };
+                }
                 ObjEntry.AutomationId = ClassID;
             }
             catch (Exception ex)
@@ -399,9 +410,8 @@ namespace FieldSeekerMAUI.Helpers
             DateTime ServerTime = new DateTime();
             string strTimeFormat = string.Empty;
             // Whatever the hour, the default format is "hh:mm tt", a 12-hour clock with an AM/PM
-            // designator such as 02:05 PM. This line runs before the try, so a failure parsing the
-            // hour reaches the caller untracked.
-            strTimeFormat = (Convert.ToInt32(DateTime.Now.ToString(System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.ShortTimePattern).Split(':')[0])) >= 13 ? "hh:mm tt" : "hh:mm tt";
+            // designator such as 02:05 PM.
+            strTimeFormat = "hh:mm tt";
             try
             {
                 if (ClassID != null)
@@ -439,9 +449,9 @@ namespace FieldSeekerMAUI.Helpers
             FieldSeeker.Controls.CustomTimePick ObjTimePicker = null;
             DateTime ServerTime = new DateTime();
             string strTimeFormat = string.Empty;
-            // This uses the same default format and the same pre-try hour parsing as
+            // This uses the same default format as
             // CreateTimePicker.
-            strTimeFormat = (Convert.ToInt32(DateTime.Now.ToString(System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.ShortTimePattern).Split(':')[0])) >= 13 ? "hh:mm tt" : "hh:mm tt";
+            strTimeFormat = "hh:mm tt";
             try
             {
                 if (ClassID != null)
