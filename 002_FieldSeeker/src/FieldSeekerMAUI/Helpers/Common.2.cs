@@ -305,7 +305,7 @@ namespace FieldSeekerMAUI.Helpers
                             {
                                 stackLayoutControl.IsEnabled = IsEnable;
                                 // Recursive call to reset all data form control.
-                                EnableDataFormControls(stackLayoutControl, IsEnable);
+                                EnableSiteVisitDataFormControls(stackLayoutControl, IsEnable);
                             }
                         }
                         else if (currentControl is "Button")
@@ -409,6 +409,7 @@ namespace FieldSeekerMAUI.Helpers
                             catch (Exception ex)
                             {
                                 Console.WriteLine(ex.ToString());
+                                return false;
                             }
 
                             success = true;
@@ -444,7 +445,7 @@ namespace FieldSeekerMAUI.Helpers
 
                             if (editResult.CompletedWithErrors)
                             {
-                                success = false;
+                                return false;
 
                             }
                             else

@@ -589,7 +589,7 @@ namespace FieldSeekerMAUI.Helpers
                             if (ChildStackLayout != null)
                             {
                                 ChildStackLayout.IsEnabled = IsEnable;
-                                EnableDataFormControls1(ChildStackLayout, IsEnable);
+                                EnableSiteVisitDataFormControls1(ChildStackLayout, IsEnable);
                             }
 
                         }
