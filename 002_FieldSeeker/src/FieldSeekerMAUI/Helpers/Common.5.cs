@@ -118,6 +118,7 @@ public partial class Common
                         arcgislayer.CancelLoad();
                         return true;
                     }
+                    else localdatabase.Close();
                     
                     
                 }
@@ -154,6 +155,7 @@ public partial class Common
                         arcgislayer.CancelLoad();
                         return path;
                     }
+                    else localdatabase.Close();
                 }
             }
         }
@@ -398,8 +400,8 @@ public partial class Common
                         await ServiceFeatureTable.LoadAsync();
 
                         // The extent center is used whatever the table's geometry type; a null
-                        // geometry throws here.
-                        ArcGISFeature newfeature = (ArcGISFeature)ServiceFeatureTable.CreateFeature(Featureitem, FeatureGeaometry.Extent.GetCenter());
+                        // geometry creates the feature without a shape.
+                        ArcGISFeature newfeature = (ArcGISFeature)ServiceFeatureTable.CreateFeature(Featureitem, FeatureGeaometry?.Extent.GetCenter());
                         await ServiceFeatureTable.AddFeatureAsync(newfeature);
                         ResponseResult = await ServiceFeatureTable.ApplyEditsAsync();
                     }
@@ -549,14 +551,20 @@ public partial class Common
     }
     
 
+    private static SystemLocationDataSource sharedLocationDataSource;
+
     public static async Task GetCurrentLocation()
     {
         try
         {
-            SystemLocationDataSource arcLocationDataSource = new SystemLocationDataSource();
+            SystemLocationDataSource arcLocationDataSource = sharedLocationDataSource ?? new SystemLocationDataSource();
             arcLocationDataSource.LocationChanged -= ArcDS_LocationChanged;
             arcLocationDataSource.LocationChanged += ArcDS_LocationChanged;
-            await arcLocationDataSource.StartAsync();
+            if (sharedLocationDataSource == null)
+            {
+                await arcLocationDataSource.StartAsync();
+                sharedLocationDataSource = arcLocationDataSource;
+            }
         }
         catch (Exception ex)
         {
