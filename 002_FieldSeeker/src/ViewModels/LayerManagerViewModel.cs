@@ -181,13 +181,11 @@ namespace FieldSeeker.ViewModels
                             if (!objDictionary.ContainsKey(item.Name))
                             {
                                 // The value 'N' turns splitting off, and the name is only trimmed.
-                                if (AppSetting.LayerNameSplitter != 'N')
+                                if (AppSetting.LayerNameSplitter != 'N' && item.Name.Contains(AppSetting.LayerNameSplitter))
                                 {
                                     // With the splitter set, the display name is the text after
                                     // the first splitter, trimmed (splitter '-': "Ops - Traps"
-                                    // gives "Traps"). A name without the splitter throws here, and
-                                    // the catch below ends the listing with whatever was added so
-                                    // far.
+                                    // gives "Traps"). A name without the splitter is only trimmed.
                                     objDictionary.Add(item.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToString(), item.Name);
                                 }
                                 else
@@ -197,7 +195,7 @@ namespace FieldSeeker.ViewModels
                                 // This renames the layer on the shared WebMapModel.Webmap, so
                                 // other code using that map sees the shortened name. objDictionary
                                 // keeps the original name keyed by the shortened one.
-                                item.Name = AppSetting.LayerNameSplitter != 'N' ? item.Name.Split(AppSetting.LayerNameSplitter)[1].Trim() : item.Name.Trim();
+                                item.Name = AppSetting.LayerNameSplitter != 'N' && item.Name.Contains(AppSetting.LayerNameSplitter) ? item.Name.Split(AppSetting.LayerNameSplitter)[1].Trim() : item.Name.Trim();
                             }
                             LayerList.Add(new LayerSelectorModel()
                             {

@@ -37,9 +37,8 @@ public partial class Common
                 List<Layer> List = new List<Layer>();
                 // 'N' means the names have no separator. Otherwise only the part after the first
                 // separator is compared, ignoring case: "FS_Zones" split on '_' gives "Zones", and
-                // "A_B_C" gives "B". A layer name without the separator makes Split()[1] throw,
-                // and the outer catch then returns null.
-                List = AppSetting.LayerNameSplitter == 'N' ? ObjMap.OperationalLayers.ToList().Where(x => x.Name.Trim().ToString().ToLower() == LayerName.ToLower()).ToList() : ObjMap.OperationalLayers.ToList().Where(x => x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
+                // "A_B_C" gives "B". A layer name without the separator does not match by name.
+                List = AppSetting.LayerNameSplitter == 'N' ? ObjMap.OperationalLayers.ToList().Where(x => x.Name.Trim().ToString().ToLower() == LayerName.ToLower()).ToList() : ObjMap.OperationalLayers.ToList().Where(x => x.Name.Contains(AppSetting.LayerNameSplitter) && x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
                 if (List == null || List.Count == 0)
                 {
                     // No name matched, so every layer is loaded and its table name is compared
@@ -597,7 +596,7 @@ public partial class Common
             if (ObjMap != null)
             {
                 List<Layer> list = new List<Layer>();
-                list = AppSetting.LayerNameSplitter == 'N' ? ObjMap.OperationalLayers.ToList().Where(x => x.Name.Trim().ToString().ToLower() == LayerName.ToLower()).ToList() : ObjMap.OperationalLayers.ToList().Where(x => x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
+                list = AppSetting.LayerNameSplitter == 'N' ? ObjMap.OperationalLayers.ToList().Where(x => x.Name.Trim().ToString().ToLower() == LayerName.ToLower()).ToList() : ObjMap.OperationalLayers.ToList().Where(x => x.Name.Contains(AppSetting.LayerNameSplitter) && x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
                 if (list == null || list.Count == 0)
                 {
                     // When the cached table list is non-empty but has no match, the list stays

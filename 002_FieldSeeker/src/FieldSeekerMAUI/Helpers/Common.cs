@@ -64,7 +64,7 @@ namespace FieldSeekerMAUI.Helpers
                 if (ObjMap != null)
                 {
                     List<Layer> ObjLayerList = AppSetting.LayerNameSplitter == 'N' ? ObjMap.OperationalLayers.ToList().Where(x => x.Name.Trim().ToString().ToLower() == LayerName.ToLower()).ToList() :
-                                               ObjMap.OperationalLayers.ToList().Where(x => x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
+                                               ObjMap.OperationalLayers.ToList().Where(x => x.Name.Contains(AppSetting.LayerNameSplitter) && x.Name.Split(AppSetting.LayerNameSplitter)[1].Trim().ToLower() == LayerName.ToLower()).ToList();
 
                     if (ObjLayerList == null || ObjLayerList.Count == 0)
                     {

@@ -120,10 +120,8 @@ public partial class StandardSearchPage : ContentPage
 
                     // 'N' means the full trimmed layer name is used. Any other value keeps only
                     // the second piece after splitting. Example: with '-', "FS - Traps" gives
-                    // "Traps", and "A-B-C" gives "B". A name without the splitter throws
-                    // IndexOutOfRangeException, which the catch below logs, and that layer is left
-                    // out of the picker.
-                    var FeatureLayerName = (AppSetting.LayerNameSplitter == 'N' ? FeatureLayer.Name.Trim() : FeatureLayer.Name.Split(AppSetting.LayerNameSplitter)[1]).Trim();
+                    // "Traps", and "A-B-C" gives "B". A name without the splitter is used whole.
+                    var FeatureLayerName = (AppSetting.LayerNameSplitter == 'N' || !FeatureLayer.Name.Contains(AppSetting.LayerNameSplitter) ? FeatureLayer.Name.Trim() : FeatureLayer.Name.Split(AppSetting.LayerNameSplitter)[1]).Trim();
                     if (!string.IsNullOrEmpty(FeatureLayerName))
                     {
                         FeatureLayerPicker.Items.Add(FeatureLayerName);

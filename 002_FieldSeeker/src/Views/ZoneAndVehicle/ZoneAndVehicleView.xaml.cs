@@ -166,8 +166,8 @@ public partial class ZoneAndVehicleView : ContentPage
 
                         // 'N' means layer names have no splitter and are used whole; otherwise the
                         // part after the first splitter is kept, so splitter '_' turns "A_Trees"
-                        // into "Trees".
-                        ObjLayesrInformation.LayerName = AppSetting.LayerNameSplitter == 'N' ? featureLayerlinq.Name.ToString().Trim() : featureLayerlinq.Name.ToString().Split(AppSetting.LayerNameSplitter)[1];
+                        // into "Trees"; a name without the splitter is used whole.
+                        ObjLayesrInformation.LayerName = AppSetting.LayerNameSplitter == 'N' || !featureLayerlinq.Name.Contains(AppSetting.LayerNameSplitter) ? featureLayerlinq.Name.ToString().Trim() : featureLayerlinq.Name.ToString().Split(AppSetting.LayerNameSplitter)[1];
                         //record is already exist in the object list or not
                         var exist = ObjObjLayesrInformationList.Where(x => x.LayerName == ObjLayesrInformation.LayerName).ToList();
                         if (exist is not null && exist.Count == 0)
