@@ -442,7 +442,7 @@ namespace FieldSeekerMAUI.Helpers
             try
             {
                 // Online, a non-empty list is a cache and the service is not queried again.
-                // Offline, the query always runs and its results are appended to the shared list.
+                // Offline, the query always runs and its results replace the shared list.
                 if (Technician.TechnicianList.Count != 0 && !AppSetting.IsOffline)
                 {
                     if (userName == null)
@@ -509,6 +509,7 @@ namespace FieldSeekerMAUI.Helpers
 
                         BindKeyValueOfTechnician.Add(technicianKeyValue);
                     }
+                    Technician.TechnicianList.Clear();
                     Technician.TechnicianList.AddRange(BindKeyValueOfTechnician);
                     // The shared list is kept sorted by NAME after each load.
                     Technician.TechnicianList = Technician.TechnicianList.OrderBy(x => x.NAME).ToList();
