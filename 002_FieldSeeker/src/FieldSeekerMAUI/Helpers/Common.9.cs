@@ -51,11 +51,11 @@ namespace FieldSeekerMAUI.Helpers
                     {
                         features = webmapQueryResult.ToList();
                     }
+                }
 
-                    if (features.Any())
-                    {
-                        IsExist = true;
-                    }
+                if (features.Any())
+                {
+                    IsExist = true;
                 }
             }
             catch (Exception ex)
@@ -393,6 +393,7 @@ namespace FieldSeekerMAUI.Helpers
         public static async Task<bool> UpdateClosedStatus(List<string> ObjectIds, string ClosedCommemts = null)
         {
             bool IsSuccess = false;
+            bool HasFailed = false;
             try
             {
                 //find all the request ids that need to be updated and convert it into 'id1,id2,id3' string format
@@ -481,18 +482,19 @@ namespace FieldSeekerMAUI.Helpers
                     FeaturesInfo.Attributes[FgsEnums.Field.TECHCLOSED] = FgsEnums.FieldTech;
                     await ObjServiceFeatureTable.UpdateFeatureAsync(FeaturesInfo);
                     // Edits are applied to the service once per feature, not once per batch.
-                    // IsSuccess ends up reflecting the last result seen, not every feature.
+                    // Once any result fails, IsSuccess stays false for the rest of the batch.
                     var UpdateEdits = await ObjServiceFeatureTable.ApplyEditsAsync();
                     foreach (var results in UpdateEdits)
                     {
                         if (results.CompletedWithErrors && results.Error != null)
                         {
+                            HasFailed = true;
                             IsSuccess = false;
                         }
                         else
                         {
-                            IsSuccess = true;
-                            var isAssignedTech = FeaturesInfo.Attributes[FgsEnums.Field.AssignedTech].ToString() == FgsEnums.FieldTech;
+                            IsSuccess = !HasFailed;
+                            var isAssignedTech = FeaturesInfo.Attributes[FgsEnums.Field.AssignedTech]?.ToString() == FgsEnums.FieldTech;
                         }
                     }
                 }
