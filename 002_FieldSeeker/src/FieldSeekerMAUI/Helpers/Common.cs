@@ -262,7 +262,7 @@ namespace FieldSeekerMAUI.Helpers
                     {
                         if (StormDrainData.StromDrainType == "TreatmentGroup")
                         {
-                            bool isAvailablePesticide = false;
+                            bool isAvailablePesticide = true;
                             var tempGlobalId = AppSetting.GlobalID;
                             if (StormDrainData.Symbology != "Dry")
                             {
@@ -375,7 +375,7 @@ namespace FieldSeekerMAUI.Helpers
                                 }
                             }
                         }
-                        else if (Ktrl.GetType().Name == "Editor")
+                        else if (Ktrl.GetType().Name == "CustomEditor")
                         {
                             CustomEditor KTRL = (CustomEditor)Ktrl;
                             if (KTRL.ClassId != null)
@@ -504,7 +504,7 @@ namespace FieldSeekerMAUI.Helpers
                                 }
                             }
                         }
-                        else if (Ktrl.GetType().Name == "Editor")
+                        else if (Ktrl.GetType().Name == "CustomEditor")
                         {
                             CustomEditor KTRL = (CustomEditor)Ktrl;
                             if (KTRL.ClassId != null)
