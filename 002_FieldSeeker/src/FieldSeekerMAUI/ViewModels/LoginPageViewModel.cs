@@ -632,6 +632,7 @@ namespace FieldSeekerMAUI.ViewModels
                     {
                         AuthenticationManager.Current.RemoveCredential(cred);
                     }
+                    Preferences.Remove("Token");
                     selectedMode = selectMode;
                     OnOAuthUserLogin_Clicked();
                     return;
