@@ -60,7 +60,7 @@ namespace FieldSeeker.Models
                     // 12-hour clock, so the tt marker is what tells morning from afternoon.
                     QueryParameters treatmentQueryParams = new QueryParameters
                     {
-                        WhereClause = "(" + AppSetting.Field.INVLOC + " = '" + vehicleName + "' OR " + AppSetting.Field.INVTO + " = '" + vehicleName + "') AND  (" + AppSetting.Field.TRANSACTIONTYPE + " = 'RECONCILE' OR " + AppSetting.Field.TRANSACTIONTYPE + " = 'TRANSFER' OR " + AppSetting.Field.TRANSACTIONTYPE + " = 'TREATMENT') AND " + productInventoryTransactionsTable.LayerInfo.EditFieldsInfo.CreationDateField + " >'" + history.ToString("M/dd/yyyy hh:mm:ss tt") + "'",
+                        WhereClause = "(" + AppSetting.Field.INVLOC + " = '" + vehicleName + "' OR " + AppSetting.Field.INVTO + " = '" + vehicleName + "') AND  (" + AppSetting.Field.TRANSACTIONTYPE + " = 'RECONCILE' OR " + AppSetting.Field.TRANSACTIONTYPE + " = 'TRANSFER' OR " + AppSetting.Field.TRANSACTIONTYPE + " = 'TREATMENT') AND " + productInventoryTransactionsTable.LayerInfo.EditFieldsInfo.CreationDateField + " >'" + history.ToString("M/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture) + "'",
                         ReturnGeometry = false
                     };
 
