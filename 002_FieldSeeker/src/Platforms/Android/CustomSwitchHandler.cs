@@ -13,10 +13,13 @@ namespace FieldSeeker.Platforms.Android
     public class CustomSwitchHandler : ViewHandler<Switch, SwitchCompat>
     {
         /// <summary>
-        /// Built only from the base ViewMapper, so this handler maps no Switch-specific properties.
+        /// Built from the base ViewMapper, adding only the IsToggled mapping to the native checked state.
         /// </summary>
         public static IPropertyMapper<Switch, CustomSwitchHandler> SwitchMapper =
-            new PropertyMapper<Switch, CustomSwitchHandler>(ViewHandler.ViewMapper);
+            new PropertyMapper<Switch, CustomSwitchHandler>(ViewHandler.ViewMapper)
+            {
+                [nameof(Switch.IsToggled)] = (view, handler) => handler.PlatformView.Checked = view.IsToggled
+            };
 
         public static CommandMapper<Switch, CustomSwitchHandler> CommandMapper =
             new(ViewHandler.ViewCommandMapper);
@@ -50,6 +53,8 @@ namespace FieldSeeker.Platforms.Android
 
         private void OnCheckedChange(object? sender, global::Android.Widget.CompoundButton.CheckedChangeEventArgs e)
         {
+            if (VirtualView != null)
+                VirtualView.IsToggled = e.IsChecked;
             if (sender is SwitchCompat switchCompat)
             {
                 UpdateColors(switchCompat, e.IsChecked);
