@@ -23,7 +23,7 @@ namespace FieldSeeker.ValidationBehavior
         {
             // At exactly MaxLength the substring equals the text, so Text is set to an unchanged
             // value.
-            if (e.NewTextValue.Length >= MaxLength)
+            if (e.NewTextValue != null && e.NewTextValue.Length >= MaxLength)
             {
                 ((Editor)sender).Text = e.NewTextValue.Substring(0, this.MaxLength);
             }
