@@ -839,11 +839,11 @@ namespace FieldSeeker.ViewModels
             switch(query)
             {
                 case "is":
-                    // CollectionItem refers to SelectedField.DomainValues itself, so the "Select
-                    // Value" placeholder is inserted into that shared collection, not into a copy.
+                    // CollectionItem is a copy of SelectedField.DomainValues, so the "Select
+                    // Value" placeholder is inserted into the copy, not into the shared collection.
                     if (((AddSetExpressionPage.SelectedField.DomainValues != null && AddSetExpressionPage.SelectedField.DomainValues.Count>0)))
                     {
-                        CollectionItem = AddSetExpressionPage.SelectedField.DomainValues;
+                        CollectionItem = new ObservableCollection<string>(AddSetExpressionPage.SelectedField.DomainValues);
                         CollectionItem.Insert(0,"Select Value");
                         UniqueValuePicker = CollectionItem;
                         UniqueValueRightEnabled = false;
@@ -1038,15 +1038,15 @@ namespace FieldSeeker.ViewModels
                     {
                         item.SelectedQueryValue += value;
                         item.SelectedQueryValue = item.SelectedQueryValue + " " + timePicker;
-                        // Offline, the period is turned into a DateTime here. value must parse as
-                        // a number in the current culture or Parse throws. Months and years use
+                        // Offline, the period is turned into a DateTime here when value parses as
+                        // a number in the current culture; otherwise DateFieldValue keeps its reset
+                        // value. Months and years use
                         // int.Parse, so "1.5" throws for those units while minutes, hours, days
                         // and weeks accept it. For example, "2 weeks" adds 14 days. An unmatched
                         // unit leaves newDate at DateTime.Now.
-                        if (FieldSeeker.Models.AppSetting.IsOffline)
+                        if (FieldSeeker.Models.AppSetting.IsOffline && double.TryParse(value, out double intTime))
                         {
                             DateTime newDate = DateTime.Now;
-                            double intTime = double.Parse(value);
                             switch (timePicker)
                             {
                                 case "minutes":
