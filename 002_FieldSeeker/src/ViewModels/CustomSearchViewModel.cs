@@ -382,12 +382,11 @@ namespace FieldSeeker.ViewModels
                     // "STATUS-Text".
                     var fieldTypeName = $"{field.Name}-{fieldType}";
                     var Domain = field.Domain;
-                    // Float32 fields get no picker values. Any domain is cast to CodedValueDomain,
-                    // so a field with another domain type throws and stops the list for the
-                    // remaining fields.
+                    // Float32 fields get no picker values. Only a coded-value domain supplies
+                    // choices; a field with another domain type goes on to the checks below.
                     if (fieldType != FieldType.Float32)
                     {
-                        if (Domain != null)
+                        if (Domain is CodedValueDomain)
                         {
                             foreach (var item in ((CodedValueDomain)field.Domain).CodedValues)
                             {
@@ -765,6 +764,7 @@ namespace FieldSeeker.ViewModels
         {
             try
             {
+                SearchResultInformationList.Clear();
                 List<Feature> FeatureList = new List<Feature>(), FeatureLists = new List<Feature>(), FeatureListComplete = new List<Feature>();
                 // Each query returns at most 1999 features. Further matches are not returned, and
                 // no message says so.
@@ -775,6 +775,7 @@ namespace FieldSeeker.ViewModels
                     {
                         if (AppSetting.IsOffline)
                         {
+                            FeatureList = new List<Feature>();
                             var geodatabaseFeatureTable = await Common.GetGeoDatabaseTableName(item, AppSetting.OfflineMapArea);
                             if (!string.IsNullOrEmpty(SearchQuery))
                             {
@@ -787,6 +788,7 @@ namespace FieldSeeker.ViewModels
                                 // table is fetched with 1=1 and filtered below.
                                 queryParams.WhereClause = "1=1";
                                 var queryResultComplete = await geodatabaseFeatureTable.QueryFeaturesAsync(queryParams);
+                                queryParams.WhereClause = SearchQuery;
                                 FeatureListComplete = queryResultComplete.ToList();
                             }
                             if (dateValues != null && dateValues.Count > 0)
