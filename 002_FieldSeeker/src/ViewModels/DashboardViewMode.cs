@@ -155,6 +155,7 @@ namespace FieldSeeker.ViewModels
                     foreach (Feature ObjFeature in ListFeatureServiceRequests)
                     {
                         ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                        ListTitle = string.Empty;
                         // The helper holds its own copy of the attribute map, separate from the
                         // feature's Attributes collection.
                         Dictionary<string, object> featureAttributeDictionary = new Dictionary<string, object>(ObjFeature.Attributes);
