@@ -128,11 +128,10 @@ namespace FieldSeeker.ViewModels
 
                         featureAttributesHelper.ListIcon = "LN.png";
                         featureAttributesHelper.FeatureGeometry = feature.Geometry;
-                        // For a line, the boundary holds only its end points, so this is the
-                        // centre of their extent. Ends (0,0) and (4,0) give (2,0), whatever path
-                        // lies between.
+                        // The centre is the point on the route nearest to the centre of the
+                        // route's whole extent, so it always lies on the line.
                         featureAttributesHelper.FeatureCenterPointGeometry = (feature != null) ?
-                                                              GeometryEngine.Boundary(feature.Geometry).Extent.GetCenter() :
+                                                              GeometryEngine.NearestCoordinate(feature.Geometry, feature.Geometry.Extent.GetCenter()).Coordinate :
                                                               null;
                         FeatureAttributesHelpersList.Add(featureAttributesHelper);
                     }

@@ -155,11 +155,9 @@ public partial class RecordActivityForm : ContentPage
                                     featureAttributesHelper.Type = "LN";
                                     featureAttributesHelper.ListIcon = "line.png";
                                     featureAttributesHelper.FeatureGeometry = featureResult.Geometry;
-                                    // The centre is the middle of the bounding box of the
-                                    // geometry's boundary and need not lie on the feature. A line
-                                    // (0,0)→(10,0)→(10,10) gets centre (5,5), which is off the
-                                    // line.
-                                    featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.Boundary(featureResult.Geometry).Extent.GetCenter() : null;
+                                    // The centre is the point on the line nearest to the centre
+                                    // of the line's extent, so it always lies on the line.
+                                    featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.NearestCoordinate(featureResult.Geometry, featureResult.Geometry.Extent.GetCenter()).Coordinate : null;
                                 }
                                 else if (featureResult.Geometry.GeometryType.ToString() == "Polygon")
                                 {
@@ -317,7 +315,7 @@ public partial class RecordActivityForm : ContentPage
                         featureAttributesHelper.Type = "LN";
                         featureAttributesHelper.ListIcon = "line.png";
                         featureAttributesHelper.FeatureGeometry = featureResult.Geometry;
-                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.Boundary(featureResult.Geometry).Extent.GetCenter() : null;
+                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.NearestCoordinate(featureResult.Geometry, featureResult.Geometry.Extent.GetCenter()).Coordinate : null;
                     }
                     else if (featureResult.Geometry.GeometryType == GeometryType.Polygon)
                     {
