@@ -280,6 +280,8 @@ namespace FieldSeeker.ViewModels
         [RelayCommand]
         public async void Expand(LegendGroup LegendGroupList)
         {
+            try
+            {
             ObservableCollection<LegendModel> LegendList = new ObservableCollection<LegendModel>();
             // MainMap is only assigned by GetLayersNames or GetLegends, so one of them must run
             // before this.
@@ -290,7 +292,7 @@ namespace FieldSeeker.ViewModels
                 {
                     foreach (Layer layer in OperationalLayerList)
                     {
-                        foreach (LegendInfo item in (layer.GetLegendInfosAsync().Result))
+                        foreach (LegendInfo item in (await layer.GetLegendInfosAsync()))
                         {
                             ImageSource swatch = await ((await item.Symbol.CreateSwatchAsync(96)).ToImageSourceAsync());
                             LegendList.Add(new LegendModel() { LegendName = item.Name, ImageLegend = swatch,FeatureLayerName=layer.Name });
@@ -299,7 +301,8 @@ namespace FieldSeeker.ViewModels
                 }
             }
             // Only entries whose lower-cased layer name equals the group's LayerName are added
-            // back into the group.
+            // back into the group, and only while it is empty, so no entry is added twice.
+            if (LegendGroupList.Count == 0)
             foreach(var itm in LegendList.Where(f=> f.FeatureLayerName.ToLower()==LegendGroupList.LayerName).ToList())
             {
                 LegendGroupList.Add(itm);
@@ -307,6 +310,11 @@ namespace FieldSeeker.ViewModels
             // IsExpanded and NotExpanded are flipped together so they always stay opposites.
             LegendGroupList.IsExpanded = !LegendGroupList.IsExpanded;
             LegendGroupList.NotExpanded=!LegendGroupList.NotExpanded;
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
 
         }
     }
