@@ -289,6 +289,8 @@ namespace FieldSeeker.ViewModels
         /// <param name="objId"></param>
         private async void Barrier_ItemSelected(string objId)
         {
+            try
+            {
             // Get barrier record from id
             var barrierList = BarrierSprayList.Where(x => x.ObjcetID.ToString() == objId).ToList();
 
@@ -411,6 +413,11 @@ namespace FieldSeeker.ViewModels
             // The location type tells the shared spray-location page which kind of record it is
             // showing.
             await Application.Current.MainPage.Navigation.PushAsync(new FieldSeeker.Views.AddLocation.AddSprayLocation(AttributesDictionary, Enums.NewLocationType.BarrierLocation), true);
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+            }
         }
 
         /// <summary>
@@ -420,6 +427,8 @@ namespace FieldSeeker.ViewModels
 
         private async void ULV_ItemSelected(string objId)
         {
+            try
+            {
             // objId must match an entry in TreatmentAreaList. Indexing an empty match list throws.
             var treatmentList = TreatmentAreaList.Where(x => x.ObjcetID.ToString() == objId).ToList();
 
@@ -487,7 +496,11 @@ namespace FieldSeeker.ViewModels
 
             Esri.ArcGISRuntime.Data.FeatureQueryResult TreatQueryResult = null;
 
-            if (FieldSeeker.Models.AppSetting.IsOffline)
+            if (string.IsNullOrEmpty(queryParams.WhereClause))
+            {
+                // Without a treatment id there is no treatment to merge.
+            }
+            else if (FieldSeeker.Models.AppSetting.IsOffline)
             {
                 TreatQueryResult = await
                ((Esri.ArcGISRuntime.Data.FeatureTable)(TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParams);
@@ -524,6 +537,11 @@ namespace FieldSeeker.ViewModels
 
             // Same page as the barrier case, opened as a ULV location.
             await Application.Current.MainPage.Navigation.PushAsync(new FieldSeeker.Views.AddLocation.AddSprayLocation(AttributesDictionary, Enums.NewLocationType.ULVLocation), true);
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+            }
         }
 
         /// <summary>
@@ -603,7 +621,11 @@ namespace FieldSeeker.ViewModels
 
                 Esri.ArcGISRuntime.Data.FeatureQueryResult TreatQueryResult = null;
 
-                if (FieldSeeker.Models.AppSetting.IsOffline)
+                if (string.IsNullOrEmpty(queryParams.WhereClause))
+                {
+                    // Without a treatment id there is no treatment to merge.
+                }
+                else if (FieldSeeker.Models.AppSetting.IsOffline)
                 {
                     TreatQueryResult = await
                        ((Esri.ArcGISRuntime.Data.FeatureTable)(TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParams);
