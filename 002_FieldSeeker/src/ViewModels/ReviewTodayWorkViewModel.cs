@@ -238,6 +238,7 @@ namespace FieldSeeker.ViewModels
             QueryRelatedFeaturesAsync((ArcGISFeature)feature);
             }
 
+            SampleAttributeDictionary = new Dictionary<string, object>();
             // Every relationship of the feature is scanned, and only features from the
             // sample-detail table are used.
             foreach (RelatedFeatureQueryResult relatedFeatureQueryResult in relatedResults.ToArray())
@@ -253,9 +254,9 @@ namespace FieldSeeker.ViewModels
                             // Loaded before copying, so the dictionary holds all attributes and
                             // not only those already fetched.
                             await ((ArcGISFeature)relatedFeature).LoadAsync();
-                            // Copied into a field that is never cleared. If several related
-                            // sample-detail features exist, the last one wins. If none exist, the
-                            // attributes from an earlier call are still used below.
+                            // Copied into a field that is reset at the start of each call. If
+                            // several related sample-detail features exist, the last one wins. If
+                            // none exist, no species is added below.
                             SampleAttributeDictionary = new Dictionary<string, object>(relatedFeature.Attributes);
                         }
                     }
