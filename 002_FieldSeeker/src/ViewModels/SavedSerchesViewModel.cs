@@ -237,7 +237,7 @@ namespace FieldSeeker.ViewModels
                                         SerchNameCount = int.Parse(NamePrefix.ToString());
                                         SerchNameCount++;
                                         var CountString = SerchNameCount.ToString();
-                                        SearchDisplayName = SearchDisplayName.Replace(SearchDisplayName[SearchDisplayName.Length - 1], CountString[0]);
+                                        SearchDisplayName = SearchDisplayName.Substring(0, SearchDisplayName.Length - 1) + CountString;
                                     }
                                     else
                                     {
@@ -350,6 +350,7 @@ namespace FieldSeeker.ViewModels
             try
             {
                 IsBusy = true;
+                this.SearchQuery = SearchQuery;
                 SearchResultInformationList.Clear();
                 List<Feature> FeatureList = new List<Feature>();
                 List<Feature> FeatureLists = new List<Feature>();
@@ -508,6 +509,7 @@ namespace FieldSeeker.ViewModels
                             FeatureList = resultFeature.ToList();
                         }
 
+                        FeatureLists = new List<Feature>();
                         foreach (Feature feature in FeatureList)
                         {
                             // Features whose TreatId field exists but is null are left out.
@@ -783,7 +785,7 @@ namespace FieldSeeker.ViewModels
 
                     // Navigation happens only after the last layer in the list. If that layer has
                     // no results, no page opens.
-                    if (FeatureLayers.Split(",").LastOrDefault() == featureLayer)
+                    if (FeatureLayers.Split(",", StringSplitOptions.RemoveEmptyEntries).LastOrDefault() == featureLayer)
                     {
                         await App.Current.MainPage.Navigation.PushAsync(new Views.Search.SearchResultPage(ObjSearchResultInformationList, SearchQuery));
 
