@@ -94,6 +94,10 @@ namespace FieldSeeker.ViewModels
 
                     // The push is not awaited; the event below is raised right after it starts.
                     _ = Application.Current.MainPage.Navigation.PushAsync(new WebmapView(null, false, false, false, false, false));
+                    if (ObjSearchInformation == null)
+                    {
+                        return;
+                    }
                     if (GeometryUnion != null)
                     {
                         ObjSearchInformation.FeatureGeometry = GeometryUnion;
