@@ -179,6 +179,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     ListCollectionView.ItemsSource = new ObservableCollection<FeatureAttributesHelper>(RejectedSRDataList);
                 }
             }
+            IsBusy = false;
         }
         catch (Exception ex)
         {
@@ -287,6 +288,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
     private async Task<bool> OpenStatus()
     {
         bool IsAccepted = false;
+        bool hadFailure = false;
         try
         {
             // IDs are joined with commas, e.g. ["12", "15"] becomes "12,15". That gives a where
@@ -379,6 +381,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     if (result.CompletedWithErrors && result.Error != null)
                     {
                         IsAccepted = false;
+                        hadFailure = true;
                     }
                     else
                     {
@@ -386,7 +389,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     }
                 }
             }
-            return IsAccepted;
+            return IsAccepted && !hadFailure;
         }
         catch (Exception ex)
         {

@@ -158,7 +158,7 @@ namespace FieldSeeker.ViewModels
         }
         /// <summary>
         /// Applies the rejection on the map service to every feature whose object ID is in
-        /// ObjectIDSList. The result depends on the last edit result only.
+        /// ObjectIDSList. The result is false if any edit result failed.
         /// </summary>
         private async Task<bool> RejectStatus(string RejectionType, string selectedTech = "")
         {
@@ -169,6 +169,7 @@ namespace FieldSeeker.ViewModels
                 selectedTech = AppSetting.FieldTech;
             }
             bool IsRejected = false;
+            bool hadFailure = false;
             AppSetting.SerViceRequestLoad = true;
             try
             {
@@ -254,14 +255,14 @@ namespace FieldSeeker.ViewModels
                     // partway through leaves earlier features already saved.
                     await ObjServiceFeatureTable.UpdateFeatureAsync(FeaturesInfo);
                     var applyEditResult = await ObjServiceFeatureTable.ApplyEditsAsync();
-                    // The flag is overwritten per result, so only the last edit result of the last
-                    // feature decides the return value. With no selected features it returns
-                    // false.
+                    // A failed result of any feature makes the return value false. With no
+                    // selected features it returns false.
                     foreach (EditResult edit in applyEditResult)
                     {
                         if (edit.CompletedWithErrors && edit.Error != null)
                         {
                             IsRejected = false;
+                            hadFailure = true;
                         }
                         else
                         {
@@ -275,7 +276,7 @@ namespace FieldSeeker.ViewModels
                 Crashes.TrackError(ex);
                 IsBusy = false;
             }
-            return IsRejected;
+            return IsRejected && !hadFailure;
 
         }
 
@@ -414,6 +415,7 @@ namespace FieldSeeker.ViewModels
                 selectedTech = AppSetting.FieldTech;
             }
             bool IsAccepted = false;
+            bool hadFailure = false;
             try
             {
                 MainThread.BeginInvokeOnMainThread(() =>
@@ -522,15 +524,15 @@ namespace FieldSeeker.ViewModels
                     // earlier features already assigned.
                     await ObjServiceFeatureTable.UpdateFeatureAsync(FeaturesInfo);
                     var applyEditResult = await ObjServiceFeatureTable.ApplyEditsAsync();
-                    // Each edit result overwrites the flag, so the value returned reflects only
-                    // the last result of the last feature. With no selected features the flag
-                    // stays false, and an empty result list leaves the value from the previous
-                    // feature.
+                    // A failed result of any feature makes the return value false. With no
+                    // selected features the flag stays false, and an empty result list leaves
+                    // the value from the previous feature.
                     foreach (EditResult edit in applyEditResult)
                     {
                         if (edit.CompletedWithErrors && edit.Error != null)
                         {
                             IsAccepted = false;
+                            hadFailure = true;
                         }
                         else
                         {
@@ -545,7 +547,7 @@ namespace FieldSeeker.ViewModels
                 Crashes.TrackError(ex);
                 IsBusy = false;
             }
-            return IsAccepted;
+            return IsAccepted && !hadFailure;
         }
     }
 }
