@@ -34,7 +34,7 @@ namespace FieldSeeker.ViewModels
                 {
                     // Single quotes in the zone name are doubled so the name stays one SQL string
                     // literal. A null zone yields "= ''".
-                    IfFieldManager = "(" + AppSetting.Field.Status + " not in ('Closed', 'Unverified', 'Transfer')) OR " +
+                    IfFieldManager = "(" + AppSetting.Field.Status + " in ('Assigned', 'Accepted')) OR " +
                         "(" + AppSetting.Field.Status + " not in ('Closed', 'Unverified', 'Assigned', 'Transfer', 'Accepted') AND " + AppSetting.Field.Zone + " = '" + userDefaultZone?.Replace("'", "''") + "')";
 
                 }
