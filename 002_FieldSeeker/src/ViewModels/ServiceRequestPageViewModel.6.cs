@@ -55,9 +55,9 @@ namespace FieldSeeker.ViewModels
                     if (ImgFilterReset)
                     {
                         List<FeatureAttributesHelper> featureAttributesHelpers1 = new List<FeatureAttributesHelper>();
-                        // Unlike the Zone branch, the Priority Type and Next Action branches
-                        // narrow the full incoming collection rather than filteredList.
-                        featureAttributesHelpers1.AddRange(featureAttributesHelpers.Where(x => x.Priority == filterOption).ToList());
+                        // Like the Zone branch, the Priority Type and Next Action branches
+                        // narrow filteredList rather than the full incoming collection.
+                        featureAttributesHelpers1.AddRange(filteredList.Where(x => x.Priority == filterOption).ToList());
                         filteredObservableCollection = new ObservableCollection<FeatureAttributesHelper>();
                         filteredObservableCollection = new ObservableCollection<FeatureAttributesHelper>(featureAttributesHelpers1);
                         ListCollectionView.ItemsSource = null;
@@ -80,7 +80,7 @@ namespace FieldSeeker.ViewModels
                         if (ImgFilterReset)
                         {
                             List<FeatureAttributesHelper> featureAttributesHelpers1 = new List<FeatureAttributesHelper>();
-                            featureAttributesHelpers1.AddRange(featureAttributesHelpers.Where(x => x.NEXTACTION == filterOption).ToList());
+                            featureAttributesHelpers1.AddRange(filteredList.Where(x => x.NEXTACTION == filterOption).ToList());
                             filteredObservableCollection = new ObservableCollection<FeatureAttributesHelper>();
                             filteredObservableCollection = new ObservableCollection<FeatureAttributesHelper>(featureAttributesHelpers1);
                             ListCollectionView.ItemsSource = null;
