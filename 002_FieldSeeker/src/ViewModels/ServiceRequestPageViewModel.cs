@@ -328,7 +328,7 @@ namespace FieldSeeker.ViewModels
                                 listOfTech.Add(item.NAME);
                             }
                         }
-                        if (listOfTech.Count == 0)
+                        if (listOfTech.Count > 0)
                         {
                             filteredAssignedData = ObjSRDataList?.Where(x =>
                                      (x.STATUS.ToLower() == AppConstant.ServiceRequestStatus.ACCEPTED.ToString().ToLower()
