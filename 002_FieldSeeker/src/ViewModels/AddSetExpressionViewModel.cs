@@ -997,12 +997,11 @@ namespace FieldSeeker.ViewModels
                     {
                         if (!(string.IsNullOrEmpty(dateField1Value.ToString()) || string.IsNullOrEmpty(dateField2Value.ToString()))) { 
 
-                            // In a custom format string "/" is the current culture's date
-                            // separator, so the text is only slash-separated where the culture
-                            // uses "/".
-                            item.SelectedQueryValue = dateField1Value.ToString("MM/dd/yyyy");
+                            // With the invariant culture, "/" stays a slash whatever the
+                            // device's culture.
+                            item.SelectedQueryValue = dateField1Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             item.SelectedQueryValue += " and ";
-                            item.SelectedQueryValue += dateField2Value.ToString("MM/dd/yyyy");
+                            item.SelectedQueryValue += dateField2Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             item.DateFieldValue = dateField1Value;
                             item.DateFieldValueSecondary = dateField2Value;
                         }
@@ -1028,7 +1027,7 @@ namespace FieldSeeker.ViewModels
                 case "is on":
                 case "is in":
                     if (!string.IsNullOrEmpty(dateField1Value.ToString()))
-                        item.SelectedQueryValue += dateField1Value.ToString("MM/dd/yyyy");
+                        item.SelectedQueryValue += dateField1Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "not in the last":
                 case "in the last":

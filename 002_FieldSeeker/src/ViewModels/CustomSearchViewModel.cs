@@ -684,11 +684,11 @@ namespace FieldSeeker.ViewModels
                                             // use D to D+1. BETWEEN includes both ends.
                                             if (items.SelectedFieldName == "RECDATETIME")
                                             {
-                                                SearchQuery += items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.AddDays(-1).ToString("MM/dd/yyyy"), "AND", date.ToString("MM/dd/yyyy"));
+                                                SearchQuery += items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.AddDays(-1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), "AND", date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                                             }
                                             else
                                             {
-                                                SearchQuery += items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.ToString("MM/dd/yyyy"), "AND", date.AddDays(1).ToString("MM/dd/yyyy"));
+                                                SearchQuery += items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), "AND", date.AddDays(1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                                             }
                                         }
                                         break;
@@ -699,7 +699,7 @@ namespace FieldSeeker.ViewModels
                                             DateTime date = DateTime.ParseExact(Value, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                             // Excludes the D to D+1 window for every field,
                                             // RECDATETIME included.
-                                            SearchQuery += string.Format("{0} {1}", "NOT", items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.ToString("MM/dd/yyyy"), "AND", date.AddDays(1).ToString("MM/dd/yyyy")));
+                                            SearchQuery += string.Format("{0} {1}", "NOT", items.SelectedFieldName + string.Format(" {0} '{1}' {2} '{3}'", "BETWEEN", date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), "AND", date.AddDays(1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
                                         }
                                         break;
                                     case "in the last":

@@ -345,17 +345,17 @@ namespace FieldSeeker.ViewModels
                                     // it.
                                     if (dateTimeValues[0] == AppSetting.Field.NEXTACTIONDATESCHEDULED)
                                     {
-                                        // In a custom format, '/' and "tt" take the current
-                                        // culture's date separator and AM/PM designator. The
+                                        // With the invariant culture, '/' and "tt" give a slash
+                                        // date separator and an AM/PM designator. The
                                         // pattern gives a month without a leading zero and a
                                         // 12-hour clock.
-                                        SearchQuery = SearchQuery == "" ? dateTimeValues[0] + " <= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt") + "'" :
-                                        SearchQuery + " AND " + dateTimeValues[0] + " <= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt") + "'";
+                                        SearchQuery = SearchQuery == "" ? dateTimeValues[0] + " <= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "'" :
+                                        SearchQuery + " AND " + dateTimeValues[0] + " <= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "'";
                                     }
                                     else
                                     {
-                                        SearchQuery = SearchQuery == "" ? dateTimeValues[0] + " >= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt") + "'" :
-                                        SearchQuery + " AND " + dateTimeValues[0] + " >= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt") + "'";
+                                        SearchQuery = SearchQuery == "" ? dateTimeValues[0] + " >= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "'" :
+                                        SearchQuery + " AND " + dateTimeValues[0] + " >= '" + objDate.ToString("M/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "'";
                                     }
                                 }
                                 break;
@@ -550,6 +550,7 @@ namespace FieldSeeker.ViewModels
                             FeatureQueryResult featureResult = await _featureTable.PopulateFromServiceAsync(queryParams, false, strng);
                             FeatureList = featureResult.ToList();
                         }
+                        FeatureLists = new List<Feature>();
                         foreach (Feature locates in FeatureList)
                         {
                             // A row is kept when the layer has no TreatId field, or when its
@@ -801,6 +802,7 @@ namespace FieldSeeker.ViewModels
             catch (Exception Ex)
             {
                 Crashes.TrackError(Ex);
+                IsBusy = false;
                 Common.DisplayExceptionMessage(Ex.Message);
             }
         }
