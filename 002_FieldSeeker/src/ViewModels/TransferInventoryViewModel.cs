@@ -602,6 +602,8 @@ namespace FieldSeeker.ViewModels
                         }
                     }
                 }
+                IsBusy = false;
+                await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Feature not saved successfully."));
             }
             catch (Exception ex)
             {
@@ -619,6 +621,8 @@ namespace FieldSeeker.ViewModels
         {
             bool Success = false;
             bool Flag = false;
+            ArcGISFeature addedFeature = null;
+            List<Feature> destinationFeatures = null;
             try
             {
                 IsBusy = true;
@@ -668,7 +672,7 @@ namespace FieldSeeker.ViewModels
                     };
                     //Get Feature from the table
                     FeatureQueryResult queryResult = await ProductInventoryFeatureTable.QueryFeaturesAsync(queryFeatureParameters, QueryFeatureFields.LoadAll);
-                    var queryFeaturesList = queryResult.ToList();
+                    var queryFeaturesList = destinationFeatures = queryResult.ToList();
                     //update quantity in the ProductInventory table
                     foreach (ArcGISFeature FeaturesInfo in queryFeaturesList)
                     {
@@ -749,6 +753,7 @@ namespace FieldSeeker.ViewModels
 
                     var featuretoAdd = (ArcGISFeature)ProductInventoryFeatureTable.CreateFeature(newAttributes, null);
                     await ProductInventoryFeatureTable.AddFeatureAsync(featuretoAdd);
+                    addedFeature = featuretoAdd;
 
                     //Save changes to local geodatabase
                     IReadOnlyList<EditResult> edits2 = await ProductInventoryFeatureTable.ApplyEditsAsync();
@@ -772,6 +777,23 @@ namespace FieldSeeker.ViewModels
                 if (Success == true)
                 {
                     Success = await InsertProductInventoryTransaction(TransferFrom, InvlocTo);
+                    if (!Success)
+                    {
+                        // The journal row was not saved, so the destination balance is restored.
+                        if (Flag)
+                        {
+                            foreach (ArcGISFeature rollbackFeature in destinationFeatures)
+                            {
+                                rollbackFeature.Attributes[AppSetting.Field.QTY] = TransferToQuantity;
+                                await ProductInventoryFeatureTable.UpdateFeatureAsync(rollbackFeature);
+                            }
+                        }
+                        else if (addedFeature != null)
+                        {
+                            await ProductInventoryFeatureTable.DeleteFeatureAsync(addedFeature);
+                        }
+                        await ProductInventoryFeatureTable.ApplyEditsAsync();
+                    }
                 }
             }
             catch (Exception ex)
@@ -1555,6 +1577,7 @@ namespace FieldSeeker.ViewModels
 
                             TransferFromPicker.Text = "";
                             TransferFrom = "";
+                            TransferFromPicker.ClassId = "Vehicle";
 
                             // Index 0 selects the placeholder, so no vehicle counts as chosen yet.
                             TransferFromPicker.SelectedIndex = 0;
