@@ -40,63 +40,61 @@ namespace FieldSeeker.ViewModels
                     KeyValuePair<string, MemoryStream> MemoryStreamFile = ObjImageStreamDictionaryLis.Where(x => x.Key == lbl.ClassId).FirstOrDefault();
                     string FileName = MemoryStreamFile.Key;
                     #region Extention
-                    // The extension comes from substring matches on ClassId, not from its ending.
-                    // The blocks run in sequence and a later match overwrites ext, so a ClassId
-                    // containing both "mp4" and "pdf" ends up as "pdf". If nothing matches, ext
+                    // The extension comes from the ending of ClassId. If nothing matches, ext
                     // stays empty and the file name ends in a bare dot.
-                    if (lbl.ClassId.ToLower().Contains("MP4".ToLower()) || lbl.ClassId.ToLower().Contains("MOV".ToLower()) || lbl.ClassId.ToLower().Contains("AVI".ToLower()))
+                    if (lbl.ClassId.ToLower().EndsWith("MP4".ToLower()) || lbl.ClassId.ToLower().EndsWith("MOV".ToLower()) || lbl.ClassId.ToLower().EndsWith("AVI".ToLower()))
                     {
-                        if (lbl.ClassId.ToLower().Contains("MP4".ToLower()))
+                        if (lbl.ClassId.ToLower().EndsWith("MP4".ToLower()))
                         {
                             ext = "mp4";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("MOV".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("MOV".ToLower()))
                         {
                             ext = "mov";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("AVI".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("AVI".ToLower()))
                         {
                             ext = "avi";
                         }
                     }
-                    if (lbl.ClassId.ToLower().Contains("DOC".ToLower()) || lbl.ClassId.ToLower().Contains("DOCX".ToLower()) || lbl.ClassId.ToLower().Contains("RTF".ToLower()) || lbl.ClassId.ToLower().Contains("TXT".ToLower()))
+                    if (lbl.ClassId.ToLower().EndsWith("DOC".ToLower()) || lbl.ClassId.ToLower().EndsWith("DOCX".ToLower()) || lbl.ClassId.ToLower().EndsWith("RTF".ToLower()) || lbl.ClassId.ToLower().EndsWith("TXT".ToLower()))
                     {
                         // DOCX is tested before DOC because "doc" is also a substring of "docx";
                         // checking DOC first would always pick "doc". The same applies to XLSX
                         // before XLS below.
-                        if (lbl.ClassId.ToLower().Contains("DOCX".ToLower()))
+                        if (lbl.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                         {
                             ext = "docx";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("DOC".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("DOC".ToLower()))
                         {
                             ext = "doc";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("RTF".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("RTF".ToLower()))
                         {
                             ext = "rtf";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("TXT".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("TXT".ToLower()))
                         {
                             ext = "txt";
                         }
                     }
-                    if (lbl.ClassId.ToLower().Contains("XLS".ToLower()) || lbl.ClassId.ToLower().Contains("XLSX".ToLower()) || lbl.ClassId.ToLower().Contains("CSV".ToLower()))
+                    if (lbl.ClassId.ToLower().EndsWith("XLS".ToLower()) || lbl.ClassId.ToLower().EndsWith("XLSX".ToLower()) || lbl.ClassId.ToLower().EndsWith("CSV".ToLower()))
                     {
-                        if (lbl.ClassId.ToLower().Contains("XLSX".ToLower()))
+                        if (lbl.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                         {
                             ext = "xlsx";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("XLS".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("XLS".ToLower()))
                         {
                             ext = "xls";
                         }
-                        else if (lbl.ClassId.ToLower().Contains("CSV".ToLower()))
+                        else if (lbl.ClassId.ToLower().EndsWith("CSV".ToLower()))
                         {
                             ext = "csv";
                         }
                     }
-                    if (lbl.ClassId.ToLower().Contains("PDF".ToLower()))
+                    if (lbl.ClassId.ToLower().EndsWith("PDF".ToLower()))
                     {
                         ext = "pdf";
                     }
@@ -109,7 +107,7 @@ namespace FieldSeeker.ViewModels
                     File.WriteAllBytes(Documentpath, bytearray[0].Value.ToArray());
                     // PDFs open in an in-app WebView page. Every other type is handed to the OS
                     // through Launcher.
-                    if (lbl.ClassId.ToLower().Contains("PDF".ToLower()))
+                    if (lbl.ClassId.ToLower().EndsWith("PDF".ToLower()))
                     {
                         WebView webview1 = new WebView()
                         {

@@ -304,43 +304,42 @@ public partial class AddNewLocation : ContentPage
                 ObjStreamDictionary = ObjImageStreamDictionaryLis.Where(x => x.Key == label.ClassId).FirstOrDefault();
                 var FileName = ObjStreamDictionary.Key;
 
-                // Each later block overwrites Extension, so PDF, tested last, wins over any other
-                // token in the same key. If nothing matches, Extension stays empty and the file
-                // name ends in a bare dot.
-                if (label.ClassId.ToLower().Contains("MP4".ToLower()) || label.ClassId.ToLower().Contains("MOV".ToLower()) || label.ClassId.ToLower().Contains("AVI".ToLower()))
+                // The extension comes from the key's ending. If nothing matches, Extension stays
+                // empty and the file name ends in a bare dot.
+                if (label.ClassId.ToLower().EndsWith("MP4".ToLower()) || label.ClassId.ToLower().EndsWith("MOV".ToLower()) || label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("MP4".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("MP4".ToLower()))
                         Extension = "mp4";
-                    else if (label.ClassId.ToLower().Contains("MOV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("MOV".ToLower()))
                         Extension = "mov";
-                    else if (label.ClassId.ToLower().Contains("AVI".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                         Extension = "avi";
                 }
 
-                if (label.ClassId.ToLower().Contains("DOC".ToLower()) || label.ClassId.ToLower().Contains("DOCX".ToLower()) || label.ClassId.ToLower().Contains("RTF".ToLower()) || label.ClassId.ToLower().Contains("TXT".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("DOC".ToLower()) || label.ClassId.ToLower().EndsWith("DOCX".ToLower()) || label.ClassId.ToLower().EndsWith("RTF".ToLower()) || label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                 {
                     // "docx" is tested before "doc" because "doc" is a substring of it; the same
                     // holds for "xlsx" and "xls" below.
-                    if (label.ClassId.ToLower().Contains("DOCX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                         Extension = "docx";
-                    else if (label.ClassId.ToLower().Contains("DOC".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("DOC".ToLower()))
                         Extension = "doc";
-                    else if (label.ClassId.ToLower().Contains("RTF".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("RTF".ToLower()))
                         Extension = "rtf";
-                    else if (label.ClassId.ToLower().Contains("TXT".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                         Extension = "txt";
                 }
-                if (label.ClassId.ToLower().Contains("XLS".ToLower()) || label.ClassId.ToLower().Contains("XLSX".ToLower()) || label.ClassId.ToLower().Contains("CSV".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("XLS".ToLower()) || label.ClassId.ToLower().EndsWith("XLSX".ToLower()) || label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("XLSX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                         Extension = "xlsx";
-                    else if (label.ClassId.ToLower().Contains("XLS".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("XLS".ToLower()))
                         Extension = "xls";
-                    else if (label.ClassId.ToLower().Contains("CSV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                         Extension = "csv";
                 }
 
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                     Extension = "pdf";
 
                 // The extension is appended to the whole key. For example, key "Site1_pdf" becomes
@@ -355,7 +354,7 @@ public partial class AddNewLocation : ContentPage
                 // PDFs open in an in-app WebView from the cached file. Every other type goes to
                 // the platform launcher. Both branches return so they never reach the Image cast
                 // below.
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     var webView = new WebView();
                     webView.Source = new UrlWebViewSource

@@ -249,56 +249,56 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                 KeyValuePair<string, MemoryStream> objFileName = objImageStreamDictionaryLis.Where(x => x.Key == labelObj.ClassId).FirstOrDefault();
                 string filename = objFileName.Key;
 
-                if (labelObj.ClassId.ToLower().Contains("MP4".ToLower()) || labelObj.ClassId.ToLower().Contains("MOV".ToLower()) || labelObj.ClassId.ToLower().Contains("AVI".ToLower()))
+                if (labelObj.ClassId.ToLower().EndsWith("MP4".ToLower()) || labelObj.ClassId.ToLower().EndsWith("MOV".ToLower()) || labelObj.ClassId.ToLower().EndsWith("AVI".ToLower()))
                 {
-                    if (labelObj.ClassId.ToLower().Contains("MP4".ToLower()))
+                    if (labelObj.ClassId.ToLower().EndsWith("MP4".ToLower()))
                     {
                         strfileExtn = "mp4";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("MOV".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("MOV".ToLower()))
                     {
                         strfileExtn = "mov";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("AVI".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("AVI".ToLower()))
                     {
                         strfileExtn = "avi";
                     }
                 }
 
-                if (labelObj.ClassId.ToLower().Contains("DOC".ToLower()) || labelObj.ClassId.ToLower().Contains("DOCX".ToLower()) || labelObj.ClassId.ToLower().Contains("RTF".ToLower()) || labelObj.ClassId.ToLower().Contains("TXT".ToLower()))
+                if (labelObj.ClassId.ToLower().EndsWith("DOC".ToLower()) || labelObj.ClassId.ToLower().EndsWith("DOCX".ToLower()) || labelObj.ClassId.ToLower().EndsWith("RTF".ToLower()) || labelObj.ClassId.ToLower().EndsWith("TXT".ToLower()))
                 {
                     // DOCX must be tested before DOC, because every key containing "docx" also
                     // contains "doc". The same ordering applies to XLSX before XLS below.
-                    if (labelObj.ClassId.ToLower().Contains("DOCX".ToLower()))
+                    if (labelObj.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                     {
                         strfileExtn = "docx";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("DOC".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("DOC".ToLower()))
                     {
                         strfileExtn = "doc";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("RTF".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("RTF".ToLower()))
                     {
                         strfileExtn = "rtf";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("TXT".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("TXT".ToLower()))
                     {
                         strfileExtn = "txt";
                     }
 
                 }
 
-                if (labelObj.ClassId.ToLower().Contains("XLS".ToLower()) || labelObj.ClassId.ToLower().Contains("XLSX".ToLower()) || labelObj.ClassId.ToLower().Contains("CSV".ToLower()))
+                if (labelObj.ClassId.ToLower().EndsWith("XLS".ToLower()) || labelObj.ClassId.ToLower().EndsWith("XLSX".ToLower()) || labelObj.ClassId.ToLower().EndsWith("CSV".ToLower()))
                 {
-                    if (labelObj.ClassId.ToLower().Contains("XLSX".ToLower()))
+                    if (labelObj.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                     {
                         strfileExtn = "xlsx";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("XLS".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("XLS".ToLower()))
                     {
                         strfileExtn = "xls";
                     }
-                    else if (labelObj.ClassId.ToLower().Contains("CSV".ToLower()))
+                    else if (labelObj.ClassId.ToLower().EndsWith("CSV".ToLower()))
                     {
                         strfileExtn = "csv";
                     }
@@ -307,7 +307,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                 // These blocks are not exclusive, so a later match overwrites an earlier one and
                 // PDF always wins. If nothing matches, strfileExtn stays empty and the file name
                 // ends in a bare ".".
-                if (labelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (labelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     strfileExtn = "pdf";
                 }
@@ -321,7 +321,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                 File.WriteAllBytes(strpath, imgstream[0].Value.ToArray());
                 // PDFs are shown inside the app in a WebView pointed at the cached file. Every
                 // other type is handed to the platform launcher as a read-only file.
-                if (labelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (labelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     WebView webView = new WebView();
                     webView.Source = new UrlWebViewSource { Url = strpath };

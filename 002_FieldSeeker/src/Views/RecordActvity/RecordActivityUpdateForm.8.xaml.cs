@@ -28,65 +28,63 @@ public partial class RecordActivityUpdateForm : ContentPage
 				string FileNameWithOutExtention = matchedEntry.Key;
 
 				#region Check Filename extention
-				// Matching is a case-insensitive substring test anywhere in the ClassId, not only
-				// at its end. The groups run in order and each match overwrites FileExtention, so
-				// the PDF test below wins over any earlier group.
-				if ( LabelObj.ClassId.ToLower().Contains("MP4".ToLower()) || LabelObj.ClassId.ToLower().Contains("MOV".ToLower()) || LabelObj.ClassId.ToLower().Contains("AVI".ToLower()) )
+				// The extension comes from the case-insensitive ending of the ClassId.
+				if ( LabelObj.ClassId.ToLower().EndsWith("MP4".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("MOV".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("AVI".ToLower()) )
 				{
-					if (LabelObj.ClassId.ToLower().Contains("MP4".ToLower()))
+					if (LabelObj.ClassId.ToLower().EndsWith("MP4".ToLower()))
 					{
 						FileExtention = "mp4";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("MOV".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("MOV".ToLower()))
 					{
 						FileExtention = "mov";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("AVI".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("AVI".ToLower()))
 					{
 						FileExtention = "avi";
 					}
 				}
 
-				if (LabelObj.ClassId.ToLower().Contains("DOC".ToLower()) || LabelObj.ClassId.ToLower().Contains("DOCX".ToLower()) || LabelObj.ClassId.ToLower().Contains("RTF".ToLower()) || LabelObj.ClassId.ToLower().Contains("TXT".ToLower()))
+				if (LabelObj.ClassId.ToLower().EndsWith("DOC".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("DOCX".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("RTF".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("TXT".ToLower()))
 				{
 					// DOCX is tested before DOC because "doc" is a substring of "docx". In the
 					// reverse order a .docx file would get the doc extension.
-					if (LabelObj.ClassId.ToLower().Contains("DOCX".ToLower()))
+					if (LabelObj.ClassId.ToLower().EndsWith("DOCX".ToLower()))
 					{
 						FileExtention = "docx";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("DOC".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("DOC".ToLower()))
 					{
 						FileExtention = "doc";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("RTF".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("RTF".ToLower()))
 					{
 						FileExtention = "rtf";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("TXT".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("TXT".ToLower()))
 					{
 						FileExtention = "txt";
 					}
 				}
 
-				if (LabelObj.ClassId.ToLower().Contains("XLS".ToLower()) || LabelObj.ClassId.ToLower().Contains("XLSX".ToLower()) || LabelObj.ClassId.ToLower().Contains("CSV".ToLower()))
+				if (LabelObj.ClassId.ToLower().EndsWith("XLS".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("XLSX".ToLower()) || LabelObj.ClassId.ToLower().EndsWith("CSV".ToLower()))
 				{
 					// XLSX comes before XLS for the same substring reason.
-					if (LabelObj.ClassId.ToLower().Contains("XLSX".ToLower()))
+					if (LabelObj.ClassId.ToLower().EndsWith("XLSX".ToLower()))
 					{
 						FileExtention = "xlsx";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("XLS".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("XLS".ToLower()))
 					{
 						FileExtention = "xls";
 					}
-					else if (LabelObj.ClassId.ToLower().Contains("CSV".ToLower()))
+					else if (LabelObj.ClassId.ToLower().EndsWith("CSV".ToLower()))
 					{
 						FileExtention = "csv";
 					}
 				}
 
-				if (LabelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+				if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
 				{
 					FileExtention = "pdf";
 				}
@@ -100,7 +98,7 @@ public partial class RecordActivityUpdateForm : ContentPage
 				// If no entry matches the ClassId, indexing [0] throws and the catch below reports
 				// it.
 				File.WriteAllBytes(FilePath, matchingEntries[0].Value.ToArray());
-				if (LabelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+				if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
 				{
 					var webView = new WebView();
 					webView.Source = new UrlWebViewSource { Url = FilePath };

@@ -122,50 +122,50 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 filePath = string.Empty;
                 var DocMemoryStreamList = ObjImageStreamDictionaryLis.Where(x => x.Key == LabelObj.ClassId).FirstOrDefault();
                 string fileName = DocMemoryStreamList.Key;
-                if (LabelObj.ClassId.ToLower().Contains("MP4".ToLower()))
+                if (LabelObj.ClassId.ToLower().EndsWith("MP4".ToLower()))
                 {
                     extension = "mp4";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("MOV".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("MOV".ToLower()))
                 {
                     extension = "mov";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("AVI".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("AVI".ToLower()))
                 {
                     extension = "avi";
                 }
                 // These are separate if-chains, so a later match overwrites the extension set by
                 // an earlier chain. The PDF test runs last and takes precedence.
-                if (LabelObj.ClassId.ToLower().Contains("DOC".ToLower()))
+                if (LabelObj.ClassId.ToLower().EndsWith("DOC".ToLower()))
                 {
                     extension = "doc";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("DOCX".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                 {
                     extension = "docx";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("RTF".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("RTF".ToLower()))
                 {
                     extension = "rtf";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("TXT".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("TXT".ToLower()))
                 {
                     extension = "txt";
                 }
 
-                if (LabelObj.ClassId.ToLower().Contains("XLS".ToLower()))
+                if (LabelObj.ClassId.ToLower().EndsWith("XLS".ToLower()))
                 {
                     extension = "xls";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("XLSX".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                 {
                     extension = "xlsx";
                 }
-                else if (LabelObj.ClassId.ToLower().Contains("CSV".ToLower()))
+                else if (LabelObj.ClassId.ToLower().EndsWith("CSV".ToLower()))
                 {
                     extension = "csv";
                 }
-                if (LabelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     extension = "pdf";
                 }
@@ -176,7 +176,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 // The bytes are written to the cache directory on every tap, replacing any earlier
                 // copy with the same name.
                 File.WriteAllBytes(filePath, DocMemoryStreamList3[0].Value.ToArray());
-                if (LabelObj.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     WebView pdfViewer = new WebView();
                     pdfViewer.Source = new UrlWebViewSource { Url = filePath };

@@ -38,63 +38,62 @@ public partial class AcceptedService : ContentPage
                 var fileItem = ObjImageStreamDictionaryLis.Where(x => x.Key == LabelObj.ClassId).FirstOrDefault();
                 string FileName = fileItem.Key;
                 string classId = LabelObj.ClassId.ToLower();
-                // The extension comes from substrings of the lower-cased ClassId, tested group by
-                // group. A later group overwrites an earlier match, so "pdf" wins over everything.
-                // If nothing matches, the extension stays empty.
-                if (classId.Contains("mp4") || classId.Contains("mov") || classId.Contains("avi"))
+                // The extension comes from the ending of the lower-cased ClassId. If nothing
+                // matches, the extension stays empty.
+                if (classId.EndsWith("mp4") || classId.EndsWith("mov") || classId.EndsWith("avi"))
                 {
-                    if (classId.Contains("mp4"))
+                    if (classId.EndsWith("mp4"))
                     {
                         FileExtention = "mp4";
                     }
-                    else if (classId.Contains("mov"))
+                    else if (classId.EndsWith("mov"))
                     {
                         FileExtention = "mov";
                     }
-                    else if (classId.Contains("avi"))
+                    else if (classId.EndsWith("avi"))
                     {
                         FileExtention = "avi";
                     }
                 }
-                if (classId.Contains("doc") || classId.Contains("docx") || classId.Contains("rtf") || classId.Contains("txt"))
+                if (classId.EndsWith("doc") || classId.EndsWith("docx") || classId.EndsWith("rtf") || classId.EndsWith("txt"))
                 {
                     // Check "docx" before "doc" because "doc" is a substring of "docx". In the
                     // other order, every .docx file would be written out as .doc.
-                    if (classId.Contains("docx"))
+                    if (classId.EndsWith("docx"))
                     {
                         FileExtention = "docx";
                     }
-                    else if (classId.Contains("doc"))
+                    else if (classId.EndsWith("doc"))
                     {
                         FileExtention = "doc";
                     }
-                    else if (classId.Contains("rtf"))
+                    else if (classId.EndsWith("rtf"))
                     {
                         FileExtention = "rtf";
                     }
-                    else if (classId.Contains("txt"))
+                    else if (classId.EndsWith("txt"))
                     {
                         FileExtention = "txt";
                     }
                 }
-                if (classId.Contains("xls") || classId.Contains("xlsx") || classId.Contains("csv"))
+                if (classId.EndsWith("xls") || classId.EndsWith("xlsx") || classId.EndsWith("csv"))
                 {
                     // Check "xlsx" before "xls" for the same reason: "xls" is a substring of
                     // "xlsx".
-                    if (classId.Contains("xlsx"))
+                    if (classId.EndsWith("xlsx"))
                     {
                         FileExtention = "xlsx";
                     }
-                    else if (classId.Contains("xls"))
+                    else if (classId.EndsWith("xls"))
                     {
                         FileExtention = "xls";
                     }
-                    else if (classId.Contains("csv"))
+                    else if (classId.EndsWith("csv"))
                     {
                         FileExtention = "csv";
                     }
                 }
-                if (classId.Contains("pdf"))
+                if (classId.EndsWith("pdf"))
                 {
                     FileExtention = "pdf";
                 }
@@ -107,7 +106,7 @@ public partial class AcceptedService : ContentPage
                 File.WriteAllBytes(ImageName, fileList[0].Value.ToArray());
                 // PDFs are shown in an in-app WebView page. Other file types go to the device's
                 // default app.
-                if (classId.Contains("pdf"))
+                if (classId.EndsWith("pdf"))
                 {
                     WebView pdfView = new WebView
                     {

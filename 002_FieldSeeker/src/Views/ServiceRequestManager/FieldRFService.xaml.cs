@@ -1955,59 +1955,59 @@ public partial class FieldRFService : ContentPage
                 var objImage = ObjImageStreamDictionaryLis.Where(x => x.Key == label.ClassId).FirstOrDefault();
                 string saveFileWithExtension = objImage.Key;
 
-                if (label.ClassId.ToLower().Contains("MP4".ToLower()) || label.ClassId.ToLower().Contains("MOV".ToLower()) || label.ClassId.ToLower().Contains("AVI".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("MP4".ToLower()) || label.ClassId.ToLower().EndsWith("MOV".ToLower()) || label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("MP4".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("MP4".ToLower()))
                     {
                         ext = "mp4";
                     }
-                    else if (label.ClassId.ToLower().Contains("MOV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("MOV".ToLower()))
                     {
                         ext = "mov";
                     }
-                    else if (label.ClassId.ToLower().Contains("AVI".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                     {
                         ext = "avi";
                     }
                 }
-                if (label.ClassId.ToLower().Contains("DOC".ToLower()) || label.ClassId.ToLower().Contains("DOCX".ToLower()) || label.ClassId.ToLower().Contains("RTF".ToLower()) || label.ClassId.ToLower().Contains("TXT".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("DOC".ToLower()) || label.ClassId.ToLower().EndsWith("DOCX".ToLower()) || label.ClassId.ToLower().EndsWith("RTF".ToLower()) || label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                 {
                     // DOCX is tested before DOC, and XLSX before XLS, because "docx" also contains
                     // "doc" and "xlsx" also contains "xls".
-                    if (label.ClassId.ToLower().Contains("DOCX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                     {
                         ext = "docx";
                     }
-                    else if (label.ClassId.ToLower().Contains("DOC".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("DOC".ToLower()))
                     {
                         ext = "doc";
                     }
-                    else if (label.ClassId.ToLower().Contains("RTF".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("RTF".ToLower()))
                     {
                         ext = "rtf";
                     }
-                    else if (label.ClassId.ToLower().Contains("TXT".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                     {
                         ext = "txt";
                     }
                 }
-                if (label.ClassId.ToLower().Contains("XLS".ToLower()) || label.ClassId.ToLower().Contains("XLSX".ToLower()) || label.ClassId.ToLower().Contains("CSV".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("XLS".ToLower()) || label.ClassId.ToLower().EndsWith("XLSX".ToLower()) || label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("XLSX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                     {
                         ext = "xlsx";
                     }
-                    else if (label.ClassId.ToLower().Contains("XLS".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("XLS".ToLower()))
                     {
                         ext = "xls";
                     }
-                    else if (label.ClassId.ToLower().Contains("CSV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                     {
                         ext = "csv";
                     }
                 }
                 // The PDF test comes last, so it overrides any extension chosen above.
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     ext = "pdf";
                 }
@@ -2015,7 +2015,7 @@ public partial class FieldRFService : ContentPage
                 var ObjImageArray = ObjImageStreamDictionaryLis.Where(x => x.Key == label.ClassId).ToList();
                 // File.WriteAllBytes overwrites an existing cache file with the same name.
                 File.WriteAllBytes(filename, ObjImageArray[0].Value.ToArray());
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     var webView = new WebView();
                     webView.Source = new UrlWebViewSource { Url = filename };

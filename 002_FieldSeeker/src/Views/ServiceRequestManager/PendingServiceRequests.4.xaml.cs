@@ -351,65 +351,63 @@ public partial class PendingServiceRequests : ContentPage
                 String strExtention = string.Empty;
                 var item = ObjImageStreamDictionaryLis.Where(x => x.Key == label.ClassId).FirstOrDefault();
                 string strFile = item.Key;
-                // The extension is rebuilt from the key by the same substring tests the gallery
-                // used, so every key that reaches a label matches one of them. Later blocks
-                // overwrite earlier ones, and the PDF test runs last, so "pdf" wins.
-                if (label.ClassId.ToLower().Contains("MP4".ToLower()) || label.ClassId.ToLower().Contains("MOV".ToLower()) || label.ClassId.ToLower().Contains("AVI".ToLower()))
+                // The extension is rebuilt from the ending of the key.
+                if (label.ClassId.ToLower().EndsWith("MP4".ToLower()) || label.ClassId.ToLower().EndsWith("MOV".ToLower()) || label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("MP4".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("MP4".ToLower()))
                     {
                         strExtention = "mp4";
                     }
-                    else if (label.ClassId.ToLower().Contains("MOV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("MOV".ToLower()))
                     {
                         strExtention = "mov";
                     }
-                    else if (label.ClassId.ToLower().Contains("AVI".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("AVI".ToLower()))
                     {
                         strExtention = "avi";
                     }
                 }
 
 
-                if (label.ClassId.ToLower().Contains("DOC".ToLower()) || label.ClassId.ToLower().Contains("DOCX".ToLower()) || label.ClassId.ToLower().Contains("RTF".ToLower()) || label.ClassId.ToLower().Contains("TXT".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("DOC".ToLower()) || label.ClassId.ToLower().EndsWith("DOCX".ToLower()) || label.ClassId.ToLower().EndsWith("RTF".ToLower()) || label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                 {
                     // "docx" is tested before "doc" because every key containing "docx" also
                     // contains "doc". The same holds for "xlsx" and "xls" below.
-                    if (label.ClassId.ToLower().Contains("DOCX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("DOCX".ToLower()))
                     {
                         strExtention = "docx";
                     }
-                    else if (label.ClassId.ToLower().Contains("DOC".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("DOC".ToLower()))
                     {
                         strExtention = "doc";
                     }
-                    else if (label.ClassId.ToLower().Contains("RTF".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("RTF".ToLower()))
                     {
                         strExtention = "rtf";
                     }
-                    else if (label.ClassId.ToLower().Contains("TXT".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("TXT".ToLower()))
                     {
                         strExtention = "txt";
                     }
                 }
 
-                if (label.ClassId.ToLower().Contains("XLS".ToLower()) || label.ClassId.ToLower().Contains("XLSX".ToLower()) || label.ClassId.ToLower().Contains("CSV".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("XLS".ToLower()) || label.ClassId.ToLower().EndsWith("XLSX".ToLower()) || label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                 {
-                    if (label.ClassId.ToLower().Contains("XLSX".ToLower()))
+                    if (label.ClassId.ToLower().EndsWith("XLSX".ToLower()))
                     {
                         strExtention = "xlsx";
                     }
-                    else if (label.ClassId.ToLower().Contains("XLS".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("XLS".ToLower()))
                     {
                         strExtention = "xls";
                     }
-                    else if (label.ClassId.ToLower().Contains("CSV".ToLower()))
+                    else if (label.ClassId.ToLower().EndsWith("CSV".ToLower()))
                     {
                         strExtention = "csv";
                     }
                 }
 
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     strExtention = "pdf";
                 }
@@ -427,7 +425,7 @@ public partial class PendingServiceRequests : ContentPage
                 File.WriteAllBytes(FilePath, mydoc[0].Value.ToArray());
 
 
-                if (label.ClassId.ToLower().Contains("PDF".ToLower()))
+                if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     var webview = new WebView();
                     webview.Source = new UrlWebViewSource
