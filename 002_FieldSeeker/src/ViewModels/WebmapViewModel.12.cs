@@ -197,10 +197,12 @@ public partial class WebmapViewModel : BaseViewModel
                         string stormDrainSelection = await PopupAction.DisplayPopup(new DisplaySelectionSheetPopup(
                             "Select Treated type", AppConstant.StormDrainSelection.ToList()));
 
-                        // Cancelling returns before any counter or flag changes.
+                        // Cancelling returns before any counter changes, and sets warningMessage
+                        // so the follow-up call stops early.
                         if (stormDrainSelection == "Cancel")
                         {
                             IsBusy = false;
+                            warningMessage = true;
                             return;
                         }
 
