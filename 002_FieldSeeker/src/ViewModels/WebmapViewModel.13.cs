@@ -465,9 +465,12 @@ namespace FieldSeeker.ViewModels
                                                 // a name, only the first is kept.
                                                 if (!imageMemoryStreamList.ContainsKey(attachmentFile.Name))
                                                 {
-                                                    // A data stream that is not a MemoryStream is stored
-                                                    // as null.
-                                                    imageMemoryStreamList.Add(attachmentFile.Name, fileStream as MemoryStream);
+                                                    // The data is copied into a new MemoryStream that
+                                                    // stays open for the form.
+                                                    var memoryStream = new MemoryStream();
+                                                    await fileStream.CopyToAsync(memoryStream);
+                                                    memoryStream.Position = 0;
+                                                    imageMemoryStreamList.Add(attachmentFile.Name, memoryStream);
                                                 }
                                             }
                                         }
@@ -1352,7 +1355,10 @@ namespace FieldSeeker.ViewModels
                                             using var fileStream = await attachmentFile.GetDataAsync();
                                             if (!imageMemoryStreamList.ContainsKey(attachmentFile.Name))
                                             {
-                                                imageMemoryStreamList.Add(attachmentFile.Name, fileStream as MemoryStream);
+                                                var memoryStream = new MemoryStream();
+                                                await fileStream.CopyToAsync(memoryStream);
+                                                memoryStream.Position = 0;
+                                                imageMemoryStreamList.Add(attachmentFile.Name, memoryStream);
                                             }
                                         }
                                     }
