@@ -1140,6 +1140,9 @@ namespace FieldSeeker.ViewModels
             {
                 IsBusy = false;
                 Crashes.TrackError(ex);
+                IsExecute = true;
+                Messsage = "Sync geodatabase job failed\nError message: " + ex.Message;
+                JobCount++;
             }
 
         }

@@ -170,6 +170,10 @@ public partial class WebmapViewModel : BaseViewModel
                 NearByGPSPolygonsLists = await Common.GetPolygonsListByGeometry();
                 await Task.Delay(1000);
             }
+            else
+            {
+                NearByGPSPolygonsLists = await Common.GetPolygonsListByGeometry();
+            }
             if (FieldScoutingIdentity.FieldScoutingList != null && FieldScoutingIdentity.FieldScoutingList.Count > 0)
             {
                 if (NearByGPSPolygonsLists != null && NearByGPSPolygonsLists.Count > 0)
@@ -185,12 +189,21 @@ public partial class WebmapViewModel : BaseViewModel
 
                     if (locationPresent)
                     {
+                        List<FieldScoutingIdentity> failedDips = new List<FieldScoutingIdentity>();
                         foreach (FieldScoutingIdentity fs in FieldScoutingIdentity.FieldScoutingList)
                         {
-                            IsAllSave = await Common.SaveFieldScoutingDips(fs.TimeStampLocal, fs.TimeStampGlobal, fs.Point, fs.larvaeIdentifier);
+                            if (!await Common.SaveFieldScoutingDips(fs.TimeStampLocal, fs.TimeStampGlobal, fs.Point, fs.larvaeIdentifier))
+                            {
+                                failedDips.Add(fs);
+                            }
                         }
-                        // Cleared after the save loop whatever the save results.
+                        IsAllSave = failedDips.Count == 0;
+                        // Cleared after the save loop, keeping only the dips that were not saved.
                         FieldScoutingIdentity.FieldScoutingList.Clear();
+                        foreach (FieldScoutingIdentity fs in failedDips)
+                        {
+                            FieldScoutingIdentity.FieldScoutingList.Add(fs);
+                        }
 
                         if (IsAllSave)
                         {
@@ -453,6 +466,8 @@ public partial class WebmapViewModel : BaseViewModel
         }
     }
 
+    private int syncGeneration;
+
     /// <summary>
     /// Starts one sync job per local geodatabase and returns once they are started, not finished.
     /// Results arrive later through StatusChanged, which sets IsExecute, Messsage and JobCount for
@@ -462,6 +477,15 @@ public partial class WebmapViewModel : BaseViewModel
     {
         try
         {
+            // Results from jobs of an earlier sync are ignored, and the previous result is
+            // cleared so the timers wait for this sync.
+            int generation = ++syncGeneration;
+            IsExecute = false;
+            Messsage = string.Empty;
+            while (JobCount > ListCount)
+            {
+                JobCount--;
+            }
             string appDataDirectory = FileHelperConstant.appDataDirectory.ToString();
             string geodatabasePath = string.Empty;
 
@@ -534,15 +558,18 @@ public partial class WebmapViewModel : BaseViewModel
                         var status = job.Status;
                         if (status == JobStatus.Succeeded)
                         {
-                            IsExecute = true;
-                            Messsage = "Sync task completed";
-                            // JobCount is raised after IsExecute and Messsage are set, so a timer
-                            // tick that sees the higher count also sees the message.
-                            JobCount++;
+                            if (generation == syncGeneration)
+                            {
+                                IsExecute = true;
+                                Messsage = "Sync task completed";
+                                // JobCount is raised after IsExecute and Messsage are set, so a timer
+                                // tick that sees the higher count also sees the message.
+                                JobCount++;
+                            }
                             // The last sync time is recorded only when a job succeeds.
                             Common.RecordLastSyncDateTime(zoneName);
                         }
-                        else if (status == JobStatus.Failed)
+                        else if (status == JobStatus.Failed && generation == syncGeneration)
                         {
                             string errorMessage = job.Error.Message.ToString();
                             IsExecute = true;
@@ -567,6 +594,9 @@ public partial class WebmapViewModel : BaseViewModel
         {
             IsBusy = false;
             Crashes.TrackError(ex);
+            IsExecute = true;
+            Messsage = "Sync geodatabase job failed" + "\nError message: " + ex.Message;
+            JobCount++;
         }
     }
 
