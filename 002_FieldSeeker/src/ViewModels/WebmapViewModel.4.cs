@@ -409,6 +409,11 @@ namespace FieldSeeker.ViewModels
                                             await ApplicationLoader.Current.MainPage.DisplayAlert("Info!", "Feature saved successfully.", "OK");
                                             IsBusy = false;
                                         }
+                                        else
+                                        {
+                                            await ApplicationLoader.Current.MainPage.DisplayAlert("Info!", "Feature not saved successfully.", "OK");
+                                            IsBusy = false;
+                                        }
                                     }
                                     else
                                     {
@@ -453,7 +458,7 @@ namespace FieldSeeker.ViewModels
                                         {
                                             await ObjServiceFeatureTable.LoadAsync();
                                         }
-                                        else
+                                        if (ObjServiceFeatureTable.LoadStatus == Esri.ArcGISRuntime.LoadStatus.Loaded)
                                         {
                                             //block to crate Feature 'Feature'
                                             Feature AGSFeature = ObjServiceFeatureTable.CreateFeature(FeaturesSubmitModel.FeatureAtteributesDictionary, AppPreFillData.IsExistingPTALocation ? FeaturesSubmitModel.FeatureGeometry : SketchedGeometry);
@@ -960,7 +965,7 @@ namespace FieldSeeker.ViewModels
                                         }
                                         if (string.IsNullOrWhiteSpace(Title) || string.IsNullOrEmpty(Title))
                                         {
-                                            if (feature.Attributes.ContainsKey(AppSetting.Field.RECDATETIME))
+                                            if (feature.Attributes.ContainsKey(AppSetting.Field.RECDATETIME) && feature.Attributes[AppSetting.Field.RECDATETIME] != null)
                                             {
                                                 DateTime fetDate = ((DateTimeOffset)Convert.ToDateTime(feature.GetAttributeValue(AppSetting.Field.RECDATETIME).ToString())).DateTime;
                                                 fetDate=fetDate.ToLocalTime();
