@@ -102,6 +102,8 @@ namespace FieldSeeker.ViewModels
                         }
                         // Remove Last Point to by adding polygon
                         PointArrayList.RemoveAt(TotalPoints - 1);
+                        // Create a new polygon builder
+                        PolygonBuilderObject = new PolygonBuilder(WebMapModel.Webmap.SpatialReference);
                         //// Check if there is more than one point for drawing polygon for multipoint
                         if (PointArrayList.Count > 1)
                         {
@@ -176,6 +178,11 @@ namespace FieldSeeker.ViewModels
                             if (PointArrayList.Count > 0)
                             {
                                 PointArrayList.RemoveAt(PointArrayList.Count - 1);
+                                if (PointArrayList.Count == 0)
+                                {
+                                    ClearAllGraphicsOverlay();
+                                    return;
+                                }
                                 //// Remove Marker geometry from graphics overlay
                                 if (PointArrayList.Count > 0)
                                 {
@@ -542,7 +549,7 @@ namespace FieldSeeker.ViewModels
                 var servicefeature = (ArcGISFeature)searchInfo.SelectedArcGISFeature;
                 attachments = servicefeature.GetAttachmentsAsync();
                 var ObjImageStreamDictionaryLis = new Dictionary<string, MemoryStream>(); //// Won't side-effect other ob
-                foreach (Attachment attachment in attachments.Result)
+                foreach (Attachment attachment in await attachments)
                 {
                     // Contents may be a picture (image/jpeg) or a PDF (application/pdf)
                     if (attachment.ContentType.Contains("image/") || attachment.ContentType.Contains("application/octet-stream") || attachment.ContentType.Contains("application/msword") ||
@@ -555,7 +562,10 @@ namespace FieldSeeker.ViewModels
                             // Because for multiple it will give same name
                             if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                             {
-                                ObjImageStreamDictionaryLis.Add(attachment.Name, dataStream as MemoryStream);
+                                var memoryStream = new MemoryStream();
+                                await dataStream.CopyToAsync(memoryStream);
+                                memoryStream.Position = 0;
+                                ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
                             }
                         }
                     }
@@ -573,7 +583,10 @@ namespace FieldSeeker.ViewModels
                 {
                     // When no layer name was chosen, the location type comes from the result's own
                     // layer name, again ignoring case.
-                    newLocationType = (NewLocationType)(Enum.Parse(typeof(NewLocationType), searchInfo.FeatureLayerName, true));
+                    if (Enum.TryParse(searchInfo.FeatureLayerName, true, out NewLocationType parsedLocationType))
+                    {
+                        newLocationType = parsedLocationType;
+                    }
 
                 }
                 #region Barrier spray
@@ -590,18 +603,20 @@ namespace FieldSeeker.ViewModels
                     // Guid.ToString() yields lowercase digits without braces, so the braces are
                     // added here and UPPER normalises the case. For example, a TreatId of
                     // 3f2504e0-4f89-11d3-9a0c-0305e82c3301 gives "<GlobalIdUpper field> =
-                    // UPPER('{3f2504e0-4f89-11d3-9a0c-0305e82c3301}')". A TreatId that is not a
-                    // GUID throws FormatException here.
-                    gqueryParams.WhereClause = $"{AppSetting.Field.GlobalIdUpper} = UPPER('{{" + new Guid(Attributes[AppSetting.Field.TreatId].ToString()).ToString() + "}')";
+                    // UPPER('{3f2504e0-4f89-11d3-9a0c-0305e82c3301}')". A TreatId that is missing
+                    // or not a GUID skips the query.
+                    Guid treatGuid = Guid.Empty;
+                    bool hasTreatId = Attributes.TryGetValue(AppSetting.Field.TreatId, out object treatIdValue) && Guid.TryParse(treatIdValue?.ToString(), out treatGuid);
+                    gqueryParams.WhereClause = $"{AppSetting.Field.GlobalIdUpper} = UPPER('{{" + treatGuid.ToString() + "}')";
                     // Only attributes are merged, so no geometry is needed.
                     gqueryParams.ReturnGeometry = false;
                     FeatureQueryResult res = null;
-                    if (AppSetting.IsOffline)
+                    if (hasTreatId && AppSetting.IsOffline)
                     {
                         var feateurelayer = SelectedFeatureLayer.FeatureTable as GeodatabaseFeatureTable;
                         res = await feateurelayer.QueryFeaturesAsync(gqueryParams);
                     }
-                    else
+                    else if (hasTreatId)
                     {
                         // Online tables return only a subset of fields unless LoadAll is asked
                         // for, and every treatment field is merged below.
