@@ -95,10 +95,11 @@ namespace FieldSeeker.ViewModels
                         if (variable > '/' && variable <= '9')
                         {
                             int.TryParse(variable.ToString(), out searchResultCount);
+                            searchResultCount = searchResultCountList[searchResultCount];
                         }
                         else
                         {
-                            searchResultCount = 0;
+                            searchResultCount = searchResultCountList[0];
                         }
                     }
                     else
@@ -139,9 +140,12 @@ namespace FieldSeeker.ViewModels
                                 // Attachments with a repeated name keep the first stream.
                                 if (!ObjImageStreamDictionaryLis.ContainsKey(info.Name))
                                 {
-                                    // The entry is null when the returned stream is not a
-                                    // MemoryStream.
-                                    ObjImageStreamDictionaryLis.Add(info.Name, s as MemoryStream);
+                                    // The data is copied into a new MemoryStream that stays
+                                    // open for the form.
+                                    var memoryStream = new MemoryStream();
+                                    await s.CopyToAsync(memoryStream);
+                                    memoryStream.Position = 0;
+                                    ObjImageStreamDictionaryLis.Add(info.Name, memoryStream);
                                 }
                             }
                         }
@@ -286,7 +290,10 @@ namespace FieldSeeker.ViewModels
                         {
                             if (!ObjImageStreamDictionaryLis.ContainsKey(info.Name))
                             {
-                                ObjImageStreamDictionaryLis.Add(info.Name, s as MemoryStream);
+                                var memoryStream = new MemoryStream();
+                                await s.CopyToAsync(memoryStream);
+                                memoryStream.Position = 0;
+                                ObjImageStreamDictionaryLis.Add(info.Name, memoryStream);
                             }
                         }
                     }
@@ -509,7 +516,7 @@ namespace FieldSeeker.ViewModels
                     {
                         // Geometry is filled in only for non-dry activities and only when it is
                         // still empty, so it is never overwritten.
-                        if (objActivityStromDrainInformation.Symbology.ToLower() != "dry" && ActivityStromDrainInformation.ActivityStromDrainInformationList[0].FeatureGeometry == null)
+                        if (objActivityStromDrainInformation.Symbology.ToLower() != "dry" && ActivityStromDrainInformation.ActivityStromDrainInformationList != null && ActivityStromDrainInformation.ActivityStromDrainInformationList[0].FeatureGeometry == null)
                         {
                             ActivityStromDrainInformation.ActivityStromDrainInformationList[0].FeatureGeometry = FeaturesInfo.Geometry;
                         }
@@ -523,7 +530,7 @@ namespace FieldSeeker.ViewModels
                             // On record activity action, we must call the insertion here within same loop, otherwise
                             // in Offline mode, the earm number will always update with the last ObjectId from the batch set.
                             // We will still call insertiontreat again after the loop to cover the other flows
-                            success = await Common.InsertStormdrainTreatment(GlobalId, true, count);
+                            success &= await Common.InsertStormdrainTreatment(GlobalId, true, count);
                         }
                     }
                 } // ./ for loop
