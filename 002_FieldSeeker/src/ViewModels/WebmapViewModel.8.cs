@@ -107,6 +107,7 @@ namespace FieldSeeker.ViewModels
                         if (editResult.CompletedWithErrors)
                         {
                             var Error = editResult.Error;
+                            throw Error;
                         }
                     }
             }
