@@ -309,6 +309,7 @@ public partial class WebmapViewModel : BaseViewModel
             // Does nothing while IsBusy is set.
             if (!IsBusy)
             {
+                IsBusy = true;
                 // Shown before the first await so the user sees progress during the save.
                 loadingView.IsVisible = true;
                 if (AppSetting.IsOffline)
@@ -423,7 +424,7 @@ public partial class WebmapViewModel : BaseViewModel
                     // Each edit result shows its own alert, and each success is logged separately.
                     foreach (EditResult editResult in editResults)
                     {
-                        if (editResult.CompletedWithErrors && editResult.Error != null)
+                        if (editResult.CompletedWithErrors || (editResult is FeatureEditResult featureEditResult && featureEditResult.AttachmentResults.Any(a => a.CompletedWithErrors)))
                         {
                             loadingView.IsVisible = false;
                             await Application.Current.MainPage.DisplayAlert("Info!", "Feature not updated successfully.", "OK");
@@ -442,6 +443,7 @@ public partial class WebmapViewModel : BaseViewModel
                 // DeleteImageList is left as it is.
                 ObjImageFilePath.Clear();
                 loadingView.IsVisible = false;
+                IsBusy = false;
                 // The page closes after every completed save, whether it succeeded or not.
                 await Application.Current.MainPage.Navigation.PopAsync();
                 return;

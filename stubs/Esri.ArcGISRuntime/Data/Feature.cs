@@ -60,13 +60,25 @@ namespace Esri.ArcGISRuntime.Data
         /// <summary>Attachments added before the feature is stored; AddFeatureAsync stores them.</summary>
         internal List<Attachment> Pending { get; } = new List<Attachment>();
 
+        /// <summary>Attachment edits made since the feature's last staged edit; that edit's result reports them.</summary>
+        internal List<EditResult> AttachmentEdits { get; } = new List<EditResult>();
+
+        internal IReadOnlyList<EditResult> TakeAttachmentEdits()
+        {
+            var edits = AttachmentEdits.ToList();
+            AttachmentEdits.Clear();
+            return edits;
+        }
+
         public Task<IReadOnlyList<Attachment>> GetAttachmentsAsync() => Task.Run(() => (IReadOnlyList<Attachment>)(ObjectId > 0 ? FeatureTable.Store.GetAttachments(FeatureTable.Def, ObjectId) : Array.Empty<Attachment>()).Concat(Pending).ToList());
 
         public Task<Attachment> AddAttachmentAsync(string name, string contentType, byte[] data) => Task.Run(() =>
         {
             if (ObjectId > 0)
             {
-                return FeatureTable.Store.AddAttachment(FeatureTable.Def, ObjectId, name, contentType, data, FeatureTable.IsLocal);
+                Attachment stored = FeatureTable.Store.AddAttachment(FeatureTable.Def, ObjectId, name, contentType, data, FeatureTable.IsLocal);
+                AttachmentEdits.Add(new EditResult { ObjectId = stored.Id, EditOperation = EditOperation.Add });
+                return stored;
             }
             var attachment = new Attachment { Name = name, ContentType = contentType, Size = data?.Length ?? 0, Data = () => data ?? Array.Empty<byte>() };
             Pending.Add(attachment);
@@ -80,6 +92,7 @@ namespace Esri.ArcGISRuntime.Data
                 if (!Pending.Remove(attachment))
                 {
                     FeatureTable.Store.DeleteAttachment(FeatureTable.Def, attachment.Id, FeatureTable.IsLocal);
+                    AttachmentEdits.Add(new EditResult { ObjectId = attachment.Id, EditOperation = EditOperation.Delete });
                 }
             }
         });
@@ -108,6 +121,7 @@ namespace Esri.ArcGISRuntime.Data
 
     public partial class FeatureEditResult : EditResult
     {
+        public IReadOnlyList<EditResult> AttachmentResults { get; internal set; } = Array.Empty<EditResult>();
     }
 
     public enum EditOperation

@@ -111,17 +111,18 @@ namespace Esri.ArcGISRuntime.Data
             feature.Attributes[Def.GidField] = ids.GlobalId;
             foreach (Attachment attachment in (feature as ArcGISFeature)?.Pending ?? new List<Attachment>())
             {
-                Store.AddAttachment(Def, ids.ObjectId, attachment.Name, attachment.ContentType, attachment.Data(), IsLocal);
+                Attachment stored = Store.AddAttachment(Def, ids.ObjectId, attachment.Name, attachment.ContentType, attachment.Data(), IsLocal);
+                ((ArcGISFeature)feature).AttachmentEdits.Add(new EditResult { ObjectId = stored.Id, EditOperation = EditOperation.Add });
             }
             (feature as ArcGISFeature)?.Pending.Clear();
-            Staged(new FeatureEditResult { ObjectId = ids.ObjectId, GlobalId = ids.GlobalId.ToString("B").ToUpperInvariant(), EditOperation = EditOperation.Add });
+            Staged(new FeatureEditResult { ObjectId = ids.ObjectId, GlobalId = ids.GlobalId.ToString("B").ToUpperInvariant(), EditOperation = EditOperation.Add, AttachmentResults = (feature as ArcGISFeature)?.TakeAttachmentEdits() ?? Array.Empty<EditResult>() });
         });
 
         public Task UpdateFeatureAsync(Feature feature) => Task.Run(() =>
         {
             long objectId = Convert.ToInt64(feature.GetAttributeValue(Def.OidField));
             Store.Update(Def, objectId, feature.Attributes, Wkt(feature), IsLocal);
-            Staged(new FeatureEditResult { ObjectId = objectId, GlobalId = GlobalId(feature), EditOperation = EditOperation.Update });
+            Staged(new FeatureEditResult { ObjectId = objectId, GlobalId = GlobalId(feature), EditOperation = EditOperation.Update, AttachmentResults = (feature as ArcGISFeature)?.TakeAttachmentEdits() ?? Array.Empty<EditResult>() });
         });
 
         public async Task UpdateFeaturesAsync(IEnumerable<Feature> features)
