@@ -31,6 +31,7 @@ namespace FieldSeeker.ViewModels
         private string AssignedZone = string.Empty;
         private string AssignedTruck;
         private Technician selectedTechnician;
+        private Action restoreMapAreaList;
 
         private ObservableCollection<string> _zoneItemSource;
         private ObservableCollection<string> ZoneItemSource
@@ -100,6 +101,12 @@ namespace FieldSeeker.ViewModels
                 if (zonePicker.SelectedIndex > 0 && vehiclePicker.SelectedIndex > 0)
                 {
                     IsBusy = true;
+                    if (restoreMapAreaList == null)
+                    {
+                        var fullMapAreaList = MapArea.MapAreaList;
+                        restoreMapAreaList = () => MapArea.MapAreaList = fullMapAreaList;
+                    }
+                    restoreMapAreaList();
                     if (MapArea.MapAreaList.Count > 0)
                     {
                         // Matches the picked zone name by AreaName, then narrows
