@@ -136,6 +136,8 @@ public partial class ActivityHistoryList : ContentPage
                                         // has no name.
                                         SubTableName = geoElement.FeatureTable.DisplayName.ToString();
                                         objFeatureAttributesHelper = new FeatureAttributesHelper();
+                                        dateRange = string.Empty;
+                                        isAddNoteSignVisible = false;
                                         // The feature is loaded first so that the attribute copy
                                         // on the next line holds all of its fields.
                                         await  (geoElement as ArcGISFeature).LoadAsync();
@@ -167,9 +169,8 @@ public partial class ActivityHistoryList : ContentPage
                                         objFeatureAttributesHelper.TableName = geoElement.FeatureTable.TableName;
 
                                         // The title date prefers the start date and falls back to
-                                        // RECDATETIME. dateRange is not cleared for each record,
-                                        // so a record with neither field starts from the previous
-                                        // text.
+                                        // RECDATETIME. dateRange is cleared for each record, so a
+                                        // record with neither field starts from empty text.
                                         if (geoElement.Attributes.ContainsKey(AppSetting.Field.StartDateTimeKey)&& geoElement.GetAttributeValue(AppSetting.Field.StartDateTimeKey) != null)
                                         {
                                             var createdDate = ((DateTimeOffset)(geoElement.GetAttributeValue(AppSetting.Field.StartDateTimeKey))).DateTime.ToLocalTime() ;
@@ -186,9 +187,9 @@ public partial class ActivityHistoryList : ContentPage
                                         // decides whether a record is listed. It is kept only if
                                         // it ended fewer than HistoryDaysLimit calendar days
                                         // before today. With a limit of 30, an end 29 days back is
-                                        // kept and one 30 days back is not. The flag is not reset
-                                        // for each record, so a record with neither field takes
-                                        // the previous record's result, which starts as false.
+                                        // kept and one 30 days back is not. The flag is reset for
+                                        // each record, so a record with neither field is not
+                                        // listed.
                                         if (geoElement.Attributes.ContainsKey(AppSetting.Field.ENDDATETIME) && geoElement.GetAttributeValue(AppSetting.Field.ENDDATETIME) != null)
                                         {
                                             var createdDate = ((DateTimeOffset)(geoElement.GetAttributeValue(AppSetting.Field.ENDDATETIME))).DateTime.ToLocalTime();
@@ -254,10 +255,9 @@ public partial class ActivityHistoryList : ContentPage
                                                 case "PolygonLocationInspectionRelate":
                                                 case "MosquitoInspection":
                                                 case "fieldseekerservice_mosquitoinspection":
-                                                    // Every collected record must hold the start date
-                                                    // key, or the dictionary indexer throws and the
-                                                    // outer catch ends the load with no list bound.
-                                                    features = features.OrderByDescending(x=> x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey]).ToList();
+                                                    // A record without the start date key sorts as
+                                                    // having no start date.
+                                                    features = features.OrderByDescending(x=> x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out var startValue) ? startValue : null).ToList();
                                                     SiteVisitDetailModels.Clear();
                                                     foreach (var itemProperties in features)
                                                     {
@@ -281,8 +281,8 @@ public partial class ActivityHistoryList : ContentPage
                                                                 // "Treatment: 2 oz name, ". A null value in any of
                                                                 // these fields throws on ToString.
                                                                 treatmentData = treatmentData + itm.GetAttributeValue(AppSetting.Field.QTY).ToString()+" " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString()+ " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString()+", ";
-                                                                objFeatureAttributesHelper.TitleActivity="Treatment";
-                                                                objFeatureAttributesHelper.TitleValue= (itm.GetAttributeValue(AppSetting.Field.QTY).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString() + ", ");
+                                                                itemProperties.TitleActivity="Treatment";
+                                                                itemProperties.TitleValue= (itm.GetAttributeValue(AppSetting.Field.QTY).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString() + ", ");
 
                                                             }
                                                             itemProperties.Title = itemProperties.Title + treatmentData;
@@ -293,7 +293,7 @@ public partial class ActivityHistoryList : ContentPage
                                                             {
                                                                 itemProperties.Title = itemProperties.Title + "(By: " + FieldTech.ToString() + ")";
                                                             }
-                                                            objFeatureAttributesHelper.Technician = FieldTech;
+                                                            itemProperties.Technician = FieldTech;
                                                             // The treatment text is cleared so the next
                                                             // inspection does not inherit this one's text.
                                                             treatmentData = string.Empty;
@@ -307,7 +307,7 @@ public partial class ActivityHistoryList : ContentPage
                                                 case "LineLocationQAInspectionRelate":
                                                 case "PolygonLocationQAInspectionRelate":
 
-                                                    features = features.OrderByDescending(x => x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey]).ToList();
+                                                    features = features.OrderByDescending(x => x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out var startValue) ? startValue : null).ToList();
                                                     foreach (var itemProperties in features)
                                                     {
                                                         // QA rows only get the technician suffix. No
@@ -318,7 +318,7 @@ public partial class ActivityHistoryList : ContentPage
                                                             if (FieldTech != null)
                                                             {
                                                                 itemProperties.Title = itemProperties.Title + "(By: " + FieldTech.ToString() + ")";
-                                                                objFeatureAttributesHelper.Technician = FieldTech;
+                                                                itemProperties.Technician = FieldTech;
                                                             }
                                                         }
 
@@ -328,7 +328,7 @@ public partial class ActivityHistoryList : ContentPage
                                         }
                                         else if (string.IsNullOrEmpty(item.Name) && (SubTableName == "MosquitoInspection" || SubTableName == "fieldseekerservice_mosquitoinspection") )
                                         {
-                                            features = features.OrderByDescending(x => x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey]).ToList();
+                                            features = features.OrderByDescending(x => x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out var startValue) ? startValue : null).ToList();
                                             SiteVisitDetailModels.Clear();
                                             foreach (var itemProperties in features)
                                             {
@@ -343,15 +343,15 @@ public partial class ActivityHistoryList : ContentPage
                                                     foreach (var itm in TreatmentData)
                                                     {
                                                         treatmentData = treatmentData + itm.GetAttributeValue(AppSetting.Field.QTY).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString() + ", ";
-                                                        objFeatureAttributesHelper.TitleActivity = "Treatment";
-                                                        objFeatureAttributesHelper.TitleValue = (itm.GetAttributeValue(AppSetting.Field.QTY).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString() + ", ");
+                                                        itemProperties.TitleActivity = "Treatment";
+                                                        itemProperties.TitleValue = (itm.GetAttributeValue(AppSetting.Field.QTY).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.QTYUNIT).ToString() + " " + itm.GetAttributeValue(AppSetting.Field.PRODUCT).ToString() + ", ");
                                                     }
                                                     itemProperties.Title = itemProperties.Title + treatmentData;
                                                     var FieldTech = (string)itemProperties.FeatureAttributeDictionary[AppSetting.Field.FieldTech];
                                                     if (FieldTech != null)
                                                     {
                                                         itemProperties.Title = itemProperties.Title + "(By: " + FieldTech.ToString() + ")";
-                                                        objFeatureAttributesHelper.Technician = FieldTech;
+                                                        itemProperties.Technician = FieldTech;
                                                     }
                                                     treatmentData = string.Empty;
                                                     continue;
