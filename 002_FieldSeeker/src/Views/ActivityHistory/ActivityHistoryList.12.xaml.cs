@@ -89,7 +89,8 @@ public partial class ActivityHistoryList : ContentPage
 
                     if (AppSetting.IsOffline)
                     {
-                        relatedResults = await localGeodatabaseFeatureTable.QueryRelatedFeaturesAsync(servicesFeature, relatedQueryParameters);
+                        if (servicesFeature != null)
+                            relatedResults = await localGeodatabaseFeatureTable.QueryRelatedFeaturesAsync(servicesFeature, relatedQueryParameters);
                     }
                     else
                     {
@@ -113,6 +114,8 @@ public partial class ActivityHistoryList : ContentPage
                         foreach (Feature feature in relatedResult.ToArray())
                         {
                             featureAttributesHelper = new FeatureAttributesHelper();
+                            filterString = string.Empty;
+                            isWithinHistoryLimit = false;
                             // The feature is loaded before its attributes are read, so all fields
                             // are available.
                             await (feature as ArcGISFeature)!.LoadAsync();
@@ -184,7 +187,7 @@ public partial class ActivityHistoryList : ContentPage
                             featureAttributesHelper.Title = filterString;
 
                             // Only the end-date check sets this flag, so an entry is added only
-                            // when that check last passed.
+                            // when that check passed for this record.
                             if (isWithinHistoryLimit)
                             {
                                 featureAttributesHelperList.Add(featureAttributesHelper);
@@ -206,11 +209,10 @@ public partial class ActivityHistoryList : ContentPage
                             case "LineLocationInspectionRelate":
                             case "PolygonLocationInspectionRelate":
                             case "ServiceRequestInspectionRelate":
-                                // The sort indexes the attribute dictionary directly. An entry
-                                // without the start date field throws here, the catch below ends
-                                // the load, and no list or alert is shown.
+                                // The sort reads the attribute dictionary. An entry without the
+                                // start date field sorts after entries that have one.
                                 featureAttributesHelperList = featureAttributesHelperList
-                                    .OrderByDescending(x => x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey])
+                                    .OrderByDescending(x => x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out object? startValue) ? startValue : null)
                                     .ToList();
                                 // Inspection details are rebuilt from scratch for this
                                 // relationship.
@@ -229,7 +231,7 @@ public partial class ActivityHistoryList : ContentPage
 
                             case "TrapData":
                                 featureAttributesHelperList = featureAttributesHelperList
-                                    .OrderByDescending(x => x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey])
+                                    .OrderByDescending(x => x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out object? startValue) ? startValue : null)
                                     .ToList();
                                 // Each trap relationship starts with fresh pool models and
                                 // abundance lists.
