@@ -81,6 +81,7 @@ public partial class ActivityHistoryList : ContentPage
 								foreach (Feature inspection in featureQueryResult.ToArray())
 								{
 									ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+									ListTitle = string.Empty;
 									// The feature is loaded first so that all of its attributes
 									// are present before they are copied and read.
 									await (inspection as ArcGISFeature).LoadAsync();
@@ -298,10 +299,10 @@ public partial class ActivityHistoryList : ContentPage
 								//Data End
 							}
 
-							// The column and row definitions are added only once per page
-							// instance, which is tracked by isGridInitialized. Later expands reuse
+							// The column and row definitions are added only once per grid, when it
+							// has none yet. Later expands of the same grid reuse
 							// them.
-							if (!isGridInitialized)
+							if (ObjScollView.ColumnDefinitions.Count == 0)
 							{
 								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
