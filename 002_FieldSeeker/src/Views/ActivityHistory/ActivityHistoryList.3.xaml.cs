@@ -112,6 +112,8 @@ public partial class ActivityHistoryList : ContentPage
                                 foreach (Feature inspection in inspections)
                                 {
                                     ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                                    ListTitle = string.Empty;
+                                    isAdded = false;
                                     // Loading fills in every attribute before they are copied. The
                                     // cast expects each related feature to be an ArcGISFeature.
                                     await (inspection as ArcGISFeature).LoadAsync();
