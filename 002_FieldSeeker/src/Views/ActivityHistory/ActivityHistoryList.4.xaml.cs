@@ -119,6 +119,8 @@ public partial class ActivityHistoryList : ContentPage
                                 foreach (var inspection in relatedInspection.ToArray())
                                 {
                                     ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                                    isAdded = false;
+                                    ListTitle = string.Empty;
                                     // The feature is loaded before its attributes are copied, so
                                     // the snapshot holds all fields rather than only the ones
                                     // returned by the query.
@@ -352,6 +354,8 @@ public partial class ActivityHistoryList : ContentPage
                                     foreach (var activity in relatedInspection.ToArray())
                                     {
                                         ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                                        isAdded = false;
+                                        ListTitle = string.Empty;
                                         ArcGISFeature feature = activity as ArcGISFeature;
                                         await (activity as ArcGISFeature).LoadAsync();
                                         var AttriDictionary = new Dictionary<string, object>(activity.Attributes);
