@@ -96,6 +96,7 @@ public partial class ActivityHistoryList : ContentPage
                                 foreach (var inspection in relatedFeatureQueryResult.ToArray())
                                 {
                                     FeatureAttributesHelper ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                                    ListTitle = string.Empty;
                                     await (inspection as ArcGISFeature).LoadAsync();
 
                                     // A copy of the attributes is stored, so the helper keeps its
@@ -277,7 +278,8 @@ public partial class ActivityHistoryList : ContentPage
                     {
                         EditFieldsInfo = geodatabaseFeatureTable.LayerInfo.EditFieldsInfo;
                         #region ActivityHistoryList Related Table
-                        relatedResult = await geodatabaseFeatureTable.QueryRelatedFeaturesAsync(SelectedArcGISFeature, queryParams); 
+                        if (SelectedArcGISFeature != null)
+                            relatedResult = await geodatabaseFeatureTable.QueryRelatedFeaturesAsync(SelectedArcGISFeature, queryParams); 
                         #endregion
                     }
                     else
@@ -294,6 +296,7 @@ public partial class ActivityHistoryList : ContentPage
                             foreach (var inspection in relatedFeatureQueryResult.ToArray())
                             {
                                 FeatureAttributesHelper ObjFeatureAttributesHelper = new FeatureAttributesHelper();
+                                ListTitle = string.Empty;
                                 // The offline query returns features that may not be loaded.
                                 // Loading here makes every attribute readable before it is copied.
                                 await (inspection as ArcGISFeature).LoadAsync();
@@ -361,11 +364,10 @@ public partial class ActivityHistoryList : ContentPage
                                 case "TrapDataRelate":
                                 case "TrapData":
                                     #region Trap
-                                    // Every record in the list must carry the start date
-                                    // attribute, or this indexer throws and the whole load ends in
-                                    // the catch. The sort covers the whole accumulated list,
+                                    // Records without the start date attribute sort as having no
+                                    // start date. The sort covers the whole accumulated list,
                                     // including records added under earlier relationships.
-                                    ObjFeatureAttributesHelperList = ObjFeatureAttributesHelperList.OrderByDescending(x => x.FeatureAttributeDictionary[AppSetting.Field.StartDateTimeKey]).ToList();
+                                    ObjFeatureAttributesHelperList = ObjFeatureAttributesHelperList.OrderByDescending(x => x.FeatureAttributeDictionary.TryGetValue(AppSetting.Field.StartDateTimeKey, out var startValue) ? startValue : null).ToList();
                                     PoolDetailModels = new List<PoolDetailModel>();
                                     combinedDatas = new List<List<Feature>>();
                                     foreach (FeatureAttributesHelper featureAttributesHelper in ObjFeatureAttributesHelperList)

@@ -280,12 +280,13 @@ public partial class ActivityHistoryList : ContentPage
                         EditFieldsInfo editFieldsInfo;
                         if (AppSetting.IsOffline)
                         {
-                            var gdbTable = selectedFeature.FeatureTable as GeodatabaseFeatureTable;
+                            var gdbTable = (selectedFeature?.FeatureTable ?? AppSetting.searchFeatureTable) as GeodatabaseFeatureTable;
                             editFieldsInfo = gdbTable.LayerInfo.EditFieldsInfo;
                             // The offline query passes no QueryFeatureFields option, so related
                             // features may arrive with partial attributes. The LoadAsync call
                             // below fills them in before the attributes are read.
-                            relatedFeaturesResults = await ((ArcGISFeatureTable)gdbTable).QueryRelatedFeaturesAsync(selectedFeature, relParameters);
+                            if (selectedFeature != null)
+                                relatedFeaturesResults = await ((ArcGISFeatureTable)gdbTable).QueryRelatedFeaturesAsync(selectedFeature, relParameters);
                         }
                         else
                         {
