@@ -158,11 +158,9 @@ public partial class ActivityHistoryList : ContentPage
 
                                                     if (TreatmentLineData.Attributes.ContainsKey(AppSetting.Field.TREATDATE))
                                                     {
-                                                        // Add throws if more than one related TreatmentArea
-                                                        // feature carries TREATDATE, or if the key is
-                                                        // already present. That aborts the whole list into
-                                                        // the catch.
-                                                        AttributeDictionary.Add(AppSetting.Field.TREATDATE, TreatmentLineData.GetAttributeValue(AppSetting.Field.TREATDATE));
+                                                        // If more than one related TreatmentArea feature
+                                                        // carries TREATDATE, the last one read is kept.
+                                                        AttributeDictionary[AppSetting.Field.TREATDATE] = TreatmentLineData.GetAttributeValue(AppSetting.Field.TREATDATE);
                                                     }
                                                 }
                                             }
