@@ -86,6 +86,8 @@ public partial class ActivityHistoryList : ContentPage
     /// </summary>
     private async void LandingCount(FeatureAttributesHelper objSampleCollectionInformation, object sender)
     {
+        try
+        {
 
         // This is the list item's own dictionary, not a copy. Every key set below stays on the
         // item and is overwritten on the next open.
@@ -128,7 +130,11 @@ public partial class ActivityHistoryList : ContentPage
 
 
         }
-
+        }
+        catch (Exception ex)
+        {
+            Crashes.TrackError(ex);
+        }
     }
 
 
@@ -341,7 +347,7 @@ public partial class ActivityHistoryList : ContentPage
                             // ServiceRequestItemSelected is untouched.
                             Dictionary<string, MemoryStream> ObjImageStreamDictionaryLis = new Dictionary<string, MemoryStream>();
 
-                            foreach (var Objattachment in ObjAttachmentInformation.Result)
+                            foreach (var Objattachment in await ObjAttachmentInformation)
                             {
                                 // string.Contains is case-sensitive, so both spellings of the PDF
                                 // type are listed. "image/" and "text/" accept any subtype, and
@@ -360,7 +366,10 @@ public partial class ActivityHistoryList : ContentPage
                                         // kept.
                                         if (!ObjImageStreamDictionaryLis.ContainsKey(Objattachment.Name))
                                         {
-                                            ObjImageStreamDictionaryLis.Add(Objattachment.Name, imageStream as MemoryStream);
+                                            MemoryStream memoryStream = new MemoryStream();
+                                            await imageStream.CopyToAsync(memoryStream);
+                                            memoryStream.Position = 0;
+                                            ObjImageStreamDictionaryLis.Add(Objattachment.Name, memoryStream);
                                         }
                                     }
                                 }
@@ -455,7 +464,7 @@ public partial class ActivityHistoryList : ContentPage
                             // AppSetting.IsOffline says.
                             var searchTreatmentFeatureLayerResult = await GetFeatureLayerByName(AppSetting.Layers.TreatmentArea, WebMapModel.Webmap);
 
-                            AttributesDictionary.Add("SelectedFeatureLayer", searchTreatmentFeatureLayerResult);
+                            AttributesDictionary["SelectedFeatureLayer"] = searchTreatmentFeatureLayerResult;
 
                             // The filter picks the treatment area whose TreatId equals this
                             // record's GlobalId in braced form. new Guid accepts the GlobalId with
@@ -556,6 +565,8 @@ public partial class ActivityHistoryList : ContentPage
     /// </summary>
     private async void ActivitiesTime(FeatureAttributesHelper ObjSampleCollectionInformation, object sender)
     {
+        try
+        {
         ActivitesAndTimeInformation ObjActivitesAndTimeInformation = new ActivitesAndTimeInformation();
 
         FeatureAttributesHelper objInformation = ObjSampleCollectionInformation;
@@ -590,5 +601,10 @@ public partial class ActivityHistoryList : ContentPage
         // completes.
         await Navigation.PushAsync(new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ActivitiesTime, false, false, ObjActivitesAndTimeInformation), true);
         ((CollectionView)sender).SelectedItem = null;
+        }
+        catch (Exception ex)
+        {
+            Crashes.TrackError(ex);
+        }
     }
 }
