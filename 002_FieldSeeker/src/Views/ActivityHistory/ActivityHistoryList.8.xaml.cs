@@ -165,9 +165,9 @@ public partial class ActivityHistoryList : ContentPage
                         // feature's attributes and attachments are kept. The where clause targets
                         // one GlobalID.
                         AttributesDictionary = new Dictionary<string, object>(FeaturesInfo.Attributes);
-                        var resultAttachement = ((ArcGISFeature)FeaturesInfo).GetAttachmentsAsync();
+                        var resultAttachement = await ((ArcGISFeature)FeaturesInfo).GetAttachmentsAsync();
                         Dictionary<string, System.IO.MemoryStream> ObjImageStreamDictionaryLis = new Dictionary<string, System.IO.MemoryStream>();
-                        foreach (var attachment in resultAttachement.Result)
+                        foreach (var attachment in resultAttachement)
                         {
                             // Only these content types are loaded. The match is a case-sensitive
                             // Contains, which is why "application/PDF" and "application/pdf" are
@@ -179,7 +179,10 @@ public partial class ActivityHistoryList : ContentPage
                                     // When two attachments share a name, the first one is kept.
                                     if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                                     {
-                                        ObjImageStreamDictionaryLis.Add(attachment.Name, stream as System.IO.MemoryStream);
+                                        var memoryStream = new System.IO.MemoryStream();
+                                        await stream.CopyToAsync(memoryStream);
+                                        memoryStream.Position = 0;
+                                        ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
                                     }
                                 }
                             }
@@ -301,7 +304,6 @@ public partial class ActivityHistoryList : ContentPage
 
                                                 }
                                                
-                                            ContainerType.Add(arrayOfContainerTypesData.FirstOrDefault().Trim());
                                             // The history keeps the raw unsplit string together
                                             // with the related row's ObjectId.
                                             ContainerRelateHistories.Add(new ContainerRelateHistory { ObjectId = AttributesDictionaryInfo[AppSetting.Field.ObjectId].ToString(),  ContainerType = ArrayOfType});
