@@ -72,7 +72,7 @@ public partial class ActivityHistoryList : ContentPage
                     AttributesDictionary = new Dictionary<string, object>(feature.Attributes);
                     Task<IReadOnlyList<Attachment>> _Task = (feature as ArcGISFeature).GetAttachmentsAsync();
                     Dictionary<string, MemoryStream> ObjImageStreamDictionaryLis = new Dictionary<string, MemoryStream>();
-                    foreach (Attachment attachment in _Task.Result)
+                    foreach (Attachment attachment in await _Task)
                     {
                         // Contains is case-sensitive, which is why both "application/PDF" and
                         // "application/pdf" are listed. Attachments of any other content type are
@@ -85,7 +85,10 @@ public partial class ActivityHistoryList : ContentPage
                                 // name, the first one is kept and the rest are dropped.
                                 if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                                 {
-                                    ObjImageStreamDictionaryLis.Add(attachment.Name, attachmentStream as MemoryStream);
+                                    var memoryStream = new MemoryStream();
+                                    await attachmentStream.CopyToAsync(memoryStream);
+                                    memoryStream.Position = 0;
+                                    ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
                                 }
                             }
                         }
