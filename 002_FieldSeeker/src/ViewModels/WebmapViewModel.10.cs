@@ -113,7 +113,7 @@ namespace FieldSeeker.ViewModels
                         {
                             Source = new UrlWebViewSource()
                             {
-                                Url = Documentpath
+                                Url = new Uri(Documentpath).AbsoluteUri
                             }
                         };
                         ContentPage pdfPage = new ContentPage()

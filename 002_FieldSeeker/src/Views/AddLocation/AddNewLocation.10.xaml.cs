@@ -359,7 +359,7 @@ public partial class AddNewLocation : ContentPage
                     var webView = new WebView();
                     webView.Source = new UrlWebViewSource
                     {
-                        Url = targetFile
+                        Url = new Uri(targetFile).AbsoluteUri
                     };
                     var objPopupPage1 = new ContentPage()
                     {
@@ -431,9 +431,9 @@ public partial class AddNewLocation : ContentPage
     {
         try
         {
-            // Unlike the gallery build, these tokens are matched as written, in upper case, so the
-            // same key can land in a different branch here than there.
-            if (!ClassID.Contains("PDF") && !ClassID.Contains("DOC") && !ClassID.Contains("DOCX") && !ClassID.Contains("RTF") && !ClassID.Contains("TXT") && !ClassID.Contains("XLS") && !ClassID.Contains("XLSX") && !ClassID.Contains("CSV") && !ClassID.Contains("MP4") && !ClassID.Contains("AVI") && !ClassID.Contains("MOV"))
+            // As in the gallery build, these tokens are matched ignoring case, so the same key
+            // lands in the same branch here as there.
+            if (!ClassID.ToUpper().Contains("PDF") && !ClassID.ToUpper().Contains("DOC") && !ClassID.ToUpper().Contains("DOCX") && !ClassID.ToUpper().Contains("RTF") && !ClassID.ToUpper().Contains("TXT") && !ClassID.ToUpper().Contains("XLS") && !ClassID.ToUpper().Contains("XLSX") && !ClassID.ToUpper().Contains("CSV") && !ClassID.ToUpper().Contains("MP4") && !ClassID.ToUpper().Contains("AVI") && !ClassID.ToUpper().Contains("MOV"))
             {
 
                 if (ImageLayout is not null)

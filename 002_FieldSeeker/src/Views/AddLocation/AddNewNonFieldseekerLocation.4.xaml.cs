@@ -324,7 +324,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                 if (labelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     WebView webView = new WebView();
-                    webView.Source = new UrlWebViewSource { Url = strpath };
+                    webView.Source = new UrlWebViewSource { Url = new Uri(strpath).AbsoluteUri };
 
                     ContentPage PDFViewer = new ContentPage
                     {
@@ -420,9 +420,9 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
     {
         try
         {
-            // Unlike the gallery builder, this test is case-sensitive and uses upper-case tokens.
-            // A key is treated as a document here only if its marker text is upper case.
-            if (!ClassID.Contains("PDF") && !ClassID.Contains("DOC") && !ClassID.Contains("DOCX") && !ClassID.Contains("RTF") && !ClassID.Contains("TXT") && !ClassID.Contains("XLS") && !ClassID.Contains("XLSX") && !ClassID.Contains("CSV") && !ClassID.Contains("MP4") && !ClassID.Contains("AVI") && !ClassID.Contains("MOV"))
+            // As in the gallery builder, these tokens are matched ignoring case, so the same key
+            // lands in the same branch here as there.
+            if (!ClassID.ToUpper().Contains("PDF") && !ClassID.ToUpper().Contains("DOC") && !ClassID.ToUpper().Contains("DOCX") && !ClassID.ToUpper().Contains("RTF") && !ClassID.ToUpper().Contains("TXT") && !ClassID.ToUpper().Contains("XLS") && !ClassID.ToUpper().Contains("XLSX") && !ClassID.ToUpper().Contains("CSV") && !ClassID.ToUpper().Contains("MP4") && !ClassID.ToUpper().Contains("AVI") && !ClassID.ToUpper().Contains("MOV"))
             {
                 if (imageLayout is not null)
                 {

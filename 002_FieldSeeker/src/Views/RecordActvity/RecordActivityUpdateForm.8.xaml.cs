@@ -101,7 +101,7 @@ public partial class RecordActivityUpdateForm : ContentPage
 				if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
 				{
 					var webView = new WebView();
-					webView.Source = new UrlWebViewSource { Url = FilePath };
+					webView.Source = new UrlWebViewSource { Url = new Uri(FilePath).AbsoluteUri };
 					var pdfpage = new ContentPage
 					{
 						Title = "PDFViewer",

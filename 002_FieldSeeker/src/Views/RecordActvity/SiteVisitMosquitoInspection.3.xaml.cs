@@ -179,7 +179,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 if (LabelObj.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     WebView pdfViewer = new WebView();
-                    pdfViewer.Source = new UrlWebViewSource { Url = filePath };
+                    pdfViewer.Source = new UrlWebViewSource { Url = new Uri(filePath).AbsoluteUri };
                     ContentPage PDFViewer = new ContentPage
                     {
                         Content = pdfViewer,

@@ -110,7 +110,7 @@ public partial class AcceptedService : ContentPage
                 {
                     WebView pdfView = new WebView
                     {
-                        Source = new UrlWebViewSource { Url = ImageName }
+                        Source = new UrlWebViewSource { Url = new Uri(ImageName).AbsoluteUri }
                     };
                     ContentPage PdfPage = new ContentPage()
                     {

@@ -2018,7 +2018,7 @@ public partial class FieldRFService : ContentPage
                 if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))
                 {
                     var webView = new WebView();
-                    webView.Source = new UrlWebViewSource { Url = filename };
+                    webView.Source = new UrlWebViewSource { Url = new Uri(filename).AbsoluteUri };
                     ContentPage ObjContentPage = new ContentPage()
                     {
                         Title = "PDFViewer",

@@ -430,7 +430,7 @@ public partial class PendingServiceRequests : ContentPage
                     var webview = new WebView();
                     webview.Source = new UrlWebViewSource
                     {
-                        Url = FilePath,
+                        Url = new Uri(FilePath).AbsoluteUri,
                     };
                     var newPage = new ContentPage
                     {
