@@ -397,7 +397,7 @@ public partial class AddNewLocation : ContentPage
                             if (featureAttributes[AppSetting.Field.Zone] != null)
                                 lstFeature.ZONE = featureAttributes[AppSetting.Field.Zone].ToString();
                             if (featureAttributes[AppSetting.Field.Zone2] != null)
-                               lstFeature.LOCATIONNAME = featureAttributes[AppSetting.Field.Zone2].ToString();
+                               lstFeature.ZONE2 = featureAttributes[AppSetting.Field.Zone2].ToString();
                         }
                         // A missing FeatureGeometry key throws here. A value that is not a
                         // Geometry is stored as null.
