@@ -119,7 +119,7 @@ public partial class AddNewLocation
             // form.
             layerFields = layerFields.OrderBy(o => o.Index).ToList();
 
-            List<PopupField> attributeFields = null;
+            List<PopupField> attributeFields = new List<PopupField>();
 
             // Both picker lists start empty on each build, so entries from an earlier form do not
             // carry over.
