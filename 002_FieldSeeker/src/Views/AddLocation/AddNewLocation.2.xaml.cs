@@ -465,6 +465,7 @@ public partial class AddNewLocation : ContentPage
                         {
                             ObjStackLayout.Children.RemoveAt(index);
                         }
+                        index = -1;
                         // The WIDTH_FT search runs after LENGTH_FT has been removed, so IndexOf
                         // reflects the shortened layout.
                         foreach (var item in ObjStackLayout.Children.Where(x => x.GetType().Name == "CustomEntryField"))
@@ -498,6 +499,7 @@ public partial class AddNewLocation : ContentPage
                             ObjStackLayout.Children.RemoveAt(index);
                         }
 
+                        index = -1;
                         // The WIDTH_METERS search runs after LENGTH_METERS has been removed, so
                         // IndexOf reflects the shortened layout.
                         foreach (var item in ObjStackLayout.Children.Where(x => x.GetType().Name == "CustomEntryField"))
