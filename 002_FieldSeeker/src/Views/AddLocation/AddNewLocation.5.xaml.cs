@@ -526,7 +526,7 @@ public partial class AddNewLocation : ContentPage
                         {
                             // Whatever NAME holds becomes the shared PTA/polygon name, for every
                             // layer type.
-                            AppSetting.PTAOrPolygonName = keyValuePair.Value.ToString();
+                            AppSetting.PTAOrPolygonName = keyValuePair.Value?.ToString() ?? string.Empty;
                         }
                     }
 
