@@ -155,11 +155,10 @@ public partial class AddNewLocation : ContentPage
 									transactionTable = await Common.GetWebMapTable(AppSetting.Layers.ProductInventoryTransactions);
 								}
 								// Treatments and, below, samples are matched on INSP_ID. The key
-								// is built from the location's GlobalId in
-								// ObjAttributesValueDictionary.
+								// is built from the inspection feature's GlobalId.
 								QueryParameters treatSamQP = new QueryParameters
 								{
-									WhereClause = AppSetting.Field.INSP_ID + " = UPPER('{" + new Guid(ObjAttributesValueDictionary[AppSetting.Field.GlobalId].ToString()).ToString() + "}')"
+									WhereClause = AppSetting.Field.INSP_ID + " = UPPER('{" + new Guid(feature.Attributes[AppSetting.Field.GlobalId].ToString()).ToString() + "}')"
 								};
 
 								FeatureQueryResult? treatSamQpResult = null;
@@ -250,11 +249,12 @@ public partial class AddNewLocation : ContentPage
                                         }
                                     }
 
+								}
+
                                     #region Delete Samples
 
-                                    // This step and the habitat and container steps below sit
-                                    // inside the treatment check, so they run only when at least
-                                    // one treatment was found.
+                                    // This step and the habitat and container steps below run
+                                    // for every inspection, whether or not a treatment was found.
                                     ServiceFeatureTable? sampleTable = null;
 									GeodatabaseFeatureTable? sampleGeoTable = null;
 									if (AppSetting.IsOffline)
@@ -507,7 +507,6 @@ public partial class AddNewLocation : ContentPage
 									containerGeoTable = null;
 
                                     #endregion
-								}
 								treatmentTable = null;
 								treatmentGeoTable = null;
                                 transactionGeoTable = null;
