@@ -270,7 +270,7 @@ public partial class AddNewLocation : ContentPage
 					}
 				}
 			}
-			await Navigation.PushAsync(new ActivityHistoryList(ObjModalInformation,false), IsEditFlag);
+			await Navigation.PushAsync(new ActivityHistoryList(ObjModalInformation, IsEditFlag));
 		}
 		else if (NewLocationType == NewLocationType.SampleLocation)
 		{
