@@ -405,6 +405,9 @@ public partial class AddNewLocation
             CopiedAttributesValue.Remove(AppSetting.Field.AccessibilityField);
             CopiedAttributesValue.Remove(AppSetting.Field.GLOBALID);
             CopiedAttributesValue.Remove("PageTitle");
+            CopiedAttributesValue.Remove("SelectedFeatureLayer");
+            CopiedAttributesValue.Remove("SelectedArcGISFeature");
+            CopiedAttributesValue.Remove("ImageMemoryStreamList");
             var jsonString = System.Text.Json.JsonSerializer.Serialize(CopiedAttributesValue);
             ActivityTimePage __ActivityTimePage = new ActivityTimePage(geometry, SelectedFeatureLayer, AppSetting.Layers.LandingCountLayer, jsonString);
             await Navigation.PushAsync(__ActivityTimePage);
@@ -418,14 +421,16 @@ public partial class AddNewLocation
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
             // The handler waits until the bottom sheet has a positive width before it starts the
-            // add, so the command runs only after layout. It is never detached here, so every
-            // later size change with a positive width runs the command again.
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            // add, so the command runs only after layout. It detaches itself when it runs, so
+            // later size changes do not run the command again.
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -448,12 +453,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -473,12 +480,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -498,12 +507,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -523,12 +534,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -548,12 +561,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -573,12 +588,14 @@ public partial class AddNewLocation
             CurrentPage currentPage = CurrentPage.Instance;
             Dictionary<string, object> CopiedAttributesValue = new(ObjAttributesValueDictionary);
             MainEditorViewModel editor = new(currentPage, CopiedAttributesValue, true);
-            being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+            EventHandler onSizeChanged = null;
+            being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
             {
                 if (
                     being_Editor_BottomSheet.Width > 0
                     )
                 {
+                    being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                     editor.AddActivityCommand.Execute(Type);
                 }
             };
@@ -602,12 +619,14 @@ public partial class AddNewLocation
                 // layers.
                 editor.LayerName = Type;
 
-                being_Editor_BottomSheet.SizeChanged += (object? sender, EventArgs e) =>
+                EventHandler onSizeChanged = null;
+                being_Editor_BottomSheet.SizeChanged += onSizeChanged = (object? sender, EventArgs e) =>
                 {
                     if (
                         being_Editor_BottomSheet.Width > 0
                         )
                     {
+                        being_Editor_BottomSheet.SizeChanged -= onSizeChanged;
                         editor.AddActivityCommand.Execute(Type);
                     }
                 };
