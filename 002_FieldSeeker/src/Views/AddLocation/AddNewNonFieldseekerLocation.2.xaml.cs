@@ -267,7 +267,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
                                                             var hstack = (IView)hschildren;
-                                                            Label label = (Label)hstack;
+                                                            Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
                                                                 foreach (string val in strarray)
@@ -321,7 +321,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
                                                             var hstack = (IView)hschildren;
-                                                            Label label = (Label)hstack;
+                                                            Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
                                                                 foreach (string val in strarray)
@@ -370,7 +370,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
                                                             var hstack = (IView)hschildren;
-                                                            Label label = (Label)hstack;
+                                                            Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
                                                                 foreach (string val in strarray)
@@ -419,7 +419,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
                                                             var hstack = (IView)hschildren;
-                                                            Label label = (Label)hstack;
+                                                            Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
                                                                 foreach (string val in strarray)
