@@ -495,7 +495,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
 
             if (!parameters.ContainsKey("FeatureGeometry"))
             {
-                parameters.Add("FeatureGeometry", parameters["FeatureGeometry"] as Geometry);
+                parameters.Add("FeatureGeometry", selectedFeature?.Geometry);
             }
             else
             {
