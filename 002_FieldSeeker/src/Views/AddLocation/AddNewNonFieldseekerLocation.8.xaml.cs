@@ -101,7 +101,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
 
                         var isNullType = item.IsNullable;
                         var fieldLength = item.Length;
-                        var fieldAlias = listPopupFiels.Count > 0 ? listPopupFiels[0]?.Label : item.Alias;
+                        var fieldAlias = listPopupFiels?.Count > 0 ? listPopupFiels[0]?.Label : item.Alias;
                         var domain = item.Domain;
                         // Forces fieldtech to be editable whatever the popup says. This runs
                         // before the visibility check, so a fieldtech field hidden in the popup is

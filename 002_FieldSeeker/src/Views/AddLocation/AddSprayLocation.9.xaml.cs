@@ -134,7 +134,7 @@ public partial class AddSprayLocation : ContentPage
                     int fieldLength = item.Length;
                     // The popup label is preferred, with the field alias used when no popup field
                     // matches.
-                    var fieldLabel = filteredPopupFields.Count > 0 && filteredPopupFields[0] != null ? filteredPopupFields[0]?.Label : item.Alias;
+                    var fieldLabel = filteredPopupFields?.Count > 0 && filteredPopupFields[0] != null ? filteredPopupFields[0]?.Label : item.Alias;
                     var fieldDomain = item.Domain as Domain;
 
                     // Int64 fields never get a control, even when visible.

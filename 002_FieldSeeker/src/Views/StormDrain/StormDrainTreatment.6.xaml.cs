@@ -102,7 +102,7 @@ namespace FieldSeeker.Views.StormDrain
                         FieldType fieldValueType = (item as Field).FieldType;
                         // The popup label takes priority. The field alias is used only when the
                         // popup has no entry for this field.
-                        string labelPlaceholder = popupDefaultField.Count > 0 ? popupDefaultField[0]?.Label : (item as Field).Alias;
+                        string labelPlaceholder = popupDefaultField?.Count > 0 ? popupDefaultField[0]?.Label : (item as Field).Alias;
                         var domainValue = item.Domain;
 
                         // This runs before the fieldtech override below and once per field. A form
