@@ -208,12 +208,15 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
 						{
 							ActivityList.Add(new KeyValuePair<string, KeyValuePair<string, string>>(rel.KeyField, new KeyValuePair<string, string>(activityGdbTable.TableName, activityGdbTable.DisplayName)));
 							isActivityEnabled = true;
-							EditMenuVisibility();
-							ExpanderVisibility.IsVisible = true;
-							DeleteFrameVisibility.IsVisible = true;
-							EditFormFrameVisibility.IsVisible = true;
-							HistoryFrameVisibility.IsVisible = true;
-							ActivityFrameVisibility.IsVisible = true;
+							if (!isInViewMode)
+							{
+								EditMenuVisibility();
+								ExpanderVisibility.IsVisible = true;
+								DeleteFrameVisibility.IsVisible = true;
+								EditFormFrameVisibility.IsVisible = true;
+								HistoryFrameVisibility.IsVisible = true;
+								ActivityFrameVisibility.IsVisible = true;
+							}
 						}
 					}
 				}
@@ -251,10 +254,13 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
 					}
 				}
 			}
-			EditMenuVisibility();
-			ExpanderVisibility.IsVisible = true;
-			DeleteFrameVisibility.IsVisible = true;
-			EditFormFrameVisibility.IsVisible = true;
+			if (!isInViewMode)
+			{
+				EditMenuVisibility();
+				ExpanderVisibility.IsVisible = true;
+				DeleteFrameVisibility.IsVisible = true;
+				EditFormFrameVisibility.IsVisible = true;
+			}
 		}
 		catch (Exception ex)
 		{
