@@ -59,6 +59,7 @@ public partial class AddSprayLocation : ContentPage
                     }
                 }
 
+                TxtQty.TextChanged -= this.ProductQtyTextChanged;
                 TxtQty.TextChanged += this.ProductQtyTextChanged;
             }
         }
@@ -72,6 +73,8 @@ public partial class AddSprayLocation : ContentPage
     {
         IsUpdate = true;
         CustomPicker _ObjPicker = sender as CustomPicker;
+        if (String.IsNullOrEmpty(TxtTreatmentLength.Text))
+            return;
         switch (_ObjPicker.Items[_ObjPicker.SelectedIndex])
         {
             case "ft":
