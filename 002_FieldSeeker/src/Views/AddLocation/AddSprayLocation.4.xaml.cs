@@ -264,11 +264,15 @@ public partial class AddSprayLocation : ContentPage
                 // read from TreatMentFormLayout, becomes the Treatment record, and attributes,
                 // read from MainFormLayout, becomes the BarrierSpray record.
                 var SecondaryAttributes = await GetDataFromLayout(TreatMentFormLayout);
+                if (SecondaryAttributes == null)
+                    return;
 
                 var attributes = await GetDataFromLayout(MainFormLayout);
+                if (attributes == null)
+                    return;
 
-                // Unlike the ULV branch, a null form result does not return here. It falls through
-                // to PopAsync, so the page closes with nothing saved.
+                // As in the ULV branch, a null form result returns above before PopAsync, so the
+                // page stays open.
                 if (SecondaryAttributes != null && attributes != null)
                 {
                     addNewLocationViewModel.IsBusy = true;
