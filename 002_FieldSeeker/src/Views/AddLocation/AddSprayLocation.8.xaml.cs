@@ -161,7 +161,7 @@ public partial class AddSprayLocation : ContentPage
                             esriFieldAlias = esriFieldAlias + '*';
                         }
 
-                        if (esriFieldPickerDomain != null)
+                        if (esriFieldPickerDomain is CodedValueDomain)
                         {
                             itmPicker = new ObservableCollection<string>();
                             // Coded values are sorted by display name, so both the picker items
