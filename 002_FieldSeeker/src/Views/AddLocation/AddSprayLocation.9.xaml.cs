@@ -147,12 +147,11 @@ public partial class AddSprayLocation : ContentPage
                         }
 
                         // Codedvalue Domain -> Picker
-                        if (fieldDomain != null)
+                        if (fieldDomain is CodedValueDomain)
                         {
                             items = new ObservableCollection<string>();
-                            // Any non-null domain is treated as a coded-value domain. Another
-                            // domain type makes this cast throw, and the form build stops in the
-                            // catch.
+                            // Only coded-value domains reach this branch. Other domain types are
+                            // built from their field type below.
                             CodedValueDomain domain = (CodedValueDomain)item.Domain;
                             var codedValues = domain.CodedValues.ToList();
                             if (AppSetting.SortDomainValue)
@@ -283,6 +282,7 @@ public partial class AddSprayLocation : ContentPage
                                     if (item.Name == AppSetting.Field.StartDateTimeKey)
                                     {
                                         StartDateTimePicker.OnDateSelect += StartDatePicker_DateChanged;
+                                        objDateTime.OnDateSelect += StartDatePicker_DateChanged;
                                     }
                                     MainFormLayout.Children.Add(objDateTime);
                                 }
@@ -376,7 +376,7 @@ public partial class AddSprayLocation : ContentPage
                     BindInformationDataToForm(MainFormLayout);
                     BindInformationDataToForm(TreatMentFormLayout);
                     EnableDataFormControls(MainFormStackLayout, false);
-                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.EquipTypeKeyInUpperCase))
+                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.EquipTypeKeyInUpperCase) && ObjAttributesValueDictionary[AppSetting.Field.EquipTypeKeyInUpperCase] != null)
                     {
                         // IndexOf returns -1 when the stored value is not among the items, which
                         // leaves the picker with no selection.
@@ -386,7 +386,7 @@ public partial class AddSprayLocation : ContentPage
                     {
                         TxtQty.Text = ObjAttributesValueDictionary[AppSetting.Field.QTY].ToString();
                     }
-                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.QTYUNIT))
+                    if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.QTYUNIT) && ObjAttributesValueDictionary[AppSetting.Field.QTYUNIT] != null)
                     {
                         // The flag is true only while the selection is set from stored data.
                         bindingPickerValue = true;

@@ -261,7 +261,7 @@ public partial class QAMosquitoInspection : ContentPage
                             }
 
                             
-                            else if (_domain != null)
+                            else if (_domain is CodedValueDomain)
                             {
 
                                 if(item.Name == "ACTION_")

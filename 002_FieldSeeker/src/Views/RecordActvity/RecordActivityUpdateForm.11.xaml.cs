@@ -411,9 +411,9 @@ public partial class RecordActivityUpdateForm : ContentPage
                             continue;
                         }
 
-                        // Any non-null domain is treated as a coded-value domain, so other domain
-                        // types throw and end the build through the catch.
-                        if (domain != null)
+                        // Only coded-value domains become pickers. Other domain types are built
+                        // from their field type below.
+                        if (domain is CodedValueDomain)
                         {
 
                             cvDomainObservableCollcetions = new ObservableCollection<string>();

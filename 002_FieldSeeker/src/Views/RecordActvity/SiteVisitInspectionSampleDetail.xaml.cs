@@ -343,7 +343,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                         #endregion
                         continue;
                     }
-                    else if (dropdown != null)
+                    else if (dropdown is CodedValueDomain)
                     {
                         DropdownOptions = new ObservableCollection<string>();
                         // Domain-backed fields are handled as coded-value domains. The code is

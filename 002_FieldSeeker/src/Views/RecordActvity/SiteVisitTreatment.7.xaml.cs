@@ -279,15 +279,15 @@ public partial class SiteVisitTreatment : ContentPage
 
                     MainFormLayout.Children.Add(FieldTechPicker);
                 }
-                else if (domain != null)
+                else if (domain is CodedValueDomain)
                 {
                     techPickerCollection = new ObservableCollection<string>();
                     var value = title.ToLower();
                     Regex regex = new Regex(@"(^[a-z])|\.\s+(.)");
                     var valueStr = regex.Replace(value, match => match.Value.ToUpper());
                     techPickerCollection.Add("Select " + valueStr);
-                    // Any domain is treated as a coded-value domain. Another domain type throws
-                    // here, and the outer catch ends the build with the form half built.
+                    // Only coded-value domains reach this branch. Other domain types are built
+                    // from their field type below.
                     var codeValueDomain = (CodedValueDomain)item.Domain;
                     var listValues = codeValueDomain.CodedValues.ToList();
                     if (AppSetting.SortDomainValue)

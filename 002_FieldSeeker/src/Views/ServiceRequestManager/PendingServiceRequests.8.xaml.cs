@@ -238,10 +238,10 @@ namespace FieldSeeker.Views.ServiceRequestManager
                             MainFormLayout.Children.Add(itm1);
                             continue;
                         }
-                        // Any field with a domain is treated as a coded-value domain. The continue
+                        // Any field with a coded-value domain becomes a picker. The continue
                         // means it never falls through to the type-based inputs, even when it has
                         // no coded values.
-                        if (domainObj != null)
+                        if (domainObj is CodedValueDomain)
                         {
                             pickerListItems = new ObservableCollection<string>();
 
