@@ -782,7 +782,7 @@ namespace FieldSeeker.Views.FieldScouting
             string minutesStagnant = Regex.Match(minutesStagnantText, @"^\d+(,\d*)?$").Value;
 
             // Nothing is stored unless there is a current sample with a WaterRoutesID attribute.
-            if (_controller.CurrentScoutingSample == null || string.IsNullOrWhiteSpace(_controller.CurrentScoutingSample.GetAttributeValue($"{Layers.WaterRoutes}ID").ToString())) {
+            if (_controller.CurrentScoutingSample == null || string.IsNullOrWhiteSpace(_controller.CurrentScoutingSample.GetAttributeValue($"{Layers.WaterRoutes}ID")?.ToString())) {
                 Debug.WriteLine("ApplyButton_Clicked: Scouting sample or its WaterRoutesID is null/empty.");
                 return;
             }
@@ -824,6 +824,7 @@ namespace FieldSeeker.Views.FieldScouting
                 }
 
                 features.Add(feature);
+                FieldSeekerDAO.UpdateFeatures(features);
             }
 
             // The point sample found by its PointSamplesPolygonID is updated in its own list,
