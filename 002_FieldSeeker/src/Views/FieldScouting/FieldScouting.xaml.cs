@@ -419,15 +419,26 @@ public partial class FieldScouting : ContentView
                         {
                             DipSummaryCounts.Add(l);
                         }
+                        IsAllSave = true;
                         foreach (var l in DipSummaryCounts)
                         {
                             // Each dip is saved with its own local and global timestamps, map
                             // point and larvae identifier, one await at a time.
                             var IsSaved = await FieldSeekerMAUI.Helpers.Common.SaveFieldScoutingDips(l.TimeStampLocal, l.TimeStampGlobal, l.Point, l.larvaeIdentifier);
-                            IsAllSave = IsSaved;
+                            if (IsSaved)
+                            {
+                                FieldScoutingIdentity.FieldScoutingList.Remove(l);
+                            }
+                            else
+                            {
+                                IsAllSave = false;
+                            }
                         }
 
-                        FieldScoutingIdentity.FieldScoutingList.Clear();
+                        if (IsAllSave)
+                        {
+                            FieldScoutingIdentity.FieldScoutingList.Clear();
+                        }
                         //scounting Represent point details saved in web map end
                         if (IsAllSave)
                         {
