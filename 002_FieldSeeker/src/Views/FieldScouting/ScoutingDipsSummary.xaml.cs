@@ -16,6 +16,7 @@ public partial class ScoutingDipsSummary : ContentPage
     Dictionary<string, object> ObjSummaryDicttionary;
     List<List<FieldSeeker.Helpers.FinalFieldScoting>> FinalScoutingPointsList;
     bool IsAllSave;
+    Task summaryTask;
     string NoLarvaeFound, DryCount, LarvaeFound, TotalCount;
 
 
@@ -61,7 +62,8 @@ public partial class ScoutingDipsSummary : ContentPage
     {
         try
         {
-            await CreateDipsView(Data);
+            summaryTask = CreateDipsView(Data);
+            await summaryTask;
         }
         catch (Exception ex)
         {
@@ -78,6 +80,8 @@ public partial class ScoutingDipsSummary : ContentPage
         if (result)
         {
             siteVisitViewModel.IsBusy = true;
+            if (summaryTask != null)
+                await summaryTask;
             foreach (var item in Helpers.FieldScoutingSiteVisit.FieldScoutingSiteVisitList)
             {
                await DeleteInformation(Convert.ToInt32(item.SiteVisitObjectID));
@@ -106,11 +110,15 @@ public partial class ScoutingDipsSummary : ContentPage
                 {
                     tempFieldScoutingList.Add(item);
                 }
+                IsAllSave = true;
                 foreach (var item in tempFieldScoutingList)
                 {
-                    // Each save overwrites IsAllSave, so the message below reflects only the last
-                    // dip saved.
-                    IsAllSave = await Common.SaveFieldScoutingDips(item.TimeStampLocal, item.TimeStampGlobal, item.Point, item.larvaeIdentifier);
+                    // Saved dips leave the pending list; IsAllSave stays true only if every dip
+                    // saved.
+                    if (await Common.SaveFieldScoutingDips(item.TimeStampLocal, item.TimeStampGlobal, item.Point, item.larvaeIdentifier))
+                        Helpers.FieldScoutingIdentity.FieldScoutingList.Remove(item);
+                    else
+                        IsAllSave = false;
                 }
                 siteVisitViewModel.IsBusy = false;
                 
@@ -121,6 +129,7 @@ public partial class ScoutingDipsSummary : ContentPage
                 else
                 {
                     await DisplayAlert("Info!", "Feature not saved successfully.", "OK");
+                    return;
                 }
 
                 Helpers.FieldScoutingIdentity.FieldScoutingList.Clear();
@@ -389,7 +398,10 @@ public partial class ScoutingDipsSummary : ContentPage
                                         // read.
                                         if (!ObjImageStreamDictionaryLis.ContainsKey(item.Name))
                                         {
-                                            ObjImageStreamDictionaryLis.Add(item.Name, stream as MemoryStream);
+                                            var memoryStream = new MemoryStream();
+                                            await stream.CopyToAsync(memoryStream);
+                                            memoryStream.Position = 0;
+                                            ObjImageStreamDictionaryLis.Add(item.Name, memoryStream);
                                         }
                                     }
                                 }
