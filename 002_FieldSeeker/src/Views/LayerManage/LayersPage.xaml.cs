@@ -63,7 +63,7 @@ public partial class LayersPage : ContentPage
             // When no key matches, FirstOrDefault on the dictionary returns a default pair whose
             // Value is null. The empty check below then skips the map update instead of searching
             // for a null name.
-            string keyvalue = layerManagerViewModel.objDictionary.FirstOrDefault(x=>x.Key==cell.ClassId).Value;
+            string keyvalue = layerManagerViewModel.objDictionary.FirstOrDefault(x=>x.Value==cell.ClassId).Value;
             if (!string.IsNullOrEmpty(keyvalue))
             {
                 // First throws when no operational layer has this name; the catch below reports
@@ -121,6 +121,7 @@ public partial class LayersPage : ContentPage
         // The page always works on the shared web map held by WebMapModel.
         layerManagerViewModel.MainMap = WebMapModel.Webmap;
        LayerStack.Padding = 10;
+       LayerStack.Children.Clear();
         // The lookup is rebuilt on each pass, so it only reflects the layers present now.
         layerManagerViewModel.objDictionary = new Dictionary<string,string>();
         if (layerManagerViewModel.MainMap.OperationalLayers.ToList() != null)
@@ -133,8 +134,8 @@ public partial class LayersPage : ContentPage
             {
                 foreach (var layer in LayerListItem)
                 {
-                    // Only layers whose full name is not already a key get a row.
-                    if (!layerManagerViewModel.objDictionary.ContainsKey(layer.Name))
+                    // Only layers whose key is not already present get a row.
+                    if (!layerManagerViewModel.objDictionary.ContainsKey(AppSetting.LayerNameSplitter != 'N' ? layer.Name.Split(AppSetting.LayerNameSplitter)[0].Trim() : layer.Name.Trim()))
                     {
 
                         // 'N' means names are not split. Otherwise the dictionary key is the text
@@ -256,10 +257,10 @@ public partial class LayersPage : ContentPage
                                     {
                                         if (item.Status == Label)
                                         {
-                                            // The stored flag is flipped rather than set from the
-                                            // checkbox's IsChecked. Because the list is static,
+                                            // The stored flag is set from the checkbox's
+                                            // IsChecked. Because the list is static,
                                             // the flag carries over to later visits of this page.
-                                            item.visible = !item.visible;
+                                            item.visible = ((CheckBox)senders).IsChecked;
                                         }
 
                                         if (!item.visible)
@@ -351,7 +352,7 @@ public partial class LayersPage : ContentPage
                                     {
                                         if (item.Code == Label)
                                         {
-                                            item.visible = !item.visible;
+                                            item.visible = ((CheckBox)senders).IsChecked;
                                         }
 
                                         if (!item.visible)
@@ -434,7 +435,7 @@ public partial class LayersPage : ContentPage
                                     {
                                         if (item.Code == Label)
                                         {
-                                            item.visible = !item.visible;
+                                            item.visible = ((CheckBox)senders).IsChecked;
                                         }
 
                                         if (!item.visible)
@@ -516,7 +517,7 @@ public partial class LayersPage : ContentPage
                                     {
                                         if (item.Code == Label)
                                         {
-                                            item.visible = !item.visible;
+                                            item.visible = ((CheckBox)senders).IsChecked;
                                         }
 
                                         if (!item.visible)
