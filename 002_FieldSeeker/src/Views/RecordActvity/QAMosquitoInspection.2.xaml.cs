@@ -392,7 +392,7 @@ public partial class QAMosquitoInspection : ContentPage
             if (floatEntry.ClassId != null)
             {
                 string fieldName = floatEntry.ClassId.Split('-')[0];
-                if (fieldName == "TOTALACRES" || fieldName == "ACRESBREEDING")
+                if (fieldName == "ACRESBREEDING" && MainFormLayout?.Children.OfType<CustomEntryField>().Any(x => x.ClassId?.Split('-')[0] == "TOTALACRES" && double.TryParse(x.Text, out _)) == true)
                 {
                     string existingText = floatEntry.Text;
                     if (!AcresBreedingValidation())
@@ -569,7 +569,7 @@ public partial class QAMosquitoInspection : ContentPage
                                                     foreach (IView childcontrol in objcontrolinfo)
                                                     {
                                                         object ltxt = childcontrol;
-                                                        Label actionlabel = (Label)ltxt;
+                                                        Label actionlabel = ltxt as Label;
                                                         if (ltxt.GetType().Name == "Label")
                                                         {
                                                             foreach (string attributeValue in attributecolletion)

@@ -851,7 +851,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                                             {
                                                 foreach (var t in (st2.Content as HorizontalStackLayout).Children)
                                                 {
-                                                    Label lb = (Label)t;
+                                                    Label lb = t as Label;
                                                     if (t.GetType().Name == "Label")
                                                     {
                                                         foreach (string s in FieldValue)

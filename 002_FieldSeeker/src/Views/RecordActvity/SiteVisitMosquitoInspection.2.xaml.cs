@@ -1053,7 +1053,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 					return;
 				}
 
-				if (AcresBreedingValidation())
+				if (MainFormLayout?.Children.OfType<CustomEntryField>().Any(x => x.ClassId?.Split('-')[0] == "TOTALACRES" && double.TryParse(x.Text, out _)) == true && !AcresBreedingValidation())
 				{
 					await DisplayAlert("Info!", "Acres Breeding can't be more or equal to the Total Acres", "OK");
 					return;
@@ -1935,7 +1935,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			if (customEntryField.ClassId != null)
 			{
 				string fieldId = customEntryField.ClassId.Split('-')[0];
-				if (fieldId == "TOTALACRES" || fieldId == "ACRESBREEDING")
+				if (fieldId == "ACRESBREEDING" && MainFormLayout?.Children.OfType<CustomEntryField>().Any(x => x.ClassId?.Split('-')[0] == "TOTALACRES" && double.TryParse(x.Text, out _)) == true)
 				{
 					string Value = customEntryField.Text;
 					if (!AcresBreedingValidation())

@@ -347,7 +347,7 @@ public partial class FieldRFService : ContentPage
                                                 var fields2 = ((Frame)frameChild).ClassId;
                                                 foreach (var horizontalChild in (((Frame)frameChild).Content as HorizontalStackLayout).Children)
                                                 {
-                                                    Label label = (Label)horizontalChild;
+                                                    Label label = horizontalChild as Label;
                                                     if (horizontalChild.GetType().Name == "Label")
                                                     {
                                                         foreach (string str in CheckedissuesArray)
