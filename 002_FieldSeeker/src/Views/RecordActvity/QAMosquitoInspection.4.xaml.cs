@@ -372,7 +372,8 @@ public partial class QAMosquitoInspection : ContentPage
 
                 // The dictionary goes into the list by reference, so the location link keys added
                 // to attributes just below still reach the online save. The list is a page field
-                // and is not cleared here, and the online create sends every entry it holds.
+                // and is cleared here first, and the online create sends every entry it holds.
+                QAMosQuitoInspectionList.Clear();
                 QAMosQuitoInspectionList.Add(attributes);
                 IReadOnlyList<EditResult> results = null;
                 bool IsResult = false;
@@ -719,9 +720,9 @@ public partial class QAMosquitoInspection : ContentPage
                                     }
                                     else
                                     {
-                                        // This passes the whole larvae list, not just this record,
-                                        // with the edited inspection's GlobalID as the parent id.
-                                        results = await FieldSeekerMAUI.Helpers.Common.SaveFeatureData(QALarvaeCountList, AppSetting.Layers.QALarvCount, QAMosquitoInspectionGlobalID.ToString());
+                                        // This passes only this record, with the edited
+                                        // inspection's GlobalID as the parent id.
+                                        results = await FieldSeekerMAUI.Helpers.Common.SaveFeatureData(new List<Dictionary<string, object>> { QALarvaLst }, AppSetting.Layers.QALarvCount, QAMosquitoInspectionGlobalID.ToString());
                                         foreach (var EditSummary in results)
                                         {
                                             if (EditSummary.CompletedWithErrors && EditSummary.Error != null)
@@ -829,7 +830,7 @@ public partial class QAMosquitoInspection : ContentPage
                                     }
                                     else
                                     {
-                                        results = await FieldSeekerMAUI.Helpers.Common.SaveFeatureData(QAProductObservationList, AppSetting.Layers.QAProductObservation, QaGuid);
+                                        results = await FieldSeekerMAUI.Helpers.Common.SaveFeatureData(new List<Dictionary<string, object>> { QALarvaLst }, AppSetting.Layers.QAProductObservation, QaGuid);
                                         foreach (var EditSummary in results)
                                         {
                                             if (EditSummary.CompletedWithErrors && EditSummary.Error != null)
