@@ -68,8 +68,11 @@ public partial class RecordActivityForm : ContentPage
                 } 
                 // With the splitter set to 'N' the table name is used as is; otherwise it is taken
                 // as the part after the first '-', so "Zone - PointLocation" becomes
-                // "PointLocation". A name with no '-' throws here, and the outer catch then ends
-                // the whole listing rather than skipping this layer.
+                // "PointLocation". A layer whose name has no '-' is skipped.
+                if (AppSetting.LayerNameSplitter != 'N' && !tableName.Contains('-'))
+                {
+                    continue;
+                }
                 tableName = AppSetting.LayerNameSplitter == 'N' ? tableName.Trim().ToString() : tableName.Split('-')[1].Trim();
                 if (tableName == AppSetting.Layers.LineLocation || tableName == AppSetting.Layers.PointLocation || tableName == AppSetting.Layers.PolygonLocation)
                 {
@@ -246,7 +249,7 @@ public partial class RecordActivityForm : ContentPage
                 // related table above.
                 var relationshipInfo = ((ArcGISFeatureTable)_featureTable).LayerInfo.RelationshipInfos.FirstOrDefault(x => x.Name == ((ArcGISFeatureTable)_featureTable).LayerInfo.RelationshipInfos.First().Name);
                 foreignKey = relationshipInfo.KeyField;
-                var getFeatures = await relatedTable.QueryFeaturesAsync(queryParams);
+                var getFeatures = await ((ServiceFeatureTable)relatedTable).QueryFeaturesAsync(queryParams, QueryFeatureFields.LoadAll);
                 features = getFeatures.ToList();
             }
             if (features.Any())
@@ -308,7 +311,7 @@ public partial class RecordActivityForm : ContentPage
                         featureAttributesHelper.Type = "PT";
                         featureAttributesHelper.ListIcon = "pt.png";
                         featureAttributesHelper.FeatureGeometry = featureResult.Geometry;
-                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.Boundary(featureResult.Geometry).Extent.GetCenter() : null;
+                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult.Geometry;
                     }
                     else if (featureResult.Geometry.GeometryType == GeometryType.Polyline)
                     {
@@ -462,7 +465,7 @@ public partial class RecordActivityForm : ContentPage
                         featureAttributesHelper.Type = "PT";
                         featureAttributesHelper.ListIcon = "pt.png";
                         featureAttributesHelper.FeatureGeometry = featureResult.Geometry;
-                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult != null ? GeometryEngine.Boundary(featureResult.Geometry).Extent.GetCenter() : null;
+                        featureAttributesHelper.FeatureCenterPointGeometry = featureResult.Geometry;
                     }
                     objFeatureAttributesHelperList.Add(featureAttributesHelper);
                 }
