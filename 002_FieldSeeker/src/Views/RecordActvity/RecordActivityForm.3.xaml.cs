@@ -103,9 +103,8 @@ public partial class RecordActivityForm : ContentPage
                         ObjAttribute.Type = "PT";
                         ObjAttribute.ListIcon = "pt.png";
                         ObjAttribute.FeatureGeometry = item.Geometry;
-                        // The center of the extent of the feature's boundary is stored as the
-                        // item's center point.
-                        ObjAttribute.FeatureCenterPointGeometry = item != null ? GeometryEngine.Boundary(item.Geometry).Extent.GetCenter() : null;
+                        // The center of the feature's extent is stored as the item's center point.
+                        ObjAttribute.FeatureCenterPointGeometry = item != null ? item.Geometry.Extent.GetCenter() : null;
                     }
                     lstAttribute.Add(ObjAttribute);
                 }
@@ -212,7 +211,7 @@ public partial class RecordActivityForm : ContentPage
                         ObjAttribute.Type = "PT";
                         ObjAttribute.ListIcon = "pt.png";
                         ObjAttribute.FeatureGeometry = item.Geometry;
-                        ObjAttribute.FeatureCenterPointGeometry = item != null ? GeometryEngine.Boundary(item.Geometry).Extent.GetCenter() : null;
+                        ObjAttribute.FeatureCenterPointGeometry = item != null ? item.Geometry.Extent.GetCenter() : null;
                     }
                     lstAttribute.Add(ObjAttribute);
                 }
@@ -232,6 +231,7 @@ public partial class RecordActivityForm : ContentPage
         }
         catch (Exception err)
         {
+            recordActivityViewModel.IsBusy = false;
             Microsoft.AppCenter.Crashes.Crashes.TrackError(err);
             Common.DisplayExceptionMessage(err.Message);
         }
@@ -305,7 +305,7 @@ public partial class RecordActivityForm : ContentPage
                         ObjAttribute.Type = "PT";
                         ObjAttribute.ListIcon = "pt.png";
                         ObjAttribute.FeatureGeometry = item.Geometry;
-                        ObjAttribute.FeatureCenterPointGeometry = item != null ? GeometryEngine.Boundary(item.Geometry).Extent.GetCenter() : null;
+                        ObjAttribute.FeatureCenterPointGeometry = item != null ? item.Geometry.Extent.GetCenter() : null;
                     }
                     lstAttribute.Add(ObjAttribute);
                 }
@@ -326,6 +326,7 @@ public partial class RecordActivityForm : ContentPage
         }
         catch (Exception err)
         {
+            recordActivityViewModel.IsBusy = false;
             Microsoft.AppCenter.Crashes.Crashes.TrackError(err);
             Common.DisplayExceptionMessage(err.Message);
         }
