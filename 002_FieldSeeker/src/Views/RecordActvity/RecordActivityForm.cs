@@ -262,12 +262,9 @@ public partial class RecordActivityForm : ContentPage
                                                 await (ins as ArcGISFeature).LoadAsync();
                                                 foreach (var attribute in ins.Attributes)
                                                 {
-                                                    // Add throws on a key already copied. A second
-                                                    // related detail row therefore ends in the catch,
-                                                    // and so does a detail row that already supplied
-                                                    // ContainerTypeKey when the container relate adds it
-                                                    // again.
-                                                    sampleAttributeDictionary.Add(attribute.Key,
+                                                    // A key already copied keeps its first value, so a
+                                                    // second related detail row does not replace it.
+                                                    sampleAttributeDictionary.TryAdd(attribute.Key,
                                                         attribute.Value);
                                                 }
                                             }
@@ -313,9 +310,9 @@ public partial class RecordActivityForm : ContentPage
                                                     if (ins.Attributes[AppSetting.Field.ContainerTypeKey] !=
                                                         null)
                                                     {
-                                                        sampleAttributeDictionary.Add(
-                                                            AppSetting.Field.ContainerTypeKey,
-                                                            ins.Attributes[AppSetting.Field.ContainerTypeKey]);
+                                                        sampleAttributeDictionary[
+                                                            AppSetting.Field.ContainerTypeKey] =
+                                                            ins.Attributes[AppSetting.Field.ContainerTypeKey];
                                                     }
                                                 }
                                             }
