@@ -178,7 +178,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                     // When validation fails, the last character is dropped. That change raises
                     // TextChanged again, so the shorter value is checked once more. The alert is
                     // not awaited.
-                    if (!AcresBreedingValidation())
+                    if (entryName == "ACRESBREEDING" && MainFormLayout?.Children.OfType<CustomEntryField>().Any(x => x.ClassId?.Split('-')[0] == "TOTALACRES" && double.TryParse(x.Text, out _)) == true && !AcresBreedingValidation())
                     {
                         Application.Current.MainPage.DisplayAlert("Info!", "Acres Breeding can't be more or equal to the Total Acres", "OK");
                         if (temp != string.Empty && temp.Length > 0)
@@ -246,9 +246,11 @@ public partial class RecordActivityUpdateForm : ContentPage
                 if (GetAllProductList.Where(x => x.PRODUCT.ToString() == SelectedProduct).ToList().Count > 0)
                 {
                     var PickerdProduct = GetAllProductList.Where(x => x.PRODUCT.ToString() == SelectedProduct).ToList()[0];
-                    // A product with a QTY of zero or less leaves Quantity at its previous value.
+                    // A product with a QTY of zero or less sets Quantity to 0.
                     if (PickerdProduct.QTY > 0)
                         Quantity = PickerdProduct.QTY;
+                    else
+                        Quantity = 0;
                     if (ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.QTY)
                     {
                         if (double.TryParse(ObjEntry.Text, out Number))

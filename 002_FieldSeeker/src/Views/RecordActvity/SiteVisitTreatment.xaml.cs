@@ -389,11 +389,14 @@ public partial class SiteVisitTreatment : ContentPage
                 {
                     var ProductRate = GetAllProductList.Where(x => x.PRODUCT.ToString() == SelectedProduct).ToList()[0];
 
-                    // When the product's stock is zero or less, Quantity keeps the value from the
-                    // previously checked product.
+                    // When the product's stock is zero or less, Quantity is 0.
                     if (ProductRate.QTY > 0)
                     {
                         Quantity = ProductRate.QTY;
+                    }
+                    else
+                    {
+                        Quantity = 0;
                     }
                     var WidthHeightList = MainFormLayout.Children.Where(x => x.GetType().Name == "CustomEntryField").Select(x => (CustomEntryField)x).ToList();
 
