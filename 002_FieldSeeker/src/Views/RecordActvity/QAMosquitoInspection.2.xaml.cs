@@ -758,11 +758,10 @@ public partial class QAMosquitoInspection : ContentPage
                                         {
                                             // The saved value must be a DateTimeOffset, or the
                                             // cast throws and the catch below skips this entry.
-                                            // Its DateTime part has an unspecified kind, so
-                                            // ToLocalTime treats the clock time as UTC. For
-                                            // example, 14:00+00:00 shows as 16:00 on a device at
-                                            // UTC+2.
-                                            DateTime datetimevalue = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).DateTime.ToLocalTime();
+                                            // LocalDateTime converts the stored instant, offset
+                                            // included, to device time. For example,
+                                            // 14:00+00:00 shows as 16:00 on a device at UTC+2.
+                                            DateTime datetimevalue = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).LocalDateTime;
                                             customdatepicker.DateValue = datetimevalue.Date;
                                             customdatepicker.IsDateLabelFrameVisible = false;
                                             customdatepicker.IsDateTimeGridVisible = true;

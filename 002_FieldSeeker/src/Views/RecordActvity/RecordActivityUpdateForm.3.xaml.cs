@@ -91,7 +91,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                     foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
-                                                        Label lab1 = (Label)poi;
+                                                        Label lab1 = poi as Label;
                                                         if (poi.GetType().Name == "Label")
                                                         {
                                                             foreach (string word in sitecondarray_main)
@@ -152,7 +152,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                     foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
-                                                        Label lab1 = (Label)poi;
+                                                        Label lab1 = poi as Label;
                                                         if (poi.GetType().Name == "Label")
                                                         {
                                                             foreach (string word in sitecondarray_main)
@@ -209,7 +209,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                     foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
-                                                        Label lab1 = (Label)poi;
+                                                        Label lab1 = poi as Label;
                                                         if (poi.GetType().Name == "Label")
                                                         {
                                                             foreach (string word in sitecondarray_main)
@@ -266,7 +266,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                     foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
-                                                        Label lab1 = (Label)poi;
+                                                        Label lab1 = poi as Label;
                                                         if (poi.GetType().Name == "Label")
                                                         {
                                                             foreach (string word in sitecondarray_main)
@@ -383,12 +383,10 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     // outer catch then reports it and stops binding every
                                     // attribute and control that would have come after it.
                                     var f = (DateTimeOffset)ObjAttributesValueDictionary[item.Key];
-                                    // DateTimeOffset.DateTime has Kind Unspecified, and
-                                    // ToLocalTime treats an Unspecified value as UTC. The offset's
-                                    // clock time is therefore read as UTC and then shifted. For
-                                    // example, 14:00 stored with any offset, on a device at UTC+2,
-                                    // shows as 16:00.
-                                    var dd = f.DateTime.ToLocalTime();
+                                    // LocalDateTime converts the stored instant, offset included,
+                                    // to the device's local time. For example, 14:00 at UTC+0, on
+                                    // a device at UTC+2, shows as 16:00.
+                                    var dd = f.LocalDateTime;
                                     ObjCustomDateTimePicker.DateValue = dd.Date;
                                     ObjCustomDateTimePicker.IsDateLabelFrameVisible = false;
                                     ObjCustomDateTimePicker.IsDateTimeGridVisible = true;

@@ -456,14 +456,14 @@ namespace FieldSeeker.Views.RecordActvity
                                             }
                                             else
                                             {
-                                                // Feature values arrive as DateTimeOffset. .DateTime
-                                                // drops the offset and gives an unspecified-kind
-                                                // value, which ToLocalTime treats as UTC. For
-                                                // example, 14:00 +00:00 shows as 09:00 on a device
-                                                // at UTC-5. A value of any other type throws here,
-                                                // and the per-attribute catch skips the rest of this
+                                                // Feature values arrive as DateTimeOffset.
+                                                // LocalDateTime converts the stored instant, offset
+                                                // included, to device time. For example, 14:00
+                                                // +00:00 shows as 09:00 on a device at UTC-5. A
+                                                // value of any other type throws here, and the
+                                                // per-attribute catch skips the rest of this
                                                 // attribute.
-                                                dt = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).DateTime.ToLocalTime();
+                                                dt = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).LocalDateTime;
                                             }
                                             objCustomDateTimeControl.DateValue = dt.Date;
                                             objCustomDateTimeControl.IsDateLabelFrameVisible = false;

@@ -490,10 +490,10 @@ public partial class SiteVisitTreatment : ContentPage
                                 if (ControlType.ToLower() == "True".ToLower() || ControlType.ToLower() == "False".ToLower())
                                 {
                                     // The saved value must be a DateTimeOffset; a null or any
-                                    // other type throws and ends binding. .DateTime drops the
-                                    // offset and has an unspecified kind, which ToLocalTime treats
-                                    // as UTC. So 14:00 stored shows as 09:00 on a device at UTC−5.
-                                    DateTime Date = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).DateTime.ToLocalTime();
+                                    // other type throws and ends binding. LocalDateTime converts
+                                    // the stored instant, offset included, to device time. So
+                                    // 14:00 UTC stored shows as 09:00 on a device at UTC−5.
+                                    DateTime Date = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).LocalDateTime;
                                     ObjDate.DateValue = Date.Date;
                                     ObjDate.IsVisible = true;
                                 }
@@ -510,9 +510,9 @@ public partial class SiteVisitTreatment : ContentPage
 
                                 if (ControlType.ToLower() == "True".ToLower() || ControlType.ToLower() == "False".ToLower())
                                 {
-                                    // Same handling as the date: the stored clock time is read as
-                                    // UTC and shown in local time.
-                                    DateTime Time = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).DateTime.ToLocalTime();
+                                    // Same handling as the date: the stored instant is shown in
+                                    // local time.
+                                    DateTime Time = ((DateTimeOffset)ObjAttributesValueDictionary[item.Key]).LocalDateTime;
                                     ObjTime.Time = Time.TimeOfDay;
                                     ObjTime.IsVisible = true;
                                 }
