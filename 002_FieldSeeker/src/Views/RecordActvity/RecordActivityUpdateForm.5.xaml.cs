@@ -237,10 +237,10 @@ public partial class RecordActivityUpdateForm : ContentPage
                     // the form differs from the original.
                     if (ObjAttributesValueDictionary != null && ObjAttributesValueDictionary.ContainsKey(Models.AppSetting.Field.QTY) && ObjAttributesValueDictionary.ContainsKey(Models.AppSetting.Field.PRODUCT))
                     {
-                        attributes.Add("OldQTY", ObjAttributesValueDictionary[Models.AppSetting.Field.QTY]);
+                        attributes["OldQTY"] = ObjAttributesValueDictionary[Models.AppSetting.Field.QTY];
                         if (attributes[Models.AppSetting.Field.PRODUCT].ToString() != ObjAttributesValueDictionary[Models.AppSetting.Field.PRODUCT].ToString())
                         {
-                            attributes.Add("OldProduct", ObjAttributesValueDictionary[Models.AppSetting.Field.PRODUCT]);
+                            attributes["OldProduct"] = ObjAttributesValueDictionary[Models.AppSetting.Field.PRODUCT];
                         }
                     }
 
@@ -274,6 +274,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                         attributes.Add(Models.AppSetting.Field.ENDDATETIME, stop);
                     }
 
+                    bool popAfterSave = false;
                     // && binds tighter than ||, so this branch runs when either the original
                     // record's dictionary or ObjFeaturesModal reports Create.
                     if (ObjAttributesValueDictionary != null && ObjAttributesValueDictionary["FeaturesMode"].ToString() == AppConstant.FeaturesMode.Create.ToString() || (ObjFeaturesModal.FeaturesMode != null && ObjFeaturesModal.FeaturesMode.ToString() == AppConstant.FeaturesMode.Create.ToString()))
@@ -357,7 +358,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             // LOCTYPE "SR" gives SRID, and any other or missing LOCTYPE gives
                             // RODENTLOCID. For the other types, LOCTYPE must be present: SR gives
                             // SRID and anything else gives LOC_ID.
-                            if (!attributes.ContainsKey(Models.AppSetting.Field.GlobalId))
+                            if (!attributes.ContainsKey(Models.AppSetting.Field.GlobalId) && ObjAttributesValueDictionary != null)
                             {
                                 if (_newLocationType == NewLocationType.RodentInspection)
                                 {
@@ -661,6 +662,20 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     }
                                 }
                             }
+                            else
+                            {
+                                bool isSuccess = await Common.InsertFeatureData(attributes, null, layerType, null, null);
+                                if (isSuccess)
+                                {
+                                    await Common.TrackActivityLogDataAsync(new ContentView(), activityTrackType);
+                                    await Application.Current.MainPage.DisplayAlert("Info!", "Feature saved successfully.", "OK");
+                                    await Application.Current.MainPage.Navigation.PopAsync();
+                                }
+                                else
+                                {
+                                    await Application.Current.MainPage.DisplayAlert("Info!", "Feature not saved successfully.", "OK");
+                                }
+                            }
                         }
                     }
                     else if (ObjAttributesValueDictionary != null && ObjAttributesValueDictionary["FeaturesMode"].ToString() == AppConstant.FeaturesMode.Information.ToString() || (ObjAttributesValueDictionary.ContainsKey("FeaturesMode") && ObjAttributesValueDictionary["FeaturesMode"] != null && ObjAttributesValueDictionary["FeaturesMode"].ToString() == AppConstant.FeaturesMode.Information.ToString()))
@@ -679,6 +694,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     // Set after every successful update, not only after a
                                     // deletion.
                                     Common.IsRecordDeleted = true;
+                                    popAfterSave = true;
                                     if (layerType == Models.AppSetting.Layers.TrapData)
                                     {
                                         await Common.TrackActivityLogDataAsync(new ContentView(), ActivityTrackType.UPDATE_TRAP);
@@ -832,6 +848,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                         else
                                         {
                                             Common.IsRecordDeleted = true;
+                                            popAfterSave = true;
                                             if (layerType == Models.AppSetting.Layers.TrapData)
                                             {
                                                 await Common.TrackActivityLogDataAsync(new ContentView(), ActivityTrackType.UPDATE_TRAP);
@@ -885,10 +902,9 @@ public partial class RecordActivityUpdateForm : ContentPage
                         }
                     }
 
-                    // Runs after either branch whatever its outcome, so these types leave the page
-                    // even after a failure message. It pops this page through its own navigation,
-                    // separately from any pop already done through MainPage.
-                    if (_newLocationType == NewLocationType.LandingCountLocation || _newLocationType == NewLocationType.TrapLocation || _newLocationType == NewLocationType.ActivitiesTime || _newLocationType == NewLocationType.SampleLocation || _newLocationType == NewLocationType.NonFieldseekerLayer || _newLocationType == NewLocationType.ServiceRequestLocation || _newLocationType == NewLocationType.RodentInspection)
+                    // Runs only after a successful update, so these types leave the page once the
+                    // record is updated. It pops this page through its own navigation.
+                    if (popAfterSave && (_newLocationType == NewLocationType.LandingCountLocation || _newLocationType == NewLocationType.TrapLocation || _newLocationType == NewLocationType.ActivitiesTime || _newLocationType == NewLocationType.SampleLocation || _newLocationType == NewLocationType.NonFieldseekerLayer || _newLocationType == NewLocationType.ServiceRequestLocation || _newLocationType == NewLocationType.RodentInspection))
                     {
                         await this.Navigation.PopAsync();
                     }
