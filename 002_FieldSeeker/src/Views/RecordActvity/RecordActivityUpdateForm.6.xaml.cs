@@ -35,6 +35,8 @@ public partial class RecordActivityUpdateForm : ContentPage
         ServiceFeatureTable ProductInventoryFeatureTable;
         try
         {
+            tempStartingBalance = default;
+            tempendingbalance = default;
             QueryParameters queryParams = new()
             {
                 WhereClause = AppSetting.Field.PRODUCT + " = '" + attributes[AppSetting.Field.PRODUCT].ToString().Replace("'", "''") + "' AND " + AppSetting.Field.INVLOC + " ='" + AppSetting.VehicleName?.Replace("'", "''") + "'",
@@ -176,16 +178,9 @@ public partial class RecordActivityUpdateForm : ContentPage
                         // Edits to both the old and new product rows are sent in one
                         // ApplyEditsAsync call.
                         IReadOnlyList<EditResult> oldproductresult = await ProductInventoryFeatureTable.ApplyEditsAsync();
-                        foreach (EditResult grp in oldproductresult)
+                        if (oldproductresult.Count > 0 && !oldproductresult.Any(grp => grp.CompletedWithErrors))
                         {
-                            if (grp.CompletedWithErrors)
-                            {
-                                success = false;
-                            }
-                            else
-                            {
-                                success = await UpdateTransaction(attributes, TreatedGUID);
-                            }
+                            success = await UpdateTransaction(attributes, TreatedGUID);
                         }
                     }
                     else

@@ -349,6 +349,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
         bool success = false;
         try
         {
+            tempStartingBalance = default;
+            tempendingbalance = default;
             QueryParameters queryParams = new QueryParameters();
 
             // Single quotes are doubled so that names stay inside the SQL string literal, for
@@ -486,19 +488,12 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
                         }
                         var serviceGeodatabaseChanges = await ProductInventoryFeatureTable.ApplyEditsAsync();
-                        // UpdateTransaction runs for each result that completed without errors. If
-                        // ApplyEditsAsync returns no results, it never runs and success stays
+                        // UpdateTransaction runs once, when every result completed without errors.
+                        // If ApplyEditsAsync returns no results, it never runs and success stays
                         // false.
-                        foreach (EditResult featureEditResult in serviceGeodatabaseChanges)
+                        if (serviceGeodatabaseChanges.Count > 0 && !serviceGeodatabaseChanges.Any(featureEditResult => featureEditResult.CompletedWithErrors))
                         {
-                            if (featureEditResult.CompletedWithErrors)
-                            {
-                                success = false;
-                            }
-                            else
-                            {
-                                success = await UpdateTransaction(attributes, TreatedGUID);
-                            }
+                            success = await UpdateTransaction(attributes, TreatedGUID);
                         }
                     }
                     else
