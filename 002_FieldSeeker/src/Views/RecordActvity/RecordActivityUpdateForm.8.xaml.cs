@@ -181,9 +181,9 @@ public partial class RecordActivityUpdateForm : ContentPage
 	{
 		try
 		{
-			// This split is case-sensitive. Only a ClassID containing one of these uppercase
-			// tokens becomes a name label, and every other ClassID is shown as a thumbnail.
-			if (!ClassID.Contains("PDF") && !ClassID.Contains("DOC") && !ClassID.Contains("DOCX") && !ClassID.Contains("RTF") && !ClassID.Contains("TXT") && !ClassID.Contains("XLS") && !ClassID.Contains("XLSX") && !ClassID.Contains("CSV") && !ClassID.Contains("MP4") && !ClassID.Contains("AVI") && !ClassID.Contains("MOV"))
+			// This split is case-insensitive. Only a ClassID containing one of these tokens
+			// becomes a name label, and every other ClassID is shown as a thumbnail.
+			if (!ClassID.ToUpper().Contains("PDF") && !ClassID.ToUpper().Contains("DOC") && !ClassID.ToUpper().Contains("DOCX") && !ClassID.ToUpper().Contains("RTF") && !ClassID.ToUpper().Contains("TXT") && !ClassID.ToUpper().Contains("XLS") && !ClassID.ToUpper().Contains("XLSX") && !ClassID.ToUpper().Contains("CSV") && !ClassID.ToUpper().Contains("MP4") && !ClassID.ToUpper().Contains("AVI") && !ClassID.ToUpper().Contains("MOV"))
 			{
 				if (ImageLayout != null)
 				{
