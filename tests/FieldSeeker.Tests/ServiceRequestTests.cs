@@ -61,10 +61,13 @@ namespace FieldSeeker.Tests
             var crew = new MapPoint(-81.379, 28.532, SpatialReferences.Wgs84);
             await Drive.WalkTo(crew, "the crew");
             var filed = await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "7 Oak Ave", ["STATUS"] = "Open", ["ASSIGNEDTECH"] = "fieldtech", ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
+            // An open request of another zone is not the crew's: it stays off the list.
+            var elsewhere = await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "9 Pine Rd", ["STATUS"] = "Open", ["ZONE"] = "Zone 2" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
             Ui.Tap(page, "imgReloadRequests");
             var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.FirstOrDefault(r => r.ObjcetID.ToString() == filed.GetAttributeValue("OBJECTID").ToString()), "the new request after the reload");
             Assert.InRange(listed.DistanceMiles.EndsWith(" mi") ? listed.Distance * 1.609344 : listed.Distance, 0.97, 1.03);
-            await Drive.Delete(table, new[] { filed });
+            Assert.DoesNotContain((IEnumerable<FeatureAttributesHelper>)list.ItemsSource, r => r.ObjcetID.ToString() == elsewhere.GetAttributeValue("OBJECTID").ToString());
+            await Drive.Delete(table, new[] { filed, elsewhere });
         }
     }
 }
