@@ -102,6 +102,10 @@ namespace FieldSeeker.Tests
             list.SelectedItem = entry;
             var rerun = await Ui.Page<SearchResultPage>();
             Assert.Equal("Cemetery Urns", ((IEnumerable<SearchResultInformation>)rerun.FindByName<CollectionView>("SearchResultCollection").ItemsSource).Single().LocationName);
+            // Its results saved under a new name keep the search's query.
+            rerun.FindByName<Entry>("EnteredName").Text = name + "b";
+            await Ui.Call(rerun, "OnOKSaveButtonClicked", null, EventArgs.Empty);
+            await Ui.WaitFor(() => File.ReadAllText(file).Contains(name + "b#" + entry.SearchQuery + "#"), "the results saved again with their query");
             Drive.Nav.SendBackButtonPressed();
             await Ui.WaitFor(() => Ui.Top == saved, "the saved searches again");
             string record = name + "#" + entry.SearchQuery + "#" + entry.FeaturelayerName;
