@@ -40,6 +40,12 @@ namespace FieldSeeker.Tests
             Drive.Press(zone, "GoMapBtn");
             await Drive.Page<DashboardView>();
             Assert.Equal("Selected Tech:Field Tech|Selected Zone:Zone 1|Selected Vehichle:Truck 1", Drive.Read("VehichleAndZone.txt"));
+            // Back from the dashboard, another zone is chosen and its area is the one the map opens on.
+            await Drive.Nav.PopAsync();
+            await Drive.Pick(pickers[0], "Zone 2");
+            Drive.Press(zone, "GoMapBtn");
+            await Drive.Page<DashboardView>();
+            Assert.Equal("Zone 2", Assert.Single(AppPreFillData.MapAreaSelectedList).AreaName);
         }
 
         [Fact]
