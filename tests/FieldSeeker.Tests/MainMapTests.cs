@@ -109,6 +109,33 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count == 0, "the location and its visit deleted");
         }
 
+        // J8: with two site visits on a location, History shows each visit's own technician.
+        [Fact]
+        public async Task EachSiteVisitInALocationsHistoryShowsItsOwnTechnician()
+        {
+            await PhoneHost.Main;
+            var at = new MapPoint(-81.357, 28.589, SpatialReferences.Wgs84);
+            var pool = await Drive.Add(await Drive.Table(AppSetting.Layers.PointLocation), new Dictionary<string, object> { ["NAME"] = "Twice visited " + Guid.NewGuid().ToString("N")[..6], ["HABITAT"] = "Ditch", ["ZONE"] = "Zone 1" }, at);
+            var where = "POINTLOCID = UPPER('{" + pool.GetAttributeValue("GlobalID") + "}')";
+            var visits = await Drive.Table("MosquitoInspection");
+            foreach (var (tech, hours) in new[] { ("tech a", 3), ("tech b", 1) })
+            {
+                await Drive.Add(visits, new Dictionary<string, object> { ["POINTLOCID"] = pool.GetAttributeValue("GlobalID"), ["FIELDTECH"] = tech, ["STARTDATETIME"] = DateTimeOffset.Now.AddHours(-hours - 1), ["ENDDATETIME"] = DateTimeOffset.Now.AddHours(-hours) });
+            }
+            try
+            {
+                Ui.Tap(await OpenOnMap(at), "History");
+                var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
+                var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the location's history");
+                Assert.Equal(new[] { "tech a", "tech b" }, listed.Select(r => r.Technician).OrderBy(t => t));
+            }
+            finally
+            {
+                await Drive.Delete(visits, await Rows("MosquitoInspection", where));
+                await Drive.Delete(await Drive.Table(AppSetting.Layers.PointLocation), new[] { pool });
+            }
+        }
+
         // J8: Move To of a storm drain (the technician may move drains) stores it where the finger puts it, with the zone it lands in.
         [Fact]
         public async Task AStormDrainMovedIntoAnotherZoneIsStoredThereWithThatZone()
