@@ -159,6 +159,34 @@ namespace FieldSeeker.Tests
             }
         }
 
+        // J8: a storm drain's History titles each visit from its own fields, also one with no start time after one with.
+        [Fact]
+        public async Task AStormDrainsHistoryTitlesEachVisitOnItsOwn()
+        {
+            await PhoneHost.Main;
+            var sdid = "SD-" + Guid.NewGuid().ToString("N")[..4];
+            var at = new MapPoint(-81.342, 28.592, SpatialReferences.Wgs84);
+            var drains = await Drive.Table("StormDrain");
+            var drain = await Drive.Add(drains, new Dictionary<string, object> { ["SDID"] = sdid, ["Symbology"] = "Needs Treatment", ["ZONE"] = "Zone 1" }, at);
+            var where = "SDID = UPPER('{" + drain.GetAttributeValue("GlobalID") + "}')";
+            var visits = await Drive.Table("MosquitoInspection");
+            await Drive.Add(visits, new Dictionary<string, object> { ["SDID"] = drain.GetAttributeValue("GlobalID"), ["FIELDTECH"] = "tech a", ["STARTDATETIME"] = DateTimeOffset.Now.AddHours(-4), ["ENDDATETIME"] = DateTimeOffset.Now.AddHours(-3) });
+            await Drive.Add(visits, new Dictionary<string, object> { ["SDID"] = drain.GetAttributeValue("GlobalID"), ["FIELDTECH"] = "tech b", ["ENDDATETIME"] = DateTimeOffset.Now.AddHours(-1) });
+            try
+            {
+                Ui.Tap(await OpenOnMap(at), "History");
+                var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
+                var listed = await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the drain's history");
+                Assert.Equal(2, listed.Count);
+                Assert.All(listed, r => Assert.DoesNotContain(r.Technician == "tech a" ? "tech b" : "tech a", r.Title));
+            }
+            finally
+            {
+                await Drive.Delete(visits, await Rows("MosquitoInspection", where));
+                await Drive.Delete(drains, new[] { drain });
+            }
+        }
+
         // J6: with an area downloaded, the map's switch goes offline on the area's local copy; a point made offline stays there, and back online it is synced up.
         [Fact]
         public async Task OfflineTheMapEditsTheAreasCopyAndOnlineSyncsTheEditUp()
