@@ -469,6 +469,15 @@ namespace FieldSeeker.Tests
             var stock = await Stock();
             await StartSpray("Barrier Spray Treatment", "Draw in Partial Area");
             var form = await Draw(SketchCreationMode.Polyline, -81.37, 28.55, -81.368, 28.55);
+            // Changing the length unit while the length is blank leaves it blank.
+            var length = Ui.Field<CustomEntryField>(form, "TxtTreatmentLength");
+            var drawn = await Ui.WaitFor(() => string.IsNullOrEmpty(length.Text) ? null : length.Text, "the drawn length");
+            length.Text = "";
+            var unit = Ui.Field<CustomPicker>(form, "TreatLengthUnitPicker");
+            await Ui.Pick(unit, "mi");
+            await Ui.Pick(unit, "ft");
+            Assert.Equal("", length.Text);
+            length.Text = drawn;
             await ApplySpray(form, field => field("QTY-Text").Text = "1.5");
             // The form fills the submit model; the map's Apply stores it.
             Drive.Press(await Ui.Page<WebmapView>(), "Apply");
