@@ -101,6 +101,28 @@ namespace FieldSeeker.Tests
                 toggle.IsToggled = true;
             }
             Assert.True(layer.IsVisible);
+
+            // With ServiceRequest hidden, its statuses come unchecked; checking one shows that status, it does not hide it.
+            var requests = Ui.All(page).OfType<Switch>().Single(s => s.ClassId == "ServiceRequest");
+            var requestLayer = await Common.GetFeatureLayerByName(requests.ClassId);
+            var filter = requestLayer.DefinitionExpression;
+            requests.IsToggled = false;
+            try
+            {
+                Ui.Tap(page, "Layers");
+                var again = await Ui.WaitFor(() => Ui.Top is LayersPage p && p != page ? p : null, "the layers page again");
+                var open = await Ui.WaitFor(() => Ui.All(again).OfType<CheckBox>().FirstOrDefault(c => ((Layout)c.Parent).Children.OfType<Label>().Any(l => l.Text == "Open")), "the Open status");
+                Assert.False(open.IsChecked);
+                open.IsChecked = true;
+                await Ui.WaitFor(() => requestLayer.DefinitionExpression != filter ? requestLayer.DefinitionExpression : null, "the status filter");
+                Assert.DoesNotContain("'Open'", requestLayer.DefinitionExpression);
+            }
+            finally
+            {
+                ServiceStatusItemModel.ServiceStatusList.ForEach(s => s.visible = true);
+                requestLayer.DefinitionExpression = filter;
+                requests.IsToggled = true;
+            }
         }
 
         [Fact]
