@@ -156,12 +156,19 @@ namespace FieldSeeker.Tests
             await Ui.Call(sample, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<SiteVisitMosquitoInspection>();
             Ui.Tap(form, "Tire");
+            // Total acres typed key by key, above the (blank) breeding acres, stays whole and does not block the save.
+            var total = Input<CustomEntryField>(form, "TOTALACRES");
+            foreach (var key in "0.5")
+            {
+                total.Text += key;
+            }
             // The visit ends showing its next inspection date, which is stored on its location.
             var next = Input<CustomDateTimePicker>(form, "NEXTACTIONDATESCHEDULED-").DateValue.Date;
             await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
             // The inspection, its sample, the treatment with its area, the stock and last the stock's transaction are stored.
             await Ui.WaitUntil(async () => (await Rows("ProductInventoryTransactions")).Count > transactions, "the treatment's transaction");
             var inspection = (await Rows("MosquitoInspection")).MaxBy(r => (long)r.Attributes["OBJECTID"]);
+            Assert.Equal(0.5, Convert.ToDouble(inspection.Attributes["TOTALACRES"]));
             var treated = (await Rows("Treatment")).Single(r => Links(r, "INSP_ID", inspection));
             Assert.Equal(2.5, treated.Attributes["QTY"]);
             Assert.Equal(stock - 2.5, (await Rows("ProductInventory", bti)).Single().Attributes["QTY"]);
