@@ -94,6 +94,8 @@ namespace FieldSeeker.Tests
             await Ui.Call(visit, "SubmitButton_Clicked", null, EventArgs.Empty);
             Feature inspection = null;
             await Ui.WaitUntil(async () => (inspection = (await Rows("MosquitoInspection", where)).SingleOrDefault()) != null, "the site visit");
+            // A sample taken on that visit (which had no treatment) is the visit's, so Delete takes it too.
+            await Drive.Add(await Drive.Table("InspectionSample"), new Dictionary<string, object> { ["INSP_ID"] = inspection.GetAttributeValue("GlobalID"), ["SAMPLEID"] = name }, at);
 
             Ui.Tap(await OpenOnMap(at), "History");
             var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
@@ -106,7 +108,7 @@ namespace FieldSeeker.Tests
 
             // The host answers "Delete" to the app's confirm.
             Ui.Tap(await OpenOnMap(at), "Delete");
-            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count == 0, "the location and its visit deleted");
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count + (await Rows("InspectionSample", "SAMPLEID = '" + name + "'")).Count == 0, "the location, its visit and the visit's sample deleted");
         }
 
         // J8: with two site visits on a location, History shows each visit's own technician.
