@@ -80,6 +80,26 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1' AND SYMBOLOGY = 'ACTION' AND LARVINSPECTINTERVAL = 7")).Count == 1, "the new location in its zone");
         }
 
+        // A location may be left without a name: Apply still takes it and the map's Apply stores it.
+        [Fact]
+        public async Task ANewPointLocationWithoutANameIsStored()
+        {
+            await PhoneHost.Main;
+            var map = await NewLocationMap("Point");
+            TapMap(map, -81.368, 28.553);
+            Ui.Tap(map, "Save");
+            var form = await Built(await Ui.Page<AddNewLocation>(), "COMMENTS");
+            var comments = "Unnamed " + Guid.NewGuid().ToString("N")[..6];
+            var field = Ui.All(form).First(e => e.ClassId?.StartsWith("COMMENTS-") == true);
+            field.GetType().GetProperty("Text").SetValue(field, comments);
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<WebmapView>();
+            Drive.Press(map, "Apply");
+            await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "COMMENTS = '" + comments + "' AND NAME IS NULL")).Count == 1, "the unnamed location");
+            // The other tests take the first location of a list, which an unnamed one would head.
+            await Drive.Delete(await Drive.Table(AppSetting.Layers.PointLocation), await Rows(AppSetting.Layers.PointLocation, "COMMENTS = '" + comments + "'"));
+        }
+
         [Fact]
         public async Task ANewLineLocationStoresItsDrawnLength()
         {
