@@ -467,10 +467,7 @@ namespace FieldSeeker.ViewModels
                                                 {
                                                     // The data is copied into a new MemoryStream that
                                                     // stays open for the form.
-                                                    var memoryStream = new MemoryStream();
-                                                    await fileStream.CopyToAsync(memoryStream);
-                                                    memoryStream.Position = 0;
-                                                    imageMemoryStreamList.Add(attachmentFile.Name, memoryStream);
+                                                    imageMemoryStreamList.Add(attachmentFile.Name, await FieldSeekerMAUI.Helpers.Common.CopyToMemoryStream(fileStream));
                                                 }
                                             }
                                         }
@@ -1355,10 +1352,7 @@ namespace FieldSeeker.ViewModels
                                             using var fileStream = await attachmentFile.GetDataAsync();
                                             if (!imageMemoryStreamList.ContainsKey(attachmentFile.Name))
                                             {
-                                                var memoryStream = new MemoryStream();
-                                                await fileStream.CopyToAsync(memoryStream);
-                                                memoryStream.Position = 0;
-                                                imageMemoryStreamList.Add(attachmentFile.Name, memoryStream);
+                                                imageMemoryStreamList.Add(attachmentFile.Name, await FieldSeekerMAUI.Helpers.Common.CopyToMemoryStream(fileStream));
                                             }
                                         }
                                     }

@@ -562,10 +562,7 @@ namespace FieldSeeker.ViewModels
                             // Because for multiple it will give same name
                             if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                             {
-                                var memoryStream = new MemoryStream();
-                                await dataStream.CopyToAsync(memoryStream);
-                                memoryStream.Position = 0;
-                                ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
+                                ObjImageStreamDictionaryLis.Add(attachment.Name, await Common.CopyToMemoryStream(dataStream));
                             }
                         }
                     }

@@ -142,10 +142,7 @@ namespace FieldSeeker.ViewModels
                                 {
                                     // The data is copied into a new MemoryStream that stays
                                     // open for the form.
-                                    var memoryStream = new MemoryStream();
-                                    await s.CopyToAsync(memoryStream);
-                                    memoryStream.Position = 0;
-                                    ObjImageStreamDictionaryLis.Add(info.Name, memoryStream);
+                                    ObjImageStreamDictionaryLis.Add(info.Name, await Common.CopyToMemoryStream(s));
                                 }
                             }
                         }
@@ -290,10 +287,7 @@ namespace FieldSeeker.ViewModels
                         {
                             if (!ObjImageStreamDictionaryLis.ContainsKey(info.Name))
                             {
-                                var memoryStream = new MemoryStream();
-                                await s.CopyToAsync(memoryStream);
-                                memoryStream.Position = 0;
-                                ObjImageStreamDictionaryLis.Add(info.Name, memoryStream);
+                                ObjImageStreamDictionaryLis.Add(info.Name, await Common.CopyToMemoryStream(s));
                             }
                         }
                     }

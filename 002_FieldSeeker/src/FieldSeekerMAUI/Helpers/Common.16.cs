@@ -24,6 +24,18 @@ namespace FieldSeekerMAUI.Helpers
         }
 
         /// <summary>
+        /// Copies an attachment's data into a memory stream of its own, read from the start, so
+        /// the copy stays readable after the data stream is disposed.
+        /// </summary>
+        public static async Task<MemoryStream> CopyToMemoryStream(Stream stream)
+        {
+            var memoryStream = new MemoryStream();
+            await stream.CopyToAsync(memoryStream);
+            memoryStream.Position = 0;
+            return memoryStream;
+        }
+
+        /// <summary>
         /// Edits one feature by object id through EditFeatures.
         /// </summary>
         public static Task<bool> EditFeature(int objectId, bool isAttachment, List<string> deleteImageList, Dictionary<string, string> imageFilePath, Dictionary<string, object> attributes, string layerName, Dictionary<string, MemoryStream> imageStreams = null)

@@ -366,10 +366,7 @@ public partial class ActivityHistoryList : ContentPage
                                         // kept.
                                         if (!ObjImageStreamDictionaryLis.ContainsKey(Objattachment.Name))
                                         {
-                                            MemoryStream memoryStream = new MemoryStream();
-                                            await imageStream.CopyToAsync(memoryStream);
-                                            memoryStream.Position = 0;
-                                            ObjImageStreamDictionaryLis.Add(Objattachment.Name, memoryStream);
+                                            ObjImageStreamDictionaryLis.Add(Objattachment.Name, await FieldSeekerMAUI.Helpers.Common.CopyToMemoryStream(imageStream));
                                         }
                                     }
                                 }

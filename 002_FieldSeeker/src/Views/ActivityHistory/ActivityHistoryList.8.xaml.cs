@@ -179,10 +179,7 @@ public partial class ActivityHistoryList : ContentPage
                                     // When two attachments share a name, the first one is kept.
                                     if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                                     {
-                                        var memoryStream = new System.IO.MemoryStream();
-                                        await stream.CopyToAsync(memoryStream);
-                                        memoryStream.Position = 0;
-                                        ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
+                                        ObjImageStreamDictionaryLis.Add(attachment.Name, await Common.CopyToMemoryStream(stream));
                                     }
                                 }
                             }

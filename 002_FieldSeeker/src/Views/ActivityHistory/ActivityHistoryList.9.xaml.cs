@@ -85,10 +85,7 @@ public partial class ActivityHistoryList : ContentPage
                                 // name, the first one is kept and the rest are dropped.
                                 if (!ObjImageStreamDictionaryLis.ContainsKey(attachment.Name))
                                 {
-                                    var memoryStream = new MemoryStream();
-                                    await attachmentStream.CopyToAsync(memoryStream);
-                                    memoryStream.Position = 0;
-                                    ObjImageStreamDictionaryLis.Add(attachment.Name, memoryStream);
+                                    ObjImageStreamDictionaryLis.Add(attachment.Name, await Common.CopyToMemoryStream(attachmentStream));
                                 }
                             }
                         }

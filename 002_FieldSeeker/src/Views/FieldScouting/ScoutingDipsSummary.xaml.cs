@@ -398,10 +398,7 @@ public partial class ScoutingDipsSummary : ContentPage
                                         // read.
                                         if (!ObjImageStreamDictionaryLis.ContainsKey(item.Name))
                                         {
-                                            var memoryStream = new MemoryStream();
-                                            await stream.CopyToAsync(memoryStream);
-                                            memoryStream.Position = 0;
-                                            ObjImageStreamDictionaryLis.Add(item.Name, memoryStream);
+                                            ObjImageStreamDictionaryLis.Add(item.Name, await Common.CopyToMemoryStream(stream));
                                         }
                                     }
                                 }
