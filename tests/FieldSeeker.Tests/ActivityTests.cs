@@ -62,20 +62,27 @@ namespace FieldSeeker.Tests
             return map;
         }
 
+        // A point tapped on the Create New Location map, with one form field typed. The Save floater opens the form; its Apply
+        // fills the submit model, the map's Apply stores it.
+        static async Task StoreNewPoint(double x, double y, string field, string text)
+        {
+            var map = await NewLocationMap("Point");
+            TapMap(map, x, y);
+            Ui.Tap(map, "Save");
+            var form = await Built(await Ui.Page<AddNewLocation>(), field);
+            var input = Ui.All(form).First(e => e.ClassId?.StartsWith(field) == true);
+            input.GetType().GetProperty("Text").SetValue(input, text);
+            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
+            await Ui.Page<WebmapView>();
+            Drive.Press(map, "Apply");
+        }
+
         [Fact]
         public async Task ANewPointLocationIsStored()
         {
             await PhoneHost.Main;
-            var map = await NewLocationMap("Point");
-            TapMap(map, -81.37, 28.55);
-            // The Save floater opens the form; its Apply fills the submit model, the map's Apply stores it.
-            Ui.Tap(map, "Save");
-            var form = await Ui.Page<AddNewLocation>();
             var name = "Test pool " + Guid.NewGuid().ToString("N")[..6];
-            (await Ui.WaitFor(() => Ui.All(form).OfType<CustomEntryField>().FirstOrDefault(e => e.ClassId?.StartsWith("NAME") == true), "the NAME field")).Text = name;
-            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
-            await Ui.Page<WebmapView>();
-            Drive.Press(map, "Apply");
+            await StoreNewPoint(-81.37, 28.55, "NAME-", name);
             // Its symbology defaults to the ACTION code and its inspection interval to the config's.
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "' AND ZONE = 'Zone 1' AND SYMBOLOGY = 'ACTION' AND LARVINSPECTINTERVAL = 7")).Count == 1, "the new location in its zone");
         }
@@ -85,16 +92,8 @@ namespace FieldSeeker.Tests
         public async Task ANewPointLocationWithoutANameIsStored()
         {
             await PhoneHost.Main;
-            var map = await NewLocationMap("Point");
-            TapMap(map, -81.368, 28.553);
-            Ui.Tap(map, "Save");
-            var form = await Built(await Ui.Page<AddNewLocation>(), "COMMENTS");
             var comments = "Unnamed " + Guid.NewGuid().ToString("N")[..6];
-            var field = Ui.All(form).First(e => e.ClassId?.StartsWith("COMMENTS-") == true);
-            field.GetType().GetProperty("Text").SetValue(field, comments);
-            await Ui.Call(form, "ApplyButton_Clicked", null, EventArgs.Empty);
-            await Ui.Page<WebmapView>();
-            Drive.Press(map, "Apply");
+            await StoreNewPoint(-81.368, 28.553, "COMMENTS-", comments);
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "COMMENTS = '" + comments + "' AND NAME IS NULL")).Count == 1, "the unnamed location");
             // The other tests take the first location of a list, which an unnamed one would head.
             await Drive.Delete(await Drive.Table(AppSetting.Layers.PointLocation), await Rows(AppSetting.Layers.PointLocation, "COMMENTS = '" + comments + "'"));
