@@ -1048,7 +1048,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
         {
             if (ObjStackLayout != null && ObjStackLayout.Children.Count > 0)
             {
-                foreach (CustomEntryField ObjEntry in ObjStackLayout.Children.Where(x => x.GetType().Name == "Entry"))
+                foreach (CustomEntryField ObjEntry in ObjStackLayout.Children.Where(x => x.GetType().Name == "CustomEntryField"))
                 {
                     // The first ClassId segment, lowercased, selects the prefill rule. Each
                     // matched entry is disabled even when no value is available.
@@ -1517,7 +1517,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                         }
                     }
                 }
-                if (!attributes.ContainsKey(AppSetting.Field.GlobalId))
+                if (!attributes.ContainsKey(AppSetting.Field.QAInsp_ID))
                 {
                     if (ObjAttributesValueDictionary.Keys.Contains(AppSetting.Field.GlobalId))
                     {
