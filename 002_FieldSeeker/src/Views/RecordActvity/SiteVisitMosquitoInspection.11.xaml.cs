@@ -137,6 +137,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             Stream stream = default;
             Dispatcher.DispatchAsync(async () =>
             {
+                try
+                {
                 if (mSelectedItem.MTypeIconData != null)
                 {
                     stream = new MemoryStream(mSelectedItem.MTypeIconData);
@@ -157,9 +159,13 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                         stream = await httpClient.GetStreamAsync(uri);
                     }
                 }
+                expanderImage.Source = ImageSource.FromStream(() => stream);
+                }
+                catch (Exception ex)
+                {
+                    LogErrorsToDataBase.WriteErrorLog("SiteVisitMosquitoInspection", "CheckIcon", ex.Message);
+                }
             });
-
-            Dispatcher.DispatchAsync(() => { expanderImage.Source = ImageSource.FromStream(() => stream); });
         }
         catch (Exception e)
         {
@@ -330,7 +336,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                     select field.MValue).First(),
                 out selectedActiveTime);
             mSelectedItem.MHasTimeChanged = Math.Abs((selectedActiveTime - mSelectedItem.ActiveTime).TotalSeconds) >
-                                         2 * double.MinValue;
+                                         2 * double.Epsilon;
         }
 
         var editResult = GeodatabaseAdapter.EditRow(mSelectedItem, false);
@@ -373,7 +379,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
                 IsFormPageVisible = false;
             }
-        }, TaskScheduler.FromCurrentSynchronizationContext());
+        }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
         IsBusy = false;
     }
 
@@ -452,8 +458,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
     {
         await Task.Delay(1);
         IsBusy = true;
-        Preferences.Set("Latitude", mSelectedItem.RawGeometryX ?? 0);
-        Preferences.Set("Longitude", mSelectedItem.RawGeometryY ?? 0);
+        Preferences.Set("Latitude", mSelectedItem.RawGeometryY ?? 0);
+        Preferences.Set("Longitude", mSelectedItem.RawGeometryX ?? 0);
         // The destination key decides what the shared SampleDetails page records. This handler and
         // AddTreatment_Tapped differ only in this value.
         Preferences.Set("AddDestination", "MosquitoInspectionSampleDetails");
@@ -465,8 +471,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
     {
         await Task.Delay(1);
         IsBusy = true;
-        Preferences.Set("Latitude", mSelectedItem.RawGeometryX ?? 0);
-        Preferences.Set("Longitude", mSelectedItem.RawGeometryY ?? 0);
+        Preferences.Set("Latitude", mSelectedItem.RawGeometryY ?? 0);
+        Preferences.Set("Longitude", mSelectedItem.RawGeometryX ?? 0);
         Preferences.Set("AddDestination", "MosquitoInspectionTreatments");
         Navigation.PushModalAsync(new SampleDetails());
         IsBusy = false;
@@ -486,8 +492,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
         var navigationParameters = new NavigationParameters
         {
             { NavigationConstants.Data, mSelectedItem },
-            { NavigationConstants.Latitude, mSelectedItem.RawGeometryX },
-            { NavigationConstants.Longitude, mSelectedItem.RawGeometryY },
+            { NavigationConstants.Latitude, mSelectedItem.RawGeometryY },
+            { NavigationConstants.Longitude, mSelectedItem.RawGeometryX },
             { NavigationConstants.IsOpenByEdit, true },
             { "page", "SiteVisitMosquitoInspection" },
             { NavigationConstants.Activity, "SITEVISIT" }
