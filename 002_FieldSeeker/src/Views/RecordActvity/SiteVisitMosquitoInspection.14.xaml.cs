@@ -251,12 +251,11 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                         if (ObjAttributesValueDictionary.Keys.Contains(AppSetting.Field.ContainerTypeKey) && ObjAttributesValueDictionary[AppSetting.Field.ContainerTypeKey] != null)
                         {
                             // The stored container value must also be a List<string>. Here stored
-                            // values are compared against domain names, while the options above
-                            // list codes.
+                            // values are compared against domain codes, matching the options above.
                             var Keyvalue = (List<string>)ObjAttributesValueDictionary[AppSetting.Field.ContainerTypeKey];
                             foreach (var ContainerValue in Keyvalue)
                             {
-                                if (ContainerValue == it.Name.ToString() && !ContainerList.Contains(ContainerValue))
+                                if (ContainerValue == it.Code.ToString() && !ContainerList.Contains(ContainerValue))
                                 {
                                     ContainerList.Add(ContainerValue.ToString());
                                 }
