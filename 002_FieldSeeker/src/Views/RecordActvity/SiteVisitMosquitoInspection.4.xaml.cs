@@ -26,12 +26,6 @@ public partial class SiteVisitMosquitoInspection : ContentPage
         {
             if (!recordActivityViewModel.IsBusy)
             {
-                // This runs before the prompt, so related data is cleared even when the user then
-                // answers Cancel.
-                if (Models.AppSetting.RelatedData != null)
-                {
-                    Models.AppSetting.RelatedData.Clear();
-                }
                 bool option = true;
                 // Coming back from ReviewToDayWork skips the prompt. Without that key, the
                 // FeaturesMode lookup throws if it is missing, and the catch below logs it.
@@ -57,6 +51,10 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 }
                 if (option)
                 {
+                    if (Models.AppSetting.RelatedData != null)
+                    {
+                        Models.AppSetting.RelatedData.Clear();
+                    }
 
                     if (Models.AppSetting.InspectionTreatmentDetailList != null)
                     {
@@ -267,6 +265,10 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
                         Application.Current.MainPage.Navigation.RemovePage(page);
                     }
+                }
+                else
+                {
+                    recordActivityViewModel.IsBusy = false;
                 }
             }
         }

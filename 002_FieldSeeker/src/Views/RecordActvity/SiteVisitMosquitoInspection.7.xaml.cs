@@ -424,6 +424,10 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                         }
                     }
                 }
+                else
+                {
+                    recordActivityViewModel.IsBusy = false;
+                }
             }
             else
             {
