@@ -543,7 +543,7 @@ namespace FieldSeeker.Views.RecordActvity
                             // The new record's id is read from AppSetting.GlobalID, which the
                             // insert is expected to leave set. This read must directly follow the
                             // insert, because every later insert overwrites that field.
-                            IsSaved = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(attributes, itemGeometry.Extent.GetCenter(), AppSetting.Layers.MosquitoInspection, ObjImageStreamDictionaryLis, ObjImageFilePath);
+                            IsSaved = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(attributes, itemGeometry?.Extent.GetCenter(), AppSetting.Layers.MosquitoInspection, ObjImageStreamDictionaryLis, ObjImageFilePath);
                             if (IsSaved)
                             {
                                 MosquitoInspectionGlobalID = new Guid(AppSetting.GlobalID);
@@ -994,10 +994,11 @@ namespace FieldSeeker.Views.RecordActvity
                                                 if (AppSetting.IsOffline)
                                                 {
                                                     IsSaved = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(SVisiteAttributesList, null, AppSetting.Layers.Treatment, null, null);
-                                                    // The inventory result replaces the insert result in
-                                                    // IsSaved. The treatment id passed in is the one the
-                                                    // insert left in AppSetting.GlobalID.
-                                                    IsSaved = await FieldSeekerMAUI.Helpers.Common.UpdateInventoryProduct(SVisiteAttributesList, AppSetting.GlobalID);
+                                                    // The inventory is updated only after a successful
+                                                    // insert, and its result then decides IsSaved. The
+                                                    // treatment id passed in is the one the insert left in
+                                                    // AppSetting.GlobalID.
+                                                    IsSaved = IsSaved && await FieldSeekerMAUI.Helpers.Common.UpdateInventoryProduct(SVisiteAttributesList, AppSetting.GlobalID);
                                                     if (treatpolygon)
                                                     {
                                                         var Obj = FeaturesSubmitModel.SecondaryFeatureAtteributesDictionary;
@@ -1650,7 +1651,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     queryParamsSample.ReturnGeometry = false;
                                     if (AppSetting.IsOffline)
                                     {
-                                        treatpolygon = await FieldSeekerMAUI.Helpers.Common.EditFeature(QAObjectId, true, null, null, attributes, AppSetting.Layers.InspectionSample, null);
+                                        treatpolygon = await FieldSeekerMAUI.Helpers.Common.EditFeature(Convert.ToInt32(SVisiteAttributesList[AppSetting.Field.ObjectId]), true, null, null, SVisiteAttributesList, AppSetting.Layers.InspectionSample, null);
                                     }
                                     else
                                     {
@@ -1860,7 +1861,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     }
                                     if (AppSetting.IsOffline)
                                     {
-                                        treatpolygon = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(SVisiteAttributesList, null, AppSetting.Layers.InspectionSample, null, null);
+                                        treatpolygon = await FieldSeekerMAUI.Helpers.Common.InsertFeatureData(habitatDictionaryAttributesInsp, null, AppSetting.Layers.InspectionSample, null, null);
                                         if (treatpolygon)
                                         {
                                             InspectionSampleGlobalID = new Guid(AppSetting.GlobalID);
