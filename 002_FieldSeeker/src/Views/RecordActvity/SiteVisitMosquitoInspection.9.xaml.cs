@@ -527,6 +527,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 SetImageCount();
                 AddImageToImageLayout(result, imgbyte);
                 ObjImageFilePath.Add(result, filePath);
+                ObjAttributesValueDictionary["ImageMemoryStreamList"] = ObjImageStreamDictionaryLis;
+                ObjAttributesValueDictionary["ImagePath"] = ObjImageFilePath;
             }
         }
         catch (Exception ex)
