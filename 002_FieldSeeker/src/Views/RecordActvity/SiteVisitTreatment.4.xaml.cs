@@ -359,10 +359,10 @@ public partial class SiteVisitTreatment : ContentPage
                 }
                 if (AppSetting.TreatAcresHectaresBothPresent)
                 {
-                    if (!attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase))
+                    if (!attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase) && attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase))
                     {
-                        // One of the two area fields must already be in attributes, or the indexer
-                        // throws KeyNotFoundException. The missing one is derived with 1 acre =
+                        // If neither area field is in attributes, neither is added. The missing
+                        // one is derived with 1 acre =
                         // 0.404686 ha, so 2.5 acres gives 1.011715 ha. If both are present,
                         // neither is recalculated.
                         double hectar = Convert.ToDouble(attributes[FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase]) * 0.404686;
@@ -372,7 +372,7 @@ public partial class SiteVisitTreatment : ContentPage
                         double Number = double.Parse(hectar.ToString(), System.Globalization.NumberStyles.Any);
                         attributes.Add(FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase, Number);
                     }
-                    else if (!attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase))
+                    else if (!attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase) && attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase))
                     {
                         // Inverse of the acre conversion: 1 ha / 0.404686 gives about 2.47105
                         // acres.
