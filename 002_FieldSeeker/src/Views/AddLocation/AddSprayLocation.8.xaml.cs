@@ -133,7 +133,7 @@ public partial class AddSprayLocation : ContentPage
                         // Date fields set the shared date format from the popup field's format.
                         if ((item.FieldType.ToString() == FieldType.Date.ToString()))
                         {
-                            if (objPopupFields[0] != null)
+                            if (objPopupFields.Count > 0 && objPopupFields[0] != null)
                             {
                                 Esri.ArcGISRuntime.Mapping.Popups.PopupFieldFormat objfieldFormate = objPopupFields[0].Format;
                                 //config time

@@ -158,7 +158,7 @@ public partial class QAMosquitoInspection : ContentPage
                                 // this field's picker is built further down. A later date field
                                 // resets it, so each picker must be created in the same pass as
                                 // its format. When the popup field has no Format, null is passed.
-                                if (objPopupFieldList[0] != null)
+                                if (objPopupFieldList.Count > 0 && objPopupFieldList[0] != null)
                                 {
                                     EsriDateFormat.CreateDateFormat(objPopupFieldList[0].Format?.DateFormat
                                         .ToString());

@@ -232,6 +232,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
             #region dynamic form creation process
 
 
+            bool requiredFieldsAlertQueued = false;
             foreach (var item in concatenated)
             {
                 // ClassId format is Name-FieldType-IsNullable, with IsEditable appended below.
@@ -264,7 +265,7 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                     // generated control is read-only.
                     IsEditable = isEditSiteVisit ? IsEditable : false;
                     fieldExtraProperty = fieldExtraProperty + "-" + IsEditable.ToString();
-                    if (item.FieldType.ToString() == FieldType.Date.ToString())
+                    if (item.FieldType.ToString() == FieldType.Date.ToString() && listPopupFields.Count > 0)
                     {
                         // The date format is set globally on EsriDateFormat just before this
                         // field's control is built. The TimeFormatType check for this field
@@ -278,10 +279,11 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                 int Length = item.Length;
                 string FieldLabel = listPopupFields.Count > 0 ? listPopupFields?[0]?.Label : item.Alias;
                 var dropdown = item.Domain;
-                // A required sample field hidden in the popup makes the page alert and close. The
-                // loop still continues building the remaining controls.
-                if ((!isPopField) && AppSetting.RequiredSampleFieldList.Contains(item.Name))
+                // A required sample field hidden in the popup makes the page alert and close once.
+                // The loop still continues building the remaining controls.
+                if ((!isPopField) && AppSetting.RequiredSampleFieldList.Contains(item.Name) && !requiredFieldsAlertQueued)
                 {
+                    requiredFieldsAlertQueued = true;
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         this.DisplayAlert("Info!", "Some required fields are not displayed!", "OK");

@@ -268,6 +268,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
             // Popup fields with no matching layer field are skipped. When several layer fields
             // share a name, the first one in alias order is used.
+            bool requiredFieldsAlertQueued = false;
             foreach (var items in newOrderList)
             {
                 var ObjFieldWhere = lstFields.Where(x => x.Name == items.FieldName).ToList();
@@ -321,12 +322,13 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
                 //Check if it has domain or not
                 var domain = item.Domain;
-                // A required field hidden by the popup queues an alert and a page pop, but the
-                // loop keeps building the remaining controls.
+                // A required field hidden by the popup queues an alert and a page pop once, and
+                // the loop keeps building the remaining controls.
                 if (!isVisible)
                 {
-                    if (AppSetting.RequiredInspectionFieldList.Contains(item.Name))
+                    if (AppSetting.RequiredInspectionFieldList.Contains(item.Name) && !requiredFieldsAlertQueued)
                     {
+                        requiredFieldsAlertQueued = true;
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
                             DisplayAlert("Info!", "Some required fields are not displayed!", "OK");

@@ -90,7 +90,7 @@ public partial class SiteVisitTreatment : ContentPage
             // popup [B, A] with layer [A, B, C] gives C, B, A.
             layerFields = layerFields.OrderBy(x => ObjPopupDefination.Fields.ToList().FindIndex(p => p.FieldName.ToLower() == x.Name.ToLower())).ToList();
 
-            List<PopupField> popupFields = null;
+            List<PopupField> popupFields = new List<PopupField>();
 
             // One list serves every picker on the form. Entries are told apart only by PickerType,
             // so two fields with the same fieldKey would mix their entries.
@@ -168,6 +168,7 @@ public partial class SiteVisitTreatment : ContentPage
                 MainFormLayout.Children.Add(rightBody);
             }
 
+            bool requiredFieldsAlertQueued = false;
             foreach (var item in layerFields)
             {
                 var layerFieldType = item.FieldType;
@@ -200,7 +201,7 @@ public partial class SiteVisitTreatment : ContentPage
                     // part is shown.
                     if (layerFieldType.ToString() == FieldType.Date.ToString())
                     {
-                        EsriDateFormat.CreateDateFormat(popupFields[0].Format?.DateFormat.ToString());
+                        EsriDateFormat.CreateDateFormat(popupFields.Count > 0 ? popupFields[0].Format?.DateFormat.ToString() : null);
                     }
                 }
                 bool isNullable = item.IsNullable;
@@ -211,9 +212,10 @@ public partial class SiteVisitTreatment : ContentPage
                 var domain = item.Domain;
 
                 // The alert and pop are only queued. The loop keeps building the form, and one
-                // alert is queued for each hidden required field.
-                if(!isVisible && AppSetting.RequiredTreatmentFieldList.Contains(item.Name))
+                // alert is queued for the first hidden required field.
+                if(!isVisible && AppSetting.RequiredTreatmentFieldList.Contains(item.Name) && !requiredFieldsAlertQueued)
                 {
+                    requiredFieldsAlertQueued = true;
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         DisplayAlert("Info!", "Some required fields are not displayed!", "OK");
