@@ -284,7 +284,7 @@ public partial class AddSetExpressionPage : ContentPage
         // succeeds.
         if (addSetExpressionViewModel.NotVisibleQueryModels.Count > 0)
         {
-            addSetExpressionViewModel.QueryModels.AddRange(addSetExpressionViewModel.NotVisibleQueryModels);
+            addSetExpressionViewModel.QueryModels.AddRange(addSetExpressionViewModel.NotVisibleQueryModels.Where(m => !addSetExpressionViewModel.QueryModels.Contains(m)).ToList());
         }
         var queryModelCollection = CustomQueryModel == null ? addSetExpressionViewModel.QueryModels : CustomQueryModel.QueryModelsCollection;
 
@@ -454,7 +454,8 @@ public partial class AddSetExpressionPage : ContentPage
             // DateTime.Parse throws FormatException if the placeholder is not a date. This handler
             // has no try block, so the exception is not caught here.
             DateTime selectedText = DateTime.Parse(customPicker.Placeholder);
-            DateTime.TryParseExact(customPicker.Text, "dd-MM-yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out selectedText);
+            if (DateTime.TryParseExact(customPicker.Text, "dd-MM-yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime typedDate))
+                selectedText = typedDate;
             addSetExpressionViewModel.dateField1Value = selectedText.Date;
             addSetExpressionViewModel.AssignSelectedItem(item, null);
         }
@@ -518,7 +519,8 @@ public partial class AddSetExpressionPage : ContentPage
             }
 
             DateTime selectedText = DateTime.Parse(customPicker.Placeholder);
-            DateTime.TryParseExact(customPicker.Text, "dd-MM-yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out selectedText);
+            if (DateTime.TryParseExact(customPicker.Text, "dd-MM-yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime typedDate))
+                selectedText = typedDate;
             addSetExpressionViewModel.dateField2Value = selectedText.Date;
             addSetExpressionViewModel.AssignSelectedItem(item, null);
         }
