@@ -63,6 +63,9 @@ public partial class CustomSearchPage : ContentPage
     public CustomSearchPage()
     {
         this.InitializeComponent();
+        // The view model reads the map's layers at once, so a map is needed here too.
+        this.MainMap = WebMapModel.OnlineWebmap ?? new Esri.ArcGISRuntime.Mapping.Map();
+        this.BindingContext = this.customSearchViewModel = new CustomSearchViewModel(this.MainMap, this.QueryResult, this.layerPicker);
         this.customSearchViewModel.TitleLableContent = "Search";
         this.customSearchViewModel.IsIconVisible = false;
         this.customSearchViewModel.IsActionButtonVisible = false;
@@ -263,6 +266,13 @@ public partial class CustomSearchPage : ContentPage
                     {
                         FeatureLayer = FeatureLayer + "," + layer;
                     }
+                }
+
+                if (!this.LayerList.Contains(loc))
+                {
+                    this.QueryResult.Remove(this.objLabel.Text + "Location");
+                    this.customSearchViewModel.QueryResult = this.QueryResult;
+                    return;
                 }
 
                 // Only the table of the tapped tile is queried here. Results for other area types
