@@ -26,6 +26,8 @@ public partial class SearchTabbedPage : TabbedPage
         Children.Add(customSearchPage);
 
         SelectedTabItemIndex = selectedIndex;
+        if (selectedIndex >= 0 && selectedIndex < Children.Count)
+            CurrentPage = Children[selectedIndex];
     }
 
     protected override void OnAppearing()
