@@ -533,7 +533,7 @@ public partial class AcceptedService : ContentPage
         // becomes null.
         if (!ObjAttributesValueDictionary.ContainsKey("FeatureGeometry"))
         {
-            ObjAttributesValueDictionary.Add("FeatureGeometry", ObjAttributesValueDictionary["FeatureGeometry"] as Esri.ArcGISRuntime.Geometry.Geometry);
+            ObjAttributesValueDictionary.Add("FeatureGeometry", null);
         }
         else
         {
