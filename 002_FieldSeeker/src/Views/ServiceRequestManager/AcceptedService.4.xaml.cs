@@ -210,7 +210,8 @@ namespace FieldSeeker.Views.ServiceRequestManager
                             {
                                 foreach (var item in DeleteImageList)
                                 {
-                                    var AttachmentToDelete = AttachmentResultresult.Where(X => X.Name == item);
+                                    string SavedName = AppSetting.Layers.MosquitoInspection + "-" + item.Replace(":", "");
+                                    var AttachmentToDelete = AttachmentResultresult.Where(X => X.Name == item || X.Name == SavedName || X.Name?.StartsWith(SavedName + ".") == true);
                                     await FeaturesInfo.DeleteAttachmentsAsync(AttachmentToDelete);
                                 }
                             }
@@ -306,7 +307,8 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         {
                             foreach (var item in DeleteImageList)
                             {
-                                var AttachmentToDelete = AttachmentResultresult.Where(X => X.Name == item);
+                                string SavedName = AppSetting.Layers.MosquitoInspection + "-" + item.Replace(":", "");
+                                var AttachmentToDelete = AttachmentResultresult.Where(X => X.Name == item || X.Name == SavedName || X.Name?.StartsWith(SavedName + ".") == true);
                                 await FeaturesInfo.DeleteAttachmentsAsync(AttachmentToDelete);
                             }
                         }
