@@ -70,18 +70,12 @@ public partial class AcceptedService : ContentPage
             ObjAttributesValueDictionary = AttributesValueDictionary;
             IsNavigation = true;
             MainFormLayout = MainFormStackLayout;
-            // BindForm is async void and is not awaited, so the constructor goes on before every
-            // control exists.
-            BindForm();
             Title = "Accepted Service Requests";
+            // IsAttached reads the attachment capability, then builds the form and loads attachments.
             IsAttached();
             InitializeCodedDomainValue();
             // Each time the page appears, this may offer the Field Rectified prompt.
             Appearing += AfterSavedSiteRequest;
-            if (IsAttachment)
-            {
-                getAttachmentFiles();
-            }
         }
         catch (Exception ex)
         {
@@ -95,9 +89,14 @@ public partial class AcceptedService : ContentPage
     private Label objLabel;
     private   async void IsAttached()
     {
-        // Stores whether the ServiceRequest layer supports attachments. The constructor checks
-        // this flag before loading attachment files.
+        // Stores whether the ServiceRequest layer supports attachments, then builds the form and
+        // loads attachment files when supported.
         IsAttachment = await Common.GetLayerAttachmnetCapability(AppSetting.Layers.ServiceRequest);
+        await CreateFeaturesForm();
+        if (IsAttachment)
+        {
+            getAttachmentFiles();
+        }
     }
     private FeatureLayer SelectedFeatureLayer;
     private async void getAttachmentFiles()
@@ -127,9 +126,9 @@ public partial class AcceptedService : ContentPage
             }
             foreach (Feature row in SelectedServiceAttachments)
             {
-                var AttachmentsResult = ((ArcGISFeature)row).GetAttachmentsAsync();
+                var AttachmentsResult = await ((ArcGISFeature)row).GetAttachmentsAsync();
                 var ObjImageStreamDictionary = new Dictionary<string, MemoryStream>();
-                foreach (Attachment item in AttachmentsResult.Result)
+                foreach (Attachment item in AttachmentsResult)
                 {
                     // Only these content types are loaded; others are skipped. Contains is
                     // case-sensitive, which is why both "application/PDF" and "application/pdf"
@@ -148,9 +147,8 @@ public partial class AcceptedService : ContentPage
                             // that name wins.
                             if (!ObjImageStreamDictionary.ContainsKey(item.Name))
                             {
-                                // The "as" cast stores null when GetDataAsync returns a stream
-                                // that is not a MemoryStream.
-                                ObjImageStreamDictionary.Add(item.Name, fullImage as MemoryStream);
+                                // The data is copied into a MemoryStream that outlives this block.
+                                ObjImageStreamDictionary.Add(item.Name, await Common.CopyToMemoryStream(fullImage));
                             }
                         }
                     }
@@ -376,7 +374,7 @@ public partial class AcceptedService : ContentPage
                                         var h = ObjEntryField.Text.IndexOf("on", StringComparison.Ordinal);
                                         if (h > 0)
                                         {
-                                            Hie = ObjEntryField.Text.Substring(0, h + 3);
+                                            Hie = ObjEntryField.Text.Substring(0, Math.Min(h + 3, ObjEntryField.Text.Length));
                                         }
                                         var bb = ObjEntryField.Text.IndexOf("by", StringComparison.Ordinal);
                                         if (bb > 0)
