@@ -336,6 +336,11 @@ namespace FieldSeeker.Views.ServiceRequestManager
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                DisplayLoading(false);
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    DisplayAlert("Error!", "Unable to load the service request form", "OK");
+                });
             }
         }
     }
