@@ -121,15 +121,6 @@ public partial class FieldRFService : ContentPage
             else
             this.Title = "Field Rectified Service Requests";
             IsAttach();
-            // When this setting is on, attachments stay off whatever the layer reports.
-            if(AppSetting.EnterpriseAttachmentVisibility)
-            {
-                IsAttachment = false;
-            }
-            if(IsAttachment)
-            {
-                getAttachmentFiles();
-            }
         }
         catch (Exception ex)
         {
@@ -200,12 +191,21 @@ public partial class FieldRFService : ContentPage
     }
 
     /// <summary>
-    /// Asks whether the ServiceRequest layer supports attachments and stores the answer in
-    /// IsAttachment when the query completes.
+    /// Asks whether the ServiceRequest layer supports attachments, stores the answer in
+    /// IsAttachment when the query completes, then loads the attachments.
     /// </summary>
     private async void IsAttach()
     {
         IsAttachment = await FieldSeekerMAUI.Helpers.Common.GetLayerAttachmnetCapability(AppSetting.Layers.ServiceRequest);
+        // When this setting is on, attachments stay off whatever the layer reports.
+        if(AppSetting.EnterpriseAttachmentVisibility)
+        {
+            IsAttachment = false;
+        }
+        if(IsAttachment)
+        {
+            getAttachmentFiles();
+        }
     }
 
     /// <summary>
@@ -231,9 +231,9 @@ public partial class FieldRFService : ContentPage
             foreach (Feature feature in SelectedResult)
             {
                 ArcGISFeature arcGISFeature = feature as ArcGISFeature;
-                var collection = arcGISFeature.GetAttachmentsAsync();
+                var collection = await arcGISFeature.GetAttachmentsAsync();
                 Dictionary<string, MemoryStream> ObjImageStreamDictionaryList = new Dictionary<string, MemoryStream>();
-                foreach (Attachment attachment in collection.Result)
+                foreach (Attachment attachment in collection)
                 {
                     // string.Contains is case-sensitive, which is why both "application/PDF" and
                     // "application/pdf" are listed.
@@ -249,7 +249,7 @@ public partial class FieldRFService : ContentPage
                             // later ones are dropped.
                             if(!ObjImageStreamDictionaryList.ContainsKey(attachment.Name))
                             {
-                                ObjImageStreamDictionaryList.Add(attachment.Name, AttachmentStream as MemoryStream);
+                                ObjImageStreamDictionaryList.Add(attachment.Name, await Common.CopyToMemoryStream(AttachmentStream));
                             }                                        
                                 
                         }
@@ -446,7 +446,7 @@ public partial class FieldRFService : ContentPage
                                     int Ind = tempentry.Text.IndexOf("on", StringComparison.Ordinal);
                                     if (Ind > 0)
                                     {
-                                        requestprogramactions = tempentry.Text.Substring(0, Ind + 3);
+                                        requestprogramactions = tempentry.Text.Substring(0, Math.Min(Ind + 3, tempentry.Text.Length));
                                     }
 
                                     int ind2 = tempentry.Text.IndexOf("by", StringComparison.Ordinal);
