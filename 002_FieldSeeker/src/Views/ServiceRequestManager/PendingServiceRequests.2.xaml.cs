@@ -378,6 +378,7 @@ public partial class PendingServiceRequests : ContentPage
                             await DisplayAlert("Info!", "Request Accepted Successfully".ToString(), "OK");
                             BottomMenuType = AppConstant.BottomMenuType.ServiceRequestAcceptedMenu.ToString();
                             SetImageCount();
+                            DisplayLoading(false);
                             return;
                         }
                         else if (AppConstant.MessageType.Rejected.ToString() == TypeMessage)
