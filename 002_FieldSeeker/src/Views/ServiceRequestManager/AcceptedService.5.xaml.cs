@@ -302,7 +302,7 @@ public partial class AcceptedService : ContentPage
             ArcGISFeature zsloFeature = objAttributesDictionary["SelectedArcGISFeature"] as ArcGISFeature;
             ObjModalInformation.SelectedArcGISFeature = zsloFeature;
         }
-        else if (objAttributesDictionary.ContainsKey("SelectedFeatureLayer"))
+        else if (objAttributesDictionary.ContainsKey("SelectedFeatureLayer") && objAttributesDictionary.ContainsKey(AppSetting.Field.ObjectId))
         {
             if (objAttributesDictionary["SelectedFeatureLayer"] != null)
             {

@@ -189,7 +189,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                 ObjModalInformation.SelectedArcGISFeature = objAttributesDictionary["SelectedArcGISFeature"] as ArcGISFeature;
             }
 
-            else if (objAttributesDictionary.ContainsKey("SelectedFeatureLayer") && objAttributesDictionary["SelectedFeatureLayer"] != null)
+            else if (objAttributesDictionary.ContainsKey("SelectedFeatureLayer") && objAttributesDictionary["SelectedFeatureLayer"] != null && objAttributesDictionary.ContainsKey(AppSetting.Field.ObjectId))
             {
 
                 QueryParameters queryParams = new QueryParameters();
