@@ -244,7 +244,7 @@ public partial class AddNewLocation : ContentPage
                                     // ignored, since the checks need a position above 0.
                                     var newtext = objCustomEntryField.Text.IndexOf("on", StringComparison.Ordinal);
                                     if (newtext > 0)
-                                        first = objCustomEntryField.Text.Substring(0, newtext + 3);
+                                        first = objCustomEntryField.Text.Substring(0, Math.Min(newtext + 3, objCustomEntryField.Text.Length));
 
                                     newtext = objCustomEntryField.Text.IndexOf("by", StringComparison.Ordinal);
                                     if (newtext > 0)

@@ -132,13 +132,6 @@ public partial class PendingServiceRequests : ContentPage
             // Appearing fires every time the page is shown again, not only the first time. The
             // handler relies on AppPreFillData.IsLoadFirstTime to prompt just once.
             this.Appearing += AfterSavedSiteRequest;
-
-            // IsAttachment is set by IsAttached, which is async void. Here it holds the capability
-            // result only if that lookup has already completed.
-            if (IsAttachment)
-            {
-                getAttachmentFiles();
-            }
         }
         catch (Exception ex)
         {
@@ -149,11 +142,15 @@ public partial class PendingServiceRequests : ContentPage
 
     /// <summary>
     /// The caller cannot await this, so IsAttachment changes whenever the capability query
-    /// finishes.
+    /// finishes, and the attachments are loaded then.
     /// </summary>
     private async void IsAttached()
     {
         IsAttachment = await FieldSeekerMAUI.Helpers.Common.GetLayerAttachmnetCapability(AppSetting.Layers.ServiceRequest);
+        if (IsAttachment)
+        {
+            getAttachmentFiles();
+        }
     }
 
     private async void getAttachmentFiles()
@@ -173,10 +170,10 @@ public partial class PendingServiceRequests : ContentPage
                 FeatureQueryResult items = await geoMyGeotable.QueryFeaturesAsync(queryParams);
                 foreach (Esri.ArcGISRuntime.Data.Feature item in items)
                 {
-                    Task<IReadOnlyList<Attachment>> _valueDomainOperation = ((ArcGISFeature)item).GetAttachmentsAsync();
+                    IReadOnlyList<Attachment> _valueDomainOperation = await ((ArcGISFeature)item).GetAttachmentsAsync();
                     Dictionary<string, MemoryStream> ObjImageStreamDictionaryList = new Dictionary<string, MemoryStream>();
 
-                    foreach (Attachment attachment in _valueDomainOperation.Result)
+                    foreach (Attachment attachment in _valueDomainOperation)
                     {
                         // The matching is a case-sensitive Contains, which is why PDF appears in
                         // both cases. "text/" accepts every text subtype. Attachments of any other
@@ -189,7 +186,7 @@ public partial class PendingServiceRequests : ContentPage
                                 // When two attachments share a name, only the first one is kept.
                                 if (!ObjImageStreamDictionaryList.ContainsKey(attachment.Name))
                                 {
-                                    ObjImageStreamDictionaryList.Add(attachment.Name, stream as MemoryStream);
+                                    ObjImageStreamDictionaryList.Add(attachment.Name, await Common.CopyToMemoryStream(stream));
                                 }
                             }
                         }
@@ -212,9 +209,9 @@ public partial class PendingServiceRequests : ContentPage
 
                 foreach (Esri.ArcGISRuntime.Data.Feature item in selectedFeatures)
                 {
-                    Task<IReadOnlyList<Attachment>> _valueDomainOperation = ((ArcGISFeature)item).GetAttachmentsAsync();
+                    IReadOnlyList<Attachment> _valueDomainOperation = await ((ArcGISFeature)item).GetAttachmentsAsync();
                     Dictionary<string, MemoryStream> ObjImageStreamDictionaryList = new Dictionary<string, MemoryStream>();
-                    foreach (Attachment attachment in _valueDomainOperation.Result)
+                    foreach (Attachment attachment in _valueDomainOperation)
                     {
                         if (attachment.ContentType.Contains("image/") || attachment.ContentType.Contains("application/PDF") || attachment.ContentType.Contains("application/pdf") || attachment.ContentType.Contains("video/mp4") || attachment.ContentType.Contains("application/msword") ||
                         attachment.ContentType.Contains("application/vnd.ms-excel") || attachment.ContentType.Contains("application/octet-stream") || attachment.ContentType.Contains("text/") || attachment.ContentType.Contains("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") || attachment.ContentType.Contains("application/vnd.openxmlformats-officedocument.wordprocessingml.document"))
@@ -223,7 +220,7 @@ public partial class PendingServiceRequests : ContentPage
                             {
                                 if (!ObjImageStreamDictionaryList.ContainsKey(attachment.Name))
                                 {
-                                    ObjImageStreamDictionaryList.Add(attachment.Name, stream as MemoryStream);
+                                    ObjImageStreamDictionaryList.Add(attachment.Name, await Common.CopyToMemoryStream(stream));
                                 }
                             }
                         }
@@ -450,7 +447,7 @@ public partial class PendingServiceRequests : ContentPage
                                     int IndexOfOnCharecter = ObjCustomEntryField.Text.IndexOf("on", StringComparison.Ordinal);
                                     if (IndexOfOnCharecter > 0)
                                     {
-                                        ObjTreatedOn = ObjCustomEntryField.Text.Substring(0, IndexOfOnCharecter + 3);
+                                        ObjTreatedOn = ObjCustomEntryField.Text.Substring(0, Math.Min(IndexOfOnCharecter + 3, ObjCustomEntryField.Text.Length));
                                     }
                                     int IndexOfBy = ObjCustomEntryField.Text.IndexOf("by", StringComparison.Ordinal);
                                     if (IndexOfBy > 0)
