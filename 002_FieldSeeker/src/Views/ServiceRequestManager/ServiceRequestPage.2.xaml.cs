@@ -222,9 +222,9 @@ namespace FieldSeeker.Views.ServiceRequestManager
 
                 // Now fetch the current SelectedItem
                 string selectedString = e.CurrentSelection.ToString();
-                // The selection is read as a string. When nothing is selected, or the item is not
-                // a string, the result is null and TappedItem stays "Open".
-                var firstItem = e.CurrentSelection.FirstOrDefault() as string; //fetching currentItem
+                // The status is read from the selected SRList. When nothing is selected, or the item
+                // is not an SRList, the result is null and TappedItem stays "Open".
+                var firstItem = (e.CurrentSelection.FirstOrDefault() as SRList)?.SRStatus; //fetching currentItem
                 if (firstItem != null)
                 {
                     TappedItem = firstItem;
@@ -579,6 +579,12 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         listViewFeatures.ItemsSource = null;
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesRectifiedRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesRectifiedRequests.Count.ToString();
+                    }
+                    else if (AppSetting.StatusTitle == "Closed")
+                    {
+                        listViewFeatures.ItemsSource = null;
+                        listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesClosedRequests;
+                        lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesClosedRequests.Count.ToString();
                     }
                     else
                     {
