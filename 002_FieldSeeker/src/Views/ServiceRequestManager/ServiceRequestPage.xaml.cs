@@ -209,7 +209,14 @@ public partial class ServiceRequestPage : ContentPage
             // values.
             if (!AppSetting.IsOffline)
             {
-                _ComplaintInspectorsDatas = (await (await FieldSeekerMAUI.Helpers.Common.GetServiceFeatureTableByName(AppSetting.Layers.PointLocation, ObjMap)).QueryFeaturesAsync(QParameters, Esri.ArcGISRuntime.Data.QueryFeatureFields.LoadAll)).ToList();
+                try
+                {
+                    _ComplaintInspectorsDatas = (await (await FieldSeekerMAUI.Helpers.Common.GetServiceFeatureTableByName(AppSetting.Layers.PointLocation, ObjMap)).QueryFeaturesAsync(QParameters, Esri.ArcGISRuntime.Data.QueryFeatureFields.LoadAll)).ToList();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                }
                 if (_ComplaintInspectorsDatas.Count > 0)
                 {
                     AppSetting.locationSR = "ServiceRequest";
@@ -320,10 +327,10 @@ public partial class ServiceRequestPage : ContentPage
             // given; null loads all of them.
             var ObjData = await serviceRequestPageViewModel.GetServiceRequestAllDataList(null, true, Objectid);
             await serviceRequestPageViewModel.BindData(ObjData, false);
-            // && binds tighter than ||. Binding happens when there are open requests or when an SR
-            // number was given. With zero open requests and no SR number, nothing is bound and the
-            // count stays "0".
-            if (serviceRequestPageViewModel.FeatureAttributesOpenRequests != null && serviceRequestPageViewModel.FeatureAttributesOpenRequests.Count > 0 || !string.IsNullOrEmpty(Objectid))
+            // && binds tighter than ||. Binding happens when there are open requests, when an SR
+            // number was given or when a status was given. With zero open requests, no SR number
+            // and no status, nothing is bound and the count stays "0".
+            if (serviceRequestPageViewModel.FeatureAttributesOpenRequests != null && serviceRequestPageViewModel.FeatureAttributesOpenRequests.Count > 0 || !string.IsNullOrEmpty(Objectid) || !string.IsNullOrEmpty(Status))
             {
                 listViewFeatures.ItemsSource = null;
                 if (!string.IsNullOrEmpty(Objectid))
@@ -335,26 +342,31 @@ public partial class ServiceRequestPage : ContentPage
                     // throws here and ends in the catch below.
                     if (ObjData[0].STATUS == "Open")
                     {
+                        AppSetting.StatusTitle = "Open";
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesOpenRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesOpenRequests.Count.ToString();
                     }
                     else if (ObjData[0].STATUS == "Assigned")
                     {
+                        AppSetting.StatusTitle = "Assigned";
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesAssignedRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesAssignedRequests.Count.ToString();
                     }
                     else if (ObjData[0].STATUS == "Closed")
                     {
+                        AppSetting.StatusTitle = "Closed";
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesClosedRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesClosedRequests.Count.ToString();
                     }
                     else if (ObjData[0].STATUS == "Rejected")
                     {
+                        AppSetting.StatusTitle = "Rejected";
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesRejectedRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesRejectedRequests.Count.ToString();
                     }
                     else if (ObjData[0].STATUS == "Rectified" || ObjData[0].STATUS == "FieldRectified")
                     {
+                        AppSetting.StatusTitle = "Rectified";
                         listViewFeatures.ItemsSource = serviceRequestPageViewModel.FeatureAttributesRectifiedRequests;
                         lblTotalCountValue.Text = serviceRequestPageViewModel.FeatureAttributesRectifiedRequests.Count.ToString();
                     }
@@ -397,6 +409,7 @@ public partial class ServiceRequestPage : ContentPage
             }
             else
             {
+                serviceRequestPageViewModel.IsBusy = false;
                 return;
             }
           
