@@ -125,11 +125,11 @@ public partial class StormDrainTreatment : ContentView
                         webmapViewModel.IsBusy = false;
                         return;
                     }
-                    if (TxtTreatArea.Text != null && TxtQuantity.Text != string.Empty)
+                    if (TxtTreatArea.Text != null && TxtTreatArea.Text != string.Empty)
                     {
                         webmapViewModel.TreatArea = TxtTreatArea.Text.ToString();
                     }
-                    else if (string.IsNullOrEmpty(TxtQuantity.Text) && webmapViewModel.StormDrainType == "TreatmentGroup")
+                    else if (string.IsNullOrEmpty(TxtTreatArea.Text))
                     {
                         LblAlert.IsVisible = true;
                         LblAlert.Text = "Please Enter Treat area.";
@@ -368,13 +368,13 @@ public partial class StormDrainTreatment : ContentView
                         webmapViewModel.IsBusy = false;
                         return;
                     }
-                    if ((TxtTreatArea.Text != null && FirstProductQuantity.Text != string.Empty) || (TxtTreatArea.Text != null && SecondProductQuantity.Text != string.Empty))
+                    if (TxtTreatArea.Text != null && TxtTreatArea.Text != string.Empty)
                     {
                         webmapViewModel.TreatArea = TxtTreatArea.Text.ToString();
                     }
                     else
                     {
-                        if (string.IsNullOrEmpty(FirstProductQuantity.Text) && webmapViewModel.StormDrainType == "TreatmentGroup")
+                        if (string.IsNullOrEmpty(TxtTreatArea.Text))
                         {
                             LblAlert.IsVisible = true;
                             LblAlert.Text = "Please Enter Treat area.";
