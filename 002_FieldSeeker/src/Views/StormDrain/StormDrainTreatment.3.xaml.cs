@@ -22,7 +22,7 @@ namespace FieldSeeker.Views.StormDrain
         /// Each control's ClassId is read as "name-type-flag": the name is the attribute key, the
         /// type picks the conversion, and a flag of "False" marks the field as required. A null
         /// return means an alert was already shown and the save should stop. An exception is
-        /// tracked, and the map gathered up to that point is returned.
+        /// tracked, an alert is shown, and null is returned.
         /// </summary>
         private async Task<Dictionary<string, object>> GetFeatureAttributeData()
         {
@@ -33,7 +33,7 @@ namespace FieldSeeker.Views.StormDrain
                 if (TreatmentStack != null)
                 {
                     // Field names must be unique across the stack. Dictionary.Add throws on a
-                    // repeated key, and the catch below then returns the partial map.
+                    // repeated key, and the catch below then returns null.
                     foreach (var element in TreatmentStack.Children)
                     {
                         switch (element.GetType().Name)
@@ -259,6 +259,8 @@ namespace FieldSeeker.Views.StormDrain
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await Application.Current.MainPage.DisplayAlert("Info!", "Please check the entered details.", "OK");
+                return null;
             }
             return objAttributes;
         }
