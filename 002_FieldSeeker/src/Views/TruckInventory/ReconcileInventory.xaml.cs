@@ -5,6 +5,7 @@ using ArcGISFeature = Esri.ArcGISRuntime.Data.ArcGISFeature;
 using Esri.ArcGISRuntime.Data;
 using Microsoft.AppCenter.Crashes;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace FieldSeeker.Views.TruckInventory;
 
@@ -843,6 +844,8 @@ public partial class ReconcileInventory : ContentPage
             // runtime type name, so it matches Border itself and not a class derived from it.
             var parenChildren = DyanamicStack.Children.Where(x => x.GetType().Name.ToLower() == "border" && x.AutomationId == "productborder").ToList();
             var quantityonHand = string.Empty;
+            ReconcileTransactionsList.Clear();
+            counter = 0;
             foreach (var uiItem in parenChildren)
             {
                 var productValue = string.Empty;
@@ -964,14 +967,14 @@ public partial class ReconcileInventory : ContentPage
                             {
                                 // This text already passed the quantity regex, so it is digits
                                 // with at most one '.' and no sign.
-                                var quantityValue = Convert.ToDouble(TransactionData.ProductUnitsOnHand);
+                                var quantityValue = Convert.ToDouble(TransactionData.ProductUnitsOnHand, CultureInfo.InvariantCulture);
                                 FeaturesInfo.Attributes[AppSetting.Field.QTY] = quantityValue;
                             }
                             // The starting balance is the Inventory Quantity shown on the card,
                             // and the ending balance is the counted quantity. Empty inventory text
                             // would throw a FormatException here.
                             tempStartingBalance = Convert.ToDouble(TransactionData.ProductInventoryQuantity);
-                            tempEndingBalance =   Convert.ToDouble(TransactionData.ProductUnitsOnHand);
+                            tempEndingBalance =   Convert.ToDouble(TransactionData.ProductUnitsOnHand, CultureInfo.InvariantCulture);
                           
                             await ProductInventoryTable.UpdateFeatureAsync(FeaturesInfo);
 
@@ -1036,7 +1039,7 @@ public partial class ReconcileInventory : ContentPage
             // The difference is computed in decimal so two short decimal strings subtract exactly.
             // Counting 7.5 against an inventory of 10 logs -2.5; counting 12.25 against 10 logs
             // 2.25.
-            decimal _result = Convert.ToDecimal(TransactionData.ProductUnitsOnHand) - Convert.ToDecimal(TransactionData.ProductInventoryQuantity);
+            decimal _result = Convert.ToDecimal(TransactionData.ProductUnitsOnHand, CultureInfo.InvariantCulture) - Convert.ToDecimal(TransactionData.ProductInventoryQuantity);
             attributes.Add(AppSetting.Field.QTY, (double)_result); //Units on Hand - InventoryQuantity
             attributes.Add(AppSetting.Field.QTYUNIT, TransactionData.ProductUnit); //Unit
             attributes.Add(AppSetting.Field.INVLOC, AppSetting.VehicleName); //Vehicle
