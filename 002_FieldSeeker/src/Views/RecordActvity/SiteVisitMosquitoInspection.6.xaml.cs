@@ -193,12 +193,11 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                                         AttributeValue[AppSetting.Field.NEXTACTIONDATESCHEDULED] = null;
                                         objAttributesValueDictionary[AppSetting.Field.NEXTACTIONDATESCHEDULED] = null;
                                     }
-                                    else if (UtcNextDateTime.Date > today.Date)
+                                    else if (NextLocalDateTime.Date > today.Date)
                                     {
-                                        // The comparison is the UTC value's date against today's
-                                        // local date. At UTC-5, a date picked for today at 20:00
-                                        // becomes 01:00 UTC the next day, so it counts as future
-                                        // and gets NONE.
+                                        // The comparison is the chosen local date against today's
+                                        // local date, so only a later day counts as future and
+                                        // gets NONE.
                                         FeaturesInfo.Attributes[AppSetting.Field.Symbology] = "NONE";
                                         AttributeValue.Add(AppSetting.Field.Symbology, "NONE");
                                         ObjAttributesValueDictionary[AppSetting.Field.Symbology] = "NONE";
@@ -218,9 +217,12 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                                         // AttributeValue and the method returns on the first
                                         // matched feature, so ApplyEditsAsync is never reached.
                                         // FeatureTable is only assigned online, so this return
-                                        // must stay before UpdateFeatureAsync. INACTIVE and the
-                                        // ActionInUpperCase symbology are set only on the feature
-                                        // object and are not in AttributeValue.
+                                        // must stay before UpdateFeatureAsync. The symbology set on
+                                        // the feature object is copied into AttributeValue.
+                                        if (FeaturesInfo.Attributes.ContainsKey(AppSetting.Field.Symbology))
+                                        {
+                                            AttributeValue[AppSetting.Field.Symbology] = FeaturesInfo.Attributes[AppSetting.Field.Symbology];
+                                        }
                                         return await Common.EditFeature(Convert.ToInt32(objId), true, DeleteImageList, ObjImageFilePath,
                                         AttributeValue, LayerName, null);
                                     }
@@ -317,7 +319,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             {
                 selectedfeature.Attributes[item.Key] = item.Value;
             }
-            ServiceFeatureTable serviceFeatureTable = (ServiceFeatureTable)AppSetting.pointSymbFeatureLayer.FeatureTable;
+            ServiceFeatureTable serviceFeatureTable = AppSetting.pointSymbFeatureLayer.FeatureTable as ServiceFeatureTable;
             if (AppSetting.IsOffline)
             {
                 // Offline, only the changed fields in attriDic are sent, keyed by the feature's
