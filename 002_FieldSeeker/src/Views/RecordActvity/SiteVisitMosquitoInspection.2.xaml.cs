@@ -872,10 +872,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 							await Navigation.PushAsync(pageToPush);
 						};
 
-						// This tap recognizer is on layoutBorder, which holds every field, not
-						// just on the ADD NEW button. A tap on any part of the form that doesn't
-						// handle it itself opens the treatment location page.
-						layoutBorder.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(async () =>
+						// This tap recognizer is on the treatments count row, so tapping the
+						// count also opens the treatment location page.
+						http.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(async () =>
 					{
 						var pageToPush = InspectionPageNavigation.TreatmentLocation();
 						await Navigation.PushAsync(pageToPush);
@@ -1272,9 +1271,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
 		this.ObjAttributesValueDictionary = ObjAttributesValueDictionary;
 		StartDateTimePicker.DateValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.StartDateTimeKey]);
-		EndDateTimePicker.DateValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.StartDateTimeKey]);
+		EndDateTimePicker.DateValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.FinishDateTimeKey]);
 		StartDateTimePicker.TimeValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.StartDateTimeKey]).TimeOfDay;
-		EndDateTimePicker.TimeValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.StartDateTimeKey]).TimeOfDay;
+		EndDateTimePicker.TimeValue = Convert.ToDateTime(this.ObjAttributesValueDictionary[Common.Field.MosquitoInspectionInfo.FinishDateTimeKey]).TimeOfDay;
 
 		if (MainFormLayout != null)
 		{
@@ -1308,7 +1307,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
 						if (index == "cancelreasontype-date-true-true" || index == "nextactiondatescheduled-date-true-true")
 						{
-							if (Convert.ToString(this.ObjAttributesValueDictionary[((CustomDateTimePicker)item).ClassId.Split('-')[0]]) == null)
+							if (string.IsNullOrEmpty(Convert.ToString(this.ObjAttributesValueDictionary[((CustomDateTimePicker)item).ClassId.Split('-')[0]])))
 							{
 								((CustomDateTimePicker)item).DateIsNull = true;
 								((CustomDateTimePicker)item).DateIsNull = true;
@@ -1419,7 +1418,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 											{
 												((DateTimePickerWithRightAlignment)items).IsEnabled = IsEnable;
 											}
-											if (Convert.ToString(ObjAttributesValueDictionary[datePickerClassValue[0]]) == null)
+											if (string.IsNullOrEmpty(Convert.ToString(ObjAttributesValueDictionary[datePickerClassValue[0]])))
 											{
 
 												((DateTimePickerWithRightAlignment)items).IsChecked = true;
@@ -1470,9 +1469,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 								if (items.GetType().Name == "CustomPicker")
 								{
 									string[] customPickerValue = ((Element)items).ClassId.Split('-');
-									if (customPickerValue.Length > 2 && AppSetting.Field.IsEditableInInfoMode != customPickerValue[3].ToLower())
+									if (customPickerValue.Length > 3 && AppSetting.Field.IsEditableInInfoMode != customPickerValue[3].ToLower())
 									{
-										if (!Convert.ToBoolean(customPickerValue[4]))
+										if (!Convert.ToBoolean(customPickerValue[2]))
 										{
 											((CustomPicker)items).IsVisible = false;
 										}
@@ -1559,17 +1558,17 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 													((VisualElement)grdchild).BackgroundColor = Color.FromArgb("FFE5E7");
 												}
 											}
-											// With IsEnable, the matched grid goes through
-											// habitatType so the choice can be recorded. Otherwise
+											// With IsEnable, the matched grid's code is added to
+											// HabitatList so the choice is recorded. Otherwise
 											// only the colors change.
 											if (IsEnable)
 											{
-												habitatType(item, null);
+												HabitatList.Add(((Element)item).ClassId);
 												continue;
 											}
-											break;
+											continue;
 										}
-										break;
+										continue;
 									}
 								}
 							}
