@@ -230,6 +230,44 @@ namespace FieldSeeker.Tests
             Assert.Equal(DateTime.Today.AddDays(7), ((await Rows(AppSetting.Layers.PointLocation, "NAME = 'Lake Ivanhoe Ditch'")).Single().Attributes["NEXTACTIONDATESCHEDULED"] as DateTimeOffset?)?.LocalDateTime.Date);
         }
 
+        // Offline, a visit whose next inspection is due today marks its location ACTION in the area's copy.
+        [Fact]
+        public async Task AnOfflineSiteVisitDueTodayMarksItsLocationAction()
+        {
+            await PhoneHost.Main;
+            var name = "Pool " + Guid.NewGuid().ToString("N")[..6];
+            var points = await Drive.Table(AppSetting.Layers.PointLocation);
+            var pool = await Drive.Add(points, new Dictionary<string, object> { ["NAME"] = name, ["ZONE"] = "Zone 1", ["HABITAT"] = "Ditch", ["ACTIVE"] = 1, ["SYMBOLOGY"] = "NONE" }, new MapPoint(-81.376, 28.571, SpatialReferences.Wgs84));
+            try
+            {
+                await MapToolTests.DownloadZone1(await Drive.Dashboard());
+                await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+                Drive.Tap(Drive.Nav.CurrentPage, v => v.AutomationId == "Mainmap_Tapped");
+                var map = await Ui.Page<WebmapView>();
+                var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
+                Ui.All(map).OfType<Switch>().Single().IsToggled = false;
+                await Ui.WaitFor(() => AppSetting.IsOffline && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                // The pool tapped on the map, then its Activity button's Site Visit.
+                var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
+                var at = new MapPoint(-81.376, 28.571, SpatialReferences.Wgs84);
+                await view.SetViewpointCenterAsync(at, 2000);
+                view.OnGeoViewTapped(view.LocationToScreen(at));
+                PhoneHost.Answers.Enqueue("Site Visit");
+                await Ui.Call(await Ui.Page<AddNewLocation>(), "ActivityButton_Clicked", null, null);
+                var form = await Ui.Page<SiteVisitMosquitoInspection>();
+                await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
+                Input<CustomDateTimePicker>(form, "NEXTACTIONDATESCHEDULED-").DateValue = DateTime.Today;
+                await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+                var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.PointLocation, "Zone 1");
+                await Ui.WaitUntil(async () => (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "NAME = '" + name + "' AND SYMBOLOGY = 'ACTION'" })).Any(), "the location due in the area's copy");
+            }
+            finally
+            {
+                await Drive.Delete(points, new[] { pool });
+                if (Directory.Exists(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"))) Directory.Delete(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"), true);
+            }
+        }
+
         // J9 Add PTA both ways in one visit: a drawn one is stored in its zone when the map applies it and the visit opens again;
         // one from a nearby polygon takes the polygon's shape and is stored when the map shows again after the visit.
         [Fact]
