@@ -22,6 +22,8 @@ public partial class LayerManager : TabbedPage
     {
         InitializeComponent();
         SelectedTabItemIndex = SelectedIndex;
+        if (SelectedIndex >= 0 && SelectedIndex < Children.Count)
+            CurrentPage = Children[SelectedIndex];
     }
     
     protected override void OnAppearing()
