@@ -69,5 +69,39 @@ namespace FieldSeeker.Tests
             Assert.DoesNotContain((IEnumerable<FeatureAttributesHelper>)list.ItemsSource, r => r.ObjcetID.ToString() == elsewhere.GetAttributeValue("OBJECTID").ToString());
             await Drive.Delete(table, new[] { filed, elsewhere });
         }
+
+        // With no open request, the dashboard's Rejected tile still lists the rejected ones.
+        [Fact]
+        public async Task WithNoOpenRequestTheChosenStatusIsListed()
+        {
+            await PhoneHost.Main;
+            var table = await Drive.Table(AppSetting.Layers.ServiceRequest);
+            var open = (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "STATUS = 'Open'" })).ToList();
+            async Task SetStatus(string status)
+            {
+                foreach (var row in open)
+                {
+                    row.SetAttributeValue("STATUS", status);
+                    await table.UpdateFeatureAsync(row);
+                }
+                await table.ApplyEditsAsync();
+            }
+            var dashboard = await Drive.Dashboard();
+            await SetStatus("Closed");
+            var rejected = await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "3 Bay Rd", ["STATUS"] = "Rejected", ["ASSIGNEDTECH"] = AppSetting.FieldTech, ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
+            try
+            {
+                var tiles = await Ui.WaitFor(() => (Drive.All<CollectionView>(dashboard).First().ItemsSource as IEnumerable<SRList>)?.ToList(), "the dashboard tiles");
+                await Ui.Call(dashboard, "SRItems_Tapped", null, new TappedEventArgs(tiles.Single(t => t.SRStatus == "Rejected")));
+                var page = await Ui.Page<ServiceRequestPage>();
+                var list = Drive.All<CollectionView>(page).Single(c => c.AutomationId == "listViewFeatures");
+                await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.FirstOrDefault(r => r.ObjcetID.ToString() == rejected.GetAttributeValue("OBJECTID").ToString()), "the rejected request");
+            }
+            finally
+            {
+                await Drive.Delete(table, new[] { rejected });
+                await SetStatus("Open");
+            }
+        }
     }
 }
