@@ -103,5 +103,49 @@ namespace FieldSeeker.Tests
                 await SetStatus("Open");
             }
         }
+
+        // On an accepted request with a photo, a PDF added in the gallery is stored by Done; deleted there afterwards, the next
+        // Done removes it and keeps the photo.
+        [Fact]
+        public async Task AnAttachmentDeletedAfterItWasSavedIsRemoved()
+        {
+            await PhoneHost.Main;
+            Ui.Tap(await Drive.Dashboard(), "ServiceRequest");
+            var page = await Ui.Page<ServiceRequestPage>();
+            var model = (ServiceRequestPageViewModel)page.BindingContext;
+            await Ui.WaitFor(() => model.FeatureAttributesOpenRequests, "the open requests");
+            var table = await Common.GetWebMapTable(AppSetting.Layers.ServiceRequest) ?? await Common.GetServiceFeatureTableByName(AppSetting.Layers.ServiceRequest, null);
+            var filed = (ArcGISFeature)await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "5 Elm St", ["STATUS"] = "Open", ["ASSIGNEDTECH"] = "fieldtech", ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
+            await filed.AddAttachmentAsync("photo.png", "image/png", new byte[] { 1, 2, 3 });
+            var id = filed.GetAttributeValue("OBJECTID").ToString();
+            Ui.Tap(page, "imgReloadRequests");
+            var row = await Ui.WaitFor(() => model.FeatureAttributesOpenRequests?.FirstOrDefault(r => r.ObjcetID.ToString() == id), "the new request");
+            await Ui.Call(page, "ListView_ItemSelected", null, new TappedEventArgs(row));
+            Drive.Press(await Ui.Page<PendingServiceRequests>(), "AcceptButton");
+            var accepted = await Ui.Page<AcceptedService>();
+            await Ui.WaitFor(() => Ui.Field<Label>(accepted, "CountBtn").Text == "1", "the photo counted");
+            async Task<ContentPage> Gallery(int files)
+            {
+                Drive.Tap(accepted, v => ((v as Frame)?.Content as Image)?.Source is FileImageSource { File: "add_attach.png" });
+                var gallery = await Ui.WaitFor(() => Ui.Top is ContentPage { Title: "Image Gallery" } top ? top : null, "the gallery");
+                await Ui.WaitFor(() => Drive.All<ImageButton>(gallery).Count() == files, files + " files in the gallery");
+                return gallery;
+            }
+            async Task<IEnumerable<string>> Stored() => (await ((ArcGISFeature)(await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "OBJECTID = " + id })).Single()).GetAttachmentsAsync()).Select(a => a.Name);
+            var pdf = Path.Combine(Path.GetTempPath(), "fieldseeker-report.pdf");
+            File.WriteAllBytes(pdf, new byte[] { 37, 80, 68, 70 });
+            lock (PhoneHost.PickedFiles) PhoneHost.PickedFiles.Enqueue(pdf);
+            var gallery = await Gallery(1);
+            lock (PhoneHost.Answers) PhoneHost.Answers.Enqueue("Add PDF");
+            Drive.Press(gallery, "Add");
+            await Ui.WaitFor(() => Drive.All<ImageButton>(gallery).Count() == 2, "the PDF in the gallery");
+            Drive.Press(gallery, "Done");
+            await Ui.WaitUntil(async () => (await Stored()).Count() == 2 && Ui.Top == accepted, "the PDF stored");
+            gallery = await Gallery(2);
+            Drive.All<ImageButton>(gallery).Single(b => b.ClassId.EndsWith(".PDF")).SendClicked();
+            Drive.Press(gallery, "Done");
+            await Ui.WaitUntil(async () => (await Stored()).SequenceEqual(new[] { "photo.png" }), "only the photo kept");
+            await Drive.Delete(table, new[] { filed });
+        }
     }
 }
