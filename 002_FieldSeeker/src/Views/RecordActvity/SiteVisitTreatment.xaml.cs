@@ -228,6 +228,8 @@ public partial class SiteVisitTreatment : ContentPage
         catch (System.Exception ex)
         {
             Console.WriteLine(ex.ToString());
+            Crashes.TrackError(ex);
+            recordActivityViewModel.IsBusy = false;
         }
     }
 
