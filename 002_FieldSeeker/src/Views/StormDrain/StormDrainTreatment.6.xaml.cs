@@ -90,7 +90,7 @@ namespace FieldSeeker.Views.StormDrain
                             isVisible = popupDefaultField.Count > 0 ? popupDefaultField[0].IsVisible : false;
                             editable = popupDefaultField.Count > 0 ? popupDefaultField[0].IsEditable : false;
                             creatTextEditor = creatTextEditor + "-" + editable.ToString();
-                            if (fieldType.ToString() == FieldType.Date.ToString())
+                            if (fieldType.ToString() == FieldType.Date.ToString() && popupDefaultField.Count > 0)
                             {
                                 // Must run before the date branch below, which reads
                                 // EsriDateFormat.TimeFormatType.
