@@ -121,7 +121,8 @@ public partial class ZoneAndVehicleView : ContentPage
         }
         catch (Exception ex)
         {
-
+            Crashes.TrackError(ex);
+            zonePicker.SelectedIndex = 0;
         }
 
     }
