@@ -204,6 +204,28 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => ((await Location()).Attributes["NEXTACTIONDATESCHEDULED"] as DateTimeOffset?)?.LocalDateTime.Date == next, "the location's next inspection date");
         }
 
+        // A treatment whose area is neither drawn nor typed (the layer has both acres and hectares) is still stored.
+        [Fact]
+        public async Task ASiteVisitTreatmentWithoutAnAreaIsStored()
+        {
+            await PhoneHost.Main;
+            var treatments = (await Rows("Treatment")).Count;
+            var form = await Open("Site Visit");
+            await Ui.Call(form, "AddTreatment_Tapped", null, null);
+            await Drive.Answer("No");
+            var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
+            await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
+            Input<CustomEntryField>(treatment, "QTY-").Text = "1";
+            // The area the location gave is cleared.
+            Input<CustomEntryField>(treatment, "TREATACRES-").Text = "";
+            await Ui.Call(treatment, "SubmitButton_Clicked", null, EventArgs.Empty);
+            form = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(form.BindingContext, "IsBusy"), "the site visit built");
+            await Ui.Call(form, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitUntil(async () => (await Rows("Treatment")).Count > treatments, "the treatment");
+            Assert.Null((await Rows("Treatment")).MaxBy(r => (long)r.Attributes["OBJECTID"]).Attributes["TREATACRES"]);
+        }
+
         // J8 -> Activity -> Site Visit: once the visit is stored, the location's form shows the location again.
         [Fact]
         public async Task ASiteVisitFromALocationsActivityButtonReturnsToTheLocation()
