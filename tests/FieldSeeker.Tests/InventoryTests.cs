@@ -1,3 +1,4 @@
+using System.Globalization;
 using Esri.ArcGISRuntime.Data;
 using FieldSeeker.Controls;
 using FieldSeeker.Models;
@@ -22,20 +23,38 @@ namespace FieldSeeker.Tests
         static async Task<double> Quantity(string product) =>
             Convert.ToDouble((await Rows(AppSetting.Layers.ProductInventory, "INVLOC = '" + AppSetting.VehicleName + "' AND PRODUCT = '" + product + "'")).Single().GetAttributeValue("QTY"));
 
+        // A count typed with the entry's '.' keeps its decimals on a phone whose decimal separator is a comma.
         [Fact]
         public async Task ReconcileSetsTheQuantityOnHand()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
-            var truck = await Ui.Page<OnTruckInventory>();
-            ((OnTruckInventoryViewModel)truck.BindingContext).ActionCommand.Execute(null);
-            var reconcile = await Ui.Page<ReconcileInventory>();
-            var onHand = await Ui.WaitFor(() => Ui.All(reconcile).OfType<Entry>().FirstOrDefault(e => e.AutomationId == "QuantityOnHand"), "a product card");
-            var product = Ui.All(reconcile).OfType<Entry>().First(e => e.AutomationId == "Product").Text;
-            onHand.Text = "7";
-            Drive.Press(reconcile, "Submit");
+            async Task<string> Reconcile(string count, string culture)
+            {
+                Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
+                var truck = await Ui.Page<OnTruckInventory>();
+                ((OnTruckInventoryViewModel)truck.BindingContext).ActionCommand.Execute(null);
+                var reconcile = await Ui.Page<ReconcileInventory>();
+                var onHand = await Ui.WaitFor(() => Ui.All(reconcile).OfType<Entry>().FirstOrDefault(e => e.AutomationId == "QuantityOnHand"), "a product card");
+                var product = Ui.All(reconcile).OfType<Entry>().First(e => e.AutomationId == "Product").Text;
+                onHand.Text = count;
+                // Only the save runs in the phone's culture, so no other test meets it.
+                var current = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                try
+                {
+                    Drive.Press(reconcile, "Submit");
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = current;
+                }
+                return product;
+            }
+            var product = await Reconcile("7", "en-US");
             await Ui.WaitUntil(async () => await Quantity(product) == 7, "the new quantity");
             Assert.NotEmpty(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'RECONCILE' AND DATETIMESTAMP IS NOT NULL AND PRODUCT = '" + product + "'"));
+            product = await Reconcile("7.5", "de-DE");
+            await Ui.WaitUntil(async () => await Quantity(product) == 7.5, "the decimal quantity");
         }
 
         [Fact]
