@@ -114,7 +114,7 @@ namespace FieldSeeker.Tests
             var page = await Ui.Page<ServiceRequestPage>();
             var model = (ServiceRequestPageViewModel)page.BindingContext;
             await Ui.WaitFor(() => model.FeatureAttributesOpenRequests, "the open requests");
-            var table = await Common.GetWebMapTable(AppSetting.Layers.ServiceRequest) ?? await Common.GetServiceFeatureTableByName(AppSetting.Layers.ServiceRequest, null);
+            var table = await Drive.Table(AppSetting.Layers.ServiceRequest);
             var filed = (ArcGISFeature)await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = "5 Elm St", ["STATUS"] = "Open", ["ASSIGNEDTECH"] = "fieldtech", ["ZONE"] = "Zone 1" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84));
             await filed.AddAttachmentAsync("photo.png", "image/png", new byte[] { 1, 2, 3 });
             var id = filed.GetAttributeValue("OBJECTID").ToString();
