@@ -203,12 +203,12 @@ public partial class ActivityHistoryList : ContentPage
 
 			if (objFeatureAttributesHelper != null)
 			{
-				var ObjScollView = button.Parent.FindByName<Grid>("SubListView");
-				if (ObjScollView != null)
+				var subListView = button.Parent.FindByName<Grid>("SubListView");
+				if (subListView != null)
 				{
-					if (ObjScollView.IsVisible)
+					if (subListView.IsVisible)
 					{
-						ObjScollView.IsVisible = false;
+						subListView.IsVisible = false;
 					}
 					else
 					{
@@ -248,8 +248,8 @@ public partial class ActivityHistoryList : ContentPage
 
 						// Old children are cleared so that repeated expands don't stack duplicate
 						// rows.
-						ObjScollView.Children.Clear();
-						ObjScollView.IsVisible = true;
+						subListView.Children.Clear();
+						subListView.IsVisible = true;
 
 						if (listSpecies.Count > 0)
 						{
@@ -261,10 +261,10 @@ public partial class ActivityHistoryList : ContentPage
 
 
 							// Row 0 holds the header, so data rows start at index 1.
-							ObjScollView.Add(species, 0, 0);
-							ObjScollView.Add(males, 1, 0);
-							ObjScollView.Add(females, 2, 0);
-							ObjScollView.Add(total, 3, 0);
+							subListView.Add(species, 0, 0);
+							subListView.Add(males, 1, 0);
+							subListView.Add(females, 2, 0);
+							subListView.Add(total, 3, 0);
 							//Header End
 
 							for (int i = 0; i < listSpecies.Count; i++)
@@ -292,34 +292,34 @@ public partial class ActivityHistoryList : ContentPage
 								totalData.VerticalOptions = LayoutOptions.StartAndExpand;
 								totalData.VerticalTextAlignment = TextAlignment.Center;
 
-								ObjScollView.Add(speciesData, 0, i + 1);
-								ObjScollView.Add(malesData, 1, i + 1);
-								ObjScollView.Add(femalesData, 2, i + 1);
-								ObjScollView.Add(totalData, 3, i + 1);
+								subListView.Add(speciesData, 0, i + 1);
+								subListView.Add(malesData, 1, i + 1);
+								subListView.Add(femalesData, 2, i + 1);
+								subListView.Add(totalData, 3, i + 1);
 								//Data End
 							}
 
 							// The column and row definitions are added only once per grid, when it
 							// has none yet. Later expands of the same grid reuse
 							// them.
-							if (ObjScollView.ColumnDefinitions.Count == 0)
+							if (subListView.ColumnDefinitions.Count == 0)
 							{
-								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-								ObjScollView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-								ObjScollView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+								subListView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+								subListView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+								subListView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+								subListView.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+								subListView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 								isGridInitialized = true;
 							}
 
 							// Each row is given 40 units, including the header. For example, 3
 							// species gives 4 rows and a height of 160.
-							ObjScollView.HeightRequest = (listSpecies.Count + 1) * 40;
+							subListView.HeightRequest = (listSpecies.Count + 1) * 40;
 						}
 						else
 						{
-							ObjScollView.HeightRequest = 20;
-							ObjScollView.Children.Add(new Label { Text = "No record found" });
+							subListView.HeightRequest = 20;
+							subListView.Children.Add(new Label { Text = "No record found" });
 						}
 					}
 

@@ -103,9 +103,9 @@ public partial class ActivityHistoryList : ContentPage
                     // HistoryDaysLimit days. With a limit of 30, anything created 30 or more days
                     // before that midnight is dropped. It is rebuilt for each relationship but
                     // always gives the same value.
-                    var GekNowUtc = DateTime.Today.ToUniversalTime();
-                    DateTime today = new DateTime(GekNowUtc.Year, GekNowUtc.Month, GekNowUtc.Day);
-                    today = today.Add(GekNowUtc.TimeOfDay);
+                    var todayUtc = DateTime.Today.ToUniversalTime();
+                    DateTime today = new DateTime(todayUtc.Year, todayUtc.Month, todayUtc.Day);
+                    today = today.Add(todayUtc.TimeOfDay);
                     var currentDate = Convert.ToDateTime(today.ToString());
                     var utcDate = currentDate.ToUniversalTime();
                     var HistoryDate = utcDate.AddDays(-AppSetting.HistoryDaysLimit);
@@ -328,9 +328,9 @@ public partial class ActivityHistoryList : ContentPage
                     if (item.Name != AppSetting.Layers.Treatment)
                     {
                         IReadOnlyList<RelatedFeatureQueryResult> relatedInspections = null;
-                        var GekNowUtc = DateTime.Today.ToUniversalTime();
-                        DateTime today = new DateTime(GekNowUtc.Year, GekNowUtc.Month, GekNowUtc.Day);
-                        today = today.Add(GekNowUtc.TimeOfDay);
+                        var todayUtc = DateTime.Today.ToUniversalTime();
+                        DateTime today = new DateTime(todayUtc.Year, todayUtc.Month, todayUtc.Day);
+                        today = today.Add(todayUtc.TimeOfDay);
                         var currentDate = Convert.ToDateTime(today.ToString());
                         var utcDate = currentDate.ToUniversalTime();
                         var HistoryDate = utcDate.AddDays(-AppSetting.HistoryDaysLimit);

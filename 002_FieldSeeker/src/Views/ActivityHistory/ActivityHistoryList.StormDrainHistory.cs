@@ -157,10 +157,10 @@ public partial class ActivityHistoryList : ContentPage
                                     {
                                         var endDate = ((DateTimeOffset)inspection.GetAttributeValue(AppSetting.Field.ENDDATETIME)).DateTime.ToLocalTime();
 
-                                        var enddatakovalue = endDate.ToString("MM-dd-yyyy HH:mm:ss");
-                                        ListTitle = ListTitle + " to " + enddatakovalue;
+                                        var endDateText = endDate.ToString("MM-dd-yyyy HH:mm:ss");
+                                        ListTitle = ListTitle + " to " + endDateText;
 
-                                        ObjFeatureAttributesHelper.EndDateTime = enddatakovalue;
+                                        ObjFeatureAttributesHelper.EndDateTime = endDateText;
 
 
                                         // Second window test, this one on the end date's calendar
@@ -229,21 +229,21 @@ public partial class ActivityHistoryList : ContentPage
                     // Sorting before grouping matters: GroupBy keeps source order, so each table's
                     // records come out newest-created first. Groups are ordered by their newest
                     // record.
-                    var dates1 = (from p in ObjFeatureAttributesHelperList
+                    var groupedHistory = (from p in ObjFeatureAttributesHelperList
                                   orderby p.CreatedDate descending
                                   group p by p.TableName into g
                                   select g).ToList();
 
 
-                    List<FeatureAttributesHelperGroupList> QuotationByStatus = new();
+                    List<FeatureAttributesHelperGroupList> historyGroupList = new();
 
-                    foreach (IGrouping<string, FeatureAttributesHelper> grouping in dates1)
+                    foreach (IGrouping<string, FeatureAttributesHelper> grouping in groupedHistory)
                     {
-                        QuotationByStatus.Add(new FeatureAttributesHelperGroupList(grouping.Key, grouping.ToList()));
+                        historyGroupList.Add(new FeatureAttributesHelperGroupList(grouping.Key, grouping.ToList()));
                     }
 
 
-                    ActivityHistoryListView.ItemsSource = QuotationByStatus;
+                    ActivityHistoryListView.ItemsSource = historyGroupList;
                     ActivityHistoryListView.IsEnabled = false;
 
                     DisplayModalLoading(false);

@@ -245,9 +245,9 @@ public partial class ActivityHistoryList : ContentPage
         {
             // FirstOrDefault picks the earliest model stored for objID. The selection is then
             // cleared so that tapping the same entry again raises a new selection.
-            var by = PoolDetailModels.Where(x => x.ObjectId == objID).FirstOrDefault();
+            var objPoolDetailModel = PoolDetailModels.Where(x => x.ObjectId == objID).FirstOrDefault();
             (sender as CollectionView).SelectedItem = null;
-            await Navigation.PushAsync(new RecordActivityUpdateForm(by.AttributesDictionary, NewLocationType.TrapLocation, _isEditFlag));
+            await Navigation.PushAsync(new RecordActivityUpdateForm(objPoolDetailModel.AttributesDictionary, NewLocationType.TrapLocation, _isEditFlag));
         }
     }
 

@@ -131,24 +131,24 @@ public partial class ActivityHistoryList : ContentPage
                                     }
 
                                     //Get related features from the product table
-                                    IReadOnlyList<RelatedFeatureQueryResult> relatedFeatureQueryResult123 = null;
+                                    IReadOnlyList<RelatedFeatureQueryResult> treatmentRelatedResults = null;
 
                                     if (!AppSetting.IsOffline)
                                     {
                                         // Online, the treatment table is looked up by name for
                                         // every record. Offline, the record's own table is used.
                                         ServiceFeatureTable _featureTable2 = await Common.GetServiceFeatureTableByName(AppSetting.Layers.Treatment, WebMapModel.Webmap);
-                                        relatedFeatureQueryResult123 = await _featureTable2.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
+                                        treatmentRelatedResults = await _featureTable2.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
                                     }
                                     else
                                     {
                                         GeodatabaseFeatureTable _featureTableOfflineGrid = (inspection.FeatureTable as GeodatabaseFeatureTable);
-                                        relatedFeatureQueryResult123 = await _featureTableOfflineGrid.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
+                                        treatmentRelatedResults = await _featureTableOfflineGrid.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
                                     }
-                                    if (relatedFeatureQueryResult123 != null && relatedFeatureQueryResult123.ToList().Any())
+                                    if (treatmentRelatedResults != null && treatmentRelatedResults.ToList().Any())
                                     {
 
-                                        foreach (var RelatedFeature in relatedFeatureQueryResult123.ToArray())
+                                        foreach (var RelatedFeature in treatmentRelatedResults.ToArray())
                                         {
                                             if (RelatedFeature.RelationshipInfo.Name == AppSetting.Layers.TreatmentArea)
                                             {
