@@ -100,15 +100,15 @@ namespace FieldSeeker.Views.ServiceRequestManager
                     lblDateTime.Text = ObjAttributesValueDictionary["RECDATETIME"].ToString();
                 }
 
-                foreach (var said_itm in serviceRequestFields)
+                foreach (var serviceRequestField in serviceRequestFields)
                 {
                     //field type/nullable info
-                    string prototypeField = $"{said_itm.Name}-{said_itm.FieldType.ToString()}" + "-" + $"{said_itm.IsNullable}";
+                    string prototypeField = $"{serviceRequestField.Name}-{serviceRequestField.FieldType.ToString()}" + "-" + $"{serviceRequestField.IsNullable}";
                     bool required = false;
                     bool isAttributeEditable = false;
                     if (ObjPopupDefination != null && ObjPopupDefination.Fields.Count > 0)
                     {
-                        var popupFieldDefination = ObjPopupDefination.Fields.ToList().Where(x => x.FieldName == said_itm.Name).ToList();
+                        var popupFieldDefination = ObjPopupDefination.Fields.ToList().Where(x => x.FieldName == serviceRequestField.Name).ToList();
                         // The popup's IsVisible flag is used as "required". Only visible fields
                         // (plus fieldtech and ISSUESREPORTED) get a control below. If the popup
                         // lists no fields, every other field is skipped.
@@ -127,25 +127,25 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         // The date format is rebuilt for each date field in the same pass that
                         // creates its picker. The TimeFormatType check further down therefore
                         // reflects this field's format, so the two steps must stay in this order.
-                        if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Date.ToString() && popupFieldDefination.Count > 0)
+                        if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Date.ToString() && popupFieldDefination.Count > 0)
                         {
                             string dateformat = popupFieldDefination[0].Format?.DateFormat.ToString();
                             EsriDateFormat.CreateDateFormat(dateformat);
                         }
                     }
-                    var nullable = said_itm.IsNullable;
-                    var maxLength = said_itm.Length;
-                    var fieldAlias = said_itm.Alias;
-                    var domainObj = said_itm.Domain;
+                    var nullable = serviceRequestField.IsNullable;
+                    var maxLength = serviceRequestField.Length;
+                    var fieldAlias = serviceRequestField.Alias;
+                    var domainObj = serviceRequestField.Domain;
                     // ISSUESREPORTED is handled before the visibility check, so it is always
                     // shown. The stored value holds codes separated by '|'. Only codes that exist
                     // in the domain are added, trimmed and without duplicates. For example, "A |
                     // B|A" adds "A" and "B" when both are codes.
-                    if (said_itm.Name == "ISSUESREPORTED")
+                    if (serviceRequestField.Name == "ISSUESREPORTED")
                     {
 
-                        IssueReportedItemLength = said_itm.Length;
-                        var codedLstTypes = (CodedValueDomain)said_itm.Domain;
+                        IssueReportedItemLength = serviceRequestField.Length;
+                        var codedLstTypes = (CodedValueDomain)serviceRequestField.Domain;
                         var domainLstTypes2 = codedLstTypes.CodedValues;
                         if (AppSetting.SortDomainValue)
                         {
@@ -192,20 +192,20 @@ namespace FieldSeeker.Views.ServiceRequestManager
                     }
                     // fieldtech is always shown and marked editable. This overrides the popup
                     // settings and the closed-request rule above.
-                    if (said_itm.Name.ToLower() == "fieldtech")
+                    if (serviceRequestField.Name.ToLower() == "fieldtech")
                     {
                         required = true;
                         isAttributeEditable = true;
                     }
                     // OID fields never get an input. A non-nullable visible field gets "*" after
                     // its alias.
-                    if (required && said_itm.FieldType != Esri.ArcGISRuntime.Data.FieldType.OID)
+                    if (required && serviceRequestField.FieldType != Esri.ArcGISRuntime.Data.FieldType.OID)
                     {
                         if (!nullable)
                         {
                             fieldAlias += "*";
                         }
-                        if (said_itm.Name.ToLower() == "fieldtech")
+                        if (serviceRequestField.Name.ToLower() == "fieldtech")
                         {
                             var fieldTechList = await Common.GetFieldList();
                             pickerListItems = new ObservableCollection<string>();
@@ -245,7 +245,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         {
                             pickerListItems = new ObservableCollection<string>();
 
-                            var codedTypes = (CodedValueDomain)said_itm.Domain;
+                            var codedTypes = (CodedValueDomain)serviceRequestField.Domain;
                             var domainTypes = codedTypes.CodedValues;
                             if (AppSetting.SortDomainValue)
                             {
@@ -255,7 +255,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
 
                             if (domainTypes != null)
                             {
-                                if (said_itm.Name == "NotRequired")
+                                if (serviceRequestField.Name == "NotRequired")
                                 {
                                     // Each switch row gets 45 units of table height. For example,
                                     // 4 codes give a height of 180.
@@ -263,7 +263,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                     MultiSelectOption multiselect = null;
                                     TableView tblNotRequired = new TableView()
                                     {
-                                        ClassId = said_itm.Name,
+                                        ClassId = serviceRequestField.Name,
                                         HeightRequest = nbOfRows,
                                         RowHeight = 30
                                     };
@@ -274,7 +274,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                         multiselect = new MultiSelectOption()
                                         {
                                             Name = itm.Code.ToString(),
-                                            Category = said_itm.Name
+                                            Category = serviceRequestField.Name
                                         };
                                         ObjMultiSelectList.Add(multiselect);
                                         // The switches show codes, not names. Each code is also
@@ -322,11 +322,11 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         // entry.
                         maxLength = maxLength == 0 ? 4 : maxLength;
 
-                        if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Text.ToString())
+                        if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Text.ToString())
                         {
                             // The long-text fields listed here use a multi-line editor with no
                             // length limit.
-                            if (said_itm.Name == AppSetting.Field.Description || said_itm.Name == AppSetting.Field.Accessdesc || said_itm.Name == AppSetting.Field.Reqdscr || said_itm.Name == AppSetting.Field.ReqNotesForTech || said_itm.Name == AppSetting.Field.REQFLDNOTES || said_itm.Name == AppSetting.Field.Comments)
+                            if (serviceRequestField.Name == AppSetting.Field.Description || serviceRequestField.Name == AppSetting.Field.Accessdesc || serviceRequestField.Name == AppSetting.Field.Reqdscr || serviceRequestField.Name == AppSetting.Field.ReqNotesForTech || serviceRequestField.Name == AppSetting.Field.REQFLDNOTES || serviceRequestField.Name == AppSetting.Field.Comments)
                             {
                                 objeditor = new CustomEditor();
                                 objeditor.Placeholder = fieldAlias;
@@ -335,7 +335,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                 objeditor.TextChanged += ObjEditor_TextChanged;
                                 MainFormLayout.Children.Add(objeditor);
 
-                                if (said_itm.Name == AppSetting.Field.REQFLDNOTES)
+                                if (serviceRequestField.Name == AppSetting.Field.REQFLDNOTES)
                                 {
                                     // The field-notes button follows isAddActionBtn, not the
                                     // field's editability.
@@ -364,7 +364,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                 MainFormLayout.Children.Add(objEntry);
                             }
                         }
-                        else if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Date.ToString())
+                        else if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Date.ToString())
                         {
                             var currentdatetime = DateTime.Now;
                             ObjDateTimePicker = Common.CreateCustomDateTimePicker(prototypeField, isAttributeEditable);
@@ -377,9 +377,9 @@ namespace FieldSeeker.Views.ServiceRequestManager
                             }
                             MainFormLayout.Children.Add(ObjDateTimePicker);
                         }
-                        else if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int16.ToString() || said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int32.ToString())
+                        else if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int16.ToString() || serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int32.ToString())
                         {
-                            if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int16.ToString())
+                            if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Int16.ToString())
                             {
                                 objEntry = new CustomEntryField
                                 {
@@ -412,7 +412,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                             }
                             MainFormLayout.Children.Add(objEntry);
                         }
-                        else if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float64.ToString() || said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float32.ToString())
+                        else if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float64.ToString() || serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float32.ToString())
                         {
                             objEntry = new CustomEntryField
                             {
@@ -424,7 +424,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                                 EntryFontSize = 14,
                                 LabelFontColor = Color.FromArgb("#AEAEAE")
                             };
-                            if (said_itm.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float32.ToString())
+                            if (serviceRequestField.FieldType.ToString() == Esri.ArcGISRuntime.Data.FieldType.Float32.ToString())
                             {
                                 // Float32 input is capped at 8 characters and Float64 at 16. Float
                                 // entries get no TextChanged handler.

@@ -430,25 +430,25 @@ public partial class PendingServiceRequests : ContentPage
         var dateTimeClosedValue = Convert.ToDateTime(strUtcTime);
         var dateTimeClosedLocalValue = Convert.ToDateTime(strLocalTime);
         string strREQFLDNOTES = string.Empty;
-        var datasetlistclosed = new List<CustomEntryField>();
+        var entryFields = new List<CustomEntryField>();
         foreach (View child in MainFormLayout.Children)
         {
             if (child.GetType().Name == "CustomEntryField")
             {
-                CustomEntryField stackLayout = (CustomEntryField)child;
-                datasetlistclosed.Add(stackLayout);
+                CustomEntryField entryField = (CustomEntryField)child;
+                entryFields.Add(entryField);
             }
         }
 
-        if (datasetlistclosed != null && datasetlistclosed.Count > 0)
+        if (entryFields != null && entryFields.Count > 0)
         {
             // Only direct children of MainFormLayout whose runtime type is exactly
             // CustomEntryField are scanned. If none has a REQFLDNOTES prefix, the notes are saved
             // as an empty string.
-            List<CustomEntryField> datasetlistclosedREQFLDNOTES = datasetlistclosed.Where(X => X.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES).ToList();
+            List<CustomEntryField> fieldNotesEntries = entryFields.Where(X => X.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES).ToList();
 
-            if (datasetlistclosedREQFLDNOTES != null && datasetlistclosedREQFLDNOTES.Count > 0)
-                strREQFLDNOTES = datasetlistclosedREQFLDNOTES[0].Text;
+            if (fieldNotesEntries != null && fieldNotesEntries.Count > 0)
+                strREQFLDNOTES = fieldNotesEntries[0].Text;
         }
 
         var AttributeCollection = new Dictionary<string, object>
@@ -484,25 +484,25 @@ public partial class PendingServiceRequests : ContentPage
                 var dateTimeClosedValue = Convert.ToDateTime(strUtcTime);
                 var dateTimeClosedLocalValue = Convert.ToDateTime(strLocalTime);
                 string strREQFLDNOTES = string.Empty;
-                var datasetlistclosed = new List<CustomEntryField>();
+                var entryFields = new List<CustomEntryField>();
                 foreach (View child in MainFormLayout.Children)
                 {
                     if (child.GetType().Name == "CustomEntryField")
                     {
-                        CustomEntryField stackLayout = (CustomEntryField)child;
-                        datasetlistclosed.Add(stackLayout);
+                        CustomEntryField entryField = (CustomEntryField)child;
+                        entryFields.Add(entryField);
                     }
                 }
 
-                if (datasetlistclosed != null && datasetlistclosed.Count > 0)
+                if (entryFields != null && entryFields.Count > 0)
                 {
                     // Only direct children of MainFormLayout whose runtime type is exactly
                     // CustomEntryField are scanned. The first one with a REQFLDNOTES prefix
                     // supplies the notes, and if there is none the notes stay empty.
-                    List<CustomEntryField> datasetlistclosedREQFLDNOTES = datasetlistclosed.Where(X => X.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES).ToList();
+                    List<CustomEntryField> fieldNotesEntries = entryFields.Where(X => X.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES).ToList();
 
-                    if (datasetlistclosedREQFLDNOTES != null && datasetlistclosedREQFLDNOTES.Count > 0)
-                        strREQFLDNOTES = datasetlistclosedREQFLDNOTES[0].Text;
+                    if (fieldNotesEntries != null && fieldNotesEntries.Count > 0)
+                        strREQFLDNOTES = fieldNotesEntries[0].Text;
                 }
 
                 var AttributeCollection = new Dictionary<string, object>

@@ -417,12 +417,12 @@ public partial class PendingServiceRequests : ContentPage
                 FilePath = System.IO.Path.Combine(FileSystem.CacheDirectory, strFile + "." + strExtention);
 
 
-                var mydoc = ObjImageStreamDictionaryLis
+                var matchingFiles = ObjImageStreamDictionaryLis
                           .Where(x => x.Key == label.ClassId)
                           .ToList();
                 // Both the in-app viewer and the external app need a real file. The stored bytes
                 // are written to the cache on every tap, overwriting any earlier copy.
-                File.WriteAllBytes(FilePath, mydoc[0].Value.ToArray());
+                File.WriteAllBytes(FilePath, matchingFiles[0].Value.ToArray());
 
 
                 if (label.ClassId.ToLower().EndsWith("PDF".ToLower()))

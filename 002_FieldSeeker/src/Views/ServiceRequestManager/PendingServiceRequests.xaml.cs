@@ -166,8 +166,8 @@ public partial class PendingServiceRequests : ContentPage
             queryParams.ReturnGeometry = false;
             if (AppSetting.IsOffline)
             {
-                FeatureTable geoMyGeotable = await FieldSeekerMAUI.Helpers.Common.GetGeoDatabaseTableName(AppSetting.Layers.ServiceRequest, AppSetting.OfflineMapArea);
-                FeatureQueryResult items = await geoMyGeotable.QueryFeaturesAsync(queryParams);
+                FeatureTable serviceRequestTable = await FieldSeekerMAUI.Helpers.Common.GetGeoDatabaseTableName(AppSetting.Layers.ServiceRequest, AppSetting.OfflineMapArea);
+                FeatureQueryResult items = await serviceRequestTable.QueryFeaturesAsync(queryParams);
                 foreach (Esri.ArcGISRuntime.Data.Feature item in items)
                 {
                     IReadOnlyList<Attachment> _valueDomainOperation = await ((ArcGISFeature)item).GetAttachmentsAsync();
@@ -338,7 +338,7 @@ public partial class PendingServiceRequests : ContentPage
                                 // before comparison. For example, "Odor| Standing water"
                                 // highlights the chips labeled "Odor" and "Standing water" and
                                 // adds each name to IssueReportedList once.
-                                var kpis = value.ToString().Split('|');
+                                var storedParts = value.ToString().Split('|');
                                 foreach (var items in multiOptionsView.LogicalChildren)
                                 {
                                     var a = items as VerticalStackLayout;
@@ -359,15 +359,15 @@ public partial class PendingServiceRequests : ContentPage
                                                     var Label = (Microsoft.Maui.Controls.Label)itemp;
                                                     if (itempuiName == "Label")
                                                     {
-                                                        foreach (string kp in kpis)
+                                                        foreach (string storedPart in storedParts)
                                                         {
-                                                            if (Label.Text == kp.Trim())
+                                                            if (Label.Text == storedPart.Trim())
                                                             {
                                                                 Label.TextColor = Colors.White;
                                                                 child.BackgroundColor = Color.FromArgb("#D2121F");
-                                                                if (type == "ISSUESREPORTED" && IssueReportedList.Contains(kp.Trim()) == false)
+                                                                if (type == "ISSUESREPORTED" && IssueReportedList.Contains(storedPart.Trim()) == false)
                                                                 {
-                                                                    IssueReportedList.Add(kp.Trim());
+                                                                    IssueReportedList.Add(storedPart.Trim());
                                                                 }
 
                                                             }
@@ -516,11 +516,11 @@ public partial class PendingServiceRequests : ContentPage
                                 }
                                 if (AnonCaller)
                                 {
-                                    var classC = ObjPicker.ClassId.Split('-');
+                                    var classIdParts = ObjPicker.ClassId.Split('-');
 
                                     // CLRANON itself stays visible. Other caller pickers are
                                     // hidden for anonymous callers.
-                                    if (classC[0].Contains("CLR") && classC[0] != "CLRANON")
+                                    if (classIdParts[0].Contains("CLR") && classIdParts[0] != "CLRANON")
                                     {
                                         ObjPicker.IsVisible = false;
                                     }
