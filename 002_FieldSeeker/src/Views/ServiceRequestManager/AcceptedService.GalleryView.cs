@@ -36,14 +36,14 @@ namespace FieldSeeker.Views.ServiceRequestManager
                     VerticalOptions = LayoutOptions.StartAndExpand
                 };
 
-                var ABlogButton = new Button
+                var doneButton = new Button
                 {
                     Text = "Done",
                     HorizontalOptions = LayoutOptions.EndAndExpand
                 };
-                ABlogButton.Clicked += btnAttachmentDone_Clicked;
-                StackLayout OBJButton = new StackLayout { Spacing = 0, Orientation = StackOrientation.Horizontal, Padding = new Thickness(10, 10, 10, 10) };
-                OBJButton.Children.Add(new Button
+                doneButton.Clicked += btnAttachmentDone_Clicked;
+                StackLayout AddMenu = new StackLayout { Spacing = 0, Orientation = StackOrientation.Horizontal, Padding = new Thickness(10, 10, 10, 10) };
+                AddMenu.Children.Add(new Button
                 {
                     Text = "Add",
                     HorizontalOptions = LayoutOptions.Start,
@@ -52,9 +52,9 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         AddCameraImage();
                     })
                 });
-                OBJButton.Children.Add(ABlogButton);
+                AddMenu.Children.Add(doneButton);
 
-                ImageLayout.Children.Add(OBJButton);
+                ImageLayout.Children.Add(AddMenu);
 
                 // Sorting happens before the rows are built, so the gallery follows
                 // SortImageDictionary's order. The field is reassigned so that later lookups use

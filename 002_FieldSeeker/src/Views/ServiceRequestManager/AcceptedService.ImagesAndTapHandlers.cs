@@ -299,8 +299,8 @@ public partial class AcceptedService : ContentPage
         // Use the feature already loaded if there is one. Otherwise fetch it by object id.
         if (objAttributesDictionary.ContainsKey("SelectedArcGISFeature") && objAttributesDictionary["SelectedArcGISFeature"] != null)
         {
-            ArcGISFeature zsloFeature = objAttributesDictionary["SelectedArcGISFeature"] as ArcGISFeature;
-            ObjModalInformation.SelectedArcGISFeature = zsloFeature;
+            ArcGISFeature selectedFeature = objAttributesDictionary["SelectedArcGISFeature"] as ArcGISFeature;
+            ObjModalInformation.SelectedArcGISFeature = selectedFeature;
         }
         else if (objAttributesDictionary.ContainsKey("SelectedFeatureLayer") && objAttributesDictionary.ContainsKey(AppSetting.Field.ObjectId))
         {

@@ -246,18 +246,18 @@ public partial class AcceptedService : ContentPage
                         var ItemChildren = item.LogicalChildren;
                         if (ClassIdValue == "ISSUESREPORTED")
                         {
-                            object dd = "";
+                            object storedValue = "";
                             // Throws if the record has no ISSUESREPORTED attribute; the inner
                             // catch only logs it.
-                            dd = ObjAttributesValueDictionary[ClassIdValue];
+                            storedValue = ObjAttributesValueDictionary[ClassIdValue];
                             item.IsEnabled = true;
                             item.IsMultioptionListEnabled = true;
                             item.ViewChip = true;
-                                if (dd!=null) {
+                                if (storedValue!=null) {
                                 // Stored issues are pipe-separated and each entry is trimmed
                                 // before comparing, so "Leak | Odor" matches the chips "Leak" and
                                 // "Odor".
-                                var SplittedList = dd.ToString().Split('|');
+                                var SplittedList = storedValue.ToString().Split('|');
                                 foreach (var row2 in item.LogicalChildren)
                                 {
                                     foreach (var element in ((VerticalStackLayout)row2).Children)
@@ -271,22 +271,22 @@ public partial class AcceptedService : ContentPage
                                                 foreach (var Item in (((Frame)framitem).Content as HorizontalStackLayout).Children)
                                                 {
                                                     var ObjView = Item;
-                                                    var Objv = (Microsoft.Maui.Controls.Label)ObjView;
+                                                    var chipLabel = (Microsoft.Maui.Controls.Label)ObjView;
                                                     if (ObjView.GetType().Name == "Label")
                                                     {
-                                                        foreach (var svec in SplittedList)
+                                                        foreach (var storedPart in SplittedList)
                                                         {
-                                                            if (Objv.Text == svec.Trim())
+                                                            if (chipLabel.Text == storedPart.Trim())
                                                             {
-                                                                Objv.TextColor = Colors.White;
+                                                                chipLabel.TextColor = Colors.White;
                                                                 framitem.BackgroundColor = Color.FromArgb("#D2121F");
                                                                 if (ClassIdValue == "ISSUESREPORTED")
                                                                 {
                                                                     // Keeps IssueReportedList free of duplicates, since
                                                                     // its summed length drives the limit in
                                                                     // IsssueMultiOptionSelect.
-                                                                    if (IssueReportedList.Contains(svec.Trim()) != true) 
-                                                                    IssueReportedList.Add(svec.Trim());
+                                                                    if (IssueReportedList.Contains(storedPart.Trim()) != true) 
+                                                                    IssueReportedList.Add(storedPart.Trim());
                                                                 }
                                                             }
                                                         } 
@@ -366,22 +366,22 @@ public partial class AcceptedService : ContentPage
                                     // "by" is at 15, so the tail is " by Tech".
                                     if (ObjEntryField.ClassId.Split('-')[0] == AppSetting.Field.REQPROGRAMACTIONS)
                                     {
-                                        string Hie = string.Empty;
-                                        string by = string.Empty;
+                                        string treatedOn = string.Empty;
+                                        string treatedBy = string.Empty;
                                         // Ordinal IndexOf finds the first "on" anywhere, including
                                         // inside a word. A match at index 0 is ignored because of
-                                        // the h > 0 test.
-                                        var h = ObjEntryField.Text.IndexOf("on", StringComparison.Ordinal);
-                                        if (h > 0)
+                                        // the indexOfOn > 0 test.
+                                        var indexOfOn = ObjEntryField.Text.IndexOf("on", StringComparison.Ordinal);
+                                        if (indexOfOn > 0)
                                         {
-                                            Hie = ObjEntryField.Text.Substring(0, Math.Min(h + 3, ObjEntryField.Text.Length));
+                                            treatedOn = ObjEntryField.Text.Substring(0, Math.Min(indexOfOn + 3, ObjEntryField.Text.Length));
                                         }
-                                        var bb = ObjEntryField.Text.IndexOf("by", StringComparison.Ordinal);
-                                        if (bb > 0)
+                                        var indexOfBy = ObjEntryField.Text.IndexOf("by", StringComparison.Ordinal);
+                                        if (indexOfBy > 0)
                                         {
-                                            by = ObjEntryField.Text.Substring(bb - 1, ObjEntryField.Text.Length - (bb - 1));
+                                            treatedBy = ObjEntryField.Text.Substring(indexOfBy - 1, ObjEntryField.Text.Length - (indexOfBy - 1));
                                         }
-                                        ObjEntryField.Text = Hie + Common.getBetween(ObjEntryField.Text, "on", "by") + by;
+                                        ObjEntryField.Text = treatedOn + Common.getBetween(ObjEntryField.Text, "on", "by") + treatedBy;
                                     }
                                 }
                             }
