@@ -537,7 +537,7 @@ public partial class ActivityHistoryList : ContentPage
                 AttributesDictionary.Add("InfoTitle", "Service Request");
 
             ((CollectionView)sender).SelectedItem = null;
-            ((CollectionView)ActivityHistoryListView).SelectedItem = null;
+            ActivityHistoryListView.SelectedItem = null;
             await Navigation.PushAsync(new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ServiceRequestLocation, _isEditFlag, IsHistoryType: true));
         }
     }

@@ -267,8 +267,8 @@ public partial class AcceptedService : ContentPage
                                             var ObjFlexLayout = (FlexLayout)element;
                                             foreach (Microsoft.Maui.Controls.Frame framitem in ObjFlexLayout.Children)
                                             {
-                                                var ClassIdv = ((Microsoft.Maui.Controls.Frame)framitem).ClassId;
-                                                foreach (var Item in (((Frame)framitem).Content as HorizontalStackLayout).Children)
+                                                var ClassIdv = framitem.ClassId;
+                                                foreach (var Item in (framitem.Content as HorizontalStackLayout).Children)
                                                 {
                                                     var ObjView = Item;
                                                     var chipLabel = (Microsoft.Maui.Controls.Label)ObjView;
