@@ -89,8 +89,8 @@ public partial class AcceptedService : ContentPage
                 string previousValue = ((CustomEntryField)sender).Text;
                 Int64 ObjEntryValue = Convert.ToInt64(ObjControl.Text);
 
-                Int32 maxvalue = 2147483647;
-                Int32 minvalue = -2147483648;
+                Int32 maxvalue = int.MaxValue;
+                Int32 minvalue = int.MinValue;
 
                 if (ObjEntryValue < minvalue || ObjEntryValue > maxvalue)
                 {
@@ -130,8 +130,8 @@ public partial class AcceptedService : ContentPage
                 string previousValue = ((CustomEntryField)sender).Text;
                 int ObjEntryValue = Convert.ToInt32(ObjControl.Text);
 
-                Int32 maxvalue = 32767;
-                Int32 minvalue = -32768;
+                Int32 maxvalue = short.MaxValue;
+                Int32 minvalue = short.MinValue;
 
                 if (ObjEntryValue < minvalue || ObjEntryValue > maxvalue)
                 {

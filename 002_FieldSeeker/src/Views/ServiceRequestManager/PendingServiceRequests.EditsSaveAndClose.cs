@@ -154,8 +154,8 @@ public partial class PendingServiceRequests : ContentPage
                 // 32767 followed by a typed 9 gives 327679, which is trimmed back to 32767.
                 int numericsValue = Convert.ToInt32(objEntryField.Text);
 
-                int maxValue = 32767;
-                int minValue = -32768;
+                int maxValue = short.MaxValue;
+                int minValue = short.MinValue;
 
                 if (numericsValue < minValue || numericsValue > maxValue)
                 {
