@@ -330,8 +330,7 @@ public partial class AcceptedService : ContentPage
                                 var ObjEntryField = row2 as Controls.CustomEntryField;
                                 if (ObjEntryField.ClassId.Split('-')[0] == item.Key)
                                 {
-                                    var Obj3 = ObjEntryField;
-                                    Obj3.Text = ObjAttributesValueDictionary[item.Key] != null ? ObjAttributesValueDictionary[item.Key].ToString() : string.Empty;
+                                    ObjEntryField.Text = ObjAttributesValueDictionary[item.Key] != null ? ObjAttributesValueDictionary[item.Key].ToString() : string.Empty;
                                     // REQFLDNOTES is the only entry left editable. Binding it also
                                     // enables the Add Action button.
                                     if (ObjEntryField.ClassId.Split('-')[0] != AppSetting.Field.REQFLDNOTES)
