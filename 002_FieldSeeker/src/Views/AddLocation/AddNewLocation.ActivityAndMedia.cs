@@ -385,7 +385,7 @@ public partial class AddNewLocation
         }
     }
 
-    // Another code base's activity routing by layer name; the Activity button uses BtnActivities_Clicked (.13).
+    // Another code base's activity routing by layer name; the Activity button uses BtnActivities_Clicked (.OpenActivity).
 #if OTHER_CODEBASE_FORM
     /// <summary>
     /// Type is the action sheet title. It routes only when it equals one of the layer name

@@ -359,7 +359,7 @@ public partial class AddNewLocation : ContentPage
         return row;
     }
 
-    // Another code base's panel and edit handlers, on a view model and services that exist nowhere (GlobalSettings, locationViewModel, AttemptAndFetchService); the built page has its own (.4, .6, .8, .9).
+    // Another code base's panel and edit handlers, on a view model and services that exist nowhere (GlobalSettings, locationViewModel, AttemptAndFetchService); the built page has its own (.FieldEvents, .BackEditDelete, .Menus, .ActivityAndMedia).
 #if OTHER_CODEBASE_FORM
     /// <summary>
     /// This does nothing unless a location is selected. Active navigation is stopped first, and the

@@ -508,7 +508,7 @@ public partial class AddNewLocation : ContentPage
 
         await GetLayerFeatures();
     }
-    // Another code base's form builder on a field model that exists nowhere; BindForm uses GetLayerFeatures (.14).
+    // Another code base's form builder on a field model that exists nowhere; BindForm uses GetLayerFeatures (.FormBuilder).
 #if OTHER_CODEBASE_FORM
     public async Task CreateFeaturesForm()
     {

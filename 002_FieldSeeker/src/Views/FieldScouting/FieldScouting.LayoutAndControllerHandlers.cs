@@ -45,7 +45,7 @@ namespace FieldSeeker.Views.FieldScouting
         private Button CancelButton;
         private Button ApplyButton;
 
-        // Another code base's constructor binding to FieldScoutingController, which exists nowhere; the built ones are in FieldScouting.xaml.cs and .3.
+        // Another code base's constructor binding to FieldScoutingController, which exists nowhere; the built ones are in FieldScouting.xaml.cs and .ParameterlessConstructor.
 #if OTHER_CODEBASE_FORM
         public FieldScouting()
         {
