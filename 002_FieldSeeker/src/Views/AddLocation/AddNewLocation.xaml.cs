@@ -372,9 +372,9 @@ public partial class AddNewLocation : ContentPage
                 // Dictionary.Add throws on a duplicate key, so the shared attributes must be
                 // emptied before the saved snapshot is copied back in.
                 FieldSeekerMAUI.Helpers.Common.Attributes.Clear();
-                foreach (var trakIgnore in _formAttributes)
+                foreach (var attribute in _formAttributes)
                 {
-                    FieldSeekerMAUI.Helpers.Common.Attributes.Add(trakIgnore.Key, trakIgnore.Value);
+                    FieldSeekerMAUI.Helpers.Common.Attributes.Add(attribute.Key, attribute.Value);
                 }
 
             }
