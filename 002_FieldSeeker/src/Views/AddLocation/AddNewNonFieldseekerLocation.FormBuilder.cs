@@ -71,8 +71,8 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                     fields = fields.OrderBy(x => x.DisplayIndex).ToList();
                     foreach (var item in fields)
                     {
-                        var sss = item.FieldType;
-                        var selectionBehaviour = item.Name.ToString() + "-" + sss.ToString() + "-" + item.IsNullable.ToString();
+                        var fieldType = item.FieldType;
+                        var selectionBehaviour = item.Name.ToString() + "-" + fieldType.ToString() + "-" + item.IsNullable.ToString();
                         var isVisible = false;
                         var isEditable = true;
                         
@@ -82,7 +82,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                             isVisible = (listPopupFiels.Count > 0) ? listPopupFiels[0].IsVisible : false;
                             isEditable = (listPopupFiels.Count > 0) ? listPopupFiels[0].IsEditable : false;
                             selectionBehaviour = selectionBehaviour + "-" + isEditable.ToString();
-                            if (sss.ToString() == FieldType.Date.ToString() && listPopupFiels.Count > 0)
+                            if (fieldType.ToString() == FieldType.Date.ToString() && listPopupFiels.Count > 0)
                             {
                                 if (listPopupFiels[0] is not null)
                                 {
@@ -112,7 +112,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                             isEditable = true;
                         }
 
-                        if (!isVisible || (sss == FieldType.OID))
+                        if (!isVisible || (fieldType == FieldType.OID))
                         {
                             continue;
                         }
@@ -441,7 +441,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                                 }
                             }
                         }
-                        else if (sss.ToString() == FieldType.Text.ToString())
+                        else if (fieldType.ToString() == FieldType.Text.ToString())
                         {
                             // These long-text fields use a multi-line editor with no length limit.
                             // Other text fields use an entry capped at the field's length.
@@ -478,7 +478,7 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                                 }
                             }
                         }
-                        else if (sss.ToString() == FieldType.Date.ToString())
+                        else if (fieldType.ToString() == FieldType.Date.ToString())
                         {
                             if (this.featuresmode == FeaturesMode.Information.ToString())
                             {
@@ -558,14 +558,14 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
                                 }
                             }
                         }
-                        else if ((sss.ToString() == FieldType.Int16.ToString()) || (sss.ToString() == FieldType.Int32.ToString()))
+                        else if ((fieldType.ToString() == FieldType.Int16.ToString()) || (fieldType.ToString() == FieldType.Int32.ToString()))
                         {
                             objEntryField = new CustomEntryField();
                             objEntryField.ClassId = selectionBehaviour;
                             objEntryField.isEnabled = isEditable;
                             objEntryField.Placeholder = fieldAlias;
                             objEntryField.KeyboardType = Keyboard.Numeric;
-                            if (sss.ToString() == FieldType.Int16.ToString())
+                            if (fieldType.ToString() == FieldType.Int16.ToString())
                             {
                                 // The Int16 and Int32 entries differ only in their limit and
                                 // TextChanged handler. Both use the numeric keyboard.
@@ -580,14 +580,14 @@ public partial class AddNewNonFieldseekerLocation : ContentPage
 
                             this.mainFormLayout.Children.Add(objEntryField);
                         }
-                        else if ((sss.ToString() == FieldType.Float32.ToString()) || (sss.ToString() == FieldType.Float64.ToString()))
+                        else if ((fieldType.ToString() == FieldType.Float32.ToString()) || (fieldType.ToString() == FieldType.Float64.ToString()))
                         {
                             objEntryField = new CustomEntryField();
                             objEntryField.ClassId = selectionBehaviour;
                             objEntryField.isEnabled = isEditable;
                             objEntryField.Placeholder = fieldAlias;
                             objEntryField.KeyboardType = Keyboard.Numeric;
-                            if (sss.ToString() == FieldType.Float32.ToString())
+                            if (fieldType.ToString() == FieldType.Float32.ToString())
                             {
                                 // These caps are character counts: 8 for Float32 and 16 for
                                 // Float64.
