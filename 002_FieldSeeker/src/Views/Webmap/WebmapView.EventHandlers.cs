@@ -69,11 +69,11 @@ public partial class WebmapView : ContentPage
                     // O'Neil becomes 'O''Neil'.
                     queryParams.WhereClause =
                         $"fieldtech = '{AppSetting.FieldTech?.Replace("'", "''")}'";
-                    var ffs = await existingTable.QueryFeaturesAsync(queryParams);
+                    var existingFeatures = await existingTable.QueryFeaturesAsync(queryParams);
 
                     // Deleting before adding leaves at most one row for this tech in the offline
                     // table. The online branch follows the same delete-then-add order.
-                    await existingTable.DeleteFeaturesAsync(ffs);
+                    await existingTable.DeleteFeaturesAsync(existingFeatures);
                     var originalCount = existingTable.NumberOfFeatures;
                     //  Create the new Location tracking feature.
 
