@@ -176,9 +176,9 @@ namespace FieldSeeker.Views.AddLocation
                                 if (attributes.ContainsKey(AppSetting.Field.QTY) && !string.IsNullOrEmpty(attributes[AppSetting.Field.QTY].ToString()) && FeaturesInfo.GetAttributeValue(AppSetting.Field.QTY).ToString() != null)
                                 {
                                     // Online, the row's stored stock is not read. The new stock is
-                                    // OldAvailableQuantity plus QldEnteredQuantity. Example: 40
+                                    // OldAvailableQuantity plus OldEnteredQuantity. Example: 40
                                     // available and 10 entered gives 50.
-                                    double neGAvailableQuantity = OldAvailableQuantity + QldEnteredQuantity;
+                                    double neGAvailableQuantity = OldAvailableQuantity + OldEnteredQuantity;
                                     tempStartingBalance = OldAvailableQuantity;
                                     tempEndingBalance = neGAvailableQuantity;
                                     FeaturesInfo.Attributes[AppSetting.Field.QTY] = neGAvailableQuantity;

@@ -94,7 +94,7 @@ public partial class AddSprayLocation : ContentPage
     /// The product's stock and the record's entered quantity at load time, kept with OldProduct.
     /// </summary>
     double OldAvailableQuantity;
-    double QldEnteredQuantity;
+    double OldEnteredQuantity;
     bool isProductChanged;
     /// <summary>
     /// 0 until the max-quantity alert has been shown.
@@ -378,7 +378,7 @@ public partial class AddSprayLocation : ContentPage
             {
                 OldProduct = this.ProductPicker.SelectedItem.ToString();
                 OldAvailableQuantity = this.Quantity;
-                QldEnteredQuantity = Double.Parse(ObjAttributesValueDictionary[AppSetting.Field.QTY].ToString());
+                OldEnteredQuantity = Double.Parse(ObjAttributesValueDictionary[AppSetting.Field.QTY].ToString());
             }
 
             if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) // for Us
