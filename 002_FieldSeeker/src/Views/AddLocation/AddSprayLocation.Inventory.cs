@@ -153,8 +153,8 @@ namespace FieldSeeker.Views.AddLocation
                             {
                                 // Offline uses the same add-back-then-subtract rule as
                                 // UpdateInventoryProduct, applied to the old product's row.
-                                double neGAvailableQuantity = Convert.ToDouble(FeaturesInfo.GetAttributeValue(AppSetting.Field.QTY)) + Convert.ToDouble(ObjAttributesValueDictionary[AppSetting.Field.QTY]) - Convert.ToDouble(attributes[AppSetting.Field.QTY].ToString());
-                                FeaturesInfo.Attributes[AppSetting.Field.QTY] = neGAvailableQuantity;
+                                double newAvailableQuantity = Convert.ToDouble(FeaturesInfo.GetAttributeValue(AppSetting.Field.QTY)) + Convert.ToDouble(ObjAttributesValueDictionary[AppSetting.Field.QTY]) - Convert.ToDouble(attributes[AppSetting.Field.QTY].ToString());
+                                FeaturesInfo.Attributes[AppSetting.Field.QTY] = newAvailableQuantity;
                             }
                             await table.UpdateFeatureAsync(FeaturesInfo);
                             success = await InsertProductInventoryTransaction(TreatedGUID, Convert.ToDouble(attributes[AppSetting.Field.QTY]), (string)ObjAttributesValueDictionary[AppSetting.Field.Comments]);
@@ -178,10 +178,10 @@ namespace FieldSeeker.Views.AddLocation
                                     // Online, the row's stored stock is not read. The new stock is
                                     // OldAvailableQuantity plus OldEnteredQuantity. Example: 40
                                     // available and 10 entered gives 50.
-                                    double neGAvailableQuantity = OldAvailableQuantity + OldEnteredQuantity;
+                                    double newAvailableQuantity = OldAvailableQuantity + OldEnteredQuantity;
                                     tempStartingBalance = OldAvailableQuantity;
-                                    tempEndingBalance = neGAvailableQuantity;
-                                    FeaturesInfo.Attributes[AppSetting.Field.QTY] = neGAvailableQuantity;
+                                    tempEndingBalance = newAvailableQuantity;
+                                    FeaturesInfo.Attributes[AppSetting.Field.QTY] = newAvailableQuantity;
                                 }
                                 await ProductInventoryFeatureTable.UpdateFeatureAsync(FeaturesInfo);
                             }
