@@ -99,7 +99,7 @@ public partial class AddSprayLocation : ContentPage
     /// <summary>
     /// 0 until the max-quantity alert has been shown.
     /// </summary>
-    int c = 0;
+    int maxQuantityAlertShown = 0;
 
     #region Properties
 
@@ -599,12 +599,12 @@ public partial class AddSprayLocation : ContentPage
                 // Make sure the calculated quantity does not exceed max quantity
                 if (Quantity > 0 && CalculatedQty > Quantity)
                 {
-                    // c is set to 1 after the first alert and is not reset here, so the alert
+                    // maxQuantityAlertShown is set to 1 after the first alert and is not reset here, so the alert
                     // shows once while the cap still applies on every call.
-                    if (!isLoading && !addNewLocationViewModel.IsBusy && c == 0)
+                    if (!isLoading && !addNewLocationViewModel.IsBusy && maxQuantityAlertShown == 0)
                     {
                         DisplayAlert("Info!", $"max available quantity= {Quantity.ToString()}", "OK");
-                        c = 1;
+                        maxQuantityAlertShown = 1;
                     }
                     
                     CalculatedQty = Quantity;
