@@ -535,14 +535,14 @@ public partial class AddSprayLocation : ContentPage
     {
         try
         {
-            double littlespraydotmile = Convert.ToDouble(TxtTotalSprayMiles.Text);
+            double sprayDistance = Convert.ToDouble(TxtTotalSprayMiles.Text);
             #region US
             if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) // for Us
-                littlespraydotmile = Math.Round((FogHours * 10.5), 0);
+                sprayDistance = Math.Round((FogHours * 10.5), 0);
             else
-                littlespraydotmile = Math.Round((FogHours * 10.5 * 1.609344), 6);
+                sprayDistance = Math.Round((FogHours * 10.5 * 1.609344), 6);
             #endregion
-            TxtTotalSprayMiles.Text = littlespraydotmile.ToString() ?? "";
+            TxtTotalSprayMiles.Text = sprayDistance.ToString() ?? "";
             if (Featuresmode == AppConstant.FeaturesMode.ListMode.ToString())
             {
                 double acress = 0;
@@ -550,14 +550,14 @@ public partial class AddSprayLocation : ContentPage
                 {
                     // Miles × 5280 ft × 300 ft / 43560 ft² per acre, so 1 mile gives 36.363636
                     // acres.
-                    acress = Math.Round((littlespraydotmile * 5280d * 300d) / 43560d, 6);
+                    acress = Math.Round((sprayDistance * 5280d * 300d) / 43560d, 6);
                 }
                 else
                 {
                     // The distance is in km here, so it is turned back into miles first. 36.363636
                     // is the per-mile acre factor above and 0.40468564 turns acres into hectares,
                     // so 1 km gives 9.144 ha.
-                    acress = Math.Round(littlespraydotmile / 1.609344 * 36.363636 * 0.40468564, 6);
+                    acress = Math.Round(sprayDistance / 1.609344 * 36.363636 * 0.40468564, 6);
                     if (AppSetting.TreatAcresHectaresBothPresent)
                     {
                         // The acres field is hidden under Metric, so the hectares go to the visible
