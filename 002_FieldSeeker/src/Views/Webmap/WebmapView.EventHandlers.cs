@@ -271,10 +271,10 @@ public partial class WebmapView : ContentPage
     {
         try
         {
-            // When toggle is set, this event is ignored and the flag is cleared. The handler sets
+            // When ignoreNextToggle is set, this event is ignored and the flag is cleared. The handler sets
             // it right after flipping the switch back on itself, so the event raised by that flip
             // does not start an online or offline switch.
-            if (this.toggle == false)
+            if (this.ignoreNextToggle == false)
             {
                 var switch1 = sender as Switch;
 
@@ -286,7 +286,7 @@ public partial class WebmapView : ContentPage
                     if (defaultZone == string.Empty)
                     {
                         switch1.IsToggled = true;
-                        toggle = true;
+                        ignoreNextToggle = true;
 
                         await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Info!", "You didn't select any default Map.", "OK");
                         return;
@@ -295,7 +295,7 @@ public partial class WebmapView : ContentPage
                     if (AppSetting.AutoSyncStatus)
                     {
                         switch1.IsToggled = true;
-                        toggle = true;
+                        ignoreNextToggle = true;
 
                         await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Info!", "Map is AutoSyncing, Please wait.", "Ok");
                         return;
@@ -320,7 +320,7 @@ public partial class WebmapView : ContentPage
             }
             else
             {
-                this.toggle = false;
+                this.ignoreNextToggle = false;
             }
         }
         catch (System.Exception ex)

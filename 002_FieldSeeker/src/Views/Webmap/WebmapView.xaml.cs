@@ -58,7 +58,7 @@ public partial class WebmapView : ContentPage
         get; set;
     }
 
-    bool toggle = false;
+    bool ignoreNextToggle = false;
 
     //variables for BaseMapSelection
     string defaultZone = string.Empty;
@@ -88,9 +88,9 @@ public partial class WebmapView : ContentPage
             BindingContext = webmapViewModel;
             if (AppSetting.IsOffline)
             {
-                // The page opens offline: the switch and its label say so, and toggle keeps this
+                // The page opens offline: the switch and its label say so, and ignoreNextToggle keeps this
                 // setting from starting an offline switch.
-                toggle = true;
+                ignoreNextToggle = true;
                 OnlineToggleSwitch.IsToggled = false;
                 OnlineToggleText.Text = "Offline";
                 OnlineToggleText.TextColor = (Color)App.ResourceDictionary["Colors"]["SecondaryGrey"];
