@@ -668,7 +668,7 @@ public partial class AddNewLocation
         : (await ((ServiceFeatureTable)SelectedFeatureLayer.FeatureTable).QueryFeaturesAsync(queryParameters, QueryFeatureFields.LoadAll)).FirstOrDefault();
 
         Dictionary<String, Object> attributes = new Dictionary<string, object>(Feature.Attributes);
-        attributes.Add("FeatureGeometry", ((Esri.ArcGISRuntime.Data.Feature)Feature).Geometry);
+        attributes.Add("FeatureGeometry", Feature.Geometry);
         attributes.Add("FeaturesMode", AppConstant.FeaturesMode.Information.ToString());
         attributes.Add("SelectedFeatureLayer", SelectedFeatureLayer);
         // The current media dictionary is passed along so attachments added before the site visit
