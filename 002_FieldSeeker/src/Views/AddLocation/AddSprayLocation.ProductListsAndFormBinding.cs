@@ -225,7 +225,7 @@ public partial class AddSprayLocation : ContentPage
                                     "All your input data will be lost. Do you want to continue?", "OK", "Cancel");
                             }
 
-                            if ((bool)val)
+                            if (val)
                             {
                                 await Navigation.PopAsync();
                             }
@@ -253,7 +253,7 @@ public partial class AddSprayLocation : ContentPage
                             "All your input data will be lost. Do you want to continue?", "OK", "Cancel");
                     }
 
-                    if ((bool)val)
+                    if (val)
                     {
                         await Navigation.PopAsync();
                     }

@@ -124,9 +124,9 @@ public partial class AddSprayLocation : ContentPage
 
                         // A field absent from the popup definition counts as hidden and
                         // non-editable, so it gets no control.
-                        isFieldVisible = (objPopupFields.Count > 0) ? (bool)objPopupFields[0].IsVisible : false;
+                        isFieldVisible = (objPopupFields.Count > 0) ? objPopupFields[0].IsVisible : false;
 
-                        isFieldEditable = (objPopupFields.Count > 0) ? (bool)objPopupFields[0].IsEditable : false;
+                        isFieldEditable = (objPopupFields.Count > 0) ? objPopupFields[0].IsEditable : false;
 
                         entryKeyType = entryKeyType + '-' + isFieldEditable;
 
