@@ -133,19 +133,19 @@ namespace FieldSeeker.Views.AddLocation
                             {
                                 // There are 43,560 square feet in an acre. For example, 100 ft by
                                 // 435.6 ft gives 43,560 sq ft, which is 1 acre.
-                                AcresData = ((Double)(dWidth * dLength) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * dLength) / 43560).ToString() ?? "";
                             }
                             else if (lenth_Unit == "Miles")
                             {
                                 // Miles Feet constant = 5280, Miles Acere constant = 43560.
 
-                                AcresData = ((Double)(dWidth * dLength * 5280) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * dLength * 5280) / 43560).ToString() ?? "";
                             }
                             else if (lenth_Unit == "m")
                             {
                                 // 1 meter in feet = 3.280839895, Miles Acere constant = 43560.
 
-                                AcresData = ((Double)(dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
                             }
                             else if (string.IsNullOrEmpty(lenth_Unit))
                             {
@@ -154,12 +154,12 @@ namespace FieldSeeker.Views.AddLocation
                                 // that matches none of these branches leaves AcresData as it was.
                                 if (AppSetting.MeasureMentType.ToLower() == "US".ToLower())
                                 {
-                                    AcresData = ((Double)(dWidth * dLength) / 43560).ToString() ?? "";
+                                    AcresData = ((dWidth * dLength) / 43560).ToString() ?? "";
 
                                 }
                                 else
                                 {
-                                    AcresData = ((Double)(dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
+                                    AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
                                 }
                             }
                         }
