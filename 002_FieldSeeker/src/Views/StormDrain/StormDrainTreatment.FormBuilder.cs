@@ -197,12 +197,12 @@ namespace FieldSeeker.Views.StormDrain
                                         objCategorizedMultiSelectOption = new MultiSelectOption();
                                         // Switch text and the stored option name are the coded
                                         // value's Code, not its display Name.
-                                        objCategorizedMultiSelectOption.Name = (((object)val.Code).ToString());
+                                        objCategorizedMultiSelectOption.Name = val.Code.ToString();
                                         objCategorizedMultiSelectOption.Category = (item as Field).Name;
                                         ObjMultiSelectList.Add(objCategorizedMultiSelectOption);
                                         var switchCell = new SwitchCell
                                         {
-                                            Text = ((object)val.Code).ToString(),
+                                            Text = val.Code.ToString(),
                                             ClassId = creatTextEditor,
                                             On = false,
                                             IsEnabled = editable
@@ -228,7 +228,7 @@ namespace FieldSeeker.Views.StormDrain
                                         ObjPickerList.Add(val.Name);
                                         objPickerHelper = new PickerHelper();
                                         objPickerHelper.PickerType = creatTextEditor;
-                                        objPickerHelper.PickerCode = ((object)val.Code).ToString();
+                                        objPickerHelper.PickerCode = val.Code.ToString();
                                         objPickerHelper.PickerValue = val.Name.ToString();
                                         ObjPickerHelperList.Add(objPickerHelper);
                                     }

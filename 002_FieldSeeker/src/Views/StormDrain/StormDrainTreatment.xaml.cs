@@ -529,7 +529,7 @@ namespace FieldSeeker.Views.StormDrain
                         // is compared.
                         var actionTime = new CustomTimePick { Time = DateTime.Now.TimeOfDay, FormatValue = "hh:mm tt" };
 
-                        var ObjType = ((object)item3).GetType().Name;
+                        var ObjType = item3.GetType().Name;
                         var classId = ((Microsoft.Maui.Controls.Element)item3).ClassId;
                         if (ObjType == "CustomTimePick")
                         {
@@ -603,7 +603,7 @@ namespace FieldSeeker.Views.StormDrain
                     var actionDate = new CustomDatePick { DateValue = DateTime.Now };
                     var actionTime = new CustomTimePick { Time = DateTime.Now.TimeOfDay, FormatValue = "hh:mm tt" };
 
-                    var ObjType = ((object)item3).GetType().Name;
+                    var ObjType = item3.GetType().Name;
                     var classId = ((Microsoft.Maui.Controls.Element)item3).ClassId;
                     if (ObjType == "CustomDatePick")
                     {
