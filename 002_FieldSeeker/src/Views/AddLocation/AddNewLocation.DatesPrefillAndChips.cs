@@ -6,6 +6,7 @@ using Microsoft.AppCenter.Crashes;
 using FieldSeeker.Controls;
 using System.Collections.ObjectModel;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Constants;
 namespace FieldSeeker.Views.AddLocation;
 
 public partial class AddNewLocation : ContentPage
@@ -298,7 +299,7 @@ public partial class AddNewLocation : ContentPage
                                     var lineFeatLength = Convert.ToDouble(ObjAttributesValueDictionary["LineLength"]);
                                     // LineLength is treated as feet unless the unit attribute says
                                     // "m". For example, 100 ft becomes 30.48 m.
-                                    lineFeatLength = lineFeatLength * 0.3048;
+                                    lineFeatLength = lineFeatLength * AppConstant.Feet_To_Meter;
                                     EntryField.Text = (lineFeatLength).ToString();
                                 }
                                 EntryField.isEnabled = false;
@@ -335,7 +336,7 @@ public partial class AddNewLocation : ContentPage
                                     // Under Metric the polygon area is taken as hectares, and
                                     // dividing by 0.404686 gives acres despite the variable name.
                                     // For example, 2 becomes 4.942112.
-                                    Hectares /= 0.404686;
+                                    Hectares /= AppConstant.ACRS_TO_HACTARES;
                                     // Six decimals are used for converted areas and five for
                                     // stored ones.
                                     EntryField.Text = Hectares.ToString("0.000000");
@@ -363,7 +364,7 @@ public partial class AddNewLocation : ContentPage
                                     // Under US the polygon area is taken as acres, and multiplying
                                     // by 0.404686 gives hectares. For example, 10 becomes
                                     // 4.046860.
-                                    Hectares *= 0.404686;
+                                    Hectares *= AppConstant.ACRS_TO_HACTARES;
                                     EntryField.Text = Hectares.ToString("0.000000");
 
                                 }

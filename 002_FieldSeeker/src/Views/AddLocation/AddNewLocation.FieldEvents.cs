@@ -4,6 +4,7 @@ using Esri.ArcGISRuntime.Data;
 using Esri.ArcGISRuntime.Geometry;
 using FieldSeeker.Controls;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Constants;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 
@@ -91,8 +92,8 @@ public partial class AddNewLocation
                         var lenthMath = Convert.ToDouble(ACTGFtLn[0].Text);
                         // 43560 is square feet per acre. For example, 100 ft by 435.6 ft gives
                         // 43560 sq ft, which is 1 acre.
-                        if (Lenth_Unit == "Feet") { AcresData = ((widthMath * lenthMath) / 43560d).ToString() ?? ""; }
-                        else if (Lenth_Unit == "Miles") { AcresData = ((widthMath * lenthMath * 5280d) / 43560d).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { AcresData = ((widthMath * lenthMath) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
+                        else if (Lenth_Unit == "Miles") { AcresData = ((widthMath * lenthMath * 5280d) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {
                             // 10000 square metres make one hectare, and 3.280839895 is feet per
@@ -100,18 +101,18 @@ public partial class AddNewLocation
                             // gives 328.08 ft times 328.08 ft, about 107639 sq ft, which is about
                             // 2.4711 acres.
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = ((widthMath * lenthMath) / 10000d).ToString() ?? ""; }
-                            else { AcresData = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { AcresData = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                         else if (string.IsNullOrEmpty(Lenth_Unit))
                         {
                             // With no unit chosen, the measurement type decides. "US" in any
                             // casing treats the inputs as feet. Anything else treats them as
                             // metres.
-                            if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) { AcresData = ((widthMath * lenthMath) / 43560d).ToString() ?? ""; }
+                            if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) { AcresData = ((widthMath * lenthMath) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                             else
                             {
                                 if (AppSetting.AcresHectaresBothPresent) { HectareData = ((widthMath * lenthMath) / 10000d).ToString() ?? ""; }
-                                else { AcresData = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                                else { AcresData = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                             }
                         }
                     }
@@ -127,12 +128,12 @@ public partial class AddNewLocation
                     {
                         var WidhMath = Convert.ToDouble(ACTGMterWth[0].Text);
                         var LenMath = Convert.ToDouble(ACTGMterLn[0].Text);
-                        if (Lenth_Unit == "Feet") { AcresData = ((WidhMath * LenMath) * (0.00024710516301527604)).ToString() ?? ""; }
-                        else if (Lenth_Unit == "Miles") { AcresData = ((WidhMath * LenMath * 5280d) / (0.00024710516301527604)).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { AcresData = ((WidhMath * LenMath) * AppConstant.SQMETERSTOACRES).ToString() ?? ""; }
+                        else if (Lenth_Unit == "Miles") { AcresData = ((WidhMath * LenMath * 5280d) / AppConstant.SQMETERSTOACRES).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = ((WidhMath * LenMath) / 10000d).ToString() ?? ""; }
-                            else { AcresData = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { AcresData = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                         else if (string.IsNullOrEmpty(Lenth_Unit))
                         {
@@ -140,7 +141,7 @@ public partial class AddNewLocation
                             // measurement-type check. Metre input always goes to hectares when
                             // both fields exist, and to converted acres otherwise.
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = ((WidhMath * LenMath) / 10000d).ToString() ?? ""; }
-                            else { AcresData = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { AcresData = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                     }
                     else
@@ -246,22 +247,22 @@ public partial class AddNewLocation
                     {
                         var widthMath = Convert.ToDouble(ACTGFtWth[0].Text);
                         var lenthMath = Convert.ToDouble(ACTGFtLn[0].Text);
-                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((widthMath * lenthMath) / 43560d).ToString() ?? ""; }
-                        else if (Lenth_Unit == "Miles") { FL_Acres[0].Text = ((widthMath * lenthMath * 5280d) / 43560d).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((widthMath * lenthMath) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
+                        else if (Lenth_Unit == "Miles") { FL_Acres[0].Text = ((widthMath * lenthMath * 5280d) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {
                             // The chained assignment keeps HectareData and the hectares field text
                             // the same.
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = FL_Hectares[0].Text = ((widthMath * lenthMath) / 10000d).ToString() ?? ""; }
-                            else { FL_Acres[0].Text = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { FL_Acres[0].Text = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                         else if (string.IsNullOrEmpty(Lenth_Unit))
                         {
-                            if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) { FL_Acres[0].Text = ((widthMath * lenthMath) / 43560d).ToString() ?? ""; }
+                            if (AppSetting.MeasureMentType.ToLower() == "US".ToLower()) { FL_Acres[0].Text = ((widthMath * lenthMath) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                             else
                             {
                                 if (AppSetting.AcresHectaresBothPresent) { HectareData = FL_Hectares[0].Text = ((widthMath * lenthMath) / 10000d).ToString() ?? ""; }
-                                else { FL_Acres[0].Text = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                                else { FL_Acres[0].Text = ((((widthMath * 3.280839895)) * ((lenthMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                             }
                         }
                     }
@@ -279,17 +280,17 @@ public partial class AddNewLocation
                     {
                         var WidhMath = Convert.ToDouble(ACTGMterWth[0].Text);
                         var LenMath = Convert.ToDouble(ACTGMterLn[0].Text);
-                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((WidhMath * LenMath) * (0.00024710516301527604)).ToString() ?? ""; }
-                        else if (Lenth_Unit == "Miles") { FL_Acres[0].Text = ((WidhMath * LenMath * 5280d) / (0.00024710516301527604)).ToString() ?? ""; }
+                        if (Lenth_Unit == "Feet") { FL_Acres[0].Text = ((WidhMath * LenMath) * AppConstant.SQMETERSTOACRES).ToString() ?? ""; }
+                        else if (Lenth_Unit == "Miles") { FL_Acres[0].Text = ((WidhMath * LenMath * 5280d) / AppConstant.SQMETERSTOACRES).ToString() ?? ""; }
                         else if (Lenth_Unit == "m")
                         {
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = FL_Hectares[0].Text = ((WidhMath * LenMath) / 10000d).ToString() ?? ""; }
-                            else { FL_Acres[0].Text = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { FL_Acres[0].Text = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                         else if (string.IsNullOrEmpty(Lenth_Unit))
                         {
                             if (AppSetting.AcresHectaresBothPresent) { HectareData = FL_Hectares[0].Text = ((WidhMath * LenMath) / 10000d).ToString() ?? ""; }
-                            else { FL_Acres[0].Text = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / 43560d).ToString() ?? ""; }
+                            else { FL_Acres[0].Text = ((((WidhMath * 3.280839895)) * ((LenMath * 3.280839895))) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? ""; }
                         }
                     }
                     else

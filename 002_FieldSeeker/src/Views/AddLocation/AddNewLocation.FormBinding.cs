@@ -643,8 +643,8 @@ public partial class AddNewLocation : ContentPage
                 // Int32 parsing holds the whole Int16 range with room to spare. "32768" exceeds
                 // 32767 and is cut to "3276".
                 var ValueCon = Convert.ToInt32(ObjEntry.Text);
-                int minValue = -32768;
-                int maxValue = 32767;
+                int minValue = AppConstant.Min16Value;
+                int maxValue = AppConstant.Max16Value;
 
                 if (ValueCon < minValue || ValueCon > maxValue)
                 {

@@ -315,7 +315,7 @@ public partial class AddNewLocation : ContentPage
                         if (attributes.ContainsKey(AppSetting.Field.HECTARES) && attributes[AppSetting.Field.HECTARES] != null)
                         {
 
-                            var ConvertedAcreValue = Convert.ToDouble(attributes[AppSetting.Field.HECTARES]) / 0.404686;
+                            var ConvertedAcreValue = Convert.ToDouble(attributes[AppSetting.Field.HECTARES]) / AppConstant.ACRS_TO_HACTARES;
                             var actreValue = double.Parse(ConvertedAcreValue.ToString(), NumberStyles.Any);
 
 
@@ -328,7 +328,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey(AppSetting.Field.ACRES) && attributes[AppSetting.Field.ACRES] != null)
                         {
-                            var ConvertedHectares = Convert.ToDouble(attributes[AppSetting.Field.ACRES]) * 0.404686;
+                            var ConvertedHectares = Convert.ToDouble(attributes[AppSetting.Field.ACRES]) * AppConstant.ACRS_TO_HACTARES;
                             var hectaresValue = double.Parse(ConvertedHectares.ToString(), NumberStyles.Any);
                             attributes[AppSetting.Field.HECTARES] = hectaresValue;
                         }
@@ -338,7 +338,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey(AppSetting.Field.ACRES) && attributes[AppSetting.Field.ACRES] != null)
                         {
-                            var ConvertedHectares = Convert.ToDouble(attributes[AppSetting.Field.ACRES]) * 0.404686;
+                            var ConvertedHectares = Convert.ToDouble(attributes[AppSetting.Field.ACRES]) * AppConstant.ACRS_TO_HACTARES;
                             var hectaresValue = double.Parse(ConvertedHectares.ToString(), NumberStyles.Any);
 
                             attributes.Add(AppSetting.Field.HECTARES, hectaresValue);
@@ -350,7 +350,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey(AppSetting.Field.HECTARES) && attributes[AppSetting.Field.HECTARES] != null)
                         {
-                            var ConvertedAcreValues = Convert.ToDouble(attributes[AppSetting.Field.HECTARES]) / 0.404686;
+                            var ConvertedAcreValues = Convert.ToDouble(attributes[AppSetting.Field.HECTARES]) / AppConstant.ACRS_TO_HACTARES;
                             var actreValues = double.Parse(ConvertedAcreValues.ToString(), NumberStyles.Any);
 
 
@@ -369,7 +369,7 @@ public partial class AddNewLocation : ContentPage
                         if (attributes.ContainsKey("LENGTH_METERS") && attributes["LENGTH_METERS"] != null)
                         {
 
-                            var ConvertedFeetValue = Convert.ToDouble(attributes["LENGTH_METERS"]) / 0.3048;
+                            var ConvertedFeetValue = Convert.ToDouble(attributes["LENGTH_METERS"]) / AppConstant.Feet_To_Meter;
                             var feetValue = double.Parse(ConvertedFeetValue.ToString(), NumberStyles.Any);
 
 
@@ -381,7 +381,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("LENGTH_FT") && attributes["LENGTH_FT"] != null)
                         {
-                            var ConvertedMeterValue = Convert.ToDouble(attributes["LENGTH_FT"]) * 0.3048;
+                            var ConvertedMeterValue = Convert.ToDouble(attributes["LENGTH_FT"]) * AppConstant.Feet_To_Meter;
                             var meterValue = double.Parse(ConvertedMeterValue.ToString(), NumberStyles.Any);
 
                             attributes["LENGTH_METERS"] = meterValue;
@@ -393,7 +393,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("LENGTH_METERS") && attributes["LENGTH_METERS"] != null)
                         {
-                            var ConvertedFeetValue = Convert.ToDouble(attributes["LENGTH_METERS"]) / 0.3048;
+                            var ConvertedFeetValue = Convert.ToDouble(attributes["LENGTH_METERS"]) / AppConstant.Feet_To_Meter;
                             var feetValue = double.Parse(ConvertedFeetValue.ToString(), NumberStyles.Any);
 
                             attributes.Add("LENGTH_FT", feetValue);
@@ -405,7 +405,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("LENGTH_FT") && attributes["LENGTH_FT"] != null)
                         {
-                            var ConvertedMeterValue = Convert.ToDouble(attributes["LENGTH_FT"]) * 0.3048;
+                            var ConvertedMeterValue = Convert.ToDouble(attributes["LENGTH_FT"]) * AppConstant.Feet_To_Meter;
                             var meterValue = double.Parse(ConvertedMeterValue.ToString(), NumberStyles.Any);
 
                             attributes.Add("LENGTH_METERS", meterValue);
@@ -417,7 +417,7 @@ public partial class AddNewLocation : ContentPage
                         if (attributes.ContainsKey("WIDTH_METERS") && attributes["WIDTH_METERS"] != null)
                         {
 
-                            var ConvertedFeetValue = Convert.ToDouble(attributes["WIDTH_METERS"]) / 0.3048;
+                            var ConvertedFeetValue = Convert.ToDouble(attributes["WIDTH_METERS"]) / AppConstant.Feet_To_Meter;
                             var feetValue = double.Parse(ConvertedFeetValue.ToString(), NumberStyles.Any);
 
 
@@ -434,7 +434,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("WIDTH_FT") && attributes["WIDTH_FT"] != null)
                         {
-                            var ConvertedMeterValue = Convert.ToDouble(attributes["WIDTH_FT"]) * 0.3048;
+                            var ConvertedMeterValue = Convert.ToDouble(attributes["WIDTH_FT"]) * AppConstant.Feet_To_Meter;
                             var meterValue = double.Parse(ConvertedMeterValue.ToString(), NumberStyles.Any);
 
                             attributes["WIDTH_METERS"] = meterValue;
@@ -446,7 +446,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("WIDTH_METERS") && attributes["WIDTH_METERS"] != null)
                         {
-                            var ConvertedFeetValue = Convert.ToDouble(attributes["WIDTH_METERS"]) / 0.3048;
+                            var ConvertedFeetValue = Convert.ToDouble(attributes["WIDTH_METERS"]) / AppConstant.Feet_To_Meter;
                             var feetValue = double.Parse(ConvertedFeetValue.ToString(), NumberStyles.Any);
 
                             attributes.Add("WIDTH_FT", feetValue);
@@ -458,7 +458,7 @@ public partial class AddNewLocation : ContentPage
                     {
                         if (attributes.ContainsKey("WIDTH_FT") && attributes["WIDTH_FT"] != null)
                         {
-                            var ConvertedMeterValue = Convert.ToDouble(attributes["WIDTH_FT"]) * 0.3048;
+                            var ConvertedMeterValue = Convert.ToDouble(attributes["WIDTH_FT"]) * AppConstant.Feet_To_Meter;
                             var meterValue = double.Parse(ConvertedMeterValue.ToString(), NumberStyles.Any);
 
                             attributes.Add("WIDTH_METERS", meterValue);
