@@ -4,6 +4,7 @@ using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Constants;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using FieldType = Esri.ArcGISRuntime.Data.FieldType;
@@ -204,13 +205,13 @@ public partial class AddSprayLocation : ContentPage
         {
             if (TreatLengthUnitPicker.Items[TreatLengthUnitPicker.SelectedIndex] == "ft")
             {
-                TxtTreatedAcres.Text = Math.Round((TreatmentLength * 9 / 43560), 8).ToString();
+                TxtTreatedAcres.Text = Math.Round((TreatmentLength * 9 / AppConstant.ACRES_TO_SQFEETS), 8).ToString();
             }
             else
             {
                 // The length is in miles here, so it is first turned into feet. 1 mi gives 5280 ×
                 // 9 / 43560 = 1.09090909 acres.
-                TxtTreatedAcres.Text = Math.Round(TreatmentLength * 5280 * 9 / 43560, 8).ToString();
+                TxtTreatedAcres.Text = Math.Round(TreatmentLength * 5280 * 9 / AppConstant.ACRES_TO_SQFEETS, 8).ToString();
             }
         }
         else

@@ -144,7 +144,7 @@ public partial class AddSprayLocation : ContentPage
                         {
                             double hectares = Convert.ToDouble(doubleValue.ToString());
                             // 1 acre is 0.404686 hectares, so 10 acres shows as 4.04686 ha.
-                            hectares = hectares * 0.404686;
+                            hectares = hectares * AppConstant.ACRS_TO_HACTARES;
                             TxtTreatedHectares.Text = hectares.ToString();
                         }
                     }
@@ -158,7 +158,7 @@ public partial class AddSprayLocation : ContentPage
                             double acres = Convert.ToDouble(doubleValue.ToString());
                             // In the metric branch PolygonArea is taken as hectares. Dividing by
                             // 0.404686 gives acres, so 2 ha becomes about 4.942 acres.
-                            acres = acres / 0.404686;
+                            acres = acres / AppConstant.ACRS_TO_HACTARES;
                             TxtTreatedAcres.Text = acres.ToString();
                         }
                         else
@@ -268,7 +268,7 @@ public partial class AddSprayLocation : ContentPage
                     // This replaces the acres text set from PolygonArea above. It multiplies the
                     // length by 9 and divides by 43560 square feet per acre, so 4840 × 9 / 43560 =
                     // 1 acre.
-                    TxtTreatedAcres.Text = Math.Round(TreatmentLength * 9 / 43560d, 8).ToString() ?? "";
+                    TxtTreatedAcres.Text = Math.Round(TreatmentLength * 9 / AppConstant.ACRES_TO_SQFEETS, 8).ToString() ?? "";
                 }
             }
             else
@@ -290,7 +290,7 @@ public partial class AddSprayLocation : ContentPage
                         // This parses back the rounded text just written, so hectares carry the
                         // 8-place rounding of the acres.
                         double acres = Convert.ToDouble(TxtTreatedAcres.Text.ToString());
-                        acres = acres * 0.404686;
+                        acres = acres * AppConstant.ACRS_TO_HACTARES;
                         TxtTreatedHectares.Text = acres.ToString();
                     }
                 }
@@ -550,7 +550,7 @@ public partial class AddSprayLocation : ContentPage
                 {
                     // Miles × 5280 ft × 300 ft / 43560 ft² per acre, so 1 mile gives 36.363636
                     // acres.
-                    acress = Math.Round((sprayDistance * 5280d * 300d) / 43560d, 6);
+                    acress = Math.Round((sprayDistance * 5280d * 300d) / AppConstant.ACRES_TO_SQFEETS, 6);
                 }
                 else
                 {
