@@ -9,6 +9,7 @@ using FieldSeeker.Enums;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.Views.ActivityHistory;
+using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls.Shapes;
@@ -40,8 +41,8 @@ namespace FieldSeeker.Views.AddLocation
                     // not stored.
                     var convertdata = Convert.ToInt32(senderEntry.Text);
 
-                    var maxval = 32767;
-                    var minval = -32768;
+                    var maxval = AppConstant.Max16Value;
+                    var minval = AppConstant.Min16Value;
 
                     // The allowed range is that of a 16-bit signed integer. For example, "3276"
                     // passes, but typing "8" gives 32768, so the text reverts to "3276". This
@@ -133,19 +134,19 @@ namespace FieldSeeker.Views.AddLocation
                             {
                                 // There are 43,560 square feet in an acre. For example, 100 ft by
                                 // 435.6 ft gives 43,560 sq ft, which is 1 acre.
-                                AcresData = ((dWidth * dLength) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * dLength) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? "";
                             }
                             else if (lenth_Unit == "Miles")
                             {
                                 // Miles Feet constant = 5280, Miles Acere constant = 43560.
 
-                                AcresData = ((dWidth * dLength * 5280) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * dLength * 5280) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? "";
                             }
                             else if (lenth_Unit == "m")
                             {
                                 // 1 meter in feet = 3.280839895, Miles Acere constant = 43560.
 
-                                AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
+                                AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? "";
                             }
                             else if (string.IsNullOrEmpty(lenth_Unit))
                             {
@@ -154,12 +155,12 @@ namespace FieldSeeker.Views.AddLocation
                                 // that matches none of these branches leaves AcresData as it was.
                                 if (AppSetting.MeasureMentType.ToLower() == "US".ToLower())
                                 {
-                                    AcresData = ((dWidth * dLength) / 43560).ToString() ?? "";
+                                    AcresData = ((dWidth * dLength) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? "";
 
                                 }
                                 else
                                 {
-                                    AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / 43560).ToString() ?? "";
+                                    AcresData = ((dWidth * 3.280839895 * (dLength * 3.280839895)) / AppConstant.ACRES_TO_SQFEETS).ToString() ?? "";
                                 }
                             }
                         }
