@@ -3,6 +3,7 @@ using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
+using FieldSeekerMAUI.Constants;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
@@ -461,8 +462,8 @@ namespace FieldSeeker.Views.StormDrain
                     var text = ((CustomEntryField)sender).Text;
 
                     var TextValue = Convert.ToInt32(ObjEntry.Text);
-                    var MaxValue = 32767;
-                    var MinValue = -32768;
+                    var MaxValue = AppConstant.Max16Value;
+                    var MinValue = AppConstant.Min16Value;
 
                     // The range is -32768 to 32767. An out-of-range value drops its last
                     // character, so 32768 becomes 3276. The alert is not awaited, so the trim
