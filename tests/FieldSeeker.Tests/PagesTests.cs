@@ -3,7 +3,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // Issue 10: every page and view of the app can be created under the host without a missing-resource error.
+    // Every page and view of the app can be created under the host without a missing-resource error.
     [Collection("app")]
     public class PagesTests
     {
