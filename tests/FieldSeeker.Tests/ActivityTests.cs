@@ -14,7 +14,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J7 new location, J9 site visit, J10 QA, J11 other activity records, J12 storm drain, J13 spray, J14 field scouting:
+    // New location, site visit, QA, other activity records, storm drain, spray, field scouting:
     // each from the bottom menu or dashboard, through the app's own lists and forms, to what the job stores.
     [Collection("app")]
     public class ActivityTests
@@ -52,7 +52,7 @@ namespace FieldSeeker.Tests
             return page;
         }
 
-        // J7: Create New Location of the given kind, from the dashboard; the map waits for its vertices.
+        // Create New Location of the given kind, from the dashboard; the map waits for its vertices.
         static async Task<WebmapView> NewLocationMap(string kind)
         {
             Ui.Tap(await Drive.Dashboard(), "CreateNewLocation");
@@ -226,7 +226,7 @@ namespace FieldSeeker.Tests
             Assert.Null((await Rows("Treatment")).MaxBy(r => (long)r.Attributes["OBJECTID"]).Attributes["TREATACRES"]);
         }
 
-        // J8 -> Activity -> Site Visit: once the visit is stored, the location's form shows the location again.
+        // A location's form -> Activity -> Site Visit: once the visit is stored, the location's form shows the location again.
         [Fact]
         public async Task ASiteVisitFromALocationsActivityButtonReturnsToTheLocation()
         {
@@ -290,7 +290,7 @@ namespace FieldSeeker.Tests
             }
         }
 
-        // J9 Add PTA both ways in one visit: a drawn one is stored in its zone when the map applies it and the visit opens again;
+        // Add PTA both ways in one visit: a drawn one is stored in its zone when the map applies it and the visit opens again;
         // one from a nearby polygon takes the polygon's shape and is stored when the map shows again after the visit.
         [Fact]
         public async Task ProposedTreatmentAreasAreDrawnOrTakenFromANearbyPolygon()

@@ -14,7 +14,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J5 dashboard counts, J16 push notification, J24 profile and logout.
+    // Dashboard counts, push notification, profile and logout.
     [Collection("app")]
     public class DashboardTests
     {

@@ -11,7 +11,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J21 on-truck inventory, J22 today's work, J23 product calculator and the product unit rules.
+    // On-truck inventory, today's work, product calculator and the product unit rules.
     [Collection("app")]
     public class InventoryTests
     {

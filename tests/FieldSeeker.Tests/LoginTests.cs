@@ -12,7 +12,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J1 sign in (online, offline), J2 enterprise settings, and the setup files that sign-in reads.
+    // Sign in (online, offline), enterprise settings, and the setup files that sign-in reads.
     [Collection("app")]
     public class LoginTests
     {

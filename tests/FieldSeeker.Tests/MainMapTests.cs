@@ -13,7 +13,7 @@ using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
-    // J6 the main map: opened from the dashboard tile, a tap on a location opens its form; the Online/Offline switch. J8 a location's edit, history, delete and move.
+    // The main map: opened from the dashboard tile, a tap on a location opens its form; the Online/Offline switch. A location's edit, history, delete and move.
     [Collection("app")]
     public class MainMapTests
     {
@@ -60,7 +60,7 @@ namespace FieldSeeker.Tests
         static async Task<List<Feature>> Rows(string table, string where) =>
             (await (await Drive.Table(table)).QueryFeaturesAsync(new QueryParameters { WhereClause = where })).ToList();
 
-        // J8: a location opened from the map, edited and applied, is changed in its service table and keeps its place on the map.
+        // A location opened from the map, edited and applied, is changed in its service table and keeps its place on the map.
         [Fact]
         public async Task AnEditedLocationIsStoredInItsTable()
         {
@@ -76,7 +76,7 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "COMMENTS = '" + comments + "'", Geometry = urns })).Any(), "the edited location at its place");
         }
 
-        // J8: History lists the site visit made on a location and opens it; Delete (the technician may delete) removes the location and its visit.
+        // History lists the site visit made on a location and opens it; Delete (the technician may delete) removes the location and its visit.
         [Fact]
         public async Task ALocationsHistoryOpensItsSiteVisitAndDeleteRemovesBoth()
         {
@@ -111,7 +111,7 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count + (await Rows("InspectionSample", "SAMPLEID = '" + name + "'")).Count == 0, "the location, its visit and the visit's sample deleted");
         }
 
-        // J8: with two site visits on a location, History shows each visit's own technician.
+        // With two site visits on a location, History shows each visit's own technician.
         [Fact]
         public async Task EachSiteVisitInALocationsHistoryShowsItsOwnTechnician()
         {
@@ -138,7 +138,7 @@ namespace FieldSeeker.Tests
             }
         }
 
-        // J8: Move To of a storm drain (the technician may move drains) stores it where the finger puts it, with the zone it lands in.
+        // Move To of a storm drain (the technician may move drains) stores it where the finger puts it, with the zone it lands in.
         [Fact]
         public async Task AStormDrainMovedIntoAnotherZoneIsStoredThereWithThatZone()
         {
@@ -161,7 +161,7 @@ namespace FieldSeeker.Tests
             }
         }
 
-        // J8: a storm drain's History titles each visit from its own fields, also one with no start time after one with.
+        // A storm drain's History titles each visit from its own fields, also one with no start time after one with.
         [Fact]
         public async Task AStormDrainsHistoryTitlesEachVisitOnItsOwn()
         {
@@ -189,7 +189,7 @@ namespace FieldSeeker.Tests
             }
         }
 
-        // J6: with an area downloaded, the map's switch goes offline on the area's local copy; a point made offline stays there, and back online it is synced up.
+        // With an area downloaded, the map's switch goes offline on the area's local copy; a point made offline stays there, and back online it is synced up.
         [Fact]
         public async Task OfflineTheMapEditsTheAreasCopyAndOnlineSyncsTheEditUp()
         {
@@ -203,7 +203,7 @@ namespace FieldSeeker.Tests
                 var toggle = Ui.All(map).OfType<Switch>().Single();
                 toggle.IsToggled = false;
                 await Ui.WaitFor(() => Drive.Read("OfflineStatus.txt") == "true,fieldtech" && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
-                // A new point from the map's bottom menu, as J7 makes one.
+                // A new point from the map's bottom menu.
                 Ui.Tap(map, "CreateNewLocation");
                 await Ui.Call(await Ui.Page<CreateNewRecords>(), "CreateLocationItem_Tapped", null, new TappedEventArgs("Point"));
                 await Ui.Page<WebmapView>();

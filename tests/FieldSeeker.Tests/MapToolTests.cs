@@ -15,7 +15,7 @@ using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
-    // J18 measure, J19 layer manager, J20 offline areas (and its enterprise download), and the geodetic length/area and unit look-up rules they rest on.
+    // Measure, layer manager, offline areas (and its enterprise download), and the geodetic length/area and unit look-up rules they rest on.
     [Collection("app")]
     public class MapToolTests
     {

@@ -11,7 +11,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J17 search: a standard search from the bottom menu, zooming the map to a result, saving a search and reading it back, and
+    // Search: a standard search from the bottom menu, zooming the map to a result, saving a search and reading it back, and
     // result paging.
     [Collection("app")]
     public class SearchTests

@@ -11,7 +11,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J15 service requests: the bottom menu's list searched by address and reloaded, a request's distance from the crew; the open request accepted is assigned, then rectified with
+    // Service requests: the bottom menu's list searched by address and reloaded, a request's distance from the crew; the open request accepted is assigned, then rectified with
     // a comment it is listed under Rectified with its status timestamp stored.
     [Collection("app")]
     public class ServiceRequestTests

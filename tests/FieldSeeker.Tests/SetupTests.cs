@@ -9,7 +9,7 @@ using FieldSeekerHost;
 
 namespace FieldSeeker.Tests
 {
-    // J3 group and web map, J4 technician, zone and vehicle, and the config rows read on the way.
+    // Group and web map, technician, zone and vehicle, and the config rows read on the way.
     [Collection("app")]
     public class SetupTests
     {
