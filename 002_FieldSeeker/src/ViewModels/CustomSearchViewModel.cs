@@ -1031,7 +1031,7 @@ namespace FieldSeeker.ViewModels
                     {
                         // Show feature attributes
                         var ObjArcGISFeature = (ArcGISFeature)result;
-                        var Obn = ObjArcGISFeature.FeatureTable.Layer;
+                        var layer = ObjArcGISFeature.FeatureTable.Layer;
                         Dictionary<string, object> ResultDictionary = new Dictionary<string, object>();
                         ObjSearchResultInformation = new SearchResultInformation();
                         ObjSearchResultInformation.SelectedFeature = result;
@@ -1189,7 +1189,7 @@ namespace FieldSeeker.ViewModels
                             ObjSearchResultInformation.Distance = distanceValue;
                         }
                         ObjSearchResultInformation.SelectedArcGISFeature = ObjArcGISFeature;
-                        ObjSearchResultInformation.SelectedFeatureLayer = Obn;
+                        ObjSearchResultInformation.SelectedFeatureLayer = layer;
                         ObjSearchResultInformationList.Add(ObjSearchResultInformation);
                     }
                 }

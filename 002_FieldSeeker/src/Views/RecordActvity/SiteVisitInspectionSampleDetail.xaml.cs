@@ -895,8 +895,8 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
             {
                 foreach (var item1 in MainFormLayout.Children)
                 {
-                    var xx = item1.GetType().Name;
-                    switch (xx)
+                    var typeName = item1.GetType().Name;
+                    switch (typeName)
                     {
                         case "CustomEntryField":
                             CustomEntryField customEntry = (CustomEntryField)item1;
