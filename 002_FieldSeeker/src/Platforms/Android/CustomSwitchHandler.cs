@@ -30,8 +30,7 @@ namespace FieldSeeker.Platforms.Android
 
         protected override SwitchCompat CreatePlatformView()
         {
-            var switchView = new SwitchCompat(MauiContext?.Context);
-            return switchView;
+            return new SwitchCompat(MauiContext?.Context);
         }
 
         protected override void ConnectHandler(SwitchCompat platformView)
