@@ -29,7 +29,7 @@ namespace FieldSeeker.ViewModels
                 // The visibility flags notify only on a real change.
                 if (_isIconVisible != value)
                 {
-                    _isIconVisible = (bool)value;
+                    _isIconVisible = value;
                     OnPropertyChanged("IsIconVisible");
                 }
             }
@@ -43,7 +43,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_IsActionButtonVisible != value)
                 {
-                    _IsActionButtonVisible = (bool)value;
+                    _IsActionButtonVisible = value;
                     OnPropertyChanged("IsActionButtonVisible");
                 }
             }

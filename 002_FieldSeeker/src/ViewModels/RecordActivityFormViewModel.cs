@@ -54,7 +54,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_isIconVisible != value)
                 {
-                    _isIconVisible = (bool)value;
+                    _isIconVisible = value;
                     OnPropertyChanged("IsIconVisible");
                 }
             }
@@ -68,7 +68,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_IsActionButtonVisible != value)
                 {
-                    _IsActionButtonVisible = (bool)value;
+                    _IsActionButtonVisible = value;
                     OnPropertyChanged("IsActionButtonVisible");
                 }
             }

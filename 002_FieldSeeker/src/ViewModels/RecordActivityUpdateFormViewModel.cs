@@ -51,7 +51,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_isIconVisible != value)
                 {
-                    _isIconVisible = (bool)value;
+                    _isIconVisible = value;
                     OnPropertyChanged("IsIconVisible");
                 }
             }
@@ -65,7 +65,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_IsActionButtonVisible != value)
                 {
-                    _IsActionButtonVisible = (bool)value;
+                    _IsActionButtonVisible = value;
                     OnPropertyChanged("IsActionButtonVisible");
                 }
             }

@@ -28,7 +28,7 @@ namespace FieldSeeker.ViewModels
                 // The flags notify only on a real change.
                 if (_isIconVisible != value)
                 {
-                    _isIconVisible = (bool)value;
+                    _isIconVisible = value;
                     OnPropertyChanged("IsIconVisible");
                 }
             }
@@ -42,7 +42,7 @@ namespace FieldSeeker.ViewModels
             {
                 if (_IsActionButtonVisible != value)
                 {
-                    _IsActionButtonVisible = (bool)value;
+                    _IsActionButtonVisible = value;
                     OnPropertyChanged("IsActionButtonVisible");
                 }
             }
