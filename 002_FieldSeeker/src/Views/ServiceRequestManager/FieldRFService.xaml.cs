@@ -404,7 +404,7 @@ public partial class FieldRFService : ContentPage
                         //All Entry Field
                         case nameof(CustomEntryField):
                             var tempentry = uiControl as CustomEntryField;
-                            var ObjEntr = ((CustomEntryField)tempentry).ClassId.Split('-');
+                            var ObjEntr = tempentry.ClassId.Split('-');
                             if (ObjEntr[0] == item.Key)
                             {
                                 CustomEntryField CustomEntryField = tempentry;
@@ -412,7 +412,7 @@ public partial class FieldRFService : ContentPage
                                 // Only the field notes stay editable. The Save Field Notes button
                                 // exists only when a REQFLDNOTES editor was built, hence the null
                                 // check.
-                                if (((CustomEntryField)tempentry).ClassId.Split('-')[0] != AppSetting.Field.REQFLDNOTES)
+                                if (tempentry.ClassId.Split('-')[0] != AppSetting.Field.REQFLDNOTES)
                                 {
                                     tempentry.isEnabled = false;                                    
                                 }
@@ -427,7 +427,7 @@ public partial class FieldRFService : ContentPage
                                 {
                                     // The check is Contains, so it matches "CLR" anywhere in the
                                     // field name, not only at the start.
-                                    if (((CustomEntryField)tempentry).ClassId.Split('-')[0].Contains("CLR"))
+                                    if (tempentry.ClassId.Split('-')[0].Contains("CLR"))
                                     {
                                         tempentry.IsVisible = false;
                                     }
@@ -439,7 +439,7 @@ public partial class FieldRFService : ContentPage
                                 // is at 6, giving "Fixed on " (9 characters), and "by" is at 11,
                                 // giving " by Y". IndexOf is ordinal and also matches inside
                                 // words. A match at position 0 is ignored because of the > 0 test.
-                                if (((CustomEntryField)tempentry).ClassId.Split('-')[0] == AppSetting.Field.REQPROGRAMACTIONS)
+                                if (tempentry.ClassId.Split('-')[0] == AppSetting.Field.REQPROGRAMACTIONS)
                                 {
                                     var requestprogramactions = string.Empty;
                                     var requestcompletedby = string.Empty;
@@ -462,12 +462,12 @@ public partial class FieldRFService : ContentPage
                         //Editor Field
                         case nameof(CustomEditor):
                             var tempeditor = uiControl as CustomEditor;
-                            var ObjEditor = ((CustomEditor)tempeditor).ClassId.Split('-');
+                            var ObjEditor = tempeditor.ClassId.Split('-');
                             if (ObjEditor[0] == item.Key)
                             {
                                 CustomEditor entry = tempeditor;
                                 entry.Text = ObjAttributesValueDictionary[item.Key] == null ? string.Empty : ObjAttributesValueDictionary[item.Key].ToString();
-                                if (((CustomEditor)tempeditor).ClassId.Split('-')[0] != AppSetting.Field.REQFLDNOTES)
+                                if (tempeditor.ClassId.Split('-')[0] != AppSetting.Field.REQFLDNOTES)
                                 {
                                     tempeditor.isEnabled = false;
                                 }
@@ -482,14 +482,14 @@ public partial class FieldRFService : ContentPage
                         case nameof(CustomPicker):
                             {
                                 var temppicker = uiControl as CustomPicker;
-                                var ObjPickerType = ((CustomPicker)temppicker).ClassId.Split('-');
+                                var ObjPickerType = temppicker.ClassId.Split('-');
                                 if (ObjPickerType[0] == item.Key)
                                 {
                                     // The helper is found by the picker's full ClassId and then by
                                     // the stored code. The item whose text equals PickerValue is
                                     // selected. If that text is not in Items, IndexOf gives -1 and
                                     // the picker is left without a selection.
-                                    var tempPickerHelperModel = ObjPickerHelperList.ToList().Where(x => x.PickerType == ((CustomPicker)temppicker).ClassId
+                                    var tempPickerHelperModel = ObjPickerHelperList.ToList().Where(x => x.PickerType == temppicker.ClassId
                                     .ToString()).ToList();
                                     if (tempPickerHelperModel.Count > 0)
                                     {
@@ -504,7 +504,7 @@ public partial class FieldRFService : ContentPage
                                         }
                                     }
                                     // NEXTACTION is the only picker left editable.
-                                    if (((CustomPicker)temppicker).ClassId.Split('-')[0] != AppSetting.Field.NEXTACTION)
+                                    if (temppicker.ClassId.Split('-')[0] != AppSetting.Field.NEXTACTION)
                                     {
                                         temppicker.isEnabled = false;
                                     }
@@ -516,7 +516,7 @@ public partial class FieldRFService : ContentPage
 
                                     if (AnonCaller)
                                     {
-                                        string[] columnname = ((CustomPicker)temppicker).ClassId.Split('-');
+                                        string[] columnname = temppicker.ClassId.Split('-');
                                         if(columnname[0].Contains("CLR"))
                                         {
                                             // The CLRANON picker itself stays visible so the
@@ -532,7 +532,7 @@ public partial class FieldRFService : ContentPage
                             }
                         case nameof(CustomDateTimePicker):
                             var tempdatetimepicker = uiControl as CustomDateTimePicker;
-                            var ObjDateTimePicker = ((CustomDateTimePicker)tempdatetimepicker).ClassId.Split('-');
+                            var ObjDateTimePicker = tempdatetimepicker.ClassId.Split('-');
                             if (ObjDateTimePicker[0] == item.Key)
                             {
                                 CustomDateTimePicker CustomDateTimePicker = tempdatetimepicker;
@@ -1071,7 +1071,7 @@ public partial class FieldRFService : ContentPage
     private void ObjEntry_FloatTypeChanged(object sender, TextChangedEventArgs e)
     {
         Entry ObjEntry = (Entry)sender;
-        if (((VisualElement)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ((VisualElement)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
+        if (ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
         {
             FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(ObjEntry);
         }
@@ -1084,7 +1084,7 @@ public partial class FieldRFService : ContentPage
     private void ObjEditor_TextChanged(object sender, object e)
     {
         CustomEditor ObjEditor = (CustomEditor)sender;
-        if (((VisualElement)ObjEditor).ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ((VisualElement)ObjEditor).ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
+        if (ObjEditor.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ObjEditor.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
         {
             FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(ObjEditor);
         }
@@ -1096,7 +1096,7 @@ public partial class FieldRFService : ContentPage
     private void ObjEntry_TextChanged(object sender, object e)
     {
         CustomEntryField ObjEntry = (CustomEntryField)sender;
-        if (((VisualElement)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ((VisualElement)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
+        if (ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION || ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.REQFLDNOTES)
         {
             FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(ObjEntry);
         }
@@ -1206,12 +1206,12 @@ public partial class FieldRFService : ContentPage
             Picker picker = sender as Picker;
             if (DisablePickerEvent == true)
             {
-                if (((VisualElement)picker).ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION)
+                if (picker.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION)
                 {
                     if (picker.SelectedIndex != -1)
                     {
                         Dictionary<string, object> attributes = new Dictionary<string, object>();
-                        string fieldname = ((VisualElement)picker).ClassId.Split('-')[0];
+                        string fieldname = picker.ClassId.Split('-')[0];
                         // The field name is matched only in all-upper or all-lower case.
                         if (fieldname == "NEXTACTION" || fieldname == "nextaction")
                         {
@@ -1220,7 +1220,7 @@ public partial class FieldRFService : ContentPage
                     }
                 }
             }
-            if (((VisualElement)picker).ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION)
+            if (picker.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION)
             {
                 DisablePickerEvent = true;
             }
