@@ -787,23 +787,23 @@ namespace FieldSeeker.ViewModels
             Microsoft.Maui.Controls.StackLayout lastTime = null;
             if (sender is Controls.BoolValueControl boolValueControl)
             {
-                 pickerTest = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<CustomPicker>("DayPicker");
-                 stringEntry = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<CustomEntryField>("StringValueEntry");
-                 intEntry = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<CustomEntryField>("IntValueEntry");
-                 calender = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<Calender>("singleCalender");
-                 gridDoubleCalender = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<Microsoft.Maui.Controls.Grid>("doubleCalender");
-                 doubleIntValueEntry = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("doubleIntValueEntry");
-                 lastTime = ((Microsoft.Maui.Controls.Element)boolValueControl).Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("lastTime");
+                 pickerTest = boolValueControl.Parent.FindByName<CustomPicker>("DayPicker");
+                 stringEntry = boolValueControl.Parent.FindByName<CustomEntryField>("StringValueEntry");
+                 intEntry = boolValueControl.Parent.FindByName<CustomEntryField>("IntValueEntry");
+                 calender = boolValueControl.Parent.FindByName<Calender>("singleCalender");
+                 gridDoubleCalender = boolValueControl.Parent.FindByName<Microsoft.Maui.Controls.Grid>("doubleCalender");
+                 doubleIntValueEntry = boolValueControl.Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("doubleIntValueEntry");
+                 lastTime = boolValueControl.Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("lastTime");
             }
             else if (sender is Controls.CustomPicker customPicker)
             {
-                pickerTest = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<CustomPicker>("DayPicker");
-                stringEntry = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<CustomEntryField>("StringValueEntry");
-                intEntry = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<CustomEntryField>("IntValueEntry");
-                calender = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<Calender>("singleCalender");
-                gridDoubleCalender = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<Microsoft.Maui.Controls.Grid>("doubleCalender");
-                doubleIntValueEntry = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("doubleIntValueEntry");
-                lastTime = ((Microsoft.Maui.Controls.Element)customPicker).Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("lastTime");
+                pickerTest = customPicker.Parent.FindByName<CustomPicker>("DayPicker");
+                stringEntry = customPicker.Parent.FindByName<CustomEntryField>("StringValueEntry");
+                intEntry = customPicker.Parent.FindByName<CustomEntryField>("IntValueEntry");
+                calender = customPicker.Parent.FindByName<Calender>("singleCalender");
+                gridDoubleCalender = customPicker.Parent.FindByName<Microsoft.Maui.Controls.Grid>("doubleCalender");
+                doubleIntValueEntry = customPicker.Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("doubleIntValueEntry");
+                lastTime = customPicker.Parent.FindByName<Microsoft.Maui.Controls.StackLayout>("lastTime");
 
             }
             // Every input is hidden first, so switching conditions never leaves the previous
@@ -1087,7 +1087,7 @@ namespace FieldSeeker.ViewModels
 
 
             //variable for other query picker
-            var otherPicker = ((Microsoft.Maui.Controls.Element)pickerSender).Parent.FindByName<CustomPicker>("StatusPicker");
+            var otherPicker = pickerSender.Parent.FindByName<CustomPicker>("StatusPicker");
 
             string? type = AddSetExpressionPage.SelectedField.FieldDataTypeToDisplay.ToLower();
 
