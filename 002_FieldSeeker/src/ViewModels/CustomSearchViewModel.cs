@@ -215,7 +215,7 @@ namespace FieldSeeker.ViewModels
                     // false opens the page for a single expression; AddSet passes true.
                     var clickPage = new AddSetExpressionPage(false, QueryResult, popupTitle);
                     clickPage.OnOk += CustomQueryPopup_OnOk;
-                    await ((NavigableElement)Application.Current.MainPage).Navigation.PushAsync(clickPage);
+                    await Application.Current.MainPage.Navigation.PushAsync(clickPage);
                     IsBusy = false;
                 }
             }
@@ -248,7 +248,7 @@ namespace FieldSeeker.ViewModels
                     var popupTitle = "Add Set";
                     var clickPage = new AddSetExpressionPage(true, QueryResult, popupTitle);
                     clickPage.OnOk += CustomQueryPopup_OnOk;
-                    await ((NavigableElement)Application.Current.MainPage).Navigation.PushAsync(clickPage);
+                    await Application.Current.MainPage.Navigation.PushAsync(clickPage);
                     IsBusy = false;
                 }
             }
@@ -348,7 +348,7 @@ namespace FieldSeeker.ViewModels
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         Application.Current.MainPage.DisplayAlert("Info!", FeatureLayer + $"  feature layer doesn't exist", "OK");
-                        ((NavigableElement)Application.Current.MainPage).Navigation.PopAsync();
+                        Application.Current.MainPage.Navigation.PopAsync();
                     });
                     return;
                 }
@@ -357,7 +357,7 @@ namespace FieldSeeker.ViewModels
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         Application.Current.MainPage.DisplayAlert("Info!", FeatureLayer + $"  feature layer doesn't have any editable attributes", "OK");
-                        ((NavigableElement)Application.Current.MainPage).Navigation.PopAsync();
+                        Application.Current.MainPage.Navigation.PopAsync();
                     });
                     return;
                 }
@@ -365,7 +365,7 @@ namespace FieldSeeker.ViewModels
                 if (ObjPopupDefination == null)
                 {
                     await Application.Current.MainPage.DisplayAlert("Info!", "Popup configurations are not enable for this layer", "OK");
-                    await ((NavigableElement)Application.Current.MainPage).Navigation.PopAsync();
+                    await Application.Current.MainPage.Navigation.PopAsync();
                     return;
                 }
                 // Orders fields as they appear in the layer's popup definition. Fields missing
@@ -1208,7 +1208,7 @@ namespace FieldSeeker.ViewModels
                             AppSetting.FeatureGeometry.Add(item.FeatureGeometry);
                         }
                     }
-                    await ((NavigableElement)Application.Current.MainPage).Navigation.PushAsync(new SearchResultPage(ObjSearchResultInformationList, SearchQuery));
+                    await Application.Current.MainPage.Navigation.PushAsync(new SearchResultPage(ObjSearchResultInformationList, SearchQuery));
                 }
                 IsBusy = false;
             }
@@ -1279,7 +1279,7 @@ namespace FieldSeeker.ViewModels
                 {
                     IsVisible = true;
                 }
-                await ((NavigableElement)Application.Current.MainPage).Navigation.PopAsync();
+                await Application.Current.MainPage.Navigation.PopAsync();
             }
             catch (Exception ex)
             {
