@@ -527,7 +527,7 @@ namespace FieldSeeker.ViewModels
                             tempFromEndingBalance = TransferFromFinalQty;
 
                             //update quantity value in table
-                            FeaturesInfo.Attributes[AppSetting.Field.QTY] = (double)TransferFromFinalQty;
+                            FeaturesInfo.Attributes[AppSetting.Field.QTY] = TransferFromFinalQty;
                         }
                         // UpdateFeatureAsync only stages the change in the table. ApplyEditsAsync
                         // below sends the staged edits.

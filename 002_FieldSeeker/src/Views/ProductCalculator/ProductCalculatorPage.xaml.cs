@@ -203,8 +203,8 @@ public partial class ProductCalculatorPage : ContentPage
                             AreaTreatedval = Convert.ToDouble(TXTAreaTreated.Text.ToString());
                             // Going from sq ft to acres, 10000 sq ft becomes 10000/43560 =
                             // 0.229568 acre after rounding to 6 places.
-                            FinalAreaTreated = (double)AreaTreatedval / 43560;
-                            TXTAreaTreated.Text = Math.Round((double)FinalAreaTreated, 6).ToString() ?? "";
+                            FinalAreaTreated = AreaTreatedval / 43560;
+                            TXTAreaTreated.Text = Math.Round(FinalAreaTreated, 6).ToString() ?? "";
                         }
                     }
                 }
@@ -244,8 +244,8 @@ public partial class ProductCalculatorPage : ContentPage
                         {
                             AreaTreatedval = Convert.ToDouble(TXTAreaTreated.Text.ToString());
                             // 2500 sq m becomes 0.25 ha.
-                            FinalAreaTreated = (double)AreaTreatedval / 10000;
-                            TXTAreaTreated.Text = Math.Round((double)FinalAreaTreated, 6).ToString() ?? "";
+                            FinalAreaTreated = AreaTreatedval / 10000;
+                            TXTAreaTreated.Text = Math.Round(FinalAreaTreated, 6).ToString() ?? "";
                         }
                     }
                 }
