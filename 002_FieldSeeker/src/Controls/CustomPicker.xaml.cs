@@ -285,7 +285,7 @@ public partial class CustomPicker : ContentView
         {
             customPicker.SelectedItem = customPicker.Items[customPicker.SelectedIndex];
             customPicker.PlaceholderLabel.IsVisible = true;
-            customPicker.EntryField.Text = customPicker.SelectedItem as string;
+            customPicker.EntryField.Text = customPicker.SelectedItem;
             customPicker.PlaceholderLabel.Text = customPicker.Items[0];
             // Both labels share the one cell of Pickergrid, so the value is pushed down 20 units
             // to clear the caption shown above it.

@@ -559,7 +559,7 @@ namespace FieldSeeker.ViewModels
                         // Every feature must be an ArcGISFeature, or the cast throws and no
                         // results are kept for this layer.
                         ArcGISFeature ObjArcGISFeature = (ArcGISFeature)feature;
-                        Layer SelectedFeatureLayer = (Layer)ObjArcGISFeature.FeatureTable.Layer;
+                        Layer SelectedFeatureLayer = ObjArcGISFeature.FeatureTable.Layer;
                         var ResultDictionary = new Dictionary<string, object>();
                         ObjSearchResultInformation = new SearchResultInformation();
                         ObjSearchResultInformation.SelectedFeature = feature;

@@ -333,7 +333,7 @@ namespace FieldSeeker.ViewModels
                                 objDatePicker = (CustomDatePicker)item;
                                 if (objDatePicker != null && !string.IsNullOrEmpty(objDatePicker.Text))
                                 {
-                                    string[] dateTimeValues = ((CustomDatePicker)objDatePicker).ClassId.Split('-');
+                                    string[] dateTimeValues = objDatePicker.ClassId.Split('-');
                                     // Convert.ToDateTime parses with the current culture. The
                                     // result is read as local time and converted to UTC before it
                                     // is written into the clause.

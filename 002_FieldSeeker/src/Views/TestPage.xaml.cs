@@ -86,13 +86,13 @@ public partial class TestPage : ContentPage
             {
                 item.BottomVisible = true;
                 // DataItem does not override Equals, so this finds the item by reference.
-                int index = NamesListObsv.IndexOf(item as DataItem);
+                int index = NamesListObsv.IndexOf(item);
                 if (index >= 0)
                 {
                     // DataItem raises no change notification, so writing the same item back into
                     // the collection raises a Replace event and makes the CollectionView redraw it
                     // with its labels shown.
-                    NamesListObsv[index] = item as DataItem;
+                    NamesListObsv[index] = item;
                 }
             }
         }
