@@ -14,6 +14,7 @@ using System.Data;
 using System.Windows.Input;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using Map = Esri.ArcGISRuntime.Mapping.Map;
+using FieldSeekerMAUI.Constants;
 
 namespace FieldSeeker.ViewModels
 {
@@ -1156,7 +1157,7 @@ namespace FieldSeeker.ViewModels
                                 }
                                 else
                                 {
-                                    LineLength = LineLength * 5279.998366494719;
+                                    LineLength = LineLength * AppConstant.MILES_TO_FEET;
                                     LineLength = Math.Round(LineLength, 5);
                                     distanceValue = LineLength.ToString() + " Feet away";
                                 }
@@ -1169,7 +1170,7 @@ namespace FieldSeeker.ViewModels
                                     // Metric keeps the one-mile threshold. 1.5 miles becomes
                                     // 2414.016 m, then kilometres through the conversion factor
                                     // (2.41402 km with a factor of 0.001).
-                                    LineLength = LineLength * 1609.344;
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER;
                                     var convetedValue = await Common.MeasurementConvertion("Length", "m", "km");
                                     LineLength = Math.Round((LineLength * convetedValue), 5);
                                     distanceValue = LineLength.ToString() + " Km away";
@@ -1180,7 +1181,7 @@ namespace FieldSeeker.ViewModels
                                     // metres: 0.5 mile gives 80467.2 cm, or 804.672 m with a
                                     // factor of 0.01. Distances up to about 1609 m are therefore
                                     // shown in metres.
-                                    LineLength = LineLength * 1609.344 * 100;
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER * 100;
                                     var convetedValue = await Common.MeasurementConvertion("Length", "cm", "m");
                                     LineLength = Math.Round((LineLength * convetedValue), 5);
                                     distanceValue = LineLength.ToString() + " Meters away";

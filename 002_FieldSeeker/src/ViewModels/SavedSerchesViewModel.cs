@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using FieldSeekerMAUI;
+using FieldSeekerMAUI.Constants;
 
 namespace FieldSeeker.ViewModels
 {
@@ -722,7 +723,7 @@ namespace FieldSeeker.ViewModels
                                 }
                                 else
                                 {
-                                    LineLength = LineLength * 5279.998366494719;
+                                    LineLength = LineLength * AppConstant.MILES_TO_FEET;
                                     var distanceRound = Math.Round(LineLength, 5);
                                     Distance = distanceRound.ToString() + " Feet away";
                                 }
@@ -734,7 +735,7 @@ namespace FieldSeeker.ViewModels
                                 // 3218.688 m.
                                 if (LineLength > 1)
                                 {
-                                    LineLength = LineLength * 1609.344;
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER;
 
                                     var measureValue = await FieldSeekerMAUI.Helpers.Common.MeasurementConvertion("Length", "m", "km");
 
@@ -745,7 +746,7 @@ namespace FieldSeeker.ViewModels
                                 {
                                     // Metric at or below 1 mile: miles go to centimetres, then to
                                     // metres by conversion. For example, 0.5 miles is 80467.2 cm.
-                                    LineLength = LineLength * 1609.344 * 100;
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER * 100;
 
                                     var measureValue = await FieldSeekerMAUI.Helpers.Common.MeasurementConvertion("Length", "cm", "m");
 

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using FieldSeeker.Views.Search;
 using FieldSeekerMAUI.Helpers;
 using Microsoft.AppCenter.Crashes;
+using FieldSeekerMAUI.Constants;
 
 namespace FieldSeeker.ViewModels
 {
@@ -746,7 +747,7 @@ namespace FieldSeeker.ViewModels
                                 {
                                     // Miles to metres, then the m→km factor. With a factor of
                                     // 0.001, 2 miles gives 3218.688 m, shown as 3.218688 Km.
-                                    LineLength = LineLength * 1609.344;
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER;
                                     double Distvalue = await Common.MeasurementConvertion("Length", "m", "km");
                                     double RoundoffValue = Math.Round(LineLength * Distvalue, 5);
                                     Ans = RoundoffValue.ToString() + " Km away";
@@ -756,7 +757,7 @@ namespace FieldSeeker.ViewModels
                                     // Miles to centimetres (× 160934.4), then the cm→m factor.
                                     // With a factor of 0.01, 0.5 miles gives 80467.2 cm, shown as
                                     // 804.672 Meters.
-                                    LineLength = LineLength * 1609.344 * 100; //cm
+                                    LineLength = LineLength * AppConstant.MILES_TO_METER * 100; //cm
                                     double Distvalue = await Common.MeasurementConvertion("Length", "cm", "m");
                                     double RoundoffValue = Math.Round(LineLength * Distvalue, 5);
                                     Ans = RoundoffValue.ToString() + " Meters away";

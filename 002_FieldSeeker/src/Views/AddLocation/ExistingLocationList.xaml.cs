@@ -84,14 +84,14 @@ namespace FieldSeeker.Views.AddLocation
                             {
                                 // The helper's length is scaled by this factor for US settings, so
                                 // a helper value of 0.5 becomes about 2640 feet.
-                                length = length * 5279.998366494719;
+                                length = length * AppConstant.MILES_TO_FEET;
                                 unit = "Feet";
                             }
                             else
                             {
                                 // For any other setting the factor is 1609.344, so 0.5 becomes
                                 // 804.672 m.
-                                length = length * 1609.344;
+                                length = length * AppConstant.MILES_TO_METER;
                                 unit = "m";
                             }
                             AttributesDictionary.Add("LineLength", length);

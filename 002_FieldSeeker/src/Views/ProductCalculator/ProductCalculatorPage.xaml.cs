@@ -3,6 +3,7 @@ using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
 using System.Data;
+using FieldSeekerMAUI.Constants;
 
 namespace FieldSeeker.Views.ProductCalculator;
 
@@ -170,9 +171,9 @@ public partial class ProductCalculatorPage : ContentPage
                         // per acre, so 1 unit/acre becomes about 0.0000229568 unit/sq ft. Each
                         // switch rescales the current values in place, so the fields always hold
                         // rates for the unit now selected.
-                        Lowrangeval = Lowrangeval / 43560;
-                        Highrangeval = Highrangeval / 43560;
-                        Ratetoapplyval = Ratetoapplyval / 43560;
+                        Lowrangeval = Lowrangeval / AppConstant.ACRES_TO_SQFEETS;
+                        Highrangeval = Highrangeval / AppConstant.ACRES_TO_SQFEETS;
+                        Ratetoapplyval = Ratetoapplyval / AppConstant.ACRES_TO_SQFEETS;
                         if (TXTQuantity.Text.Length > 0)
                         {
                             Quantityval = Math.Round(Convert.ToDouble(TXTQuantity.Text), 4);
@@ -182,7 +183,7 @@ public partial class ProductCalculatorPage : ContentPage
                             AreaTreatedval = Convert.ToDouble(TXTAreaTreated.Text);
                             // The entered area is converted along with the rate, so 1.5 acre
                             // becomes 65340 sq ft, rounded to whole square feet.
-                            FinalAreaTreated = (AreaTreatedval * 43560);
+                            FinalAreaTreated = (AreaTreatedval * AppConstant.ACRES_TO_SQFEETS);
                             TXTAreaTreated.Text = Math.Round(Convert.ToDouble(FinalAreaTreated), 0).ToString() ?? "";
                         }
                     }
@@ -191,9 +192,9 @@ public partial class ProductCalculatorPage : ContentPage
                         // Switching away from sq ft multiplies by 43560 per acre. This is the
                         // inverse of the sq ft branch, so a rate of 0.0001 per sq ft becomes 4.356
                         // per acre.
-                        Lowrangeval = Lowrangeval * 43560;
-                        Highrangeval = Highrangeval * 43560;
-                        Ratetoapplyval = Math.Round(Ratetoapplyval * 43560, 4);
+                        Lowrangeval = Lowrangeval * AppConstant.ACRES_TO_SQFEETS;
+                        Highrangeval = Highrangeval * AppConstant.ACRES_TO_SQFEETS;
+                        Ratetoapplyval = Math.Round(Ratetoapplyval * AppConstant.ACRES_TO_SQFEETS, 4);
                         if (TXTQuantity != null && TXTQuantity.Text != null && TXTQuantity.Text.Length > 0)
                         {
                             Quantityval = Math.Round(Convert.ToDouble(TXTQuantity.Text.ToString()), 4);
@@ -203,7 +204,7 @@ public partial class ProductCalculatorPage : ContentPage
                             AreaTreatedval = Convert.ToDouble(TXTAreaTreated.Text.ToString());
                             // Going from sq ft to acres, 10000 sq ft becomes 10000/43560 =
                             // 0.229568 acre after rounding to 6 places.
-                            FinalAreaTreated = AreaTreatedval / 43560;
+                            FinalAreaTreated = AreaTreatedval / AppConstant.ACRES_TO_SQFEETS;
                             TXTAreaTreated.Text = Math.Round(FinalAreaTreated, 6).ToString() ?? "";
                         }
                     }
