@@ -1023,8 +1023,8 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
             {
                 var OldText = ((CustomEntryField)sender).Text;
                 int intValue = Convert.ToInt32(value.Text);
-                Int32 maxvalue = 32767;
-                Int32 minValue = -32768;
+                Int32 maxvalue = AppConstant.Max16Value;
+                Int32 minValue = AppConstant.Min16Value;
                 // Example: "32768" is cut to "3276". Text beyond the Int32 range throws in
                 // Convert, and the catch logs it.
                 if (intValue < minValue || intValue > maxvalue)

@@ -1174,8 +1174,8 @@ public partial class FieldRFService : ContentPage
             {
                 string savetext = ((CustomEntryField)sender).Text;
                 int a = Convert.ToInt32(TxtBox.Text);
-                var MaxValue = 32767;
-                var MinValue = -32768;
+                var MaxValue = AppConstant.Max16Value;
+                var MinValue = AppConstant.Min16Value;
                 if (a < MinValue || a > MaxValue)
                 {
                     DisplayAlert("Info!", "Value should be between  " + MinValue.ToString() + " and " + MaxValue.ToString(), "OK");
