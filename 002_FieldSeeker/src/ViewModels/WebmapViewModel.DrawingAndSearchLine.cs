@@ -546,7 +546,7 @@ namespace FieldSeeker.ViewModels
                     return;
                 }
 
-                var servicefeature = (ArcGISFeature)searchInfo.SelectedArcGISFeature;
+                var servicefeature = searchInfo.SelectedArcGISFeature;
                 attachments = servicefeature.GetAttachmentsAsync();
                 var ObjImageStreamDictionaryLis = new Dictionary<string, MemoryStream>(); //// Won't side-effect other ob
                 foreach (Attachment attachment in await attachments)

@@ -219,7 +219,7 @@ namespace FieldSeeker.ViewModels
                             // The key is the feature's GlobalID or object id as text. The value is
                             // the label shown in the selection sheet: the layer name, plus ": "
                             // and the Name attribute when that attribute is not null.
-                            featureLayerLists.Add(new KeyValuePair<string, string>((string)obj.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString(), featureLayerName));
+                            featureLayerLists.Add(new KeyValuePair<string, string>(obj.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString(), featureLayerName));
                         }
                     }
 
@@ -1017,9 +1017,9 @@ namespace FieldSeeker.ViewModels
                                                                                 }
                                                                                 var nexttreatmentdate = DateTime.Now.AddDays(int.Parse(treatInterval));
                                                                                 feature1.Attributes[AppSetting.Field.NextTreatmentDate] = nexttreatmentdate;
-                                                                                if (((ArcGISFeatureTable)((ArcGISFeature)feature1).FeatureTable).LayerInfo.EditFieldsInfo != null)
+                                                                                if (((ArcGISFeatureTable)feature1.FeatureTable).LayerInfo.EditFieldsInfo != null)
                                                                                 {
-                                                                                    feature1.Attributes[AppSetting.Field.LastTreatDate] = feature1.Attributes[((ArcGISFeatureTable)((ArcGISFeature)feature1).FeatureTable).LayerInfo.EditFieldsInfo.CreationDateField];
+                                                                                    feature1.Attributes[AppSetting.Field.LastTreatDate] = feature1.Attributes[((ArcGISFeatureTable)feature1.FeatureTable).LayerInfo.EditFieldsInfo.CreationDateField];
                                                                                 }
                                                                                 if (activityTypeObj == "Dry")
                                                                                 {
@@ -1040,7 +1040,7 @@ namespace FieldSeeker.ViewModels
                                                                             // With several matches, the GlobalID of the last one
                                                                             // is kept.
                                                                             treatRelationGlobalId = feature1.Attributes[AppSetting.Field.GlobalId].ToString();
-                                                                            await (serviceUri as ServiceFeatureTable).UpdateFeatureAsync(feature1);
+                                                                            await serviceUri.UpdateFeatureAsync(feature1);
                                                                         }
                                                                         var editResults = await serviceUri.ApplyEditsAsync();
 

@@ -60,7 +60,7 @@ public partial class WebmapViewModel : BaseViewModel
                         StackLayout MyStackLayout = (StackLayout)View;
                         if (MyStackLayout.ClassId == "Substack")
                         {
-                            CurrentStackLayout = (StackLayout)MyStackLayout;
+                            CurrentStackLayout = MyStackLayout;
                             continue;
                         }
                     }
@@ -102,7 +102,7 @@ public partial class WebmapViewModel : BaseViewModel
                          layer.Name == AppSetting.Layers.Zones ||
                         layer.Name == AppSetting.Layers.Zones2
                         );
-                        layer.IsVisible = (bool)(currentBoolean == true ? true : false);
+                        layer.IsVisible = (currentBoolean == true ? true : false);
                     }
 
                     if (!AppSetting.IsOffline)
