@@ -708,8 +708,7 @@ namespace FieldSeekerMAUI.Helpers
         public static bool CheckOfflineTableCompatibilities(string zone = null)
         {
             // Always returns true, and zone is not read.
-            bool Flag = true;
-            return Flag;
+            return true;
         }
     }
 }
