@@ -293,8 +293,8 @@ namespace FieldSeeker.ViewModels
                         // zero or negative. With a factor of 1609.344, 2 mi gives 3218.688 Meters.
                         if (LineConversionValue <= 0)
                         {
-                            var onevalue = await Common.MeasurementConversion("Length", "mi", "m", "US");
-                            LineConversionValue = onevalue;
+                            var metersPerMile = await Common.MeasurementConversion("Length", "mi", "m", "US");
+                            LineConversionValue = metersPerMile;
                         }
                         var Dvalue = LineLenght * LineConversionValue;
                         MeasurementValue = Dvalue.ToString() + " Meters";
@@ -329,8 +329,8 @@ namespace FieldSeeker.ViewModels
 
                         if (LineLenght < 1)
                         {
-                            var sqmeater = await Common.MeasurementConversion("Area", "ha", "sq m", "Metric");
-                            LineLenght = LineLenght * sqmeater;
+                            var squareMetersPerHectare = await Common.MeasurementConversion("Area", "ha", "sq m", "Metric");
+                            LineLenght = LineLenght * squareMetersPerHectare;
                             MeasurementValue = LineLenght.ToString() + " sq m";
                         }
                         else

@@ -364,9 +364,9 @@ namespace FieldSeeker.ViewModels
                     }
 
                     //// if we have map name save to asetting so we don't have to download layers again.
-                    var zon = MainMap.Item.Title;
-                    await FieldSeekerMAUI.Helpers.Common.SetOfflineZone(zon);
-                    await FieldSeekerMAUI.Helpers.Common.SetOfflineZone2(zon);
+                    var zone = MainMap.Item.Title;
+                    await FieldSeekerMAUI.Helpers.Common.SetOfflineZone(zone);
+                    await FieldSeekerMAUI.Helpers.Common.SetOfflineZone2(zone);
 
                     WebMapView.Map = MainMap;
                     // InteractionOptions may be null, and it must exist before rotation can be
@@ -610,8 +610,8 @@ namespace FieldSeeker.ViewModels
                     FeatureQueryResult res = null;
                     if (hasTreatId && AppSetting.IsOffline)
                     {
-                        var feateurelayer = SelectedFeatureLayer.FeatureTable as GeodatabaseFeatureTable;
-                        res = await feateurelayer.QueryFeaturesAsync(gqueryParams);
+                        var geodatabaseTable = SelectedFeatureLayer.FeatureTable as GeodatabaseFeatureTable;
+                        res = await geodatabaseTable.QueryFeaturesAsync(gqueryParams);
                     }
                     else if (hasTreatId)
                     {

@@ -721,13 +721,13 @@ namespace FieldSeeker.ViewModels
                                                                 var domainList = (field.Domain as CodedValueDomain).CodedValues.OrderBy(x => x.Name).ToList();
                                                                 var selectionSheetObjects = new List<string>() { };
 
-                                                                foreach (var do1 in domainList)
+                                                                foreach (var codedValue in domainList)
                                                                 {
                                                                     // Choices containing "Needs Treatment" are never
                                                                     // offered.
-                                                                    if (!do1.Name.Contains("Needs Treatment"))
+                                                                    if (!codedValue.Name.Contains("Needs Treatment"))
                                                                     {
-                                                                        selectionSheetObjects.Add(do1.Name);
+                                                                        selectionSheetObjects.Add(codedValue.Name);
                                                                     }
                                                                 }
 
@@ -797,8 +797,8 @@ namespace FieldSeeker.ViewModels
 
                                                                     if (AppSetting.IsOffline)
                                                                     {
-                                                                        var femObj = this.ObjAttributeValueDictionary["SelectedFeatureLayer"] as FeatureLayer;
-                                                                        if (await FieldSeekerMAUI.Helpers.Common.DeleteFeature(Convert.ToInt32(this.ObjAttributeValueDictionary[AppSetting.Field.ObjectId]), femObj.Name))
+                                                                        var featureLayer = this.ObjAttributeValueDictionary["SelectedFeatureLayer"] as FeatureLayer;
+                                                                        if (await FieldSeekerMAUI.Helpers.Common.DeleteFeature(Convert.ToInt32(this.ObjAttributeValueDictionary[AppSetting.Field.ObjectId]), featureLayer.Name))
                                                                         {
                                                                             await Application.Current.MainPage.DisplayAlert("Info!", "Feature deleted successfully.", "OK");
                                                                         }

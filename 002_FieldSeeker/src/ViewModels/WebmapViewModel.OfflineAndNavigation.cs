@@ -548,9 +548,9 @@ public partial class WebmapViewModel : BaseViewModel
                              {
                                  // Produces text such as "Map Syncing.. (0/2) files.......45 %".
                                  // The percent part is dropped while Progress is 0.
-                                 string takenparty = "Map Syncing.. (" + completed + "/" + count + ") files";
+                                 string syncProgressText = "Map Syncing.. (" + completed + "/" + count + ") files";
                                  LoaderLabelText = string.Empty;
-                                 LoaderLabelText = string.Format("{0}.......{1}", takenparty, job.Progress > 0 ? job.Progress.ToString() + " %" : string.Empty);
+                                 LoaderLabelText = string.Format("{0}.......{1}", syncProgressText, job.Progress > 0 ? job.Progress.ToString() + " %" : string.Empty);
                              });
                     }
                     try

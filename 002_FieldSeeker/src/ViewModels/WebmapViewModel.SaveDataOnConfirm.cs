@@ -241,9 +241,9 @@ namespace FieldSeeker.ViewModels
                                 // which equals DateTime.Now. The string round-trip at the next
                                 // steps drops fractional seconds. ToUniversalTime then shifts
                                 // local time to UTC, so 14:30:05 at UTC+2 becomes 12:30:05.
-                                DateTime currenttimre = DateTime.Now;
-                                DateTime newDateTime = new DateTime(currenttimre.Year, currenttimre.Month, currenttimre.Day);
-                                newDateTime = newDateTime.Add(currenttimre.TimeOfDay);
+                                DateTime currentTime = DateTime.Now;
+                                DateTime newDateTime = new DateTime(currentTime.Year, currentTime.Month, currentTime.Day);
+                                newDateTime = newDateTime.Add(currentTime.TimeOfDay);
                                 DateTime dtAsString = Convert.ToDateTime(newDateTime.ToString());
                                 dtAsString = dtAsString.ToUniversalTime();
 
@@ -839,8 +839,8 @@ namespace FieldSeeker.ViewModels
                                                     {
                                                         DateTime dt = Convert.ToDateTime(feature.GetAttributeValue(popupField.Trim()).ToString());
                                                         dt = dt.ToLocalTime();
-                                                        var dateDtring = dt.ToString("M/dd/yyyy, hh:mm:ss tt");
-                                                        Title = Title + ", " + dateDtring;
+                                                        var dateString = dt.ToString("M/dd/yyyy, hh:mm:ss tt");
+                                                        Title = Title + ", " + dateString;
                                                     }
                                                     else
                                                     {
@@ -953,8 +953,8 @@ namespace FieldSeeker.ViewModels
                                                     {
                                                         DateTime curDate = Convert.ToDateTime(feature.GetAttributeValue(popupField.Trim()).ToString());
                                                         curDate = curDate.ToLocalTime();
-                                                        var dateDtring = curDate.ToString("M/dd/yyyy, hh:mm:ss tt");
-                                                        Title = Title + ", " + dateDtring;
+                                                        var dateString = curDate.ToString("M/dd/yyyy, hh:mm:ss tt");
+                                                        Title = Title + ", " + dateString;
                                                     }
                                                     else
                                                     {
