@@ -340,10 +340,10 @@ namespace FieldSeekerMAUI.Helpers
             {
                 int Start = strSource.IndexOf(strStart, 0) + strStart.Length;
                 int End = strSource.IndexOf(strEnd, Start);
-                DateTime foo;
-                if (DateTime.TryParse(strSource.Substring(Start, End - Start).Trim(), out foo))
+                DateTime parsedDate;
+                if (DateTime.TryParse(strSource.Substring(Start, End - Start).Trim(), out parsedDate))
                 {
-                    DateTime utc = foo;
+                    DateTime utc = parsedDate;
                     return utc.ToLocalTime().ToString();
                 }
             }
