@@ -674,7 +674,7 @@ namespace FieldSeeker.ViewModels
         /// <summary>
         /// Show loader
         /// </summary>
-        void hdn()
+        void ShowLoader()
         {
             // Nothing in this method clears IsBusy again.
             IsBusy = true;
