@@ -156,7 +156,7 @@ namespace FieldSeekerMAUI.Helpers
                 // LengthGeodetic with a null unit returns its default linear unit, which is then
                 // scaled by this factor. For example, 1000 such units gives about 0.6214. A
                 // failure returns 0, the same as an empty line.
-                Result = GeometryEngine.LengthGeodetic(geometry, null, GeodeticCurveType.Geodesic) * 0.00062137119223733;
+                Result = GeometryEngine.LengthGeodetic(geometry, null, GeodeticCurveType.Geodesic) * FieldSeekerMAUI.Constants.AppConstant.METERS_TO_MILES;
             }
             catch (Exception ex)
             {
