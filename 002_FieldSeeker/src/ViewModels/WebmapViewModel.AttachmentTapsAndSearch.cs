@@ -282,7 +282,7 @@ namespace FieldSeeker.ViewModels
                         else
                         {
                             // Convert Miles Distance Into Feet Distance if Distance is Less Than 1 Mile.
-                            LineLenght = LineLenght * 5279.998366494719;
+                            LineLenght = LineLenght * AppConstant.MILES_TO_FEET;
                             MeasurementValue = LineLenght.ToString() + " Feet";
                         }
                     }
@@ -325,7 +325,7 @@ namespace FieldSeeker.ViewModels
                         // The area value is treated as acres and converted to hectares. For
                         // example, 2 acres × 0.404686 = 0.809372 ha. That is below 1, so it is
                         // shown in sq m; with a factor of 10000 that gives 8093.72 sq m.
-                        LineLenght = LineLenght * 0.404686;
+                        LineLenght = LineLenght * AppConstant.ACRS_TO_HACTARES;
 
                         if (LineLenght < 1)
                         {

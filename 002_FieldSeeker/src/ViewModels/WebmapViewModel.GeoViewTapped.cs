@@ -1130,12 +1130,12 @@ namespace FieldSeeker.ViewModels
                                                     // metres, as for a drawn barrier line.
                                                     if (AppSetting.MeasureMentType.ToLower().Equals("US".ToLower()))
                                                     {
-                                                        lineMiles = lineMiles * 5279.998366494719;
+                                                        lineMiles = lineMiles * AppConstant.MILES_TO_FEET;
                                                         unit = "Feet";
                                                     }
                                                     else
                                                     {
-                                                        lineMiles = lineMiles * 1609.344;
+                                                        lineMiles = lineMiles * AppConstant.MILES_TO_METER;
                                                         unit = "m";
                                                     }
                                                     this.ObjAttributeValueDictionary.Add("LineLength", lineMiles);

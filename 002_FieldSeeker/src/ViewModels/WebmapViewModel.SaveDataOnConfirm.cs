@@ -131,7 +131,7 @@ namespace FieldSeeker.ViewModels
                         unit = "ha";
                         // The area is treated as acres. Metric settings convert it to hectares: 10
                         // acres × 0.404686 = 4.04686 ha.
-                        PolygonArea = PolygonArea * 0.404686;
+                        PolygonArea = PolygonArea * AppConstant.ACRS_TO_HACTARES;
                     }
 
                     ObjAttributeValueDictionary = new Dictionary<string, object>();

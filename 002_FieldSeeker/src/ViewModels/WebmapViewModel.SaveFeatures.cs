@@ -137,7 +137,7 @@ namespace FieldSeeker.ViewModels
                     {
                         MeasurementUnit = "ha";
                         // Acres to hectares, for example 10 acres * 0.404686 = 4.04686 ha.
-                        MeasurementValue = MeasurementValue * 0.404686;
+                        MeasurementValue = MeasurementValue * AppConstant.ACRS_TO_HACTARES;
                     }
                     // A new dictionary is needed on every save because Add throws on a duplicate
                     // key. For the same reason, each case adds each key only once.
@@ -211,12 +211,12 @@ namespace FieldSeeker.ViewModels
                                 // The factor turns the value returned by GetLineLengthByGeom into
                                 // feet, so 1.0 becomes about 5280 feet. The metric branch uses
                                 // 1609.344, so 1.0 becomes 1609.344 m.
-                                LineLength = LineLength * 5279.998366494719;
+                                LineLength = LineLength * AppConstant.MILES_TO_FEET;
                                 MeasurementUnit = "Feet";
                             }
                             else
                             {
-                                LineLength = LineLength * 1609.344;
+                                LineLength = LineLength * AppConstant.MILES_TO_METER;
                                 MeasurementUnit = "m";
                             }
                             this.ObjAttributeValueDictionary.Add("LineLength", LineLength);
@@ -252,12 +252,12 @@ namespace FieldSeeker.ViewModels
                             {
                                 // Same conversion as the Line case: 0.5 becomes about 2640 feet,
                                 // or 804.672 m on the metric branch.
-                                BarrierLineLength = BarrierLineLength * 5279.998366494719;
+                                BarrierLineLength = BarrierLineLength * AppConstant.MILES_TO_FEET;
                                 MeasurementUnit = "Feet";
                             }
                             else
                             {
-                                BarrierLineLength = BarrierLineLength * 1609.344;
+                                BarrierLineLength = BarrierLineLength * AppConstant.MILES_TO_METER;
                                 MeasurementUnit = "m";
                             }
                             this.ObjAttributeValueDictionary.Add("LineLength", BarrierLineLength);
@@ -272,12 +272,12 @@ namespace FieldSeeker.ViewModels
                                 double NonFieldseekerLineLength = FieldSeekerMAUI.Helpers.Common.GetLineLengthByGeom(ObjGeometry);
                                 if (AppSetting.MeasureMentType.ToLower().Equals("US".ToLower()))
                                 {
-                                    NonFieldseekerLineLength = NonFieldseekerLineLength * 5279.998366494719;
+                                    NonFieldseekerLineLength = NonFieldseekerLineLength * AppConstant.MILES_TO_FEET;
                                     MeasurementUnit = "Feet";
                                 }
                                 else
                                 {
-                                    NonFieldseekerLineLength = NonFieldseekerLineLength * 1609.344;
+                                    NonFieldseekerLineLength = NonFieldseekerLineLength * AppConstant.MILES_TO_METER;
                                     MeasurementUnit = "m";
                                 }
                                 this.ObjAttributeValueDictionary.Add("LineLength", NonFieldseekerLineLength);
@@ -303,7 +303,7 @@ namespace FieldSeeker.ViewModels
                         else
                         {
                             MeasurementUnit = "ha";
-                            MeasurementValue = MeasurementValue * 0.404686;
+                            MeasurementValue = MeasurementValue * AppConstant.ACRS_TO_HACTARES;
                         }
                         if (GeometryType == FieldSeekerMAUI.Constants.AppConstant.GeomType.Polygon.ToString())
                         {

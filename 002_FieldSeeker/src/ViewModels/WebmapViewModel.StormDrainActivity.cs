@@ -394,7 +394,7 @@ namespace FieldSeeker.ViewModels
                     // The buffer radius in miles is the area setting times this factor; the
                     // default 50 gives 50 × 0.00018939… ≈ 0.00947 miles around the crew's
                     // position.
-                    Buffers = GeometryEngine.BufferGeodetic(mapPoint, stromDrainArea * 0.00018939393935722, LinearUnits.Miles);
+                    Buffers = GeometryEngine.BufferGeodetic(mapPoint, stromDrainArea * AppConstant.FEET_TO_MILES, LinearUnits.Miles);
                     var graphic = CreateGraphic(Buffers);
                     Graphicoverlay.Graphics.Add(graphic);
 
