@@ -371,10 +371,10 @@ namespace FieldSeeker.ViewModels
         }
 
         /// <summary>
-        /// val1 names the operation (a filter kind, "Sort By" or "Group By") and val2 is its value.
+        /// operation is a filter kind, "Sort By" or "Group By", and value is its value.
         /// Nothing happens when the current tab's list is empty.
         /// </summary>
-        public async Task TriggerFilterEvent(string val1, string val2)
+        public async Task TriggerFilterEvent(string operation, string value)
         {
             if(IsRequestListEmpty())
                 return;
@@ -383,7 +383,7 @@ namespace FieldSeeker.ViewModels
             // then cleared, so the next request goes through.
             if (isGroupingApplied)
             {
-                switch (val1)
+                switch (operation)
                 {
                     case "Request Date":
                     case "Request Target Type":
@@ -398,10 +398,10 @@ namespace FieldSeeker.ViewModels
             }
 
             // This is set before the switch, so it is also set for "Sort By", "Group By" and
-            // unknown values of val1.
+            // unknown values of operation.
             isFilterApplied = true;
 
-            switch (val1)
+            switch (operation)
             {
                 case "Request Date":
                 case "Request Target Type":
@@ -419,13 +419,13 @@ namespace FieldSeeker.ViewModels
                     {
                         SortingImage = "desending.png";
                     }
-                    ApplyFilter(val1, val2);
+                    ApplyFilter(operation, value);
                     break;
                 case "Sort By":
                     // The toggle must run before ApplySort so SortRequest gets the new direction.
                     // Each "Sort By" therefore flips the order.
                     ToggleSortOrder();
-                    ApplySort(val2);
+                    ApplySort(value);
                     break;
                 case "Group By":
                     if (isAscending)
@@ -438,7 +438,7 @@ namespace FieldSeeker.ViewModels
                     }
                     // ApplyGrouping sets isGroupingApplied, which makes later filter requests hit
                     // the popup above.
-                    ApplyGrouping(val2);
+                    ApplyGrouping(value);
                     break;
             }
         }
