@@ -56,10 +56,10 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
           AttributesDictionary.Add("InfoTitle", (object) "Inspection");
 #pragma warning disable
         // Location Name
-        object obj1 = SelectedData.FeatureAttributeDictionary.Where((KeyValuePair<string, object> X) => X.Key == AppSetting.Field.LOCATIONNAME).ToList()[0].Value;
+        object locationName = SelectedData.FeatureAttributeDictionary.Where((KeyValuePair<string, object> X) => X.Key == AppSetting.Field.LOCATIONNAME).ToList()[0].Value;
 #pragma warning restore
         if (!AttributesDictionary.ContainsKey(AppSetting.Field.Name))
-          AttributesDictionary.Add(AppSetting.Field.Name, obj1);
+          AttributesDictionary.Add(AppSetting.Field.Name, locationName);
         List<string> ContainerType = new List<string>();
         List<string> HabitatType = new List<string>();
         FeatureLayer featureLayerByName = await FieldSeekerMAUI.Helpers.Common.GetFeatureLayerByName(AppSetting.Layers.MosquitoInspection, WebMapModel.Webmap);
@@ -134,15 +134,15 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
                   }
                   else if (attribute.ContainsKey(AppSetting.Field.ContainerTypeKey) && attribute[AppSetting.Field.ContainerTypeKey] != null)
                   {
-                    string str1 = attribute[AppSetting.Field.ContainerTypeKey].ToString();
+                    string containerTypes = attribute[AppSetting.Field.ContainerTypeKey].ToString();
                     // Values are pipe-delimited. "Tire | Bucket" gives "Tire" and "Bucket" after
                     // Trim. Split always returns at least one element, so an empty string adds one
                     // empty entry.
-                    string[] strArray = str1.Split("|");
+                    string[] strArray = containerTypes.Split("|");
                     if (((IEnumerable<string>) strArray).Count<string>() > 1)
                     {
-                      foreach (string? str2 in strArray)
-                        ContainerType.Add(str2.ToString().Trim());
+                      foreach (string? entry in strArray)
+                        ContainerType.Add(entry.ToString().Trim());
                     }
                     else
                       ContainerType.Add(((IEnumerable<string>)strArray).FirstOrDefault<string>().Trim());
@@ -150,24 +150,24 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
                     ContainerRelateHistories.Add(new ContainerRelateHistory()
                     {
                       ObjectId = attribute[AppSetting.Field.ObjectId].ToString(),
-                      ContainerType = str1
+                      ContainerType = containerTypes
                     });
                   }
                   else if (attribute.ContainsKey(AppSetting.Field.HABITATTYPE) && attribute[AppSetting.Field.HABITATTYPE] != null)
                   {
-                    string str3 = attribute[AppSetting.Field.HABITATTYPE].ToString();
-                    string[] strArray = str3.Split("|");
+                    string habitatTypes = attribute[AppSetting.Field.HABITATTYPE].ToString();
+                    string[] strArray = habitatTypes.Split("|");
                     if (((IEnumerable<string>) strArray).Count<string>() > 1)
                     {
-                      foreach (string? str4 in strArray)
-                        HabitatType.Add(str4.ToString().Trim());
+                      foreach (string? entry in strArray)
+                        HabitatType.Add(entry.ToString().Trim());
                     }
                     else
                       HabitatType.Add(((IEnumerable<string>)strArray).FirstOrDefault<string>().Trim());
                     HabitatRelateHistories.Add(new HabitatRelateHistory()
                     {
                       ObjectId = attribute[AppSetting.Field.ObjectId].ToString(),
-                      HabitatType = str3
+                      HabitatType = habitatTypes
                     });
                   }
                 }
