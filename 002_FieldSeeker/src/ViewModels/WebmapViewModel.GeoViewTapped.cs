@@ -100,7 +100,7 @@ namespace FieldSeeker.ViewModels
                     // example, with a limit of 100 and a tap 150 feet away, the alert shows "The
                     // distance is 150." The alert only informs; the move is not cancelled here.
                     var endPointDistance = GeometryEngine.DistanceGeodetic(
-                        this.geom1,
+                        this.previousTapLocation,
                         endPoint,
                         LinearUnits.Feet,
                         AngularUnits.Degrees,
@@ -114,10 +114,10 @@ namespace FieldSeeker.ViewModels
                     }
                 }
 
-                // geom1 is updated on every tap, and only after the MoveTo check above, so that
+                // previousTapLocation is updated on every tap, and only after the MoveTo check above, so that
                 // check always measures from the previous tap. In MoveTo mode the previous tap is
                 // the one that picked the feature, not the feature's own geometry.
-                geom1 = e.Location;
+                previousTapLocation = e.Location;
                 // Convert the tapped position to a map point
                 var mapPoint = e.Location;
                 // Project the map point to the map's spatial reference.

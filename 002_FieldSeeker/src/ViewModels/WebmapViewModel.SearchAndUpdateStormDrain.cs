@@ -210,13 +210,13 @@ namespace FieldSeeker.ViewModels
             // Starting at int.MaxValue means any finite distance wins. The strict comparison keeps
             // the first of equal distances, and isFound is false only when distanceList is empty.
             minVal = int.MaxValue;
-            int item2 = -1;
+            int nearestIndex = -1;
             foreach (var item in distanceList)
             {
                 if (item < minVal)
                 {
                     minVal = item;
-                    item2 = count2;
+                    nearestIndex = count2;
                     isFound = true;
                 }
                 count2++;
@@ -249,11 +249,11 @@ namespace FieldSeeker.ViewModels
                 }
                 else
                 {
-                    count2 = item2 + 1;
+                    count2 = nearestIndex + 1;
                 }
 
                 var textlayer = AppSetting.SearchLayerName;
-                // count2 was set to item2 + 1, so this reads the nearest entry. For example,
+                // count2 was set to nearestIndex + 1, so this reads the nearest entry. For example,
                 // nearest at index 2 gives count2 = 3 and SearchInfo[2].
                 var data = AppSetting.SearchInfo[count2 - 1];
 

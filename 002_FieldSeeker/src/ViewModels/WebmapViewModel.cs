@@ -189,7 +189,7 @@ public partial class WebmapViewModel : FieldSeekerMAUI.ViewModels.BaseViewModel
     /// <summary>
     ///  Measurment
     /// </summary>
-    private MapPoint geom1;
+    private MapPoint previousTapLocation;
     #region Private
 
 
