@@ -293,7 +293,7 @@ namespace FieldSeeker.Views.RecordActvity
 
         #region execution logic
 
-        // Another code base's Cancel/Submit, on a repository that exists nowhere (App.WebRepo, MosquitoInspection); the built ones are in .3.
+        // Another code base's Cancel/Submit, on a repository that exists nowhere (App.WebRepo, MosquitoInspection); the built ones are in .PrefillAndButtons.
 #if OTHER_CODEBASE_FORM
         /// <summary>
         /// ".." pops one level back to the previous screen, with animation.

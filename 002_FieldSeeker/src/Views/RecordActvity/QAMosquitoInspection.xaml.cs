@@ -205,7 +205,7 @@ public partial class QAMosquitoInspection : ContentPage
         }
     }
 
-    //Form Template data Binding to form UI: the web map's QA layer builds the form (InitMethod, .7).
+    //Form Template data Binding to form UI: the web map's QA layer builds the form (InitMethod, .BuildForm).
     public async void BindForm () {
         qaMosquitoInspectionViewModel.IsBusy = true;
         InitMethod();

@@ -333,7 +333,7 @@ public partial class RecordActivityUpdateForm : ContentPage
         Content = mainAbsoluteLayout;
     }
 
-    // Another code base's option and Cancel/Submit handlers, on a view model that exists nowhere (RecordActivityUpdateFormVwiewmodel); the built ones are in .4 and .6.
+    // Another code base's option and Cancel/Submit handlers, on a view model that exists nowhere (RecordActivityUpdateFormVwiewmodel); the built ones are in .InputAndButtonHandlers and .InventoryAndOptions.
 #if OTHER_CODEBASE_FORM
     void EditOption_Tapped(System.Object sender, Microsoft.Maui.Controls.TappedEventArgs e)
     {

@@ -196,7 +196,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 		IsUpdate = false;
 	}
 
-	// Another code base's form builder/binder on a field model that exists nowhere; BindForm uses CustomizeSiteVisitMosquitoInspection (.14), binding uses togglecontrol (.13).
+	// Another code base's form builder/binder on a field model that exists nowhere; BindForm uses CustomizeSiteVisitMosquitoInspection (.BuildForm), binding uses togglecontrol (.FillAndEnableForm).
 #if OTHER_CODEBASE_FORM
 	/// <summary>
 	/// This method creates the form elements

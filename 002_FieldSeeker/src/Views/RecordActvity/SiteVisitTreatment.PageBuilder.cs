@@ -223,7 +223,7 @@ public partial class SiteVisitTreatment : ContentPage
         Content = mainAbsoluteLayout;
     }
 
-    // Another code base's Delete/Cancel/Submit, on a view model that exists nowhere (SiteVisitTreatmentViewModel, MapViewModel); the built ones are in .5.
+    // Another code base's Delete/Cancel/Submit, on a view model that exists nowhere (SiteVisitTreatmentViewModel, MapViewModel); the built ones are in .ButtonAndDateHandlers.
 #if OTHER_CODEBASE_FORM
     public void DeleteButton_Clicked(object sender, EventArgs e)
     {
