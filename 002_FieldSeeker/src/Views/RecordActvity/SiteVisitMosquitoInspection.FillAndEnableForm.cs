@@ -244,7 +244,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     // attributes.
                                     if (AppSetting.IsPtaDraw || AppSetting.IsTreatmentDraw)
                                     {
-                                        // Task 42225 - Once feature was locked every option is disabled in treatment form.
+                                        // Once feature was locked every option is disabled in treatment form.
                                         if (obj == "lstages" || obj == "LSTAGES")
                                         {
                                             value = AppSetting.LstagesType;
@@ -356,8 +356,8 @@ namespace FieldSeeker.Views.RecordActvity
                 AppSetting.ActionType = null;
                 AppSetting.SitecondType = null;
 
-                // Task 43154 - Need to fix the logic flow to properly apply the proper permissions on edit forms.
-                // Task 43119 - All fields become editable if the SV is completed.
+                // Need to fix the logic flow to properly apply the proper permissions on edit forms.
+                // All fields become editable if the SV is completed.
                 // This sets each control based on IsEnable value.
                 foreach (var item in ObjAttributesValueDictionary)
                 {
@@ -372,7 +372,7 @@ namespace FieldSeeker.Views.RecordActvity
                                 case "BoolValueControl":
                                     {
                                         var objBoolControl = (FieldSeeker.Controls.BoolValueControl)itemframe;
-                                        // Task 43154 - assumes the first element included in the class id property list matches the fields lookups.
+                                        // Assumes the first element included in the class id property list matches the fields lookups.
                                         if (objBoolControl.ClassId.Split('-')[0] == item.Key)
                                         {
                                             var objIsciHabitatControl = objBoolControl;
@@ -446,7 +446,7 @@ namespace FieldSeeker.Views.RecordActvity
                                         DateTime dt;
                                         if (this.Featuresmode == FeaturesMode.Information.ToString() && ObjAttributesValueDictionary[item.Key] != null)
                                         {
-                                            // Task 42225 - Once the feature was locked the StartDate/EndDate (which were not editable) were showing the wrong time.
+                                            // Once the feature was locked the StartDate/EndDate (which were not editable) were showing the wrong time.
                                             if (AppSetting.IsPtaDraw || AppSetting.IsTreatmentDraw)
                                             {
                                                 // In draw mode the staged value must be a plain
@@ -523,7 +523,7 @@ namespace FieldSeeker.Views.RecordActvity
                                 case "ContainerType":
                                     if (AppSetting.IsPtaDraw || AppSetting.IsTreatmentDraw)
                                     {
-                                        // Task 42225 - Once feature was locked every option is disabled in treatment form.
+                                        // Once feature was locked every option is disabled in treatment form.
                                         this.HabitatList = AppSetting.HabitatList;
                                         this.ContainerList = AppSetting.ContainerList;
                                     }
@@ -602,7 +602,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     object value = "";
                                     if (AppSetting.IsPtaDraw || AppSetting.IsTreatmentDraw)
                                     {
-                                        // Task 42225 - Once feature was locked every option is disabled in treatment form.
+                                        // Once feature was locked every option is disabled in treatment form.
                                         if (obj == "lstages" || obj == "LSTAGES")
                                         {
                                             value = AppSetting.LstagesType;
