@@ -681,11 +681,11 @@ public partial class RecordActivityUpdateForm : ContentPage
                 ((Controls.CustomPicker)sender).FontColor = Color.FromArgb("#AEAEAE");
                 ((Controls.CustomPicker)sender).LabelFontColor = Color.FromArgb("#AEAEAE");
             }
-            var cc = ObjPicker.SelectedIndex;
+            var selectedIndex = ObjPicker.SelectedIndex;
             var ff = ((Controls.CustomPicker)sender).ClassId.Split('-')[0];
             // Index 0 and -1 (no selection) skip all symbology handling. The control is still
             // registered below.
-            if (cc >0 )
+            if (selectedIndex >0 )
             {
                 
                 // The next-action-date logic runs only while IsFireChangedEvent is set. The switch
@@ -712,10 +712,10 @@ public partial class RecordActivityUpdateForm : ContentPage
                             {
                                 // Only the first picker whose key prefix equals the symbology
                                 // field is updated.
-                                var xyz = ObjCustomPickerList.ToList().Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.Symbology).ToList();
-                                if (xyz != null && xyz.Count > 0)
+                                var symbologyPickers = ObjCustomPickerList.ToList().Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.Symbology).ToList();
+                                if (symbologyPickers != null && symbologyPickers.Count > 0)
                                 {
-                                    Controls.CustomPicker SymbologyPicker = xyz[0];
+                                    Controls.CustomPicker SymbologyPicker = symbologyPickers[0];
 
                                     // The comparison ignores case, so "False" and "FALSE" also
                                     // mark the record inactive.
@@ -818,11 +818,11 @@ public partial class RecordActivityUpdateForm : ContentPage
                             }
                             if (ObjCustomPickerList != null && ObjCustomPickerList.Count > 0)
                             {
-                                var xyz = ObjCustomPickerList.ToList().Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.Symbology).ToList();
-                                if (xyz != null && xyz.Count > 0)
+                                var symbologyPickers = ObjCustomPickerList.ToList().Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.Symbology).ToList();
+                                if (symbologyPickers != null && symbologyPickers.Count > 0)
                                 {
 
-                                    Controls.CustomPicker SymbologyPicker = xyz[0];
+                                    Controls.CustomPicker SymbologyPicker = symbologyPickers[0];
 
                                     if (selected_valuess.ToString().ToLower() == "false")
                                     {

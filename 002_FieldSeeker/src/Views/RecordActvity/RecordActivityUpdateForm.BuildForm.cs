@@ -166,7 +166,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                     // when the popup has fields, such as "COMMENTS-Text-True-True". It becomes the
                     // ClassId of every control and the PickerType of every picker entry, so
                     // handlers and later lookups depend on this exact format.
-                    string test = item.Name + "-" + fieldtype.ToString() + "-" + item.IsNullable.ToString();
+                    string classId = item.Name + "-" + fieldtype.ToString() + "-" + item.IsNullable.ToString();
                     bool IsVisible = false;
                     bool IsEditable = item.IsEditable;
 
@@ -177,7 +177,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                         // has no fields at all, this block never runs and only fieldtech is shown.
                         IsVisible = fields?.Count > 0 ? fields[0].IsVisible : false;
                         IsEditable = fields?.Count > 0 ? fields[0].IsEditable : false;
-                        test = test + "-" + IsEditable.ToString();
+                        classId = classId + "-" + IsEditable.ToString();
 
                         // EsriDateFormat is shared state. It is set here for each date field
                         // before that field's picker is built below, so the TimeFormatType read
@@ -245,7 +245,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     siteConditionList.Add(val.Name.ToString());
                                 }
                                 MultiOption multiSelectLayout3 = new MultiOption("Select Conditions", siteConditionList, null);
-                                multiSelectLayout3.ClassId = test;
+                                multiSelectLayout3.ClassId = classId;
                                 multiSelectLayout3.MultiOptionSelect += SiteConditionMultiOptionSelect;
 
                                 // The stored value is a '|'-separated list of codes. Each trimmed
@@ -285,7 +285,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     actiontakenList.Add(val.Name.ToString());
                                 }
                                 MultiOption multiSelectLayout4 = new MultiOption("Select Action", actiontakenList, null);
-                                multiSelectLayout4.ClassId = test;
+                                multiSelectLayout4.ClassId = classId;
                                 multiSelectLayout4.MultiOptionSelect += ActionTakenMultiOptionSelect;
                                 foreach (var val in listCodeValue)
                                 {
@@ -318,7 +318,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     rodentEvidenceList.Add(val.Name.ToString());
                                 }
                                 MultiOption RodentEvidenceMultiOption = new MultiOption("Select RodentEvidence", rodentEvidenceList, null);
-                                RodentEvidenceMultiOption.ClassId = test;
+                                RodentEvidenceMultiOption.ClassId = classId;
                                 RodentEvidenceMultiOption.MultiOptionSelect += RodentEvidenceMultiOptionSelect;
                                 foreach (var val in listCodeValue)
                                 {
@@ -351,7 +351,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     foodSourceList.Add(val.Name.ToString());
                                 }
                                 MultiOption MultiOption = new MultiOption("Select FoodSource", foodSourceList, null);
-                                MultiOption.ClassId = test;
+                                MultiOption.ClassId = classId;
                                 MultiOption.MultiOptionSelect += FoodSourceConditionMultiOptionSelect;
                                 foreach (var val in listCodeValue)
                                 {
@@ -391,7 +391,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             {
                                 cvDomainObservableCollcetions.Add(tech.NAME);
                                 objPickerHelper = new PickerHelper();
-                                objPickerHelper.PickerType = test;
+                                objPickerHelper.PickerType = classId;
                                 objPickerHelper.PickerCode = tech.NAME.ToString();
                                 objPickerHelper.PickerValue = tech.NAME.ToString();
                                 Common.ObjPickerHelperList.Add(objPickerHelper);
@@ -399,7 +399,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             }
                             var multi_picker = new CustomPicker();
                             multi_picker.Items = cvDomainObservableCollcetions;
-                            multi_picker.ClassId = test;
+                            multi_picker.ClassId = classId;
                             multi_picker.isEnabled = IsEditable;
                             multi_picker.Placeholder = "Select " + CDomain;
                             multi_picker.SelectionChanged += ObjPicker_SelectedIndexChanged;
@@ -458,7 +458,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                     {
                                         Text = val.Code.ToString(),
                                         On = false,
-                                        ClassId = test,
+                                        ClassId = classId,
                                         IsEnabled = IsEditable
                                     };
                                     switchCell.OnChanged += Cell_OnChanged;
@@ -469,7 +469,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 MainFormLayout.Children.Add(tableview);
 
                                 // hotfix for view not refreshing
-                                MainFormLayout.Children.Add(Common.CreateEntry(test));
+                                MainFormLayout.Children.Add(Common.CreateEntry(classId));
                                 continue;
                             }
 
@@ -484,7 +484,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 cvDomainObservableCollcetions.Add(val.Name);
 
                                 objPickerHelper = new PickerHelper();
-                                objPickerHelper.PickerType = test;
+                                objPickerHelper.PickerType = classId;
                                 objPickerHelper.PickerCode = val.Code.ToString();
                                 objPickerHelper.PickerValue = val.Name.ToString();
                                 Common.ObjPickerHelperList.Add(objPickerHelper);
@@ -493,7 +493,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             multi_picker = new CustomPicker();
                             multi_picker.Items = cvDomainObservableCollcetions;
                             multi_picker.isEnabled = IsEditable;
-                            multi_picker.ClassId = test;
+                            multi_picker.ClassId = classId;
                             multi_picker.Placeholder = "Select " + CDomain;
 
                             // A default species is preselected only when it matches a coded
@@ -550,7 +550,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                         {
                                             cvDomainObservableCollcetions.Add(productInventory.PRODUCT);
                                             objPickerHelper = new PickerHelper();
-                                            objPickerHelper.PickerType = test;
+                                            objPickerHelper.PickerType = classId;
                                             objPickerHelper.PickerCode = productInventory.PRODUCT;
                                             objPickerHelper.PickerValue = productInventory.PRODUCT;
                                             // Product entries go only into the local list. They
@@ -561,7 +561,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                         ProductPicker = new CustomPicker();
                                         ProductPicker.Items = cvDomainObservableCollcetions;
                                         ProductPicker.isEnabled = IsEditable;
-                                        ProductPicker.ClassId = test;
+                                        ProductPicker.ClassId = classId;
                                         ProductPicker.Placeholder = "Select " + CDomain;
                                         ProductPicker.SelectionChanged += ObjPicker_SelectedIndexChanged;
                                         MainFormLayout.Children.Add(ProductPicker);
@@ -581,7 +581,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 customeditor = new CustomEditor();
                                 customeditor.Placeholder = LableName;
                                 customeditor.isEnabled = IsEditable;
-                                customeditor.ClassId = test;
+                                customeditor.ClassId = classId;
                                 customeditor.TextChanged += ObjEditor_TextChanged;
                                 MainFormLayout.Children.Add(customeditor);
 
@@ -590,7 +590,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             else
                             {
                                 customEntry = new CustomEntryField();
-                                customEntry.ClassId = test;
+                                customEntry.ClassId = classId;
                                 customEntry.isEnabled = IsEditable;
                                 customEntry.Maxlength = Length;
                                 customEntry.Placeholder = LableName;
@@ -632,12 +632,12 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 {
                                     // The extra flags request a time part only when the popup
                                     // format includes time.
-                                    EndDateTimePicker = Common.CreateCustomDateTimePicker(test, IsEditable, true, null, null, true);
+                                    EndDateTimePicker = Common.CreateCustomDateTimePicker(classId, IsEditable, true, null, null, true);
                                     EndDateTimePicker.TimeValue = todayDate.TimeOfDay;
                                 }
                                 else
                                 {
-                                    EndDateTimePicker = Common.CreateCustomDateTimePicker(test, IsEditable, true);
+                                    EndDateTimePicker = Common.CreateCustomDateTimePicker(classId, IsEditable, true);
                                 }
                                 EndDateTimePicker.PlaceholdervValue = LableName;
                                 EndDateTimePicker.OnDateSelect += EndDatePicker_DateChanged;
@@ -654,12 +654,12 @@ public partial class RecordActivityUpdateForm : ContentPage
                             {
                                 if (EsriDateFormat.TimeFormatType != null)
                                 {
-                                    StartDateTimePicker = Common.CreateCustomDateTimePicker(test, IsEditable, true, null, null, true);
+                                    StartDateTimePicker = Common.CreateCustomDateTimePicker(classId, IsEditable, true, null, null, true);
                                     StartDateTimePicker.TimeValue = todayDate.TimeOfDay;
                                 }
                                 else
                                 {
-                                    StartDateTimePicker = Common.CreateCustomDateTimePicker(test, IsEditable, true);
+                                    StartDateTimePicker = Common.CreateCustomDateTimePicker(classId, IsEditable, true);
                                 }
                                 StartDateTimePicker.PlaceholdervValue = LableName;
                                 StartDateTimePicker.OnDateSelect += StartDatePicker_DateChanged;
@@ -670,7 +670,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                             }
                             else
                             {
-                                ObjDateTimePicker = Common.CreateCustomDateTimePicker(test, IsEditable);
+                                ObjDateTimePicker = Common.CreateCustomDateTimePicker(classId, IsEditable);
                                 ObjDateTimePicker.PlaceholdervValue = LableName;
                                 if (EsriDateFormat.TimeFormatType != null)
                                 {
@@ -706,7 +706,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 var message = "You can enter numeric values up to " + short.MaxValue;
 
                                 customEntry = new CustomEntryField();
-                                customEntry.ClassId = test;
+                                customEntry.ClassId = classId;
                                 customEntry.isEnabled = IsEditable;
                                 customEntry.Placeholder = LableName;
                                 customEntry.Maxlength = short.MaxValue;
@@ -719,7 +719,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 var message = "You can enter numeric values up to " + int.MaxValue;
 
                                 customEntry = new CustomEntryField();
-                                customEntry.ClassId = test;
+                                customEntry.ClassId = classId;
                                 customEntry.isEnabled = IsEditable;
                                 customEntry.Placeholder = LableName;
                                 customEntry.KeyboardType = Keyboard.Numeric;
@@ -732,7 +732,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                         else if (fieldtype.ToString() == FieldType.Float64.ToString() || fieldtype.ToString() == FieldType.Float32.ToString())
                         {
                             customEntry = new CustomEntryField();
-                            customEntry.ClassId = test;
+                            customEntry.ClassId = classId;
                             customEntry.isEnabled = IsEditable;
                             customEntry.Placeholder = LableName;
                             customEntry.KeyboardType = Keyboard.Numeric;

@@ -18,7 +18,7 @@ public partial class RecordActivityUpdateForm : ContentPage
     /// <summary>
     /// Shown when the layerType feature layer is missing; leaves this page.
     /// </summary>
-    private void ctf()
+    private void ShowLayerMissingAlert()
     {
         Application.Current.MainPage.DisplayAlert("Info!", layerType + "  feature layer doesn't exist", "OK");
         // Neither task is awaited, so the page pops without waiting for OK.
@@ -27,7 +27,7 @@ public partial class RecordActivityUpdateForm : ContentPage
     /// <summary>
     /// Shown when the layer exists but has no editable attributes; leaves this page.
     /// </summary>
-    private void ctg()
+    private void ShowNoEditableAttributesAlert()
     {
         Application.Current.MainPage.DisplayAlert("Info!",
             layerType + "  feature layer doesn't have any editable attributes", "OK");

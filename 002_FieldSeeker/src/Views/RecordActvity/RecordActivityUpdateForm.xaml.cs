@@ -470,16 +470,16 @@ public partial class RecordActivityUpdateForm : ContentPage
         try
         {
             this.IsUpdate = true;
-            var dg = (Frame)e;
-            var dynamicGroup = ((Element)dg).ClassId;
+            var frame = (Frame)e;
+            var dynamicGroup = ((Element)frame).ClassId;
             // When the frame holds more than one Label, objLabel ends up as the last one.
-            foreach (var item in (((ContentView)dg).Content as HorizontalStackLayout).Children)
+            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                     objLabel = (Label)item;
             }
 
-            if (dg.BackgroundColor.Equals(Color.FromArgb("D2121F")))
+            if (frame.BackgroundColor.Equals(Color.FromArgb("D2121F")))
             {
                 if (SiteConditionList.Count > 0)
                 {
@@ -491,7 +491,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                     {
                         // This reverts the frame to its unselected colours, so the display matches
                         // the list, which was not changed.
-                        dg.BackgroundColor = Color.FromArgb("FFE5E7");
+                        frame.BackgroundColor = Color.FromArgb("FFE5E7");
                         objLabel.TextColor = Color.FromArgb("D2121F");
 
                         await DisplayAlert("Information", "Site Condition Reported field length limit has reached.", "Ok");
@@ -543,14 +543,14 @@ public partial class RecordActivityUpdateForm : ContentPage
         try
         {
             this.IsUpdate = true;
-            var dg = (Frame)e;
-            var dynamicGroup = ((Element)dg).ClassId;
-            foreach (var item in (((ContentView)dg).Content as HorizontalStackLayout).Children)
+            var frame = (Frame)e;
+            var dynamicGroup = ((Element)frame).ClassId;
+            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                     objLabel = (Label)item;
             }
-            if (dg.BackgroundColor.Equals(Color.FromArgb("D2121F")))
+            if (frame.BackgroundColor.Equals(Color.FromArgb("D2121F")))
             {
                 if (ActiontakenList.Count > 0)
                 {
@@ -558,7 +558,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                     // reach exactly 10, but refuses "Larvicide" (9).
                     if (ActiontakenList.Sum(x => x.Length) + dynamicGroup.Length > ActiontakenItemLength)
                     {
-                        dg.BackgroundColor = Color.FromArgb("FFE5E7");
+                        frame.BackgroundColor = Color.FromArgb("FFE5E7");
                         objLabel.TextColor = Color.FromArgb("D2121F");
 
                         await DisplayAlert("Information", "ActionTaken Reported field length limit has reached.", "Ok");
