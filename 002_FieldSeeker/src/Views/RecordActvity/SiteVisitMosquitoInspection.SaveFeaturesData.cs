@@ -2051,26 +2051,26 @@ namespace FieldSeeker.Views.RecordActvity
                 {
                     if (poppedPages.Count > 0)
                     {
-                        var Obuild = Application.Current.MainPage.Navigation;
+                        var navigation = Application.Current.MainPage.Navigation;
 
                         // Each page is put in front of whatever is first on the stack at that
                         // moment, so the list ends up reversed. For poppedPages [P1, P2, P3] the
                         // stack becomes [P3, P2, P1, old root, ...]. PopToRootAsync then shows P3.
-                        foreach (var itmm in poppedPages.ToList())
+                        foreach (var poppedPage in poppedPages.ToList())
                         {
-                            var ObjScoutingDipsSummary = itmm as FieldScouting.ScoutingDipsSummary;
+                            var ObjScoutingDipsSummary = poppedPage as FieldScouting.ScoutingDipsSummary;
                             if (ObjScoutingDipsSummary != null)
                             {
-                                Obuild.InsertPageBefore(ObjScoutingDipsSummary, Obuild.NavigationStack.First());
+                                navigation.InsertPageBefore(ObjScoutingDipsSummary, navigation.NavigationStack.First());
                             }
                             else
                             {
-                                Obuild.InsertPageBefore(itmm, Obuild.NavigationStack.First());
+                                navigation.InsertPageBefore(poppedPage, navigation.NavigationStack.First());
                             }
 
                         }
 
-                        await Obuild.PopToRootAsync();
+                        await navigation.PopToRootAsync();
                     }
                     else
                     {

@@ -291,12 +291,12 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                 // This flag stops the info-mode branch below from binding the form a second time.
                 IsBindingFormDone = true;
                 var multiOptions = new List<MultiOption>();
-                foreach (var cld100 in MainFormLayout.Children) {
+                foreach (var child in MainFormLayout.Children) {
                     // Only MultiOption children of the bound form are searched. This means
                     // BindForm must have run first.
-                    if (cld100.GetType().Name == "MultiOption") {
-                        MultiOption mltOpt100 = (MultiOption)cld100;
-                        multiOptions.Add(mltOpt100);
+                    if (child.GetType().Name == "MultiOption") {
+                        MultiOption multiOption = (MultiOption)child;
+                        multiOptions.Add(multiOption);
                     }
                 }
                
@@ -315,7 +315,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                                             foreach (Frame frmView1 in flxLayinfo1.Children) {
                                                 var frmViewClass1 = frmView1.ClassId;
                                                 foreach(Microsoft.Maui.Controls.View cldview in ((HorizontalStackLayout)frmView1.Content).Children) {
-                                                    var lblteste = (Label)cldview;
+                                                    var optionLabel = (Label)cldview;
                                                     if (cldview.GetType().Name == "Label") {
                                                         foreach (string item in HabitatList) {
                                                             var h100 = string.Empty;
@@ -324,8 +324,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                                                                 foreach (var itm in HabitatList) {
                                                                     // The option whose label text equals the stored
                                                                     // HABITAT value is painted as selected.
-                                                                    if (lblteste.Text == habitateStr) {
-                                                                        lblteste.TextColor = Colors.White;
+                                                                    if (optionLabel.Text == habitateStr) {
+                                                                        optionLabel.TextColor = Colors.White;
                                                                         frmView1.BackgroundColor = Color.FromArgb("#D2121F");
                                                                         if (mltOptClassName is not null
                                                                             && mltOptClassName.Contains("HabitatType") && !HabitatList.Contains(habitateStr)) {
@@ -347,8 +347,8 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
                             }
 
-                        } catch (Exception ex100) {
-                            Crashes.TrackError(ex100);
+                        } catch (Exception ex) {
+                            Crashes.TrackError(ex);
                         }
                     }
 
