@@ -526,8 +526,8 @@ public partial class QAMosquitoInspection : ContentPage
                     try
                     {
                         string name = multioption.ClassId;
-                        string actl = name == null ? "" : name.Split('-')[0];
-                        switch (actl)
+                        string fieldName = name == null ? "" : name.Split('-')[0];
+                        switch (fieldName)
                         {
                             case "ACTION_":
                             case "SOURCEREDUCTION":
@@ -542,7 +542,7 @@ public partial class QAMosquitoInspection : ContentPage
                                 // If the record has no entry for this key, the indexer throws
                                 // KeyNotFoundException. The catch below then skips this
                                 // MultiOption and leaves its enabled state as it was.
-                                attributevalue = ObjAttributesValueDictionary[actl];
+                                attributevalue = ObjAttributesValueDictionary[fieldName];
                                 MultiOption actionmultioption = multioption;
                                 actionmultioption.IsEnabled = IsEnable;
                                 actionmultioption.IsMultioptionListEnabled = IsEnable;
@@ -582,7 +582,7 @@ public partial class QAMosquitoInspection : ContentPage
                                                                     // counts as selected and can be deselected by a
                                                                     // later tap.
                                                                     frame.BackgroundColor = Color.FromArgb("#D2121F");
-                                                                    if (actl == "ACTION_")
+                                                                    if (fieldName == "ACTION_")
                                                                     {
                                                                         // Saved options go back into the per-field lists
                                                                         // without duplicates, so the length caps in the tap
@@ -592,49 +592,49 @@ public partial class QAMosquitoInspection : ContentPage
                                                                             ActionList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "SOURCEREDUCTION")
+                                                                    else if (fieldName == "SOURCEREDUCTION")
                                                                     {
                                                                         if (!SourceRedList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             SourceRedList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "VEGETATION")
+                                                                    else if (fieldName == "VEGETATION")
                                                                     {
                                                                         if (!VegetationList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             VegetationList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "AQUATICORGANISMS")
+                                                                    else if (fieldName == "AQUATICORGANISMS")
                                                                     {
                                                                         if (!AquaticList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             AquaticList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "WATERCONDITIONS")
+                                                                    else if (fieldName == "WATERCONDITIONS")
                                                                     {
                                                                         if (!WaterCondList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             WaterCondList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "WATERSOURCE")
+                                                                    else if (fieldName == "WATERSOURCE")
                                                                     {
                                                                         if (!WaterSourceList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             WaterSourceList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "SOILCONDITIONS")
+                                                                    else if (fieldName == "SOILCONDITIONS")
                                                                     {
                                                                         if (!SoilList.Contains(attributeValue.Trim()))
                                                                         {
                                                                             SoilList.Add(attributeValue.Trim());
                                                                         }
                                                                     }
-                                                                    else if (actl == "MOSQUITOHABITAT")
+                                                                    else if (fieldName == "MOSQUITOHABITAT")
                                                                     {
                                                                         if (!HabitatList.Contains(attributeValue.Trim()))
                                                                         {

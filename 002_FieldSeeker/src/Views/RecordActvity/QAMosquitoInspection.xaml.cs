@@ -484,8 +484,8 @@ public partial class QAMosquitoInspection : ContentPage
                 {
                     // Picker titles are matched by prefix, ignoring case. Pickers without a title
                     // are left out.
-                    var floodControlObserveres = objPickers.Where(x => x.Title == null ? false : AppSetting.Field.ACTIONSTYPE == null ? false : x.Title.StartsWith(AppSetting.Field.ACTIONSTYPE, StringComparison.OrdinalIgnoreCase)).ToList();
-                    if (floodControlObserveres != null && floodControlObserveres.Count > 0)
+                    var actionTypePickers = objPickers.Where(x => x.Title == null ? false : AppSetting.Field.ACTIONSTYPE == null ? false : x.Title.StartsWith(AppSetting.Field.ACTIONSTYPE, StringComparison.OrdinalIgnoreCase)).ToList();
+                    if (actionTypePickers != null && actionTypePickers.Count > 0)
                     {
                         action = [];
                         // Takes the first attribute key containing Actiontype, falling back to the
@@ -503,12 +503,12 @@ public partial class QAMosquitoInspection : ContentPage
                         {
                             if (SwitchCellSelectedValueList.Count > 0)
                             {
-                                var floodControlObservere = floodControlObserveres.Where(x => SwitchCellSelectedValueList.Contains(x.ClassId)).FirstOrDefault();
-                                if (floodControlObservere != null)
+                                var selectedActionTypePicker = actionTypePickers.Where(x => SwitchCellSelectedValueList.Contains(x.ClassId)).FirstOrDefault();
+                                if (selectedActionTypePicker != null)
                                 {
                                     // action receives the matching picker's ClassId split on '-';
                                     // "NAME-True" gives ["NAME","True"].
-                                    action = floodControlObservere.ClassId.Split('-');
+                                    action = selectedActionTypePicker.ClassId.Split('-');
                                 }
                             }
                         }
@@ -1156,12 +1156,12 @@ public partial class QAMosquitoInspection : ContentPage
         try
         {
             IsUpdate = true;
-            Frame ck = ((Frame)e);
-            var classArray = ck.ClassId;
+            Frame frame = ((Frame)e);
+            var classArray = frame.ClassId;
 
             // If the frame holds several labels, the last one is kept as objLabel and gets the
             // reverted text color.
-            foreach (View item in ((HorizontalStackLayout)((ContentView)ck).Content).Children)
+            foreach (View item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
             {
                 if (item.GetType().Name == "Label")
                 {
@@ -1171,7 +1171,7 @@ public partial class QAMosquitoInspection : ContentPage
 
             // A frame with background D2121F is the selected state; any other color is treated as
             // a deselect.
-            if (ck.BackgroundColor.Equals(Color.FromArgb("D2121F")))
+            if (frame.BackgroundColor.Equals(Color.FromArgb("D2121F")))
             {
                 // The first selection is added without the length check.
                 if (ActionList.Count > 0)
@@ -1182,7 +1182,7 @@ public partial class QAMosquitoInspection : ContentPage
                     // item is rejected and the frame reverts to its pale colors.
                     if (ActionList.Sum(x => x.Length) + classArray.Length > actionItemLength)
                     {
-                        ck.BackgroundColor = Color.FromArgb("FFE5E7");
+                        frame.BackgroundColor = Color.FromArgb("FFE5E7");
                         objLabel.TextColor = Color.FromArgb("D2121F");
                         await DisplayAlert("Information", "Action-type field length limit has reached.", "Ok");
                         return;
