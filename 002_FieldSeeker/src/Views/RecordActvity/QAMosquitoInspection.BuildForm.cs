@@ -144,8 +144,8 @@ public partial class QAMosquitoInspection : ContentPage
                         {
                             objPopupFieldList = ObjPopupDefination.Fields.ToList().Where(x =>
                                 x.FieldName == item.Name).ToList();
-                            _isWebmapVisible = objPopupFieldList.Count > 0 ? (bool)objPopupFieldList[0].IsVisible : false;
-                            var _isPopupEditable = objPopupFieldList.Count > 0 ? (bool)objPopupFieldList[0].IsEditable : false;
+                            _isWebmapVisible = objPopupFieldList.Count > 0 ? objPopupFieldList[0].IsVisible : false;
+                            var _isPopupEditable = objPopupFieldList.Count > 0 ? objPopupFieldList[0].IsEditable : false;
                             // Popup editability replaces the layer field's own IsEditable, so a
                             // field the layer allows to edit stays read-only unless the popup also
                             // marks it editable.

@@ -673,7 +673,7 @@ public partial class RecordActivityUpdateForm : ContentPage
             // the app theme, black in light mode and white in dark mode.
             if (!((Controls.CustomPicker)sender).Placeholder.StartsWith("Select"))
             {
-                (sender as Controls.CustomPicker).SetAppThemeColor(Controls.CustomPicker.FontColorProperty, (Color)Colors.Black, (Color)Colors.White);
+                (sender as Controls.CustomPicker).SetAppThemeColor(Controls.CustomPicker.FontColorProperty, Colors.Black, Colors.White);
                 ((Controls.CustomPicker)sender).LabelFontColor = Color.FromArgb("#AEAEAE");
             }
             else

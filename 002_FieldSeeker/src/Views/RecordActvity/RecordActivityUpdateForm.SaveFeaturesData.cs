@@ -250,7 +250,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                     if (!attributes.ContainsKey(Models.AppSetting.Field.ENDDATETIME) && EndDatePicker != null)
                     {
                         DateTime stop = new DateTime();
-                        DateTime time = (DateTime)EndDatePicker.DateValue;
+                        DateTime time = EndDatePicker.DateValue;
 
                         DateTime now = new DateTime(time.Year, time.Month, time.Day);
                         stop = Convert.ToDateTime(now.ToString()); // ending date                        
@@ -264,7 +264,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                         if (EndTimePicker != null)
                         {
                             now = new DateTime(time.Year, time.Month, time.Day);
-                            TimeSpan timeSpan = (TimeSpan)EndTimePicker.Time;
+                            TimeSpan timeSpan = EndTimePicker.Time;
                             now = now.Add(timeSpan);
                             stop = Convert.ToDateTime(now.ToString()); // ending date                           
                             stop = stop.ToUniversalTime();

@@ -97,7 +97,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 				tempattibutes.Clear();
 				foreach (var SpecialValues in Common.Attributes)
 				{
-					tempattibutes.Add(SpecialValues.Key, (object)SpecialValues.Value);
+					tempattibutes.Add(SpecialValues.Key, SpecialValues.Value);
 				}
 			}
 
@@ -107,7 +107,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 				Common.Attributes.Clear();
 				foreach (var SpecialValues in AppSetting._tempAttributes)
 				{
-					Common.Attributes.Add(SpecialValues.Key, (object)SpecialValues.Value);
+					Common.Attributes.Add(SpecialValues.Key, SpecialValues.Value);
 				}
 			}
 
