@@ -365,7 +365,7 @@ public partial class SiteVisitTreatment : ContentPage
                         // one is derived with 1 acre =
                         // 0.404686 ha, so 2.5 acres gives 1.011715 ha. If both are present,
                         // neither is recalculated.
-                        double hectar = Convert.ToDouble(attributes[FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase]) * 0.404686;
+                        double hectar = Convert.ToDouble(attributes[FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase]) * AppConstant.ACRS_TO_HACTARES;
                         // The value round-trips through a current-culture string and back.
                         // NumberStyles.Any lets the parse accept the group and decimal separators
                         // that ToString emitted.
@@ -376,7 +376,7 @@ public partial class SiteVisitTreatment : ContentPage
                     {
                         // Inverse of the acre conversion: 1 ha / 0.404686 gives about 2.47105
                         // acres.
-                        double acrea = Convert.ToDouble(attributes[FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase]) / 0.404686;
+                        double acrea = Convert.ToDouble(attributes[FieldSeeker.Models.AppSetting.Field.TreatHectaresInUpperCase]) / AppConstant.ACRS_TO_HACTARES;
                         double Number = double.Parse(acrea.ToString(), System.Globalization.NumberStyles.Any);
                         attributes.Add(FieldSeeker.Models.AppSetting.Field.TreatAcresInUpperCase, Number);
                     }

@@ -326,7 +326,7 @@ public partial class SiteVisitTreatment : ContentPage
                         else if (AreaUnitPicker[0] != null && AreaUnitPicker[0].SelectedItem.ToString() == "acre")
                         {
                             // Acres to hectares: 10 acres becomes 4.04686.
-                            var value = Convert.ToDouble(ObjEntry.Text) * 0.404686;
+                            var value = Convert.ToDouble(ObjEntry.Text) * AppConstant.ACRS_TO_HACTARES;
                             decimal value1 = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Any);
                             ObjTreatHectEntry.Text = value1.ToString();
                         }
