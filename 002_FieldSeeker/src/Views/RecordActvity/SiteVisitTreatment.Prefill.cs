@@ -143,11 +143,11 @@ public partial class SiteVisitTreatment : ContentPage
                                     {
                                         // Converts acres to hectares at 0.404686 ha per acre. For
                                         // example, 10 acres gives 4.04686, shown as "4.05".
-                                        double Sqft_Area = Convert.ToDouble(ObjAttributesValueDictionary[FieldSeeker.Models.AppSetting.Field.ACRES]) * FieldSeekerMAUI.Constants.AppConstant.ACRS_TO_HACTARES;
-                                        double convertedSqft_Area = double.Parse(Sqft_Area.ToString(), NumberStyles.Any);
+                                        double hectares = Convert.ToDouble(ObjAttributesValueDictionary[FieldSeeker.Models.AppSetting.Field.ACRES]) * FieldSeekerMAUI.Constants.AppConstant.ACRS_TO_HACTARES;
+                                        double parsedHectares = double.Parse(hectares.ToString(), NumberStyles.Any);
 
-                                        TreatedArea = convertedSqft_Area;
-                                        objCustomEntryField.Text = string.Format("{0:0.00}", convertedSqft_Area);
+                                        TreatedArea = parsedHectares;
+                                        objCustomEntryField.Text = string.Format("{0:0.00}", parsedHectares);
                                     }
                                     objCustomEntryField.TextChanged += OnTreatAreaTextChanged;
                                 }
