@@ -13,7 +13,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
     /// <summary>
     /// Async void: callers never wait for it and cannot catch its exceptions.
     /// </summary>
-    async void welcomeMesage()
+    async void ShowNoZoneAlert()
     {
         await Task.Delay(100);
         await DisplayAlert("Info!", "Location will be created without Zone/Map Area", "OK");
