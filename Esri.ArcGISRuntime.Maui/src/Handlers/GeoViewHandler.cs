@@ -359,7 +359,7 @@ public abstract class GeoViewHandler<S, T> : Microsoft.Maui.Handlers.ViewHandler
 	}
 
 	// Typed reference to the "Maui" (MapView or SceneView) instance which contains the value of the VirtualView property.
-	private protected S? MauiGeoView => VirtualView as S;
+	private protected S? MauiGeoView => VirtualView;
 	// Typed reference to the "Native" (MapView or SceneView) platform implementation of the VirtualView of Maui.
-	private protected T? PlatformGeoView => base.PlatformView as T;
+	private protected T? PlatformGeoView => PlatformView;
 }

@@ -116,12 +116,12 @@ namespace FieldSeeker.ViewModels
                     // related query below uses the same flag to pick it.
                     if (FieldSeeker.Models.AppSetting.IsOffline)
                     {
-                        Table = ((Esri.ArcGISRuntime.Data.Feature)Feature).FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable;
+                        Table = Feature.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable;
                         Relation = Table.LayerInfo.RelationshipInfos.ToList<Esri.ArcGISRuntime.ArcGISServices.RelationshipInfo>();
                     }
                     else
                     {
-                        rowsTable = ((Esri.ArcGISRuntime.Data.Feature)Feature).FeatureTable as Esri.ArcGISRuntime.Data.ServiceFeatureTable;
+                        rowsTable = Feature.FeatureTable as Esri.ArcGISRuntime.Data.ServiceFeatureTable;
                         Relation = rowsTable.LayerInfo.RelationshipInfos.ToList<Esri.ArcGISRuntime.ArcGISServices.RelationshipInfo>();
                     }
 
@@ -370,7 +370,7 @@ namespace FieldSeeker.ViewModels
             if (FieldSeeker.Models.AppSetting.IsOffline)
             {
                 TreatQueryResult = await
-               ((Esri.ArcGISRuntime.Data.FeatureTable)(TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParams);
+               (TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable).QueryFeaturesAsync(queryParams);
             }
 
             #endregion
@@ -503,7 +503,7 @@ namespace FieldSeeker.ViewModels
             else if (FieldSeeker.Models.AppSetting.IsOffline)
             {
                 TreatQueryResult = await
-               ((Esri.ArcGISRuntime.Data.FeatureTable)(TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParams);
+               (TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable).QueryFeaturesAsync(queryParams);
             }
             else
             {
@@ -628,7 +628,7 @@ namespace FieldSeeker.ViewModels
                 else if (FieldSeeker.Models.AppSetting.IsOffline)
                 {
                     TreatQueryResult = await
-                       ((Esri.ArcGISRuntime.Data.FeatureTable)(TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParams);
+                       (TreatmentLayer.FeatureTable as Esri.ArcGISRuntime.Data.GeodatabaseFeatureTable).QueryFeaturesAsync(queryParams);
                 }
 
                 #region Check query result from server

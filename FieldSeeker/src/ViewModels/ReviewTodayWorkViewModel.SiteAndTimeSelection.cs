@@ -39,21 +39,21 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
         // is guarded by ContainsKey, since Dictionary.Add throws on a duplicate key.
         AttributesDictionary = SelectedData.FeatureAttributeDictionary;
         if (!AttributesDictionary.ContainsKey("FeatureGeometry"))
-          AttributesDictionary.Add("FeatureGeometry", (object) SelectedData.FeatureGeometry);
+          AttributesDictionary.Add("FeatureGeometry", SelectedData.FeatureGeometry);
         else if (AttributesDictionary.ContainsKey("FeatureGeometry"))
-          AttributesDictionary["FeatureGeometry"] = (object) SelectedData.FeatureGeometry;
+          AttributesDictionary["FeatureGeometry"] = SelectedData.FeatureGeometry;
         if (!AttributesDictionary.ContainsKey(AppSetting.Field.ObjectId))
-          AttributesDictionary.Add(AppSetting.Field.ObjectId, (object) ObjId);
+          AttributesDictionary.Add(AppSetting.Field.ObjectId, ObjId);
         if (!AttributesDictionary.ContainsKey("FeaturesMode"))
-          AttributesDictionary.Add("FeaturesMode", (object) AppConstant.FeaturesMode.Information.ToString());
+          AttributesDictionary.Add("FeaturesMode", AppConstant.FeaturesMode.Information.ToString());
         else if (AttributesDictionary.ContainsKey("FeaturesMode"))
-          AttributesDictionary["FeaturesMode"] = (object) AppConstant.FeaturesMode.Information.ToString();
+          AttributesDictionary["FeaturesMode"] = AppConstant.FeaturesMode.Information.ToString();
         if (!AttributesDictionary.ContainsKey("ImageMemoryStreamList"))
-          AttributesDictionary.Add("ImageMemoryStreamList", (object) SelectedData.ObjImageStreamDictionaryList);
+          AttributesDictionary.Add("ImageMemoryStreamList", SelectedData.ObjImageStreamDictionaryList);
         if (AttributesDictionary != null && !AttributesDictionary.ContainsKey("PageTitle"))
-          AttributesDictionary.Add("PageTitle", (object) "History");
+          AttributesDictionary.Add("PageTitle", "History");
         if (AttributesDictionary != null && !AttributesDictionary.ContainsKey("InfoTitle"))
-          AttributesDictionary.Add("InfoTitle", (object) "Inspection");
+          AttributesDictionary.Add("InfoTitle", "Inspection");
 #pragma warning disable
         // Location Name
         object locationName = SelectedData.FeatureAttributeDictionary.Where((KeyValuePair<string, object> X) => X.Key == AppSetting.Field.LOCATIONNAME).ToList()[0].Value;
@@ -70,22 +70,22 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
         };
         FeatureQueryResult results = null;
         if (AppSetting.IsOffline)
-          results = await ((FeatureTable) (featureLayerByName.FeatureTable as GeodatabaseFeatureTable)).QueryFeaturesAsync(queryParameters);
+          results = await (featureLayerByName.FeatureTable as GeodatabaseFeatureTable).QueryFeaturesAsync(queryParameters);
         else
           results = await (featureLayerByName.FeatureTable as ServiceFeatureTable).QueryFeaturesAsync(queryParameters, QueryFeatureFields.LoadAll);
         foreach (ArcGISFeature arcGisFeature in results)
         {
           if (AppSetting.IsOffline)
           {
-            this.geodatabaseFeatureTable = ((Feature) arcGisFeature).FeatureTable as GeodatabaseFeatureTable;
-            this.AllRelatedTabel = ((ArcGISFeatureTable) this.geodatabaseFeatureTable).LayerInfo.RelationshipInfos.ToList<RelationshipInfo>();
-            this.relatedQueryResults = await ((ArcGISFeatureTable) this.geodatabaseFeatureTable).QueryRelatedFeaturesAsync((ArcGISFeature) arcGisFeature);
+            this.geodatabaseFeatureTable = arcGisFeature.FeatureTable as GeodatabaseFeatureTable;
+            this.AllRelatedTabel = geodatabaseFeatureTable.LayerInfo.RelationshipInfos.ToList<RelationshipInfo>();
+            this.relatedQueryResults = await geodatabaseFeatureTable.QueryRelatedFeaturesAsync(arcGisFeature);
           }
           else
           {
-            this.serviceFeatureTable = ((Feature) arcGisFeature).FeatureTable as ServiceFeatureTable;
-            this.AllRelatedTabel = ((ArcGISFeatureTable) this.serviceFeatureTable).LayerInfo.RelationshipInfos.ToList<RelationshipInfo>();
-            this.relatedQueryResults = await ((ArcGISFeatureTable) this.serviceFeatureTable).QueryRelatedFeaturesAsync((ArcGISFeature) arcGisFeature);
+            this.serviceFeatureTable = arcGisFeature.FeatureTable as ServiceFeatureTable;
+            this.AllRelatedTabel = serviceFeatureTable.LayerInfo.RelationshipInfos.ToList<RelationshipInfo>();
+            this.relatedQueryResults = await serviceFeatureTable.QueryRelatedFeaturesAsync(arcGisFeature);
           }
           if (this.AllRelatedTabel != null && this.relatedQueryResults != null && this.relatedQueryResults.ToList<RelatedFeatureQueryResult>().Any<RelatedFeatureQueryResult>())
           {
@@ -114,9 +114,9 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
                     if (attribute.ContainsKey(AppSetting.Field.ObjectId) && attribute[AppSetting.Field.ObjectId] != null)
                     {
                       if (!AttributesDictionary.ContainsKey(AppSetting.Field.LPObjectIdKey))
-                        AttributesDictionary.Add(AppSetting.Field.LPObjectIdKey, (object) attribute[AppSetting.Field.ObjectId].ToString());
+                        AttributesDictionary.Add(AppSetting.Field.LPObjectIdKey, attribute[AppSetting.Field.ObjectId].ToString());
                       else
-                        AttributesDictionary[AppSetting.Field.LPObjectIdKey] = (object) attribute[AppSetting.Field.ObjectId].ToString();
+                        AttributesDictionary[AppSetting.Field.LPObjectIdKey] = attribute[AppSetting.Field.ObjectId].ToString();
                     }
 
                     if (inspection.FeatureTable.TableName == AppSetting.Layers.PolygonLocation)
@@ -139,13 +139,13 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
                     // Trim. Split always returns at least one element, so an empty string adds one
                     // empty entry.
                     string[] strArray = containerTypes.Split("|");
-                    if (((IEnumerable<string>) strArray).Count<string>() > 1)
+                    if (strArray.Count<string>() > 1)
                     {
                       foreach (string? entry in strArray)
                         ContainerType.Add(entry.ToString().Trim());
                     }
                     else
-                      ContainerType.Add(((IEnumerable<string>)strArray).FirstOrDefault<string>().Trim());
+                      ContainerType.Add(strArray.FirstOrDefault<string>().Trim());
                     // The history keeps the raw, unsplit string.
                     ContainerRelateHistories.Add(new ContainerRelateHistory()
                     {
@@ -157,13 +157,13 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
                   {
                     string habitatTypes = attribute[AppSetting.Field.HABITATTYPE].ToString();
                     string[] strArray = habitatTypes.Split("|");
-                    if (((IEnumerable<string>) strArray).Count<string>() > 1)
+                    if (strArray.Count<string>() > 1)
                     {
                       foreach (string? entry in strArray)
                         HabitatType.Add(entry.ToString().Trim());
                     }
                     else
-                      HabitatType.Add(((IEnumerable<string>)strArray).FirstOrDefault<string>().Trim());
+                      HabitatType.Add(strArray.FirstOrDefault<string>().Trim());
                     HabitatRelateHistories.Add(new HabitatRelateHistory()
                     {
                       ObjectId = attribute[AppSetting.Field.ObjectId].ToString(),
@@ -178,9 +178,9 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
         if (this.locationType != null && !string.IsNullOrEmpty(this.locationType))
         {
           if (!AttributesDictionary.ContainsKey(AppSetting.Field.LOCTYPE))
-            AttributesDictionary.Add(AppSetting.Field.LOCTYPE, (object) this.locationType);
+            AttributesDictionary.Add(AppSetting.Field.LOCTYPE, locationType);
           else
-            AttributesDictionary[AppSetting.Field.LOCTYPE] = (object)this.locationType;
+            AttributesDictionary[AppSetting.Field.LOCTYPE] = locationType;
         }
         // DictionaryRelatedData is cleared at the start of the gather, so these Adds do not meet
         // keys from an earlier selection.
@@ -192,23 +192,23 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
           // If the site's own attributes already hold this key, their value is kept and the
           // collected list is not stored.
           if (!this.AttributesDictionary.ContainsKey(AppSetting.Field.HABITATTYPE))
-              this.AttributesDictionary.Add(AppSetting.Field.HABITATTYPE, (object) HabitatType);
+              this.AttributesDictionary.Add(AppSetting.Field.HABITATTYPE, HabitatType);
           if (!this.AttributesDictionary.ContainsKey(AppSetting.Field.ContainerTypeKey))
-              this.AttributesDictionary.Add(AppSetting.Field.ContainerTypeKey, (object) ContainerType);
+              this.AttributesDictionary.Add(AppSetting.Field.ContainerTypeKey, ContainerType);
           if (!AttributesDictionary.ContainsKey("FeaturesMode"))
-            AttributesDictionary.Add("FeaturesMode", (object) AppConstant.FeaturesMode.Information.ToString());
+            AttributesDictionary.Add("FeaturesMode", AppConstant.FeaturesMode.Information.ToString());
           else if (AttributesDictionary.ContainsKey("FeaturesMode"))
-            AttributesDictionary["FeaturesMode"] = (object) AppConstant.FeaturesMode.Information.ToString();
+            AttributesDictionary["FeaturesMode"] = AppConstant.FeaturesMode.Information.ToString();
           if (!AttributesDictionary.ContainsKey("FeaturesType"))
-            AttributesDictionary.Add("FeaturesType", (object) AppConstant.GeomType.Point.ToString());
+            AttributesDictionary.Add("FeaturesType", AppConstant.GeomType.Point.ToString());
           if (!AttributesDictionary.ContainsKey("PageTitle"))
-            AttributesDictionary.Add("PageTitle", (object) "Review Today's Work");
+            AttributesDictionary.Add("PageTitle", "Review Today's Work");
           if (!AttributesDictionary.ContainsKey("InfoTitle"))
-            AttributesDictionary.Add("InfoTitle", (object) "Site Visit");
+            AttributesDictionary.Add("InfoTitle", "Site Visit");
           // The default next-action date is local now plus LarvInspectIntrval days. With 7, that
           // is one week from the moment of selection.
           if (!AttributesDictionary.ContainsKey(AppSetting.Field.NEXTACTIONDATESCHEDULED))
-            AttributesDictionary.Add(AppSetting.Field.NEXTACTIONDATESCHEDULED, (object) DateTime.Now.AddDays((double) AppSetting.LarvInspectIntrval));
+            AttributesDictionary.Add(AppSetting.Field.NEXTACTIONDATESCHEDULED, DateTime.Now.AddDays(AppSetting.LarvInspectIntrval));
      
           // Features Center Point
           if (!AttributesDictionary.ContainsKey("FeatureCenterPointGeometry"))
@@ -218,7 +218,7 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
           }
           
           if (!AttributesDictionary.ContainsKey("PrevioueForm"))
-              this.AttributesDictionary.Add("PrevioueForm", (object) "ReviewToDayWork");
+              this.AttributesDictionary.Add("PrevioueForm", "ReviewToDayWork");
         }
         
         // TreatmentData and SampleData are copied with ToList, but AttributesDictionary and both
@@ -286,26 +286,26 @@ public partial class ReviewTodayWorkViewModel : FieldSeekerMAUI.ViewModels.BaseV
     try
     {
       ActivitesAndTimeInformation ObjActivitesAndTimeInformation = new ActivitesAndTimeInformation();
-      FeatureAttributesHelper SelectedData = this.TimeList.Where<FeatureAttributesHelper>((Func<FeatureAttributesHelper, bool>) (x => x.ObjcetID.ToString() == ObjId)).ToList<FeatureAttributesHelper>()[0];
+      FeatureAttributesHelper SelectedData = this.TimeList.Where<FeatureAttributesHelper>(x => x.ObjcetID.ToString() == ObjId).ToList<FeatureAttributesHelper>()[0];
       // Same shared-dictionary rule as in Site_ItemSelected: added keys persist on the TimeList
       // item.
       Dictionary<string, object> AttributesDictionary = SelectedData.FeatureAttributeDictionary;
       if (!AttributesDictionary.ContainsKey("FeatureGeometry"))
-        AttributesDictionary.Add("FeatureGeometry", (object) SelectedData.FeatureGeometry);
+        AttributesDictionary.Add("FeatureGeometry", SelectedData.FeatureGeometry);
       else if (AttributesDictionary.ContainsKey("FeatureGeometry"))
-          AttributesDictionary["FeatureGeometry"] = (object) SelectedData.FeatureGeometry;
+          AttributesDictionary["FeatureGeometry"] = SelectedData.FeatureGeometry;
       if (!AttributesDictionary.ContainsKey("FeaturesMode"))
-        AttributesDictionary.Add("FeaturesMode", (object) AppConstant.FeaturesMode.Information.ToString());
+        AttributesDictionary.Add("FeaturesMode", AppConstant.FeaturesMode.Information.ToString());
       else if (AttributesDictionary.ContainsKey("FeaturesMode"))
-        AttributesDictionary["FeaturesMode"] = (object) AppConstant.FeaturesMode.Information.ToString();
+        AttributesDictionary["FeaturesMode"] = AppConstant.FeaturesMode.Information.ToString();
       if (!AttributesDictionary.ContainsKey("ImageMemoryStreamList"))
-        AttributesDictionary.Add("ImageMemoryStreamList", (object) SelectedData.ObjImageStreamDictionaryList);
+        AttributesDictionary.Add("ImageMemoryStreamList", SelectedData.ObjImageStreamDictionaryList);
       // The TimeCard layer is looked up again on every selection and replaces any earlier value.
       if (AttributesDictionary.ContainsKey("SelectedFeatureLayer"))
-        AttributesDictionary["SelectedFeatureLayer"] = (object) await FieldSeekerMAUI.Helpers.Common.GetFeatureLayerByName(AppSetting.Layers.TimeCard, WebMapModel.Webmap);
+        AttributesDictionary["SelectedFeatureLayer"] = await FieldSeekerMAUI.Helpers.Common.GetFeatureLayerByName(AppSetting.Layers.TimeCard, WebMapModel.Webmap);
       else if (!AttributesDictionary.ContainsKey("SelectedFeatureLayer"))
-        AttributesDictionary.Add("SelectedFeatureLayer", (object) await FieldSeekerMAUI.Helpers.Common.GetFeatureLayerByName(AppSetting.Layers.TimeCard, WebMapModel.Webmap));
-      await Application.Current.MainPage.Navigation.PushAsync((Page) new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ActivitiesTime, false, false, ObjActivitesAndTimeInformation), true);
+        AttributesDictionary.Add("SelectedFeatureLayer", await FieldSeekerMAUI.Helpers.Common.GetFeatureLayerByName(AppSetting.Layers.TimeCard, WebMapModel.Webmap));
+      await Application.Current.MainPage.Navigation.PushAsync(new RecordActivityUpdateForm(AttributesDictionary, NewLocationType.ActivitiesTime, false, false, ObjActivitesAndTimeInformation), true);
     }
     catch (Exception ex)
     {

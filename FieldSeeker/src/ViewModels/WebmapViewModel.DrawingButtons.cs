@@ -87,7 +87,7 @@ namespace FieldSeeker.ViewModels
                 };
 
                 // Create the buffer graphic.
-                 return new Esri.ArcGISRuntime.UI.Graphic(BufferGeom, (Symbol)symbol);
+                 return new Esri.ArcGISRuntime.UI.Graphic(BufferGeom, symbol);
             }
             catch (Exception ex)
             {

@@ -884,7 +884,7 @@ namespace FieldSeeker.ViewModels
                                                                         // A relationship named for storm drain inspection or
                                                                         // mosquito inspection means an inspection record is
                                                                         // created after the edit, at the end of this block.
-                                                                        var relatedTableInfos = ((ArcGISFeatureTable)(GeodatabaseFeatureTable)selectedFeatureLayer.FeatureTable).LayerInfo.RelationshipInfos.ToList();
+                                                                        var relatedTableInfos = ((GeodatabaseFeatureTable)selectedFeatureLayer.FeatureTable).LayerInfo.RelationshipInfos.ToList();
                                                                         if (relatedTableInfos.Any())
                                                                         {
                                                                             foreach (var relatedTableInfo in relatedTableInfos)
@@ -932,9 +932,9 @@ namespace FieldSeeker.ViewModels
                                                                             // in the creation-date field named by
                                                                             // EditFieldsInfo. The dictionary indexer throws if
                                                                             // that field is missing from the copied attributes.
-                                                                            if (((ArcGISFeatureTable)(GeodatabaseFeatureTable)popUpfeature.FeatureTable).LayerInfo.EditFieldsInfo != null)
+                                                                            if (((GeodatabaseFeatureTable)popUpfeature.FeatureTable).LayerInfo.EditFieldsInfo != null)
                                                                             {
-                                                                                var lasttreatmentdate = ((ArcGISFeatureTable)(GeodatabaseFeatureTable)popUpfeature.FeatureTable).LayerInfo.EditFieldsInfo.CreationDateField;
+                                                                                var lasttreatmentdate = ((GeodatabaseFeatureTable)popUpfeature.FeatureTable).LayerInfo.EditFieldsInfo.CreationDateField;
                                                                                 attributes.Add(AppSetting.Field.LastTreatDate, this.ObjAttributeValueDictionary[lasttreatmentdate]);
                                                                             }
                                                                             if (activityTypeObj == "Dry")
@@ -971,7 +971,7 @@ namespace FieldSeeker.ViewModels
                                                                     else
                                                                     {
                                                                         var serviceUri = (ServiceFeatureTable)selectedFeatureLayer.FeatureTable;
-                                                                        var relatedTableInfos = ((ArcGISFeatureTable)serviceUri).LayerInfo.RelationshipInfos.ToList();
+                                                                        var relatedTableInfos = serviceUri.LayerInfo.RelationshipInfos.ToList();
                                                                         if (relatedTableInfos.Any())
                                                                         {
                                                                             foreach (var relatedTableInfo in relatedTableInfos)

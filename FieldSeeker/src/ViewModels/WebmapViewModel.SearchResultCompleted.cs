@@ -111,7 +111,7 @@ public partial class WebmapViewModel : BaseViewModel
                         {
                             // ManualCache stops the table from fetching features by itself, so it
                             // shows only what is populated or loaded below.
-                            _featureTable = ((Feature)e.SelectedArcGISFeature).FeatureTable as ServiceFeatureTable;
+                            _featureTable = e.SelectedArcGISFeature.FeatureTable as ServiceFeatureTable;
                             _featureTable.FeatureRequestMode = FeatureRequestMode.ManualCache;
                             if (e.NotShowIndividualFig == false && _featureTable != null)
                             {

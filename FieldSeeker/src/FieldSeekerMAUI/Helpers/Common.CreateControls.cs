@@ -531,7 +531,7 @@ namespace FieldSeekerMAUI.Helpers
                         var geodatabase = await Esri.ArcGISRuntime.Data.Geodatabase.OpenAsync(db);
 
                         // Get table data by layer
-                        var tableData = geodatabase.GetGeodatabaseFeatureTable((long)layer);
+                        var tableData = geodatabase.GetGeodatabaseFeatureTable(layer);
                         if (tableData != null)
                         {
                             // Load table data

@@ -182,7 +182,7 @@ namespace FieldSeekerMAUI.Helpers
                 CustomTimePick picker = (CustomTimePick)timePicker;
                 var result = DateAndTimeList.Where(x => x.Key == picker.ClassId.Split('-')[0]).ToList().FirstOrDefault();
                 if (result != null)
-                    result.Time = (TimeSpan)picker.Time;
+                    result.Time = picker.Time;
             }
             catch (Exception ex)
             {
@@ -200,7 +200,7 @@ namespace FieldSeekerMAUI.Helpers
                     if (result != null)
                     {
                         result.Date = picker.DateValue;
-                        result.Time = (TimeSpan)picker.TimeValue;
+                        result.Time = picker.TimeValue;
                     }
             }
             catch (Exception ex)

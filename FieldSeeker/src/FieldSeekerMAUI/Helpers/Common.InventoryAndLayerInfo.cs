@@ -499,13 +499,13 @@ namespace FieldSeekerMAUI.Helpers
                         // These flags are read only when the field exists, and the value must
                         // unbox as a short; 1 means true, any other value false.
                         if (item.Attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.AllowDelete) && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.AllowDelete) != null && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.AllowDelete).ToString() != "")
-                        { technicianKeyValue.AllowDelete = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.AllowDelete) == (short)1 ? true : false; }
+                        { technicianKeyValue.AllowDelete = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.AllowDelete) == 1 ? true : false; }
 
                         if (item.Attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.SDDELETE) && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDDELETE) != null && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDDELETE).ToString() != "")
-                        { technicianKeyValue.SdDelete = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDDELETE) == (short)1 ? true : false; }
+                        { technicianKeyValue.SdDelete = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDDELETE) == 1 ? true : false; }
 
                         if (item.Attributes.ContainsKey(FieldSeeker.Models.AppSetting.Field.SDMOVE) && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDMOVE) != null && item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDMOVE).ToString() != "")
-                        { technicianKeyValue.AllowEdit = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDMOVE) == (short)1 ? true : false; }
+                        { technicianKeyValue.AllowEdit = (short)item.GetAttributeValue(FieldSeeker.Models.AppSetting.Field.SDMOVE) == 1 ? true : false; }
 
                         BindKeyValueOfTechnician.Add(technicianKeyValue);
                     }

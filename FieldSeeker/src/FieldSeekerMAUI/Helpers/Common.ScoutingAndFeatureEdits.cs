@@ -334,7 +334,7 @@ namespace FieldSeekerMAUI.Helpers
                 // The last added feature is taken as the one just inserted, and its ObjectId and
                 // GlobalId are copied into AppSetting. The .Result call blocks until the query
                 // finishes.
-                var TempCol = ((ArcGISFeatureTable)ObjTable).GetAddedFeaturesAsync().Result.ToList();
+                var TempCol = ObjTable.GetAddedFeaturesAsync().Result.ToList();
                 Esri.ArcGISRuntime.Data.Feature objFeatures = TempCol[TempCol.Count - 1];
                 AppSetting.SDOfflineObjectID = objFeatures.GetAttributeValue(AppSetting.Field.ObjectId).ToString();
                 AppSetting.GlobalID = objFeatures.GetAttributeValue(AppSetting.Field.GlobalId).ToString();

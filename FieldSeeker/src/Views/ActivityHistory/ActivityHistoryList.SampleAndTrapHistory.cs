@@ -391,7 +391,7 @@ public partial class ActivityHistoryList : ContentPage
                                                     // A pool counts as positive when DISEASEPOS is
                                                     // present and not null, whatever its value. The
                                                     // value itself is shown after the species name.
-                                                    if (((IDictionary<string, object>)item.Attributes).TryGetValue("DISEASEPOS", out var positivePoolValue) && positivePoolValue != null)
+                                                    if (item.Attributes.TryGetValue("DISEASEPOS", out var positivePoolValue) && positivePoolValue != null)
                                                     {
                                                         foreach (var poolDetail in PoolDetail)
                                                         {
@@ -401,9 +401,9 @@ public partial class ActivityHistoryList : ContentPage
                                                             // species text. For example, three positive pools
                                                             // with two matches give "Positive pools: 3, A: x, B:
                                                             // y".
-                                                            if (((IDictionary<string, object>)item.Attributes)["GlobalID"].ToString() == ((IDictionary<string, object>)poolDetail.Attributes)["POOL_ID"].ToString())
+                                                            if (item.Attributes["GlobalID"].ToString() == poolDetail.Attributes["POOL_ID"].ToString())
                                                             {
-                                                                string tempItem = ((IDictionary<string, object>)poolDetail.Attributes)["SPECIES"].ToString() + ": ";
+                                                                string tempItem = poolDetail.Attributes["SPECIES"].ToString() + ": ";
                                                                 PositivePools.Add(tempItem + positivePoolValue);
                                                                 break;
                                                             }

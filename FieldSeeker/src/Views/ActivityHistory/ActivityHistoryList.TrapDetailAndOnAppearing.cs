@@ -115,12 +115,12 @@ public partial class ActivityHistoryList : ContentPage
                 SelectedFeatureLayer.SelectFeature(FeaturesInfo);
                 if (AppSetting.IsOffline)
                 {
-                    geodatabaseFeatureTable = (FeaturesInfo as Feature).FeatureTable as GeodatabaseFeatureTable;
+                    geodatabaseFeatureTable = FeaturesInfo.FeatureTable as GeodatabaseFeatureTable;
                     relationShips = geodatabaseFeatureTable.LayerInfo.RelationshipInfos.ToList();
                 }
                 else
                 {
-                    serviceFeatureTable2 = (FeaturesInfo as Feature).FeatureTable as ServiceFeatureTable;
+                    serviceFeatureTable2 = FeaturesInfo.FeatureTable as ServiceFeatureTable;
                     relationShips = serviceFeatureTable2.LayerInfo.RelationshipInfos.ToList();
                 }
 

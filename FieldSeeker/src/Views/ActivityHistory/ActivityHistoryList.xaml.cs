@@ -286,7 +286,7 @@ public partial class ActivityHistoryList : ContentPage
                             // features may arrive with partial attributes. The LoadAsync call
                             // below fills them in before the attributes are read.
                             if (selectedFeature != null)
-                                relatedFeaturesResults = await ((ArcGISFeatureTable)gdbTable).QueryRelatedFeaturesAsync(selectedFeature, relParameters);
+                                relatedFeaturesResults = await gdbTable.QueryRelatedFeaturesAsync(selectedFeature, relParameters);
                         }
                         else
                         {
@@ -339,12 +339,12 @@ public partial class ActivityHistoryList : ContentPage
                                             // web map once per treatment record, so this lookup
                                             // repeats for every item.
                                             var webmap = await Common.GetServiceFeatureTableByName(AppSetting.Layers.Treatment, WebMapModel.Webmap);
-                                            TreatmentLineRelatedFeatureResults = await ((ArcGISFeatureTable)webmap).QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
+                                            TreatmentLineRelatedFeatureResults = await webmap.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
                                         }
                                         else
                                         {
                                             var gdbTable = inspection.FeatureTable as GeodatabaseFeatureTable;
-                                            TreatmentLineRelatedFeatureResults = await (gdbTable as ArcGISFeatureTable).QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
+                                            TreatmentLineRelatedFeatureResults = await gdbTable.QueryRelatedFeaturesAsync(inspection as ArcGISFeature);
                                         }
 
                                         if (TreatmentLineRelatedFeatureResults != null && TreatmentLineRelatedFeatureResults.ToList().Any())

@@ -57,7 +57,7 @@ public partial class AddNewLocation : ContentPage
                             // The indexer throws when the key is absent. The catch below then
                             // skips only this MultiOption, and the loop goes on.
                             ObjValue = ObjAttributesValueDictionary[KeyPair];
-                            MultiOption ObjmultioptionIssueReport = (MultiOption)item;
+                            MultiOption ObjmultioptionIssueReport = item;
                             ObjmultioptionIssueReport.IsEnabled = true;
                             ObjmultioptionIssueReport.IsMultioptionListEnabled = true;
 
@@ -80,7 +80,7 @@ public partial class AddNewLocation : ContentPage
 
                                             foreach (Frame itemFlexeditLayout in ObjFlexlayout.Children)
                                             {
-                                                foreach (var itemHorizontalStackLayout in ((Microsoft.Maui.Controls.HorizontalStackLayout)(((Microsoft.Maui.Controls.ContentView)itemFlexeditLayout).Content)).Children)
+                                                foreach (var itemHorizontalStackLayout in ((Microsoft.Maui.Controls.HorizontalStackLayout)(itemFlexeditLayout.Content)).Children)
                                                 {
                                                     var ObjLeftlabel = itemHorizontalStackLayout as Microsoft.Maui.Controls.Label;
                                                     if (ObjLeftlabel.GetType().Name == "Label")
@@ -119,7 +119,7 @@ public partial class AddNewLocation : ContentPage
                         {
                             object ObjValue_1 = "";
                             ObjValue_1 = ObjAttributesValueDictionary[KeyPair];
-                            MultiOption ObjmultioptionIssueReport_1 = (MultiOption)item;
+                            MultiOption ObjmultioptionIssueReport_1 = item;
                             ObjmultioptionIssueReport_1.IsEnabled = true;
                             ObjmultioptionIssueReport_1.IsMultioptionListEnabled = true;
 
@@ -139,7 +139,7 @@ public partial class AddNewLocation : ContentPage
 
                                             foreach (Frame itemFlexeditLayout in ObjFlexlayout.Children)
                                             {
-                                                foreach (var itemHorizontalStackLayout in ((Microsoft.Maui.Controls.HorizontalStackLayout)(((Microsoft.Maui.Controls.ContentView)itemFlexeditLayout).Content)).Children)
+                                                foreach (var itemHorizontalStackLayout in ((Microsoft.Maui.Controls.HorizontalStackLayout)(itemFlexeditLayout.Content)).Children)
                                                 {
                                                     var ObjLeftlabel = itemHorizontalStackLayout as Microsoft.Maui.Controls.Label;
                                                     if (ObjLeftlabel.GetType().Name == "Label")

@@ -851,7 +851,7 @@ public partial class AddNewLocation : ContentPage
             string content = frame.ClassId;
             // objLabel ends up holding the last Label child of the chip's layout. It is a page
             // field, so the most recent tap overwrites it.
-            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
+            foreach (var item in (frame.Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                 {
@@ -917,7 +917,7 @@ public partial class AddNewLocation : ContentPage
             IsUpdate = true;
             Frame frame = (Frame)e;
             string content = frame.ClassId;
-            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
+            foreach (var item in (frame.Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                 {

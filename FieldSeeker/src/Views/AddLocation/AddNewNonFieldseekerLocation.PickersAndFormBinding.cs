@@ -266,7 +266,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         HorizontalStackLayout horizontalstack = (HorizontalStackLayout)frame.Content;
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
-                                                            var hstack = (IView)hschildren;
+                                                            var hstack = hschildren;
                                                             Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
@@ -320,7 +320,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         HorizontalStackLayout horizontalstack = (HorizontalStackLayout)frame.Content;
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
-                                                            var hstack = (IView)hschildren;
+                                                            var hstack = hschildren;
                                                             Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
@@ -369,7 +369,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         HorizontalStackLayout horizontalstack = (HorizontalStackLayout)frame.Content;
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
-                                                            var hstack = (IView)hschildren;
+                                                            var hstack = hschildren;
                                                             Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {
@@ -418,7 +418,7 @@ public sealed partial class AddNewNonFieldseekerLocation : ContentPage
                                                         HorizontalStackLayout horizontalstack = (HorizontalStackLayout)frame.Content;
                                                         foreach (var hschildren in horizontalstack.Children)
                                                         {
-                                                            var hstack = (IView)hschildren;
+                                                            var hstack = hschildren;
                                                             Label label = hstack as Label;
                                                             if (hstack.GetType().Name == "Label")
                                                             {

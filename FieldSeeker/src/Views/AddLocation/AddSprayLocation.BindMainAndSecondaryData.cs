@@ -135,7 +135,7 @@ public partial class AddSprayLocation : ContentPage
                     // The popup label is preferred, with the field alias used when no popup field
                     // matches.
                     var fieldLabel = filteredPopupFields?.Count > 0 && filteredPopupFields[0] != null ? filteredPopupFields[0]?.Label : item.Alias;
-                    var fieldDomain = item.Domain as Domain;
+                    var fieldDomain = item.Domain;
 
                     // Int64 fields never get a control, even when visible.
                     if (isVisible == true && fieldType != FieldType.Int64)

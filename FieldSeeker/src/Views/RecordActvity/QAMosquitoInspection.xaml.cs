@@ -1161,7 +1161,7 @@ public partial class QAMosquitoInspection : ContentPage
 
             // If the frame holds several labels, the last one is kept as objLabel and gets the
             // reverted text color.
-            foreach (View item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+            foreach (View item in ((HorizontalStackLayout)frame.Content).Children)
             {
                 if (item.GetType().Name == "Label")
                 {

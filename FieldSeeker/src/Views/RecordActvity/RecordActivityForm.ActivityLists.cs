@@ -243,11 +243,11 @@ public partial class RecordActivityForm : ContentPage
             else
             {
                 _featureTable = await Common.GetServiceFeatureTableByName(nonFieldseekerLayer, MainMap);
-                var relatedTable = (ArcGISFeatureTable)_featureTable.GetRelatedTables().FirstOrDefault();
+                var relatedTable = _featureTable.GetRelatedTables().FirstOrDefault();
                 // This looks up the relationship whose name matches the first one, which gives the
                 // first relationship. Its key field becomes foreignKey, paired with the first
                 // related table above.
-                var relationshipInfo = ((ArcGISFeatureTable)_featureTable).LayerInfo.RelationshipInfos.FirstOrDefault(x => x.Name == ((ArcGISFeatureTable)_featureTable).LayerInfo.RelationshipInfos.First().Name);
+                var relationshipInfo = _featureTable.LayerInfo.RelationshipInfos.FirstOrDefault(x => x.Name == _featureTable.LayerInfo.RelationshipInfos.First().Name);
                 foreignKey = relationshipInfo.KeyField;
                 var getFeatures = await ((ServiceFeatureTable)relatedTable).QueryFeaturesAsync(queryParams, QueryFeatureFields.LoadAll);
                 features = getFeatures.ToList();

@@ -253,7 +253,7 @@ public partial class RecordActivityForm : ContentPage
                                     {
                                         foreach (var item in queryResult.ToArray())
                                         {
-                                            var ins = item as Feature;
+                                            var ins = item;
                                             if (ins.FeatureTable.TableName ==
                                                 AppSetting.Layers.InspectionSampleDetail)
                                             {
@@ -297,7 +297,7 @@ public partial class RecordActivityForm : ContentPage
                                     {
                                         foreach (var item in queryResult.ToArray())
                                         {
-                                            var ins = item as Feature;
+                                            var ins = item;
                                             if (ins.FeatureTable.TableName ==
                                                 AppSetting.Layers.ContainerRelate)
                                             {

@@ -67,7 +67,7 @@ public partial class RecordActivityUpdateForm : ContentPage
 
 
                                 var SiteCondMultiOption = multioption;
-                                (SiteCondMultiOption as View).IsEnabled = true;
+                                SiteCondMultiOption.IsEnabled = true;
                                 SiteCondMultiOption.IsMultioptionListEnabled = true;
                                 // With a null value the option stays enabled, but no chips are
                                 // highlighted and the selection list is left as it was.
@@ -88,7 +88,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                 foreach (Frame frm in ob.Children)
                                                 {
 
-                                                    foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
+                                                    foreach (var pp in (frm.Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
                                                         Label lab1 = poi as Label;
@@ -99,7 +99,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                                 if (lab1.Text == word.Trim())
                                                                 {
                                                                     lab1.TextColor = Colors.White;
-                                                                    (frm as View).BackgroundColor = Color.FromArgb("#D2121F");
+                                                                    frm.BackgroundColor = Color.FromArgb("#D2121F");
                                                                     if (input == "SITECOND")
                                                                     {
                                                                         // Guards against duplicates when a value appears
@@ -133,7 +133,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 object ActionTakenObj = "";
                                 ActionTakenObj = ObjAttributesValueDictionary[input];
                                 var ActiontakenMultiOption = multioption;
-                                (ActiontakenMultiOption as View).IsEnabled = true;
+                                ActiontakenMultiOption.IsEnabled = true;
                                 ActiontakenMultiOption.IsMultioptionListEnabled = true;
                                 if (ActionTakenObj != null)
                                 {
@@ -149,7 +149,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                 foreach (Frame frm in ob.Children)
                                                 {
 
-                                                    foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
+                                                    foreach (var pp in (frm.Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
                                                         Label lab1 = poi as Label;
@@ -160,7 +160,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                                 if (lab1.Text == word.Trim())
                                                                 {
                                                                     lab1.TextColor = Colors.White;
-                                                                    (frm as View).BackgroundColor = Color.FromArgb("#D2121F");
+                                                                    frm.BackgroundColor = Color.FromArgb("#D2121F");
                                                                     if (input == "ACTIONTAKEN")
                                                                     {
                                                                         if (!ActiontakenList.Contains(word.Trim()))
@@ -190,7 +190,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 object RodentEvidenceObj = "";
                                 RodentEvidenceObj = ObjAttributesValueDictionary[input];
                                 var RodentEvidenceMultiOption = multioption;
-                                (RodentEvidenceMultiOption as View).IsEnabled = true;
+                                RodentEvidenceMultiOption.IsEnabled = true;
                                 RodentEvidenceMultiOption.IsMultioptionListEnabled = true;
                                 if (RodentEvidenceObj != null)
                                 {
@@ -206,7 +206,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                 foreach (Frame frm in ob.Children)
                                                 {
 
-                                                    foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
+                                                    foreach (var pp in (frm.Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
                                                         Label lab1 = poi as Label;
@@ -217,7 +217,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                                 if (lab1.Text == word.Trim())
                                                                 {
                                                                     lab1.TextColor = Colors.White;
-                                                                    (frm as View).BackgroundColor = Color.FromArgb("#D2121F");
+                                                                    frm.BackgroundColor = Color.FromArgb("#D2121F");
                                                                     if (input == "RODENTEVIDENCE")
                                                                     {
                                                                         if (!RodentEvidenceList.Contains(word.Trim()))
@@ -247,7 +247,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                 object FoodSourceObj = "";
                                 FoodSourceObj = ObjAttributesValueDictionary[input];
                                 var FoodSourceMultiOption = multioption;
-                                (FoodSourceMultiOption as View).IsEnabled = true;
+                                FoodSourceMultiOption.IsEnabled = true;
                                 FoodSourceMultiOption.IsMultioptionListEnabled = true;
                                 if (FoodSourceObj != null)
                                 {
@@ -263,7 +263,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                 foreach (Frame frm in ob.Children)
                                                 {
 
-                                                    foreach (var pp in ((frm as ContentView).Content as HorizontalStackLayout).Children)
+                                                    foreach (var pp in (frm.Content as HorizontalStackLayout).Children)
                                                     {
                                                         object poi = pp;
                                                         Label lab1 = poi as Label;
@@ -274,7 +274,7 @@ public partial class RecordActivityUpdateForm : ContentPage
                                                                 if (lab1.Text == word.Trim())
                                                                 {
                                                                     lab1.TextColor = Colors.White;
-                                                                    (frm as View).BackgroundColor = Color.FromArgb("#D2121F");
+                                                                    frm.BackgroundColor = Color.FromArgb("#D2121F");
                                                                     if (input == "FOODSOURCE")
                                                                     {
                                                                         if (!FoodSourceList.Contains(word.Trim()))

@@ -471,9 +471,9 @@ public partial class RecordActivityUpdateForm : ContentPage
         {
             this.IsUpdate = true;
             var frame = (Frame)e;
-            var dynamicGroup = ((Element)frame).ClassId;
+            var dynamicGroup = frame.ClassId;
             // When the frame holds more than one Label, objLabel ends up as the last one.
-            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
+            foreach (var item in (frame.Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                     objLabel = (Label)item;
@@ -544,8 +544,8 @@ public partial class RecordActivityUpdateForm : ContentPage
         {
             this.IsUpdate = true;
             var frame = (Frame)e;
-            var dynamicGroup = ((Element)frame).ClassId;
-            foreach (var item in (((ContentView)frame).Content as HorizontalStackLayout).Children)
+            var dynamicGroup = frame.ClassId;
+            foreach (var item in (frame.Content as HorizontalStackLayout).Children)
             {
                 if (item.GetType().Name == "Label")
                     objLabel = (Label)item;

@@ -393,7 +393,7 @@ namespace FieldSeeker.Views.RecordActvity
                                             }
                                             // DisableControl has the opposite sense to IsEnable.
                                             objBoolControl.DisableControl = !IsEnable;
-                                            FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl((FieldSeeker.Controls.BoolValueControl)objIsciHabitatControl);
+                                            FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(objIsciHabitatControl);
                                         }
                                         break;
                                     }
@@ -403,7 +403,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     {
                                         objCustomEntryControl.Text = ObjAttributesValueDictionary[item.Key] == null ? string.Empty : ObjAttributesValueDictionary[item.Key].ToString();
                                         objCustomEntryControl.IsEnabled = IsEnable;
-                                        FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl((FieldSeeker.Controls.CustomEntryField)objCustomEntryControl);
+                                        FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(objCustomEntryControl);
                                     }
                                     break;
                                 case "CustomEditor":
@@ -411,7 +411,7 @@ namespace FieldSeeker.Views.RecordActvity
                                     if (btnObjCustomEntryControl.ClassId.Split('-')[0] == item.Key)
                                     {
                                         btnObjCustomEntryControl.Text = ObjAttributesValueDictionary[item.Key] == null ? string.Empty : ObjAttributesValueDictionary[item.Key].ToString();
-                                        FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl((FieldSeeker.Controls.CustomEditor)btnObjCustomEntryControl);
+                                        FieldSeekerMAUI.Helpers.Common.AddOrUpdateControl(btnObjCustomEntryControl);
                                     }
                                     break;
                                 case "CustomPicker":

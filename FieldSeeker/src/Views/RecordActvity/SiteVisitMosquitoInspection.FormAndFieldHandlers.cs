@@ -2141,7 +2141,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			var frame = (Frame)e;
 			var type = frame.ClassId;
 
-			foreach (var item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+			foreach (var item in ((HorizontalStackLayout)frame.Content).Children)
 			{
 				if (item.GetType().Name == "Label")
 				{
@@ -2201,7 +2201,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			var frame = (Frame)e;
 			var type = frame.ClassId;
 
-			foreach (var item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+			foreach (var item in ((HorizontalStackLayout)frame.Content).Children)
 			{
 				if (item.GetType().Name == "Label")
 				{
@@ -2252,7 +2252,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			var frame = (Frame)e;
 			var type = frame.ClassId;
 
-			foreach (var item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+			foreach (var item in ((HorizontalStackLayout)frame.Content).Children)
 			{
 				if (item.GetType().Name == "Label")
 				{
@@ -2306,7 +2306,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			var frame = (Frame)e;
 			var type = frame.ClassId;
 
-			foreach (var item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+			foreach (var item in ((HorizontalStackLayout)frame.Content).Children)
 			{
 				if (item.GetType().Name == "Label")
 				{
@@ -2360,7 +2360,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 			var frame = (Frame)e;
 			var type = frame.ClassId;
 
-			foreach (var item in ((HorizontalStackLayout)((ContentView)frame).Content).Children)
+			foreach (var item in ((HorizontalStackLayout)frame.Content).Children)
 			{
 				if (item.GetType().Name == "Label")
 				{

@@ -121,7 +121,7 @@ namespace FieldSeeker.Views.RecordActvity
                     // date starts at the current time. The date-picker case and the end-date step
                     // below overwrite it.
                     DateTime date = System.DateTime.Now;
-                    foreach (IView item in ((Microsoft.Maui.Controls.Layout)MainFormLayout).Children)
+                    foreach (IView item in MainFormLayout.Children)
                     {
                         bool isvalid = false;
                         // Controls of any other type never set isvalid. The null entries of this
@@ -235,13 +235,13 @@ namespace FieldSeeker.Views.RecordActvity
                     }
 
 
-                    foreach (IView item in ((Microsoft.Maui.Controls.Layout)MainFormLayout).Children)
+                    foreach (IView item in MainFormLayout.Children)
                     {
                         if (item.GetType().Name == "CustomPicker")
                         {
                             var ObjCustomPicker = (FieldSeeker.Controls.CustomPicker)item;
-                            var ActualDBFieldName = ((Element)ObjCustomPicker).ClassId.Split("-")[0];
-                            var ActualDBFieldType = ((Element)ObjCustomPicker).ClassId.Split("-")[1];
+                            var ActualDBFieldName = ObjCustomPicker.ClassId.Split("-")[0];
+                            var ActualDBFieldType = ObjCustomPicker.ClassId.Split("-")[1];
                             // The value is rebuilt only when the field is already in
                             // Common.Attributes and a real entry is selected. It is removed first
                             // so that the Add below cannot hit a duplicate key.
@@ -251,7 +251,7 @@ namespace FieldSeeker.Views.RecordActvity
 
                                 // Picker helpers are matched on the whole ClassId, not only on the
                                 // field name.
-                                var ObjPickerHelperList = FieldSeekerMAUI.Helpers.Common.ObjPickerHelperList.Where(x => x.PickerType == ((Element)ObjPicker).ClassId.ToString()).ToList();
+                                var ObjPickerHelperList = FieldSeekerMAUI.Helpers.Common.ObjPickerHelperList.Where(x => x.PickerType == ObjPicker.ClassId.ToString()).ToList();
                                 int PickerValue = 0;
                                 FieldSeekerMAUI.Helpers.Common.Attributes.Remove(ActualDBFieldName);
                                 // For these three fields the selected text is compared

@@ -411,7 +411,7 @@ public partial class SiteVisitTreatment : ContentPage
                                     }
                                 }
                             }
-                            var attrs = new Dictionary<string, object>(((Feature)feature).Attributes);
+                            var attrs = new Dictionary<string, object>(feature.Attributes);
                             // The attributes are copied into a new dictionary, so
                             // AddInventoryProduct works on its own copy of the values.
                             var res = await AddInventoryProduct(attrs, null);

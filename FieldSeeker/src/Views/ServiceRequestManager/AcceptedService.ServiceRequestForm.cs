@@ -120,7 +120,7 @@ namespace FieldSeeker.Views.ServiceRequestManager
                         foreach (var codedValue in issueValues)
                             options.Add(codedValue.Name.ToString());
 
-                        MultiOption issueOption = new MultiOption("Issue reported", options, (List<string>)null);
+                        MultiOption issueOption = new MultiOption("Issue reported", options, null);
                         issueOption.ClassId = classId;
                         issueOption.MultiOptionSelect += IsssueMultiOptionSelect;
 

@@ -750,7 +750,7 @@ public partial class AcceptedService : ContentPage
         try {
             var ObjFrame = (Microsoft.Maui.Controls.Frame)e;
             var DataValue = ObjFrame.ClassId;
-            foreach (var item in ((HorizontalStackLayout)((Microsoft.Maui.Controls.Frame)ObjFrame).Content).Children)
+            foreach (var item in ((HorizontalStackLayout)ObjFrame.Content).Children)
             {
                 if (item.GetType().Name == "Label")
                 {
@@ -762,7 +762,7 @@ public partial class AcceptedService : ContentPage
             // The chip has already been toggled, so its current background tells the new state.
             // #D2121F is the selected colour, the same one BindInformationDataToForm sets for
             // stored issues.
-            if (((Microsoft.Maui.Controls.Frame)ObjFrame).BackgroundColor.Equals(Color.FromArgb("D2121F")))
+            if (ObjFrame.BackgroundColor.Equals(Color.FromArgb("D2121F")))
             {
                 // With no issue selected yet, the first one is added without the length check.
                 if (IssueReportedList.Count > 0) {

@@ -76,13 +76,13 @@ namespace FieldSeeker.Views.StormDrain
                     PickerHelper objPickerHelper = null;
                     foreach (var item in listDefaultField)
                     {
-                        FieldType fieldType = (item as Field).FieldType;
+                        FieldType fieldType = item.FieldType;
                         // ClassId key in the form "Name-FieldType-IsNullable", with "-editable"
                         // appended when the popup has fields. An example is "X-Double-True-False".
                         // PickerHelper entries and controls are matched through this string.
                         string creatTextEditor = item.Name + "-" + fieldType.ToString() + "-" + item.IsNullable.ToString();
                         bool isVisible = false;
-                        bool editable = (item as Field).IsEditable;
+                        bool editable = item.IsEditable;
                         if (ObjPopupDefination != null && ObjPopupDefination.Fields.Count > 0)
                         {
                             popupDefaultField = ObjPopupDefination.Fields.ToList().Where(x => x.FieldName == item.Name).ToList();
@@ -97,12 +97,12 @@ namespace FieldSeeker.Views.StormDrain
                                 EsriDateFormat.CreateDateFormat(popupDefaultField[0].Format?.DateFormat.ToString());
                             }
                         }
-                        bool nullable = (item as Field).IsNullable;
-                        int length = (item as Field).Length;
-                        FieldType fieldValueType = (item as Field).FieldType;
+                        bool nullable = item.IsNullable;
+                        int length = item.Length;
+                        FieldType fieldValueType = item.FieldType;
                         // The popup label takes priority. The field alias is used only when the
                         // popup has no entry for this field.
-                        string labelPlaceholder = popupDefaultField?.Count > 0 ? popupDefaultField[0]?.Label : (item as Field).Alias;
+                        string labelPlaceholder = popupDefaultField?.Count > 0 ? popupDefaultField[0]?.Label : item.Alias;
                         var domainValue = item.Domain;
 
                         // This runs before the fieldtech override below and once per field. A form
@@ -198,7 +198,7 @@ namespace FieldSeeker.Views.StormDrain
                                         // Switch text and the stored option name are the coded
                                         // value's Code, not its display Name.
                                         objCategorizedMultiSelectOption.Name = val.Code.ToString();
-                                        objCategorizedMultiSelectOption.Category = (item as Field).Name;
+                                        objCategorizedMultiSelectOption.Category = item.Name;
                                         ObjMultiSelectList.Add(objCategorizedMultiSelectOption);
                                         var switchCell = new SwitchCell
                                         {

@@ -219,8 +219,8 @@ namespace FieldSeeker.Views.StormDrain
                     }
 
                     // This list holds the TREATACRES entry, which receives the converted value.
-                    var InspMethodEntry = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.TreatAcresInUpperCase).ToList();
-                    var TreatAreaEntry = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == "TREATHECTARES").ToList();
+                    var InspMethodEntry = lstEntry.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.TreatAcresInUpperCase).ToList();
+                    var TreatAreaEntry = lstEntry.Where(x => x.ClassId.Split('-')[0] == "TREATHECTARES").ToList();
 
                     var LstPicker = new List<CustomPicker>();
 
@@ -232,7 +232,7 @@ namespace FieldSeeker.Views.StormDrain
                         }
                     }
 
-                    var FilterAreaUnitPicker = LstPicker.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.AREAUNIT).ToList();
+                    var FilterAreaUnitPicker = LstPicker.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.AREAUNIT).ToList();
 
                     if(InspMethodEntry != null && InspMethodEntry.Count>0)
                     {
@@ -271,7 +271,7 @@ namespace FieldSeeker.Views.StormDrain
                         }
                     }
 
-                    var AreaEntry = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
+                    var AreaEntry = lstEntry.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
                     if (AreaEntry != null && AreaEntry.Count > 0)
                     {
                         var TreatArea = AreaEntry[0];
@@ -318,7 +318,7 @@ namespace FieldSeeker.Views.StormDrain
                             }
                         }
 
-                        if (((Element)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.QTY)
+                        if (ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.QTY)
                         {
                             // When the text does not parse, qty keeps the last valid value, and
                             // that value is compared with stock below.
@@ -334,12 +334,12 @@ namespace FieldSeeker.Views.StormDrain
                             {
                                 await Application.Current.MainPage.DisplayAlert("Info!", "Max. available qty. is " + WebmapViewModel.Quantity.ToString(), "OK");
                                 ObjEntry.TextChanged -= OnQtyTextChanged;
-                                ((CustomEntryField)ObjEntry).Text = string.Empty;
+                                ObjEntry.Text = string.Empty;
                                 ObjEntry.TextChanged += OnQtyTextChanged;
                                 return;
                             }
 
-                            var TreatAreaList = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
+                            var TreatAreaList = lstEntry.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
                             if (TreatAreaList != null && TreatAreaList.Count > 0)
                             {
                                 var TreatArea = TreatAreaList[0];
@@ -359,7 +359,7 @@ namespace FieldSeeker.Views.StormDrain
                         // entry is cleared.
                         await Application.Current.MainPage.DisplayAlert("Info!", "Max. available qty. is 0", "OK");
                         ObjEntry.TextChanged -= OnQtyTextChanged;
-                        ((CustomEntryField)ObjEntry).Text = string.Empty;
+                        ObjEntry.Text = string.Empty;
                         ObjEntry.TextChanged += OnQtyTextChanged;
                         return;
                     }
@@ -377,7 +377,7 @@ namespace FieldSeeker.Views.StormDrain
                         }
                     }
 
-                    var QtyList = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.QTY).ToList();
+                    var QtyList = lstEntry.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.QTY).ToList();
                     if (QtyList != null && QtyList.Count > 0)
                     {
                         var Qty = QtyList[0];
@@ -448,9 +448,9 @@ namespace FieldSeeker.Views.StormDrain
 
                 // When the changed entry is QTY, the derived TREATAREA text is cleared before the
                 // range check.
-                if (((Element)ObjEntry).ClassId.Split('-')[0] == AppSetting.Field.QTY)
+                if (ObjEntry.ClassId.Split('-')[0] == AppSetting.Field.QTY)
                 {
-                    var TreatAreaList = lstEntry.Where(x => ((Element)x).ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
+                    var TreatAreaList = lstEntry.Where(x => x.ClassId.Split('-')[0] == AppSetting.Field.TreatAreaInUpperCase).ToList();
                     if(TreatAreaList != null && TreatAreaList.Count > 0)
                     {
                           TreatAreaList[0].Text = string.Empty;
@@ -490,7 +490,7 @@ namespace FieldSeeker.Views.StormDrain
             {
                 var selectedValue = string.Empty;
                 var ObjSwitchCell = sender as SwitchCell;
-                var Name = ((Element)ObjSwitchCell).ClassId.Split('-')[0].Trim();
+                var Name = ObjSwitchCell.ClassId.Split('-')[0].Trim();
 
             }
             catch (Exception ex)
@@ -514,7 +514,7 @@ namespace FieldSeeker.Views.StormDrain
                     if (item.GetType().Name == "CustomTimePick")
                     {
                         var ObjStartDatePicker = (CustomTimePick)item;
-                        if (((Element)ObjStartDatePicker).ClassId == "STARTDATETIME-Date-True-True" || ((Element)ObjStartDatePicker).ClassId == "STARTDATETIME-Date-False-True")
+                        if (ObjStartDatePicker.ClassId == "STARTDATETIME-Date-True-True" || ObjStartDatePicker.ClassId == "STARTDATETIME-Date-False-True")
                         {
                             filterStartDatePicker.Add(ObjStartDatePicker);
                         }
@@ -531,10 +531,10 @@ namespace FieldSeeker.Views.StormDrain
                         var actionTime = new CustomTimePick { Time = DateTime.Now.TimeOfDay, FormatValue = "hh:mm tt" };
 
                         var ObjType = item3.GetType().Name;
-                        var classId = ((Microsoft.Maui.Controls.Element)item3).ClassId;
+                        var classId = item3.ClassId;
                         if (ObjType == "CustomTimePick")
                         {
-                            actionTime = ((CustomTimePick)item3);
+                            actionTime = item3;
                             // The end time is reset to the start time only when the start time is
                             // later and the start date is on or after the end date. Setting
                             // EndTimePicker.Time raises this handler again, and with equal times
@@ -589,7 +589,7 @@ namespace FieldSeeker.Views.StormDrain
                 if (item.GetType().Name == "CustomDatePick")
                 {
                     var ObjStartDatePicker = (CustomDatePick)item;
-                    if (((Element)ObjStartDatePicker).ClassId == "STARTDATETIME-Date-True-True" || ((Element)ObjStartDatePicker).ClassId == "STARTDATETIME-Date-False-True")
+                    if (ObjStartDatePicker.ClassId == "STARTDATETIME-Date-True-True" || ObjStartDatePicker.ClassId == "STARTDATETIME-Date-False-True")
                     {
                         filterStartDatePicker.Add(ObjStartDatePicker);
                     }
@@ -605,10 +605,10 @@ namespace FieldSeeker.Views.StormDrain
                     var actionTime = new CustomTimePick { Time = DateTime.Now.TimeOfDay, FormatValue = "hh:mm tt" };
 
                     var ObjType = item3.GetType().Name;
-                    var classId = ((Microsoft.Maui.Controls.Element)item3).ClassId;
+                    var classId = item3.ClassId;
                     if (ObjType == "CustomDatePick")
                     {
-                        actionDate = ((CustomDatePick)item3);
+                        actionDate = item3;
                         // The same date with a later start time only warns and changes nothing. An
                         // end date before the start date is reset to the start date below.
                         if (actionDate.DateValue == EndData.DateValue && ObjTimePicker.Time > EndTimePicker.Time)
