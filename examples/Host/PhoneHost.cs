@@ -51,7 +51,7 @@ namespace FieldSeekerHost
                 Environment.SetEnvironmentVariable("FIELDSEEKER_NOTIFICATION_URL", "http://127.0.0.1:9/api/");
             }
             DispatcherProvider.SetCurrent(new MainLoopDispatcherProvider());
-            Call(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => Main.IsCurrent), (Action<Action>)(a => Main.Post(_ => a(), null)));
+            Call(typeof(MainThread), "SetCustomImplementation", () => Main.IsCurrent, (Action<Action>)(a => Main.Post(_ => a(), null)));
             Call(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(Home, "preferences.json")));
             Call(typeof(FileSystem), "SetCurrent", new FolderFileSystem(Home));
             Call(typeof(Connectivity), "SetCurrent", new OnlineConnectivity());

@@ -44,7 +44,7 @@ namespace FieldSeeker.Tests
             await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs(activity));
             var form = await Ui.Page<RecordActivityForm>();
             var list = form.FindByName<ListView>("RecordActivityListView");
-            var first = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(o => title == null || Ui.Field<string>(o, "Title") == title), "a location for " + activity);
+            var first = await Ui.WaitFor(() => list.ItemsSource?.Cast<object>().FirstOrDefault(o => title == null || Ui.Field<string>(o, "Title") == title), "a location for " + activity);
             list.SelectedItem = first;
             var page = await Ui.WaitFor(() => Ui.Top != form ? Ui.Top : null, "the " + activity + " form");
             // A user fills the form once it is built (the busy indicator is gone).
@@ -309,7 +309,7 @@ namespace FieldSeeker.Tests
                 else
                 {
                     var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
-                    list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a nearby polygon");
+                    list.SelectedItem = await Ui.WaitFor(() => list.ItemsSource?.Cast<object>().FirstOrDefault(), "a nearby polygon");
                 }
                 var pta = await Built(await Ui.Page<AddNewLocation>(), "NAME-");
                 Input<CustomEntryField>(pta, "NAME-").Text = way;
@@ -507,7 +507,7 @@ namespace FieldSeeker.Tests
         {
             await StartSpray(tool, choice);
             var list = (await Ui.Page<ExistingLocationList>()).FindByName<ListView>("ExistingLocationListView");
-            list.SelectedItem = await Ui.WaitFor(() => (list.ItemsSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(), "a spray route");
+            list.SelectedItem = await Ui.WaitFor(() => list.ItemsSource?.Cast<object>().FirstOrDefault(), "a spray route");
             return await Ui.Page<AddSprayLocation>();
         }
 

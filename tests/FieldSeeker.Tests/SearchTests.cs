@@ -120,7 +120,7 @@ namespace FieldSeeker.Tests
             var row = (View)list.ItemTemplate.CreateContent();
             row.BindingContext = Listed();
             row.Parent = list;
-            ((Microsoft.Maui.ISwipeItem)((SwipeView)row).RightItems.Single()).OnInvoked();
+            ((SwipeView)row).RightItems.Single().OnInvoked();
             await Ui.WaitFor(() => Listed() == null, "the search deleted");
             Assert.DoesNotContain(record, File.ReadAllText(file));
             // Import: the exported file, picked, brings the search back.

@@ -227,7 +227,7 @@ namespace Esri.ArcGISRuntime.Data
             return command.ExecuteScalar();
         }
 
-        public static object FromJson(JsonNode node, FieldType type) => node == null ? null : FromDb(node.GetValueKind() == System.Text.Json.JsonValueKind.String ? (object)(string)node : (object)(double)node, type);
+        public static object FromJson(JsonNode node, FieldType type) => node == null ? null : FromDb(node.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)node : (double)node, type);
 
         /// <summary>Value as the table hands it out.</summary>
         public static object FromDb(object value, FieldType type)
