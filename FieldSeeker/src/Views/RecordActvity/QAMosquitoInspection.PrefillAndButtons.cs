@@ -3,6 +3,7 @@ using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
 using FieldSeekerMAUI.Helpers;
+using FieldSeekerMAUI.Constants;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using System;
@@ -34,8 +35,8 @@ public partial class QAMosquitoInspection : ContentPage
             {
                 string _text = ((CustomEntryField)sender).Text;
                 Int32 val = Convert.ToInt32(entry.Text);
-                int max = 32767;
-                int min = -32768;
+                int max = AppConstant.Max16Value;
+                int min = AppConstant.Min16Value;
                 if (!(val >= min && val <= max))
                 {
                     Application.Current.MainPage.DisplayAlert("OK", "You can enter upto " + max.ToString(), "OK");
