@@ -586,6 +586,40 @@ namespace FieldSeeker.Tests
             await Ui.Page<WebmapView>();
         }
 
+        // A saved barrier spray opened on the map, while no truck product is in the crew's units, shows its product as text.
+        [Fact]
+        public async Task ASavedBarrierSprayShowsItsProductWhenNoProductIsInTheCrewsUnits()
+        {
+            await PhoneHost.Main;
+            var stock = await Stock();
+            await StartSpray("Barrier Spray Treatment", "Draw in Partial Area");
+            await ApplySpray(await Draw(SketchCreationMode.Polyline, -81.37, 28.545, -81.368, 28.545), field => field("QTY-Text").Text = "1");
+            Drive.Press(await Ui.Page<WebmapView>(), "Apply");
+            await Treated("Barrier spray", 1, "BarrierSpray", stock);
+            var inventory = await Drive.Table(AppSetting.Layers.ProductInventory);
+            var row = (await Rows(AppSetting.Layers.ProductInventory, "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single();
+            row.SetAttributeValue("QTYUNIT", "liter");
+            await inventory.UpdateFeatureAsync(row);
+            await inventory.ApplyEditsAsync();
+            try
+            {
+                var view = (Esri.ArcGISRuntime.UI.Controls.MapView)Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await MainMapTests.OpenMap(await Drive.Dashboard())).Single().Handler.PlatformView;
+                var at = new MapPoint(-81.3697, 28.545, SpatialReferences.Wgs84);
+                await view.SetViewpointCenterAsync(at, 2000);
+                view.OnGeoViewTapped(view.LocationToScreen(at));
+                var form = await Ui.Page<AddSprayLocation>();
+                var product = Ui.Field<CustomEntryField>(form, "TxtProduct");
+                Assert.Equal("Permethrin", await Ui.WaitFor(() => product.IsVisible ? product.Text : null, "the saved product"));
+                Assert.Same(form, Ui.Top);
+            }
+            finally
+            {
+                row.SetAttributeValue("QTYUNIT", "gal");
+                await inventory.UpdateFeatureAsync(row);
+                await inventory.ApplyEditsAsync();
+            }
+        }
+
         [Fact]
         public async Task UlvSprayIsStored()
         {

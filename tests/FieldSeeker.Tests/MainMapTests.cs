@@ -36,7 +36,7 @@ namespace FieldSeeker.Tests
         }
 
         // The Main Map tile's page, once its layers have loaded.
-        static async Task<WebmapView> OpenMap(DashboardView dashboard)
+        internal static async Task<WebmapView> OpenMap(DashboardView dashboard)
         {
             // The dashboard preloads the map; a finger reaches the tile after that page has hooked its map view.
             await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));

@@ -17,7 +17,8 @@ public partial class AddSprayLocation : ContentPage
 {
     /// <summary>
     /// Loads spray products from inventory, keeps only units matching AppSetting.MeasureMentType
-    /// and fills ProductPicker. When nothing is left after filtering, the page is closed.
+    /// and fills ProductPicker. When nothing is left after filtering, the page is closed, except
+    /// when a saved record is only viewed.
     /// </summary>
     private async Task GetBarrierProductList()
     {
@@ -38,9 +39,8 @@ public partial class AddSprayLocation : ContentPage
                 GetAllProductList = GetAllProductList.Where(x => x.QTYUNIT.ToLower() == "liter" || x.QTYUNIT.ToLower() == "ml").ToList<ProductInventory>();
             }
 
-            // An empty filtered list always pops the page. The alert is skipped only in
-            // Information mode when isEditMode is false, so viewing a saved record closes without
-            // a message.
+            // An empty filtered list shows the alert and pops the page, except in Information mode
+            // when isEditMode is false: viewing a saved record keeps the page open.
             if (GetAllProductList.Count <= 0 || GetAllProductList == null)
             {
                 if (Featuresmode != AppConstant.FeaturesMode.Information.ToString() ||
@@ -48,9 +48,8 @@ public partial class AddSprayLocation : ContentPage
                 {
                     await DisplayAlert("Info!", "No ULV products exist in inventory.Please Contact Administrator.",
                         "OK");
+                    await Navigation.PopAsync();
 }
-
-                await Navigation.PopAsync();
             }
             else
             {
@@ -96,7 +95,7 @@ public partial class AddSprayLocation : ContentPage
                 if (ProductPicker.SelectedIndex == 0 || ProductPicker.SelectedIndex == -1)
 
                 {
-                    // Only reached with an empty list, after the page has been popped. The saved
+                    // Only reached with an empty list, while a saved record is viewed. The saved
                     // product is then shown as read-only text in place of the picker.
                     if (GetAllProductList.Count == 0)
                     {
@@ -143,8 +142,8 @@ public partial class AddSprayLocation : ContentPage
                 {
                     await DisplayAlert("Info!", "No ULV products exist in inventory.Please Contact Administrator.",
                         "OK");
+                    await Navigation.PopAsync();
                 }
-                await Navigation.PopAsync();
             }
             else
             {

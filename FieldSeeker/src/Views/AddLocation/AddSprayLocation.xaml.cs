@@ -114,6 +114,9 @@ public partial class AddSprayLocation : ContentPage
         MainFormLayout = BarrierLayout;
         TreatMentFormLayout = TreatmentLayout;
         ObjAttributesValueDictionary = AttributesValueDictionary;
+        // The mode is known before OnAppearing loads the product lists, which depend on it.
+        if (AttributesValueDictionary.ContainsKey("FeaturesMode") && AttributesValueDictionary["FeaturesMode"] != null)
+            Featuresmode = AttributesValueDictionary["FeaturesMode"].ToString();
     }
 
     #region Custom Methods
