@@ -342,6 +342,19 @@ namespace FieldSeeker.Tests
             await Drive.Delete(points, new[] { pool });
         }
 
+        // Each row of an activity's location list shows the location's title (no platform draws it: the row is made from its template).
+        [Fact]
+        public async Task AnActivityLocationRowShowsItsTitle()
+        {
+            await PhoneHost.Main;
+            await Ui.Call(await RecordActivity(), "RecordActivityItem_Tapped", null, new TappedEventArgs("QA Activity"));
+            var list = (await Ui.Page<RecordActivityForm>()).FindByName<ListView>("RecordActivityListView");
+            var first = await Ui.WaitFor(() => list.ItemsSource?.Cast<object>().FirstOrDefault(), "a location for QA Activity");
+            var row = ((ViewCell)list.ItemTemplate.CreateContent()).View;
+            row.BindingContext = first;
+            Assert.Contains(Ui.All(row).OfType<Label>(), l => l.Text == Ui.Field<string>(first, "Title"));
+        }
+
         [Fact]
         public async Task AQaInspectionStoresItsCommentsLarvaeCountAndProductObservation()
         {

@@ -123,7 +123,7 @@ public partial class RecordActivityForm : ContentPage
         RecordActivityListView.SetAppThemeColor(BackgroundColorProperty, Colors.White, Colors.Black);
         RecordActivityListView.Footer = "";
         RecordActivityListView.ItemSelected += OnItemSelected;
-        RecordActivityListView.ItemTemplate = new DataTemplate(typeof(ViewCell));
+        RecordActivityListView.ItemTemplate = CreateActivityListItemTemplate();
 
         MainFormStackLayout.Children.Add(RecordActivityListView);
         ListViewGrid.Children.Add(MainFormStackLayout);
