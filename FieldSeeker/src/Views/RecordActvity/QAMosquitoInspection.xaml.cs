@@ -228,8 +228,8 @@ public partial class QAMosquitoInspection : ContentPage
             if(ObjAttributesValueDictionary != null && ObjAttributesValueDictionary.ContainsKey ("LarvaData") && ObjAttributesValueDictionary["LarvaData"] != null)
             {
                 List<Dictionary<string, object>> larvacountdictcount = new List<Dictionary<string, object>>();
-                larvacountdictcount = (List<Dictionary<string, object>>)ObjAttributesValueDictionary["LarvaData"];
-                larvacountdictcount.Clear();
+                larvacountdictcount = ObjAttributesValueDictionary["LarvaData"] as List<Dictionary<string, object>>;
+                larvacountdictcount?.Clear();
                 if (larvacountdictcount != null && larvacountdictcount.Count == 0)
                 {
                     ObjAttributesValueDictionary.Remove("LarvaData");
@@ -239,8 +239,8 @@ public partial class QAMosquitoInspection : ContentPage
             if (ObjAttributesValueDictionary != null && ObjAttributesValueDictionary.ContainsKey("ProductObservation") && ObjAttributesValueDictionary["ProductObservation"] != null)
             {
                 List<Dictionary<string, object>> OvservationData = new List<Dictionary<string, object>>();
-                OvservationData = (List<Dictionary<string, object>>)ObjAttributesValueDictionary["ProductObservation"];
-                OvservationData.Clear();
+                OvservationData = ObjAttributesValueDictionary["ProductObservation"] as List<Dictionary<string, object>>;
+                OvservationData?.Clear();
                 if (OvservationData != null && OvservationData.Count == 0)
                 {
                     ObjAttributesValueDictionary.Remove("ProductObservation");
