@@ -365,6 +365,9 @@ public partial class QAMosquitoInspection : ContentPage
                 LarvaData = (List<Feature>?)ObjAttributesValueDictionary["LarvaData"];
                 if (LarvaData != null)
                 {
+                    // The features are taken out of the dictionary, so the count list below is
+                    // stored under the same key.
+                    ObjAttributesValueDictionary.Remove("LarvaData");
                     foreach (var larva in LarvaData)
                     {
                         var InstanceType = entitiesType.Where(entity => entity.EntityName == AppSetting.Entity.LarvalInspSample).Select(entity => entity.InstanceType).FirstOrDefault().ToList();
@@ -435,6 +438,7 @@ public partial class QAMosquitoInspection : ContentPage
                 OvservationData = (List<Feature>?)ObjAttributesValueDictionary["ProductObservation"];
                 if (OvservationData != null)
                 {
+                    ObjAttributesValueDictionary.Remove("ProductObservation");
                     foreach (var larva in OvservationData)
                     {
 
