@@ -172,6 +172,10 @@ namespace FieldSeeker.Tests
             var sample = await Built(await Ui.Page<SiteVisitInspectionSampleDetail>(), "SPECIES-");
             await Ui.Pick(Input<CustomPicker>(sample, "SPECIES-"), 1);
             Input<CustomEntryField>(sample, "QTY-").Text = "12";
+            // The sample's date, picked on its date field.
+            var sampled = Input<CustomDateTimePicker>(sample, "SAMPLEDATE-");
+            sampled.IsDateTimeGridVisible = true;
+            sampled.DateValue = DateTime.Today.AddDays(-1);
             await Ui.Call(sample, "SubmitButton_Clicked", null, EventArgs.Empty);
             await Ui.Page<SiteVisitMosquitoInspection>();
             Ui.Tap(form, "Tire");
@@ -195,7 +199,8 @@ namespace FieldSeeker.Tests
             Assert.Equal((stock, stock - 2.5), ((double)transaction.Attributes["STARTINGBALANCE"], (double)transaction.Attributes["ENDINGBALANCE"]));
             Assert.IsType<Polygon>((await Rows("TreatmentArea")).Single(r => Links(r, "TREAT_ID", treated)).Geometry);
             var stored = (await Rows("InspectionSample")).Single(r => Links(r, "INSP_ID", inspection));
-            Assert.Equal(12, (await Rows("InspectionSampleDetail")).Single(r => Links(r, "INSPSAMPLE_ID", stored)).Attributes["QTY"]);
+            var detail = (await Rows("InspectionSampleDetail")).Single(r => Links(r, "INSPSAMPLE_ID", stored));
+            Assert.Equal((12, DateTime.Today.AddDays(-1)), (detail.Attributes["QTY"], ((DateTimeOffset)detail.Attributes["SAMPLEDATE"]).LocalDateTime.Date));
             Assert.Equal("Tire", (await Rows("ContainerRelate")).Single(r => Links(r, "MOSQUITOINSPID", inspection)).Attributes["CONTAINERTYPE"]);
             // The visited location, of whichever kind the list gave first.
             async Task<Feature> Location() => (await Task.WhenAll(new[] { "Point", "Line", "Polygon" }.Select(async kind => (await Rows(kind + "Location")).SingleOrDefault(r => Links(inspection, kind.ToUpper() + "LOCID", r))))).Single(r => r != null);

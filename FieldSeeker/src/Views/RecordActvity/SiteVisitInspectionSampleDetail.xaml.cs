@@ -1423,6 +1423,21 @@ public partial class SiteVisitInspectionSampleDetail : ContentPage
                                 }
                             }
                             break;
+                        case "CustomDateTimePicker":
+                            {
+                                ObjDateTimePicker = (CustomDateTimePicker)item;
+                                if (ObjDateTimePicker.IsDateTimeGridVisible)
+                                {//a date is shown only once it is picked
+                                    DateTime datevalue = ObjDateTimePicker.DateValue;
+                                    DateTime selecteddate = new DateTime(datevalue.Year, datevalue.Month, datevalue.Day);
+                                    if (ObjDateTimePicker.IsTimeFrameVisible)
+                                    {
+                                        selecteddate = selecteddate.Add(ObjDateTimePicker.TimeValue);
+                                    }
+                                    attributes.Add(ObjDateTimePicker.ClassId.Split('-')[0], selecteddate.ToUniversalTime());
+                                }
+                            }
+                            break;
                         case "CustomTimePick":
                             {
                                 ObjTimePicker = (CustomTimePick)item;
