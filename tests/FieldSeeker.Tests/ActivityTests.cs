@@ -468,6 +468,31 @@ namespace FieldSeeker.Tests
                 var row = Assert.Single(related.Single(r => r.RelatedTable.TableName == (drain == drains[2] ? "MosquitoInspection" : "Treatment")));
                 Assert.True(drain == drains[2] || GeometryEngine.Distance(row.Geometry, drain.Geometry) < 1e-6);
             }
+            // A drain treated with a two-product mix falls due by the second product's duration, which is written last.
+            var added = new List<(ServiceFeatureTable Table, Feature Row)>();
+            async Task<Feature> Add(string name, Dictionary<string, object> attributes, MapPoint at = null)
+            {
+                var into = await Drive.Table(name);
+                added.Insert(0, (into, await Drive.Add(into, attributes, at)));
+                return added[0].Row;
+            }
+            await Add("Product", new Dictionary<string, object> { ["NAME"] = "Altosid", ["TYPE"] = "Larvicide", ["ACTIVE"] = 1, ["MEASUREUNIT"] = "lb", ["DURATION"] = 90, ["STORMDRAIN"] = 1 });
+            var mix = await Add("Product", new Dictionary<string, object> { ["NAME"] = "BTI Altosid", ["TYPE"] = "Composite", ["ACTIVE"] = 1 });
+            await Add("CompositeProductFormulation", new Dictionary<string, object> { ["COMPOSITEPRODUCTID"] = mix.GetAttributeValue("GlobalID"), ["FIRSTPRODUCTNAME"] = "BTI", ["FIRSTPRODUCTQTY"] = 0.5, ["SECONDPRODUCTNAME"] = "Altosid", ["SECONDPRODUCTQTY"] = 0.5, ["ACTIVE"] = 1 });
+            await Add("ProductInventory", new Dictionary<string, object> { ["INVLOC"] = "Truck 1", ["PRODUCT"] = "Altosid", ["QTY"] = 10, ["QTYUNIT"] = "lb" });
+            var mixed = await Add("StormDrain", new Dictionary<string, object> { ["SDID"] = "SD-" + Guid.NewGuid().ToString("N")[..4], ["Symbology"] = "Needs Treatment", ["ZONE"] = "Zone 1" }, new MapPoint(-81.347, 28.594, SpatialReferences.Wgs84));
+            await WalkTo(mixed);
+            Drive.Tap(map, v => v is Button { ClassId: "Treatment" });
+            form = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.StormDrain.StormDrainTreatment>().FirstOrDefault(), "the product form");
+            await Ui.Pick(Ui.Field<CustomPicker>(form, "ProductPicker"), "BTI Altosid");
+            Ui.Field<CustomEntryField>(form, "TxtTreatArea").Text = "1";
+            Drive.Press(form, "Submit");
+            await Ui.WaitUntil(async () => ((await Drain(mixed.GetAttributeValue("SDID").ToString())).GetAttributeValue("NEXTTREATMENTDATE") as DateTimeOffset?)?.LocalDateTime.Date == DateTime.Today.AddDays(90), "the mixed drain due in 90 days");
+            await Ui.WaitFor(() => !((WebmapViewModel)map.BindingContext).IsBusy, "the treatment done");
+            foreach (var (into, row) in added)
+            {
+                await Drive.Delete(into, new[] { row });
+            }
         }
 
         [Fact]

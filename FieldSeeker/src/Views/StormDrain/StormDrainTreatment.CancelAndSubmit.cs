@@ -526,7 +526,7 @@ public partial class StormDrainTreatment : ContentView
                         {
                             ObjActivityStromDrain.Product = SecondProductDetail.PRODUCT;
                             ObjActivityStromDrain.Quantity = webmapViewModel.FieldQuantitySecondProduct;
-                            ObjActivityStromDrain.ProductDuration = webmapViewModel.FirstProductDuration;
+                            ObjActivityStromDrain.ProductDuration = webmapViewModel.SecondProductDuration;
                             ObjActivityStromDrain.ProductOBJECTID = Convert.ToInt32(SecondProductObjectID);
                             ObjActivityStromDrain.QtyUnit = SecondProductMeasureUnit;
                             ObjActivityStromDrain.AreaUnit = AppSetting.AreaUnit;
