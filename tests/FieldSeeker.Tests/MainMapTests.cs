@@ -111,6 +111,23 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count + (await Rows("InspectionSample", "SAMPLEID = '" + name + "'")).Count == 0, "the location, its visit and the visit's sample deleted");
         }
 
+        // A site visit that names its habitat, opened from History, builds its form once.
+        [Fact]
+        public async Task ASiteVisitWithAHabitatOpenedFromHistoryIsBuiltOnce()
+        {
+            await PhoneHost.Main;
+            var at = new MapPoint(-81.361, 28.582, SpatialReferences.Wgs84);
+            var pool = await Drive.Add(await Drive.Table(AppSetting.Layers.PointLocation), new Dictionary<string, object> { ["NAME"] = "Habitat visit " + Guid.NewGuid().ToString("N")[..6], ["ZONE"] = "Zone 1" }, at);
+            await Drive.Add(await Drive.Table("MosquitoInspection"), new Dictionary<string, object> { ["POINTLOCID"] = pool.GetAttributeValue("GlobalID"), ["HABITAT"] = "Ditch", ["STARTDATETIME"] = DateTimeOffset.Now.AddHours(-2), ["ENDDATETIME"] = DateTimeOffset.Now.AddHours(-1) });
+            Ui.Tap(await OpenOnMap(at), "History");
+            var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
+            list.SelectedItem = Assert.Single(await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the location's history"));
+            var opened = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(opened.BindingContext, "IsBusy"), "the site visit built");
+            await Task.Delay(500);
+            Assert.Single(Ui.All(opened), e => e.ClassId?.StartsWith("COMMENTS-") == true);
+        }
+
         // With two site visits on a location, History shows each visit's own technician.
         [Fact]
         public async Task EachSiteVisitInALocationsHistoryShowsItsOwnTechnician()

@@ -288,7 +288,7 @@ public partial class SiteVisitMosquitoInspection : ContentPage
                     HabitatList.Add(habitateStr);
                 }
                 BindForm();
-                // This flag stops the info-mode branch below from binding the form a second time.
+                // This flag stops the branches below from binding the form a second time.
                 IsBindingFormDone = true;
                 var multiOptions = new List<MultiOption>();
                 foreach (var child in MainFormLayout.Children) {
@@ -406,7 +406,10 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 
             }
             else {
-                BindForm();
+                if (!IsBindingFormDone)
+                {
+                    BindForm();
+                }
                 // Apply starts disabled when the page opens on an existing record.
                 ApplyButton.IsEnabled = false;
                 // This is async void and not awaited, so the constructor goes on before the edit
