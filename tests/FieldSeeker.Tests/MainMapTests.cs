@@ -111,6 +111,29 @@ namespace FieldSeeker.Tests
             await Ui.WaitUntil(async () => (await Rows(AppSetting.Layers.PointLocation, "NAME = '" + name + "'")).Count + (await Rows("MosquitoInspection", where)).Count + (await Rows("InspectionSample", "SAMPLEID = '" + name + "'")).Count == 0, "the location, its visit and the visit's sample deleted");
         }
 
+        // A site visit opened from History, edited and submitted, keeps its habitat and its container, each in its own table.
+        [Fact]
+        public async Task ASiteVisitEditedFromHistoryKeepsItsHabitatAndContainer()
+        {
+            await PhoneHost.Main;
+            var at = new MapPoint(-81.353, 28.582, SpatialReferences.Wgs84);
+            var pool = await Drive.Add(await Drive.Table(AppSetting.Layers.PointLocation), new Dictionary<string, object> { ["NAME"] = "Edited visit " + Guid.NewGuid().ToString("N")[..6], ["ZONE"] = "Zone 1" }, at);
+            var visit = await Drive.Add(await Drive.Table("MosquitoInspection"), new Dictionary<string, object> { ["POINTLOCID"] = pool.GetAttributeValue("GlobalID"), ["FIELDTECH"] = "tech a", ["STARTDATETIME"] = DateTimeOffset.Now.AddHours(-2), ["ENDDATETIME"] = DateTimeOffset.Now.AddHours(-1) });
+            var id = "UPPER('{" + visit.GetAttributeValue("GlobalID") + "}')";
+            await Drive.Add(await Drive.Table("HabitatRelate"), new Dictionary<string, object> { ["FOREIGN_ID"] = visit.GetAttributeValue("GlobalID"), ["HABITATTYPE"] = "Ditch" }, at);
+            await Drive.Add(await Drive.Table("ContainerRelate"), new Dictionary<string, object> { ["MOSQUITOINSPID"] = visit.GetAttributeValue("GlobalID"), ["CONTAINERTYPE"] = "Tire" }, at);
+            Ui.Tap(await OpenOnMap(at), "History");
+            var list = Ui.Field<CollectionView>(await Ui.Page<ActivityHistoryList>(), "ActivityHistoryListView");
+            list.SelectedItem = Assert.Single(await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FieldSeeker.Helpers.FeatureAttributesHelperGroupList>)?.SelectMany(g => g).ToList(), "the location's history"));
+            var opened = await Ui.Page<SiteVisitMosquitoInspection>();
+            await Ui.WaitFor(() => !Ui.Field<bool>(opened.BindingContext, "IsBusy"), "the site visit built");
+            await Ui.Call(opened, "EditButton_Clicked", null, null);
+            await Ui.Call(opened, "SubmitButton_Clicked", null, EventArgs.Empty);
+            await Ui.WaitFor(() => Ui.Top != opened ? opened : null, "the edited visit stored");
+            Assert.Equal("Tire", (await Rows("ContainerRelate", "MOSQUITOINSPID = " + id)).Single().GetAttributeValue("CONTAINERTYPE"));
+            Assert.Equal("Ditch", (await Rows("HabitatRelate", "FOREIGN_ID = " + id)).Single().GetAttributeValue("HABITATTYPE"));
+        }
+
         // A site visit that names its habitat, opened from History, builds its form once.
         [Fact]
         public async Task ASiteVisitWithAHabitatOpenedFromHistoryIsBuiltOnce()

@@ -163,7 +163,7 @@ namespace FieldSeeker.Views.RecordActvity
                                                                                 // frame. The other passes use the same pair, so
                                                                                 // change them together.
                                                                                 objFrame.BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("#D2121F");
-                                                                                if (objID != null && objID.Contains("ContainerType"))
+                                                                                if (objID != null && objID.Contains("HabitatType"))
                                                                                 {
                                                                                     // The Contains check stops repeated passes, or
                                                                                     // repeated related records, from adding the same
@@ -173,7 +173,7 @@ namespace FieldSeeker.Views.RecordActvity
                                                                                         HabitatList.Add(objvalue.Trim());
                                                                                     }
                                                                                 }
-                                                                                else if (objID != null && objID.Contains("HabitatType"))
+                                                                                else if (objID != null && objID.Contains("ContainerType"))
                                                                                 {
                                                                                     if (!ContainerList.Contains(objvalue.Trim()))
                                                                                     {
@@ -200,14 +200,14 @@ namespace FieldSeeker.Views.RecordActvity
                                                                             {
                                                                                 objLabel.TextColor = Colors.White;
                                                                                 objFrame.BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("#D2121F");
-                                                                                if (objID != null && objID.Contains("ContainerType"))
+                                                                                if (objID != null && objID.Contains("HabitatType"))
                                                                                 {
                                                                                     if (!this.HabitatList.Contains(objvalue.Trim()))
                                                                                     {
                                                                                         HabitatList.Add(objvalue.Trim());
                                                                                     }
                                                                                 }
-                                                                                else if (objID != null && objID.Contains("HabitatType"))
+                                                                                else if (objID != null && objID.Contains("ContainerType"))
                                                                                 {
                                                                                     if (!ContainerList.Contains(objvalue.Trim()))
                                                                                     {
