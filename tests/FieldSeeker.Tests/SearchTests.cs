@@ -215,7 +215,7 @@ namespace FieldSeeker.Tests
         public async Task ResultsArePagedByFiveHundred()
         {
             await PhoneHost.Main;
-            var found = new ObservableCollection<SearchResultInformation>(Enumerable.Range(0, 1001).Select(i => new SearchResultInformation { Title = "r" + i }));
+            var found = new ObservableCollection<SearchResultInformation>(Enumerable.Range(0, 1001).Select(i => new SearchResultInformation { Title = "r" + i, OBJECTID = i, FeatureGeometry = new MapPoint(-81.37 + i * 1e-5, 28.55, SpatialReferences.Wgs84) }));
             Assert.Equal(new[] { 500, 500, 1 }, SearchResultPage.SplitList(found.ToList()).Select(c => c.Count));
             Assert.Empty(SearchResultPage.SplitList(new List<SearchResultInformation>()));
             await Drive.Dashboard();
@@ -224,6 +224,17 @@ namespace FieldSeeker.Tests
             Assert.Equal("(1-500)", page.FindByName<Label>("pageNumber").Text);
             Assert.Equal(500, ((IList<SearchResultInformation>)page.FindByName<CollectionView>("SearchResultCollection").ItemsSource).Count);
             Assert.Equal("1001 Results", page.SearchResultText);
+            // On the second page, the menu of its second row zooms to that result, the 502nd.
+            var list = page.FindByName<CollectionView>("SearchResultCollection");
+            Ui.Tap(page, "Next");
+            await Ui.WaitFor(() => ((IList<SearchResultInformation>)list.ItemsSource)[0].OBJECTID == 500, "the second page");
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = ((IList<SearchResultInformation>)list.ItemsSource)[1];
+            row.Parent = list;
+            int zoomed = -1;
+            page.GetZoomFeatureData += (s, e) => zoomed = e.OBJECTID;
+            Drive.Tap(row, v => v is Image && v.GestureRecognizers.Count > 0);
+            Assert.Equal(501, await Drive.Until(() => zoomed, 10));
         }
     }
 }

@@ -143,10 +143,10 @@ public partial class SearchResultPage : ContentPage
                 var selectedData = img.BindingContext;
                 clone.SelectedItem=selectedData;
                 int index = 0;
-                // The index is the tapped item's position within the items currently bound to the
-                // view, which is one page of at most 500 when paging is on. Only the first item
-                // equal to the tapped binding context is matched.
-                foreach (var item in clone.ItemsSource)
+                // The index is the tapped item's position in the whole result list, which the
+                // menu actions read, whichever page of 500 is shown. Only the first item equal to
+                // the tapped binding context is matched.
+                foreach (var item in searchData)
                 {
                     if(item.Equals(selectedData))
                     {
