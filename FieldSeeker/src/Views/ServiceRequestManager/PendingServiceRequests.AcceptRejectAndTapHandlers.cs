@@ -240,34 +240,34 @@ public partial class PendingServiceRequests : ContentPage
 
                 webMapFeatures = (await objServiceFeatureTable.QueryFeaturesAsync(queryParams,
                     QueryFeatureFields.LoadAll)).ToList(); // for online query
+            }
 
-                // Technicians without a name are skipped. A blank role is filled with "Technician"
-                // on the in-memory feature only.
-                if (webMapFeatures.Any())
+            // Technicians without a name are skipped. A blank role is filled with "Technician"
+            // on the in-memory feature only.
+            if (webMapFeatures.Any())
+            {
+                ObjTechnicianList = new List<Technician>();
+                foreach (Feature item in webMapFeatures)
                 {
-                    ObjTechnicianList = new List<Technician>();
-                    foreach (Feature item in webMapFeatures)
+                    if (item.GetAttributeValue(AppSetting.Field.Role) == null || item.GetAttributeValue(AppSetting.Field.Role).ToString() == string.Empty)
                     {
-                        if (item.GetAttributeValue(AppSetting.Field.Role) == null || item.GetAttributeValue(AppSetting.Field.Role).ToString() == string.Empty)
+                        item.Attributes[AppSetting.Field.Role] = "Technician";
+                    }
+
+                    objTechnician = new Technician();
+
+                    if (item.GetAttributeValue(AppSetting.Field.Name) != null
+                                  && item.GetAttributeValue(AppSetting.Field.Name).ToString() != string.Empty)
+                    {
+                        objTechnician.OBJECTID = Convert.ToInt32(item.GetAttributeValue(AppSetting.Field.ObjectId));
+
+                        if (item.GetAttributeValue(AppSetting.Field.Name) != null)
                         {
-                            item.Attributes[AppSetting.Field.Role] = "Technician";
+                            objTechnician.NAME = item.GetAttributeValue(AppSetting.Field.Name).ToString();
                         }
 
-                        objTechnician = new Technician();
 
-                        if (item.GetAttributeValue(AppSetting.Field.Name) != null
-                                      && item.GetAttributeValue(AppSetting.Field.Name).ToString() != string.Empty)
-                        {
-                            objTechnician.OBJECTID = Convert.ToInt32(item.GetAttributeValue(AppSetting.Field.ObjectId));
-
-                            if (item.GetAttributeValue(AppSetting.Field.Name) != null)
-                            {
-                                objTechnician.NAME = item.GetAttributeValue(AppSetting.Field.Name).ToString();
-                            }
-
-
-                            ObjTechnicianList.Add(objTechnician);
-                        }
+                        ObjTechnicianList.Add(objTechnician);
                     }
                 }
             }
