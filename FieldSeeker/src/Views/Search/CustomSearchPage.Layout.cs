@@ -4,6 +4,7 @@ using FieldSeeker.ViewModels;
 using Esri.ArcGISRuntime.Mapping;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Maui;
@@ -49,6 +50,9 @@ public partial class CustomSearchPage : ContentPage
 
 
         BindingContext = CreateQueryVM; // Context is the Create query settings, so all the bindings are handled by the VM
+        // The picker lists the given layers under its "Select Layer" caption, with the given layer chosen.
+        layerPicker.Items = new ObservableCollection<string>(layersList.Select(x => x.Name).Prepend("Select Layer"));
+        layerPicker.SelectedIndex = layerPicker.Items.IndexOf(selectedLayer?.Name);
     }
 
     /// <summary>
