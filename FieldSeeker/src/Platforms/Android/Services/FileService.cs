@@ -44,9 +44,11 @@ namespace FieldSeeker.Platforms.Android.Services
                 if (contenType != "application/html")
                 {
                     var extension = global::Android.Webkit.MimeTypeMap.GetFileExtensionFromUrl(global::Android.Net.Uri.FromFile(directory).ToString());
-                    global::Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension);
+                    var mimeType = global::Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension);
                     var intent = new global::Android.Content.Intent(global::Android.Content.Intent.ActionView);
+                    intent.SetDataAndType(global::Android.Net.Uri.FromFile(directory), mimeType);
                     intent.SetFlags(global::Android.Content.ActivityFlags.NewTask | global::Android.Content.ActivityFlags.ClearTop);
+                    global::Android.App.Application.Context.StartActivity(intent);
                 }
             }
         }
