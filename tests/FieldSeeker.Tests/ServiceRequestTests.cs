@@ -5,9 +5,12 @@ using FieldSeeker.Controls;
 using FieldSeeker.Helpers;
 using FieldSeeker.Models;
 using FieldSeeker.ViewModels;
+using FieldSeeker.Views.Dashboard;
 using FieldSeeker.Views.ServiceRequestManager;
+using FieldSeeker.Views.Webmap;
 using FieldSeekerMAUI.Helpers;
 using FieldSeekerHost;
+using Microsoft.Maui.Storage;
 
 namespace FieldSeeker.Tests
 {
@@ -101,6 +104,55 @@ namespace FieldSeeker.Tests
             {
                 await Drive.Delete(table, new[] { rejected });
                 await SetStatus("Open");
+            }
+        }
+
+        // Offline, open requests accepted or rejected from the list keep the assignee time they had and get a new status time.
+        [Fact]
+        public async Task OfflineAnAcceptedOrRejectedRequestKeepsItsStoredNotificationTime()
+        {
+            await PhoneHost.Main;
+            var token = Guid.NewGuid().ToString("N")[..6];
+            var dashboard = await Drive.Dashboard();
+            var table = await Drive.Table(AppSetting.Layers.ServiceRequest);
+            var filed = new List<Feature>();
+            foreach (var action in new[] { "Reject", "Accept" })
+            {
+                filed.Add(await Drive.Add(table, new Dictionary<string, object> { ["REQADDR1"] = action + " " + token, ["STATUS"] = "Open", ["ASSIGNEDTECH"] = AppSetting.FieldTech, ["ZONE"] = "Zone 1",
+                    ["NOTIFICATIONTIMESTAMP"] = "{\"statusUpdateTimestamp\":1,\"assigneeUpdateTimestamp\":2}" }, new MapPoint(-81.379, 28.541, SpatialReferences.Wgs84)));
+            }
+            try
+            {
+                await MapToolTests.DownloadZone1(dashboard);
+                await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+                Drive.Tap(Drive.Nav.CurrentPage, v => v.AutomationId == "Mainmap_Tapped");
+                var map = await Ui.Page<WebmapView>();
+                var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
+                Ui.All(map).OfType<Switch>().Single().IsToggled = false;
+                await Ui.WaitFor(() => AppSetting.IsOffline && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                Drive.Tap(map, v => v.ClassId == "Home");
+                Ui.Tap(await Ui.Page<DashboardView>(), "ServiceRequest");
+                var model = (ServiceRequestPageViewModel)(await Ui.Page<ServiceRequestPage>()).BindingContext;
+                var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.ServiceRequest, "Zone 1");
+                foreach (var action in new[] { "Reject", "Accept" })
+                {
+                    (await Ui.WaitFor(() => model.FeatureAttributesOpenRequests?.FirstOrDefault(r => r.FeatureAttributeDictionary["REQADDR1"]?.ToString() == action + " " + token), action + " offline")).IsChecked = true;
+                    (action == "Reject" ? model.RejectCommand : model.AcceptCommand).Execute(null);
+                    if (action == "Reject")
+                    {
+                        await Drive.Answer("Workload");
+                    }
+                    Feature row = null;
+                    await Ui.WaitUntil(async () => (row = (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "REQADDR1 = '" + action + " " + token + "'" })).Single()).GetAttributeValue("STATUS")?.ToString() != "Open", action + " in the area's copy");
+                    var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
+                    Assert.Equal((true, 2L), (stamp.statusUpdateTimestamp > 2, stamp.assigneeUpdateTimestamp));
+                    await Drive.Answer("OK");
+                }
+            }
+            finally
+            {
+                await Drive.Delete(table, filed);
+                if (Directory.Exists(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"))) Directory.Delete(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"), true);
             }
         }
 

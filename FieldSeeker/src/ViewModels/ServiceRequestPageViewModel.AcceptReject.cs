@@ -70,21 +70,23 @@ namespace FieldSeeker.ViewModels
                         if (AppSetting.IsOffline)
                         {
                             Dictionary<string, object> attri = new Dictionary<string, object>();
+                            // The checked request's stored attributes tell which of its values this edit changes.
+                            var stored = FeatureAttributesOpenRequests.First(x => x.IsChecked).FeatureAttributeDictionary;
                             var nt = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
 
-                            if (attri.TryGetValue(AppSetting.Field.Status, out var statusbefore)
+                            if (stored.TryGetValue(AppSetting.Field.Status, out var statusbefore)
                                 && statusbefore?.ToString() != "Assigned".ToString())
                             {
                                 nt.statusUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                             }
-                            if (attri.TryGetValue(AppSetting.Field.AssignedTech, out var assigbefore)
+                            if (stored.TryGetValue(AppSetting.Field.AssignedTech, out var assigbefore)
                                 && assigbefore?.ToString() != AppSetting.FieldTech?.ToString())
                             {
                                 nt.assigneeUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                             }
                             if (nt.statusUpdateTimestamp == 0 || nt.assigneeUpdateTimestamp == 0)
                             {
-                                if (attri.TryGetValue("NOTIFICATIONTIMESTAMP", out var notificationTimestamp)
+                                if (stored.TryGetValue("NOTIFICATIONTIMESTAMP", out var notificationTimestamp)
                                     && notificationTimestamp != null)
                                 {
                                     var nBefore = System.Text.Json.JsonSerializer.Deserialize<NotificationTimestamp>(notificationTimestamp.ToString());
@@ -309,21 +311,23 @@ namespace FieldSeeker.ViewModels
                         if (AppSetting.IsOffline)
                         {
                             Dictionary<string, object> attri = new Dictionary<string, object>();
+                            // The checked request's stored attributes tell which of its values this edit changes.
+                            var stored = FeatureAttributesOpenRequests.First(x => x.IsChecked).FeatureAttributeDictionary;
                             var nt = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
 
-                            if (attri.TryGetValue(AppSetting.Field.Status, out var statusbefore)
+                            if (stored.TryGetValue(AppSetting.Field.Status, out var statusbefore)
                                 && statusbefore?.ToString() != "Assigned".ToString())
                             {
                                 nt.statusUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                             }
-                            if (attri.TryGetValue(AppSetting.Field.AssignedTech, out var assigbefore)
+                            if (stored.TryGetValue(AppSetting.Field.AssignedTech, out var assigbefore)
                                 && assigbefore?.ToString() != AppSetting.FieldTech?.ToString())
                             {
                                 nt.assigneeUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                             }
                             if (nt.statusUpdateTimestamp == 0 || nt.assigneeUpdateTimestamp == 0)
                             {
-                                if (attri.TryGetValue("NOTIFICATIONTIMESTAMP", out var notificationTimestamp)
+                                if (stored.TryGetValue("NOTIFICATIONTIMESTAMP", out var notificationTimestamp)
                                     && notificationTimestamp != null)
                                 {
                                     var nBefore = System.Text.Json.JsonSerializer.Deserialize<NotificationTimestamp>(notificationTimestamp.ToString());
