@@ -107,7 +107,8 @@ namespace FieldSeeker.Tests
             }
         }
 
-        // Offline, open requests accepted or rejected from the list keep the assignee time they had and get a new status time.
+        // Offline, open requests accepted or rejected from the list keep the assignee time they had and get a new status time; the
+        // rejected one is stored as rejected.
         [Fact]
         public async Task OfflineAnAcceptedOrRejectedRequestKeepsItsStoredNotificationTime()
         {
@@ -146,6 +147,8 @@ namespace FieldSeeker.Tests
                     await Ui.WaitUntil(async () => (row = (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "REQADDR1 = '" + action + " " + token + "'" })).Single()).GetAttributeValue("STATUS")?.ToString() != "Open", action + " in the area's copy");
                     var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
                     Assert.Equal((true, 2L), (stamp.statusUpdateTimestamp > 2, stamp.assigneeUpdateTimestamp));
+                    // A rejection is stored as such, with its reason.
+                    Assert.Equal(action == "Reject" ? ("Rejected", "Workload") : ("Assigned", null), (row.GetAttributeValue("STATUS")?.ToString(), row.GetAttributeValue("REJECTEDREASON")?.ToString()));
                     await Drive.Answer("OK");
                 }
             }

@@ -75,7 +75,7 @@ namespace FieldSeeker.ViewModels
                             var nt = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
 
                             if (stored.TryGetValue(AppSetting.Field.Status, out var statusbefore)
-                                && statusbefore?.ToString() != "Assigned".ToString())
+                                && statusbefore?.ToString() != "Rejected".ToString())
                             {
                                 nt.statusUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                             }
@@ -103,8 +103,9 @@ namespace FieldSeeker.ViewModels
                             var ntJson = System.Text.Json.JsonSerializer.Serialize(nt);
                             attri.Add("NOTIFICATIONTIMESTAMP", ntJson);
                             attri.Add(AppSetting.Field.ACCEPTED, Convert.ToInt16(1));
-                            attri.Add(AppSetting.Field.Status, "Assigned");
-                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, "Accepted on " + UTCDate.ToString() + " by " + Helpers.LoggedUser.UserName);
+                            attri.Add(AppSetting.Field.Status, "Rejected");
+                            attri.Add(AppSetting.Field.REQPROGRAMACTIONS, ServiceRequestStatus.Rejected.ToString());
+                            attri.Add(AppSetting.Field.REJECTEDREASON, selectedValue);
                             attri.Add(AppSetting.Field.REJECTEDDATE, UTCDate);
                             attri.Add(AppSetting.Field.REJECTEDBY, AppSetting.FieldTech);
                             attri.Add(AppSetting.Field.AssignedTech, AppSetting.FieldTech);
