@@ -228,6 +228,10 @@ namespace FieldSeeker.Tests
             var list = page.FindByName<CollectionView>("SearchResultCollection");
             Ui.Tap(page, "Next");
             await Ui.WaitFor(() => ((IList<SearchResultInformation>)list.ItemsSource)[0].OBJECTID == 500, "the second page");
+            // Back from another page, the list still shows the second page.
+            await Drive.Nav.PushAsync(new ContentPage());
+            await Drive.Nav.PopAsync();
+            Assert.Equal(("(500-1000)", 500), (page.FindByName<Label>("pageNumber").Text, ((IList<SearchResultInformation>)list.ItemsSource)[0].OBJECTID));
             var row = (View)list.ItemTemplate.CreateContent();
             row.BindingContext = ((IList<SearchResultInformation>)list.ItemsSource)[1];
             row.Parent = list;

@@ -91,14 +91,14 @@ public partial class SearchResultPage : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        // Paging appears only above 500 results, so exactly 500 still shows as one list. At this
-        // count there are at least two chunks, so chunk 0 exists.
+        // Paging appears only above 500 results, so exactly 500 still shows as one list. The
+        // page shown last is shown again when the user comes back to this list.
         if (searchData.Count > 500)
         {
             pagingStack.IsVisible = true;
             pageNumber.IsVisible = true;
             SearchResultCollection.ItemsSource = null;
-            SearchResultCollection.ItemsSource = SpitSearchResultList[0].ToList();
+            SearchResultCollection.ItemsSource = SpitSearchResultList[pages].ToList();
             if (pages == 0)
             {
                 pageNumber.Text = "(1-500)";
