@@ -37,6 +37,12 @@ namespace FieldSeeker.Tests
             var pickers = Drive.All<CustomPicker>(zone).ToList();
             Assert.Equal("Zone 1", await Drive.Until(() => pickers[0].SelectedItem));
             Assert.Equal("Truck 1", await Drive.Until(() => pickers[1].SelectedItem));
+            // A tap opens the zone list and a second tap closes it again.
+            var list = Drive.All<CollectionView>(pickers[0]).Single();
+            Drive.Tap(pickers[0]);
+            Assert.True(list.IsVisible);
+            Drive.Tap(pickers[0]);
+            Assert.False(list.IsVisible);
             Drive.Press(zone, "GoMapBtn");
             await Drive.Page<DashboardView>();
             Assert.Equal("Selected Tech:Field Tech|Selected Zone:Zone 1|Selected Vehichle:Truck 1", Drive.Read("VehichleAndZone.txt"));

@@ -482,9 +482,9 @@ public partial class CustomPicker : ContentView
     private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
     {
         // AppSetting.itm holds the inner grid that was tapped last, shared across pickers. Tapping
-        // any picker first closes the list of the previously tapped one, found by its x:Name
-        // "CollectionView".
-        if (AppSetting.itm != null)
+        // another picker first closes the list of the previously tapped one, found by its x:Name
+        // "CollectionView"; a tap on the same picker opens or closes its own list below.
+        if (AppSetting.itm != null && AppSetting.itm != sender)
         {
             var grid = AppSetting.itm as Grid;
             var c = grid?.Parent.FindByName("CollectionView") as CollectionView;
