@@ -29,7 +29,7 @@ namespace FieldSeeker.Tests
         }
 
         [Fact]
-        public async Task DashboardCountsOpenRequestsAndOnlyTheTechsAssignedAndRejectedOnes()
+        public async Task DashboardCountsOpenAndClosedRequestsAndOnlyTheTechsAssignedAndRejectedOnes()
         {
             await PhoneHost.Main;
             var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
@@ -44,7 +44,7 @@ namespace FieldSeeker.Tests
             {
                 Drive.Tap(dashboard, v => v.ClassId == "Home");
                 var after = await Counts(await Drive.Until(() => Drive.Nav.CurrentPage is DashboardView d && d != dashboard ? d : null));
-                Assert.Equal(new[] { 1, 1, 0, 0, 1 }, after.Zip(before, (a, b) => a - b));
+                Assert.Equal(new[] { 1, 1, 0, 1, 1 }, after.Zip(before, (a, b) => a - b));
             }
             finally
             {

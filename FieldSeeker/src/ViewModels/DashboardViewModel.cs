@@ -115,7 +115,7 @@ namespace FieldSeeker.ViewModels
                 string SelectedZone = AppSetting.SelectedZoneName;
                 // Single quotes in the zone name are doubled so that a name with an apostrophe
                 // stays inside the SQL string literal.
-                string queryStr = "(" + AppSetting.Field.Status + " in ('Assigned', 'Accepted')) OR (" + AppSetting.Field.Status + " not in ('Closed', 'Unverified', 'Assigned', 'Transfer', 'Accepted') AND " + AppSetting.Field.Zone + " = '" + SelectedZone?.Replace("'", "''") + "')";
+                string queryStr = "(" + AppSetting.Field.Status + " in ('Assigned', 'Accepted')) OR (" + AppSetting.Field.Status + " not in ('Unverified', 'Assigned', 'Transfer', 'Accepted') AND " + AppSetting.Field.Zone + " = '" + SelectedZone?.Replace("'", "''") + "')";
                 QueryParameters queryParameters = new QueryParameters
                 {
                     WhereClause = queryStr,

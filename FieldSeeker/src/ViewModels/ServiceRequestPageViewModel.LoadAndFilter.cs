@@ -35,7 +35,7 @@ namespace FieldSeeker.ViewModels
                     // Single quotes in the zone name are doubled so the name stays one SQL string
                     // literal. A null zone yields "= ''".
                     IfFieldManager = "(" + AppSetting.Field.Status + " in ('Assigned', 'Accepted')) OR " +
-                        "(" + AppSetting.Field.Status + " not in ('Closed', 'Unverified', 'Assigned', 'Transfer', 'Accepted') AND " + AppSetting.Field.Zone + " = '" + userDefaultZone?.Replace("'", "''") + "')";
+                        "(" + AppSetting.Field.Status + " not in ('Unverified', 'Assigned', 'Transfer', 'Accepted') AND " + AppSetting.Field.Zone + " = '" + userDefaultZone?.Replace("'", "''") + "')";
 
                 }
                 else // FOR CLICKING ON ONE REQUEST ON THE MAP.
