@@ -220,6 +220,13 @@ namespace FieldSeeker.Tests
             await Drive.Answer("No");
             var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
             await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
+            // Its calculator shows the buttons that hand the result back to the treatment.
+            await Ui.Call(treatment, "ProductCalculator_Clicked", null, EventArgs.Empty);
+            var calculator = await Ui.Page<FieldSeeker.Views.ProductCalculator.ProductCalculatorPage>();
+            await Ui.WaitFor(() => calculator.FindByName<CustomPicker>("ProductPicker").Items?.Count > 1, "the calculator's products");
+            Assert.True(((View)calculator.FindByName<Button>("SiteVisitButton").Parent).IsVisible);
+            Assert.False(((View)calculator.FindByName<Button>("CalculateButton").Parent).IsVisible);
+            await Drive.Nav.PopAsync();
             Input<CustomEntryField>(treatment, "QTY-").Text = "1";
             // The area the location gave is cleared.
             Input<CustomEntryField>(treatment, "TREATACRES-").Text = "";

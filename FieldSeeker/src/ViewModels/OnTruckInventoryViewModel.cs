@@ -511,9 +511,9 @@ namespace FieldSeeker.ViewModels
                 else if (IsSiteVisit == false)
                 {
                     TitleLableContent = "Treatment Product Calculator";
+                    SiteVisitButtons = false;
+                    MainMenuButtons = true;
                 }
-                SiteVisitButtons = false;
-                MainMenuButtons = true;
                 string VehicleNumber = AppSetting.VehicleName;
                
                 // This clears any selection before the units are reloaded.
