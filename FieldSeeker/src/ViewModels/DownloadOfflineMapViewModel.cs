@@ -462,7 +462,7 @@ namespace FieldSeeker.ViewModels
                                             }
                                             else
                                             {
-                                                deletingAreas = "," + FolderName;
+                                                deletingAreas = deletingAreas + "," + FolderName;
                                             }
                                             // With more than one layer error, the area is always
                                             // named in the failure message.
@@ -568,7 +568,7 @@ namespace FieldSeeker.ViewModels
                                             }
                                             else
                                             {
-                                                deletingAreas = "," + FolderName;
+                                                deletingAreas = deletingAreas + "," + FolderName;
                                             }
                                             if (results.LayerErrors.Count > 1)
                                             {
@@ -662,7 +662,7 @@ namespace FieldSeeker.ViewModels
                             var mapList = text.ToString().Split(',');
                             foreach (var txt in mapList)
                             {
-                                if (!txt.Contains(deletingAreas))
+                                if (!deletingAreas.Split(',').Any(txt.Contains))
                                 {
                                     maps = string.IsNullOrEmpty(maps) ? txt : maps + "," + txt;
 
@@ -674,16 +674,19 @@ namespace FieldSeeker.ViewModels
                     }
                     // Failed downloads are removed from disk and their preferences cleared before
                     // returning to the dashboard.
-                    if (FileHelper.IsFolderExist(deletingAreas))
+                    foreach (var deletingArea in deletingAreas.Split(','))
                     {
-                        var folder = FileHelperConstant.appDataDirectory;
-                        string folderPath = string.Empty;
-                        folderPath = deletingAreas;
-                        string appDataDirectory1 = Path.Combine(FileSystem.AppDataDirectory, folderPath);
-                        FileHelper.DeleteFolder(folderPath);
-                        Preferences.Remove(deletingAreas);
+                        if (FileHelper.IsFolderExist(deletingArea))
+                        {
+                            var folder = FileHelperConstant.appDataDirectory;
+                            string folderPath = string.Empty;
+                            folderPath = deletingArea;
+                            string appDataDirectory1 = Path.Combine(FileSystem.AppDataDirectory, folderPath);
+                            FileHelper.DeleteFolder(folderPath);
+                            Preferences.Remove(deletingArea);
 
 
+                        }
                     }
                     NavigateToDashboard();
                 }
