@@ -176,9 +176,9 @@ namespace FieldSeeker.ViewModels
                     {
                         foreach (var item in OperationalLayerList)
                         {
-                            // Two layers that shorten to the same key make Add throw, which ends
-                            // the listing through the catch below.
-                            if (!objDictionary.ContainsKey(item.Name))
+                            // A layer whose shortened key is already taken keeps its name and
+                            // is listed as it is.
+                            if (!objDictionary.ContainsKey(AppSetting.LayerNameSplitter != 'N' && item.Name.Contains(AppSetting.LayerNameSplitter) ? item.Name.Split(AppSetting.LayerNameSplitter)[1].Trim() : item.Name.Trim()))
                             {
                                 // The value 'N' turns splitting off, and the name is only trimmed.
                                 if (AppSetting.LayerNameSplitter != 'N' && item.Name.Contains(AppSetting.LayerNameSplitter))
