@@ -49,6 +49,6 @@ namespace FieldSeeker.Enums
         ProductInventoryTransactions = 47,
         NonFieldseekerLayer = 48,
         RodentLocation = 49,
-        RodentInspection = 50
+        RodentInspection = 51
     }
 }
