@@ -52,6 +52,38 @@ namespace FieldSeeker.Tests
             }
         }
 
+        // With no request left to show, the tiles count none instead of keeping the last counts.
+        [Fact]
+        public async Task WithNoRequestToShowTheDashboardCountsNone()
+        {
+            await PhoneHost.Main;
+            var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
+            var dashboard = await Drive.Dashboard();
+            Assert.NotEqual(0, (await Counts(dashboard)).Sum());
+            var rows = (await requests.QueryFeaturesAsync(new QueryParameters { WhereClause = "1=1" })).ToList();
+            var statuses = rows.Select(r => r.Attributes["STATUS"]).ToList();
+            async Task SetStatuses(Func<int, object> status)
+            {
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    rows[i].SetAttributeValue("STATUS", status(i));
+                    await requests.UpdateFeatureAsync(rows[i]);
+                }
+                await requests.ApplyEditsAsync();
+            }
+            await SetStatuses(i => "Unverified");
+            try
+            {
+                Drive.Tap(dashboard, v => v.ClassId == "Home");
+                var after = await Counts(await Drive.Until(() => Drive.Nav.CurrentPage is DashboardView d && d != dashboard ? d : null));
+                Assert.All(after, count => Assert.Equal(0, count));
+            }
+            finally
+            {
+                await SetStatuses(i => statuses[i]);
+            }
+        }
+
         [Fact]
         public async Task TappedNotificationOpensItsServiceRequest()
         {

@@ -107,7 +107,7 @@ namespace FieldSeeker.ViewModels
         public async Task<List<FeatureAttributesHelper>> GetServiceRequestAllDataList(Map WebMap, bool IsFirstTimeLoad = true)
         {
             FeatureAttributesHelper ObjFeatureAttributesHelper = null;
-            List<FeatureAttributesHelper> ObjFeatureAttributesHelperList = null;
+            List<FeatureAttributesHelper> ObjFeatureAttributesHelperList = new List<FeatureAttributesHelper>();
             try
             {
                 string ListTitle = string.Empty;
@@ -147,8 +147,8 @@ namespace FieldSeeker.ViewModels
                     }
                     ListFeatureServiceRequests = (await ServiceRequestFeatureLayer.QueryFeaturesAsync(queryParameters, QueryFeatureFields.LoadAll)).ToList();
                 }
-                // On an empty result the list stays null. The AppSetting counts below then keep
-                // their previous values, and null is returned.
+                // On an empty result the list stays empty, and the AppSetting counts below become
+                // zero.
                 if (ListFeatureServiceRequests.Any())
                 {
                     ObjFeatureAttributesHelperList = new List<FeatureAttributesHelper>();
@@ -286,7 +286,7 @@ namespace FieldSeeker.ViewModels
             catch (Exception ex)
             {
                 // Any exception is reported and swallowed. The caller gets whatever list exists at
-                // that point, or null, and the counts are only updated if filtering finished.
+                // that point, possibly empty, and the counts are only updated if filtering finished.
                 Crashes.TrackError(ex);
             }
             return ObjFeatureAttributesHelperList;
