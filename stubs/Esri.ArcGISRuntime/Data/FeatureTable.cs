@@ -53,7 +53,13 @@ namespace Esri.ArcGISRuntime.Data
 
         public Task<FeatureQueryResult> QueryFeaturesAsync(QueryParameters parameters) => QueryFeaturesAsync(parameters, QueryFeatureFields.LoadAll);
 
-        public Task<FeatureQueryResult> QueryFeaturesAsync(QueryParameters parameters, QueryFeatureFields queryFeatureFields) => Task.Run(() => Query(parameters, null, null));
+        // A query always completes after its caller's await, as a service's reply does: pages start a load and clear
+        // its list right after, and the load's result must come later.
+        public async Task<FeatureQueryResult> QueryFeaturesAsync(QueryParameters parameters, QueryFeatureFields queryFeatureFields)
+        {
+            await Task.Yield();
+            return await Task.Run(() => Query(parameters, null, null));
+        }
 
         internal FeatureQueryResult Query(QueryParameters parameters, string extraWhere, object[] values)
         {
