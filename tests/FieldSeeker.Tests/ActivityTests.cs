@@ -274,13 +274,7 @@ namespace FieldSeeker.Tests
             var pool = await Drive.Add(points, new Dictionary<string, object> { ["NAME"] = name, ["ZONE"] = "Zone 1", ["HABITAT"] = "Ditch", ["ACTIVE"] = 1, ["SYMBOLOGY"] = "NONE" }, new MapPoint(-81.376, 28.571, SpatialReferences.Wgs84));
             try
             {
-                await MapToolTests.DownloadZone1(await Drive.Dashboard());
-                await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
-                Drive.Tap(Drive.Nav.CurrentPage, v => v.AutomationId == "Mainmap_Tapped");
-                var map = await Ui.Page<WebmapView>();
-                var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
-                Ui.All(map).OfType<Switch>().Single().IsToggled = false;
-                await Ui.WaitFor(() => AppSetting.IsOffline && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                var (_, mapView) = await MapToolTests.OfflineZone1Map(await Drive.Dashboard());
                 // The pool tapped on the map, then its Activity button's Site Visit.
                 var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
                 var at = new MapPoint(-81.376, 28.571, SpatialReferences.Wgs84);

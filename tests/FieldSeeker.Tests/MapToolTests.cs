@@ -165,6 +165,19 @@ namespace FieldSeeker.Tests
             await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
         }
 
+        // Downloads the Zone 1 area, opens the main map and switches it offline, onto the area's copy.
+        internal static async Task<(WebmapView, Esri.ArcGISRuntime.Maui.MapView)> OfflineZone1Map(DashboardView dashboard)
+        {
+            await DownloadZone1(dashboard);
+            await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
+            Drive.Tap(Drive.Nav.CurrentPage, v => v.AutomationId == "Mainmap_Tapped");
+            var map = await Ui.Page<WebmapView>();
+            var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
+            Ui.All(map).OfType<Switch>().Single().IsToggled = false;
+            await Ui.WaitFor(() => AppSetting.IsOffline && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+            return (map, mapView);
+        }
+
         [Fact]
         public async Task ADownloadedAreaIsListedSetAsDefaultSyncedUpAndDeleted()
         {

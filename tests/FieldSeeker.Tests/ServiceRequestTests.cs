@@ -124,13 +124,7 @@ namespace FieldSeeker.Tests
             }
             try
             {
-                await MapToolTests.DownloadZone1(dashboard);
-                await Drive.Until(() => typeof(AppSetting).Assembly.GetType("FieldSeeker.Models.WebMapModel").GetProperty("WebMapView").GetValue(null));
-                Drive.Tap(Drive.Nav.CurrentPage, v => v.AutomationId == "Mainmap_Tapped");
-                var map = await Ui.Page<WebmapView>();
-                var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(map).Single();
-                Ui.All(map).OfType<Switch>().Single().IsToggled = false;
-                await Ui.WaitFor(() => AppSetting.IsOffline && mapView.Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                var (map, mapView) = await MapToolTests.OfflineZone1Map(dashboard);
                 Drive.Tap(map, v => v.ClassId == "Home");
                 Ui.Tap(await Ui.Page<DashboardView>(), "ServiceRequest");
                 var model = (ServiceRequestPageViewModel)(await Ui.Page<ServiceRequestPage>()).BindingContext;
