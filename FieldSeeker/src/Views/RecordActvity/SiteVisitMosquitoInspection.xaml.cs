@@ -464,9 +464,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
             }
         }
         else {
-            // The online path needs the layer to be found in the web map, because its FeatureTable
-            // is read without a null check.
-            mapserviceSITable = (ServiceFeatureTable)mapservlayer.FeatureTable;
+            // When the layer is not found in the web map the table stays null, and the checks
+            // below then refuse edit and delete.
+            mapserviceSITable = (ServiceFeatureTable)mapservlayer?.FeatureTable;
             featureTable = mapserviceSITable;
         }
 
