@@ -177,8 +177,8 @@ public partial class RecordActivityUpdateForm : ContentPage
                 // IsInfoMode is true when the mode is Create, not Information, and the same rule
                 // is repeated in every branch below.
                 IsInfoMode = ObjAttributesValueDictionary["FeaturesMode"].ToString() == FieldSeekerMAUI.Constants.AppConstant.FeaturesMode.Create.ToString() ? true : false;
+                Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             }
-            Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             if (IsEditFlag)
             {
                 this.mainAbsoluteLayout.BackgroundColor = Colors.Gray;
@@ -214,8 +214,8 @@ public partial class RecordActivityUpdateForm : ContentPage
             if (ObjAttributesValueDictionary.ContainsKey("FeaturesMode") && ObjAttributesValueDictionary["FeaturesMode"] != null)
             {
                 IsInfoMode = ObjAttributesValueDictionary["FeaturesMode"].ToString() == FieldSeekerMAUI.Constants.AppConstant.FeaturesMode.Create.ToString() ? true : false;
+                Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             }
-            Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             // BindForm is async void, so it returns at its first await. The button and frame
             // visibility below is applied while the form is still loading.
             BindForm();
@@ -254,8 +254,8 @@ public partial class RecordActivityUpdateForm : ContentPage
                 if (ObjAttributesValueDictionary.ContainsKey("FeaturesMode") && ObjAttributesValueDictionary["FeaturesMode"] != null)
                 {
                     IsInfoMode = ObjAttributesValueDictionary["FeaturesMode"].ToString() == FieldSeekerMAUI.Constants.AppConstant.FeaturesMode.Create.ToString() ? true : false;
+                    Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
                 }
-                Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             }
             // For traps, BindForm runs even when the dictionary is null, and Featuresmode then
             // stays empty, so neither visibility block below applies.
@@ -317,8 +317,8 @@ public partial class RecordActivityUpdateForm : ContentPage
             if (ObjAttributesValueDictionary.ContainsKey("FeaturesMode") && ObjAttributesValueDictionary["FeaturesMode"] != null)
             {
                 IsInfoMode = ObjAttributesValueDictionary["FeaturesMode"].ToString() == FieldSeekerMAUI.Constants.AppConstant.FeaturesMode.Create.ToString() ? true : false;
+                Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             }
-            Featuresmode = ObjAttributesValueDictionary["FeaturesMode"].ToString();
             ObjAttributesValueDictionary = AttributesDictionary;
             this.IsEditFlag = IsEditFlag;
             MainFormLayout = MainFormStackLayout;
