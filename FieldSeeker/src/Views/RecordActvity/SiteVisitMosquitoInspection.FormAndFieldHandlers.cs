@@ -789,9 +789,9 @@ public partial class SiteVisitMosquitoInspection : ContentPage
 						break;
 
 					case "Photos":
-						// Building a Photos field calls CreateImageGallery, which pushes a gallery
-						// page during form creation.
-						CreateImageGallery();
+						// Building a Photos field only builds the gallery view. Its page is pushed
+						// when VIEW PHOTOS is tapped.
+						CreateImageGalleryView();
 						// The attachment count attribute holds a Task<int>. Result waits on it
 						// synchronously while the form is being built.
 						var btnGallery = new Button
