@@ -108,7 +108,8 @@ namespace FieldSeeker.Tests
         }
 
         // Offline, open requests accepted or rejected from the list keep the assignee time they had and get a new status time; the
-        // rejected one is stored as rejected.
+        // rejected one is stored as rejected. Then the rejected one re-assigned to the same technician and rectified keeps its
+        // assignee time and gets a new status time each step, and the accepted one un-assigned gets both times anew.
         [Fact]
         public async Task OfflineAnAcceptedOrRejectedRequestKeepsItsStoredNotificationTime()
         {
@@ -127,7 +128,8 @@ namespace FieldSeeker.Tests
                 var (map, mapView) = await MapToolTests.OfflineZone1Map(dashboard);
                 Drive.Tap(map, v => v.ClassId == "Home");
                 Ui.Tap(await Ui.Page<DashboardView>(), "ServiceRequest");
-                var model = (ServiceRequestPageViewModel)(await Ui.Page<ServiceRequestPage>()).BindingContext;
+                var page = await Ui.Page<ServiceRequestPage>();
+                var model = (ServiceRequestPageViewModel)page.BindingContext;
                 var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.ServiceRequest, "Zone 1");
                 foreach (var action in new[] { "Reject", "Accept" })
                 {
@@ -143,6 +145,29 @@ namespace FieldSeeker.Tests
                     Assert.Equal((true, 2L), (stamp.statusUpdateTimestamp > 2, stamp.assigneeUpdateTimestamp));
                     // A rejection is stored as such, with its reason.
                     Assert.Equal(action == "Reject" ? ("Rejected", "Workload") : ("Assigned", null), (row.GetAttributeValue("STATUS")?.ToString(), row.GetAttributeValue("REJECTEDREASON")?.ToString()));
+                    await Drive.Answer("OK");
+                }
+                foreach (var (action, filedAs, status) in new[] { ("Reassign", "Reject", "Assigned"), ("Unassign", "Accept", "Open"), ("Rectify", "Reject", "FieldRectified") })
+                {
+                    (await Ui.WaitFor(() => model.IsBusy ? null : (action == "Reassign" ? model.FeatureAttributesRejectedRequests : model.FeatureAttributesAssignedRequests)?.FirstOrDefault(r => r.FeatureAttributeDictionary["REQADDR1"]?.ToString() == filedAs + " " + token), action + " offline")).IsChecked = true;
+                    if (action == "Rectify")
+                    {
+                        Drive.Press(page, "Rectify");
+                        Drive.All<CustomEntryField>(page).Single(e => e.AutomationId == "TxtComments").Text = "Drained the bird bath";
+                        Drive.Press(page, "btnCloseRequest");
+                    }
+                    else
+                    {
+                        (action == "Reassign" ? model.ReassignCommand : model.UnassignCommand).Execute(null);
+                    }
+                    if (action == "Reassign")
+                    {
+                        await Drive.Answer(AppSetting.FieldTech);
+                    }
+                    Feature row = null;
+                    await Ui.WaitUntil(async () => (row = (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "REQADDR1 = '" + filedAs + " " + token + "'" })).Single()).GetAttributeValue("STATUS")?.ToString() == status, action + " in the area's copy");
+                    var stamp = JsonSerializer.Deserialize<NotificationTimestamp>(row.GetAttributeValue("NOTIFICATIONTIMESTAMP").ToString());
+                    Assert.Equal((true, true), (stamp.statusUpdateTimestamp > 2, action == "Unassign" ? stamp.assigneeUpdateTimestamp > 2 : stamp.assigneeUpdateTimestamp == 2));
                     await Drive.Answer("OK");
                 }
             }

@@ -83,15 +83,17 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                 {
                     // Zero in either field means "no change recorded yet". A nonzero value is Unix
                     // time in milliseconds.
+                    // The first chosen request's stored attributes tell which of its values this edit changes.
+                    var stored = (AppSetting.StatusTitle == "Assigned" ? FeatureAttributesAssignedRequests : FeatureAttributesRejectedRequests).First(x => x.ObjcetID.ToString() == ObjectIDSList[0]).FeatureAttributeDictionary;
                     var timestamp = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
-                    if (ObjAttributes.TryGetValue(AppSetting.Field.Status, out object status))
+                    if (stored.TryGetValue(AppSetting.Field.Status, out object status))
                     {
                         if (status?.ToString() != "Assigned".ToString())
                         {
                             timestamp.statusUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                         }
                     }
-                    if (ObjAttributes.TryGetValue(AppSetting.Field.AssignedTech, out object assignee))
+                    if (stored.TryGetValue(AppSetting.Field.AssignedTech, out object assignee))
                     {
                         if (assignee?.ToString() != selectTechnicianName?.ToString())
                         {
@@ -103,7 +105,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     // last assignee change time, and the reverse.
                     if (timestamp.statusUpdateTimestamp == 0 || timestamp.assigneeUpdateTimestamp == 0)
                     {
-                        if (ObjAttributes.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
+                        if (stored.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
                         {
                             var data = JsonSerializer.Deserialize<NotificationTimestamp>(notifyStatusUpdate.ToString());
                             if (timestamp.statusUpdateTimestamp == 0)
@@ -208,15 +210,17 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                 var ObjAttributes = new Dictionary<string, object>();
                 if (AppSetting.IsOffline)
                 {
+                    // The first chosen request's stored attributes tell which of its values this edit changes.
+                    var stored = FeatureAttributesAssignedRequests.First(x => x.ObjcetID.ToString() == ObjectIDSList[0]).FeatureAttributeDictionary;
                     var timestamp = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
-                    if (ObjAttributes.TryGetValue(AppSetting.Field.Status, out object status))
+                    if (stored.TryGetValue(AppSetting.Field.Status, out object status))
                     {
                         if (status?.ToString() != "Open".ToString())
                         {
                             timestamp.statusUpdateTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                         }
                     }
-                    if (ObjAttributes.TryGetValue(AppSetting.Field.AssignedTech, out object assignee) && assignee != null)
+                    if (stored.TryGetValue(AppSetting.Field.AssignedTech, out object assignee) && assignee != null)
                     {
                         if (assignee?.ToString() != null)
                         {
@@ -225,7 +229,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     }
                     if (timestamp.statusUpdateTimestamp == 0 || timestamp.assigneeUpdateTimestamp == 0)
                     {
-                        if (ObjAttributes.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
+                        if (stored.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
                         {
                             var data = JsonSerializer.Deserialize<NotificationTimestamp>(notifyStatusUpdate.ToString());
                             if (timestamp.statusUpdateTimestamp == 0)
@@ -418,8 +422,10 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                     if (AppSetting.IsOffline)
                     {
                         var ObjAttributes = new Dictionary<string, object>();
+                        // The first chosen request's stored attributes tell which of its values this edit changes.
+                        var stored = FeatureAttributesAssignedRequests.First(x => x.ObjcetID.ToString() == ObjectIDSList[0]).FeatureAttributeDictionary;
                         var timestamp = new NotificationTimestamp { statusUpdateTimestamp = 0, assigneeUpdateTimestamp = 0 };
-                        if (ObjAttributes.TryGetValue(AppSetting.Field.Status, out object status))
+                        if (stored.TryGetValue(AppSetting.Field.Status, out object status))
                         {
                             if (status?.ToString() != "FieldRectified".ToString())
                             {
@@ -431,7 +437,7 @@ public partial class ServiceRequestPageViewModel : BaseViewModel
                         // it is saved as 0.
                         if (timestamp.statusUpdateTimestamp == 0 || timestamp.assigneeUpdateTimestamp == 0)
                         {
-                            if (ObjAttributes.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
+                            if (stored.TryGetValue("NOTIFICATIONTIMESTAMP", out object notifyStatusUpdate) && notifyStatusUpdate != null)
                             {
                                 var data = JsonSerializer.Deserialize<NotificationTimestamp>(notifyStatusUpdate.ToString());
                                 if (timestamp.statusUpdateTimestamp == 0)
