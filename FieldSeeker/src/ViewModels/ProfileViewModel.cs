@@ -677,6 +677,13 @@ namespace FieldSeeker.ViewModels
             // earlier ones. The catch only clears IsBusy.
             try
             {
+                // With the placeholder (or no entry) selected there is no vehicle to store, so
+                // nothing is written and the user is asked to pick one.
+                if (vehiclePicker.SelectedIndex < 1)
+                {
+                    await PopupAction.DisplayPopup(new DisplayAlertPopup(Icon.Info, "Select vehicle."));
+                    return;
+                }
                 // Set the busy flag to true.
                 IsBusy = true;
                 // Set the setting initiated flag to true.
@@ -685,9 +692,7 @@ namespace FieldSeeker.ViewModels
                 AppSetting.VehicleID = vehiclePicker.SelectedIndex;
                 AppSetting.FollowGPSSwtToggled = FollowGPSSwitcher;
                 AppSetting.RestrictedToggeled = RestrictedAreaSwitcher;
-                // Picker index n maps to inventory item n-1. With the placeholder selected this
-                // reads index -1 and throws, after VehicleID and both toggles have already been
-                // stored.
+                // Picker index n maps to inventory item n-1.
                 AppSetting.VehicleName = VehicleInventory.VehicleInventoryList[vehiclePicker.SelectedIndex - 1].VALUE;
                 AppSetting.VehicleLabelName = VehicleInventory.VehicleInventoryList[vehiclePicker.SelectedIndex - 1].NAME;
                 if (!string.IsNullOrEmpty(TxtStromDrainMapArea.Text))
