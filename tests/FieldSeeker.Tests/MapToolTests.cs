@@ -184,7 +184,11 @@ namespace FieldSeeker.Tests
             await PhoneHost.Main;
             var requests = await Drive.Table(AppSetting.Layers.ServiceRequest);
             var outside = await Drive.Add(requests, new() { ["REQDESCR"] = "in Zone 2 " + Guid.NewGuid() }, P(-81.25, 28.59));
+            // A partial folder left by a download that stopped is replaced by the new download.
+            Directory.CreateDirectory(Path.Combine(Folder, "p13"));
+            File.WriteAllText(Path.Combine(Folder, "p13", "partial.geodatabase"), "");
             await DownloadZone1(await Drive.Dashboard());
+            Assert.False(File.Exists(Path.Combine(Folder, "p13", "partial.geodatabase")));
             // An edit made offline, in the area's local copy.
             var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
             string note = "offline " + Guid.NewGuid();

@@ -532,10 +532,8 @@ namespace FieldSeeker.ViewModels
                                         downloadParameters.UpdateMode = PreplannedUpdateMode.SyncWithFeatureServices;
                                         string dataDirectoryPath = Path.Combine(maps, FolderName);
                                         // The preplanned download is written into a freshly
-                                        // created folder. WinUI removes any old folder
-                                        // recursively. The non-recursive delete used elsewhere
-                                        // only succeeds on an empty folder; otherwise it throws
-                                        // and the outer catch reports it.
+                                        // created folder. Any old folder, such as a partial one
+                                        // left by an earlier download, is removed recursively.
                                         if (System.IO.Directory.Exists(dataDirectoryPath))
                                         {
                                             if (DeviceInfo.Platform == DevicePlatform.WinUI)
@@ -544,7 +542,7 @@ namespace FieldSeeker.ViewModels
                                             }
                                             else
                                             {
-                                                System.IO.Directory.Delete(dataDirectoryPath);
+                                                System.IO.Directory.Delete(dataDirectoryPath, true);
                                             }
 
                                         }
