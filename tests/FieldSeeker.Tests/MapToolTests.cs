@@ -197,12 +197,20 @@ namespace FieldSeeker.Tests
             Assert.Equal(new[] { "Biting during the day" }, (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "REQDESCR IN ('Biting during the day', '" + outside.GetAttributeValue("REQDESCR") + "')" })).Select(f => f.GetAttributeValue("REQDESCR")));
             await Drive.Delete(requests, new[] { outside });
             await table.AddFeatureAsync(table.CreateFeature(new Dictionary<string, object> { ["REQDESCR"] = note, ["STATUS"] = "Open" }, null));
+            // Two folders of downloads that stopped part way, each holding only some of a package's files, are not listed, in whatever order they are read.
+            var partials = new[] { "Part 1_Area", "Part 2_Area" }.Select(f => Path.Combine(FileSystem.AppDataDirectory, f)).ToArray();
+            Directory.CreateDirectory(partials[0]);
+            File.WriteAllText(Path.Combine(partials[0], "data.geodatabase"), "");
+            Directory.CreateDirectory(partials[1]);
+            foreach (var file in new[] { "package.info", "basemap.tpk", "map.mmap" }) File.WriteAllText(Path.Combine(partials[1], file), "");
 
             Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
             var manage = await Ui.Page<ManageOfflineMapArea>();
             var model = (DownloadOfflineMapViewModel)manage.BindingContext;
             var list = manage.FindByName<CollectionView>("ManageOfflineCollection");
             var area = await Ui.WaitFor(() => list.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
+            Assert.DoesNotContain(list.ItemsSource.OfType<OfflineInformation>(), x => x.ZoneName.StartsWith("Part"));
+            foreach (var partial in partials) Directory.Delete(partial, true);
             // No platform draws the list's rows here, so the row is made from the list's own template, as the list does.
             var row = (View)list.ItemTemplate.CreateContent();
             row.BindingContext = area;

@@ -1238,10 +1238,6 @@ namespace FieldSeeker.ViewModels
                 }
                 else
                 {
-                    bool IsDatabaseDownloaded = false;
-                    bool IsTpkDownloaded = false;
-                    bool IsMmapDownloaded = false;
-                    bool IsPackageDownloaded = false;
                     // Scans every folder under the app data folder combined with FolderName.
                     // FolderName is empty unless a download ran on this instance, so normally the
                     // whole app data tree is scanned.
@@ -1254,7 +1250,10 @@ namespace FieldSeeker.ViewModels
                         {
                             if (Directory.GetFileSystemEntries(item).Length > 0)
                             {
-                                ObjOfflineInformation = new OfflineInformation();
+                                bool IsDatabaseDownloaded = false;
+                                bool IsTpkDownloaded = false;
+                                bool IsMmapDownloaded = false;
+                                bool IsPackageDownloaded = false;
 
                                 // Drops the app data root and its separator, then the
                                 // five-character "_Area" suffix. For example, "<root>/North_Area"
@@ -1292,6 +1291,7 @@ namespace FieldSeeker.ViewModels
                                         {
                                             if (IsPackageDownloaded)
                                             {
+                                                ObjOfflineInformation = new OfflineInformation();
                                                 ObjOfflineInformation.ZoneName = MapArea.TrimStart().TrimEnd();
                                                 MobileMapPackage offlineMap = await Common.LoadOffline(MapArea);
                                                 // The update check uses the package's first map. The
