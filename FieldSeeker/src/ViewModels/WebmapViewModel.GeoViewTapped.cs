@@ -170,6 +170,8 @@ namespace FieldSeeker.ViewModels
                         return;
                     }
                     var featureLayerLists = new List<KeyValuePair<string, string>>();
+                    // The field each listed layer's features are keyed by.
+                    var globalIdFields = new Dictionary<IdentifyLayerResult, string>();
 
                     foreach (var obj in featureLayerList)
                     {
@@ -195,31 +197,33 @@ namespace FieldSeeker.ViewModels
                                 }
                             }
 
-                            if (!obj.GeoElements[0].Attributes.ContainsKey(AppSetting.Field.GlobalId))
+                            var globalIdField = AppSetting.Field.GlobalId;
+                            if (!obj.GeoElements[0].Attributes.ContainsKey(globalIdField))
                             {
                                 foreach (var field in layer.FeatureTable.Fields)
                                 {
                                     if (field.FieldType.ToString() == "OID")
                                     {
-                                        // This overwrites the shared field name, so every later
-                                        // lookup in this call and in later taps uses the OID field
-                                        // found here. The loop stops at the first OID field.
-                                        AppSetting.Field.GlobalId = field.Name;
+                                        // Only this layer is keyed by the OID field found here;
+                                        // the shared field name is left as configured. The loop
+                                        // stops at the first OID field.
+                                        globalIdField = field.Name;
                                         break;
                                     }
                                 }
 
-                                // If there is no OBJECTID field in fieldcollection then we assign GlobalId to the AppSetting.Field.GlobalId
-                                if (!obj.GeoElements[0].Attributes.ContainsKey(AppSetting.Field.GlobalId))
+                                // If there is no OBJECTID field in fieldcollection then we assign GlobalId to the globalIdField
+                                if (!obj.GeoElements[0].Attributes.ContainsKey(globalIdField))
                                 {
-                                    AppSetting.Field.GlobalId = "GlobalID";
+                                    globalIdField = "GlobalID";
                                 }
                             }
+                            globalIdFields[obj] = globalIdField;
 
                             // The key is the feature's GlobalID or object id as text. The value is
                             // the label shown in the selection sheet: the layer name, plus ": "
                             // and the Name attribute when that attribute is not null.
-                            featureLayerLists.Add(new KeyValuePair<string, string>(obj.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString(), featureLayerName));
+                            featureLayerLists.Add(new KeyValuePair<string, string>(obj.GeoElements[0].Attributes[globalIdField].ToString(), featureLayerName));
                         }
                     }
 
@@ -236,9 +240,9 @@ namespace FieldSeeker.ViewModels
                     {
                         var selectedObject = featureLayerLists[0];
                         var selectedKey = selectedObject.Key;
-                        // Matches by GlobalID text. If another identified layer has a feature with
-                        // the same key, the first result in identify order wins.
-                        layerResult = featureLayerList.Where(x => x.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString() == selectedKey).FirstOrDefault();
+                        // Matches by each listed layer's own key text. If another listed layer has
+                        // a feature with the same key, the first result in identify order wins.
+                        layerResult = featureLayerList.Where(x => globalIdFields.TryGetValue(x, out var idField) && x.GeoElements[0].Attributes[idField].ToString() == selectedKey).FirstOrDefault();
                     }
                     else
                     {
@@ -258,7 +262,7 @@ namespace FieldSeeker.ViewModels
                         {
                             var selectedObject = featureLayerLists.Where(x => x.Value == AppSetting.Layers.ServiceRequest).FirstOrDefault();
                             var serviceRequestKey = selectedObject.Key;
-                            var layerResult1 = featureLayerList.Where(x => x.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString() == serviceRequestKey).FirstOrDefault();
+                            var layerResult1 = featureLayerList.Where(x => globalIdFields.TryGetValue(x, out var idField) && x.GeoElements[0].Attributes[idField].ToString() == serviceRequestKey).FirstOrDefault();
                             var queryParams = new QueryParameters();
                             List<Feature> oidFeatureList = new List<Feature>();
                             var feature = layerResult1.GeoElements[0] as Feature;
@@ -289,7 +293,7 @@ namespace FieldSeeker.ViewModels
                         // When two entries show the same text, the first one in the list is taken.
                         var selectedObject2 = featureLayerLists.Where(x => x.Value == selectedFeature).FirstOrDefault();
                         var selectedKey = selectedObject2.Key;
-                        layerResult = featureLayerList.Where(x => x.GeoElements[0].Attributes[AppSetting.Field.GlobalId].ToString() == selectedKey).FirstOrDefault();
+                        layerResult = featureLayerList.Where(x => globalIdFields.TryGetValue(x, out var idField) && x.GeoElements[0].Attributes[idField].ToString() == selectedKey).FirstOrDefault();
                     }
 
                     // A layer that is not a feature layer ends the tap here.
