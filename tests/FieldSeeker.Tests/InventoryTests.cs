@@ -61,8 +61,16 @@ namespace FieldSeeker.Tests
         public async Task TransferFromTheWarehouseRaisesTheTruck()
         {
             await PhoneHost.Main;
-            Ui.Tap(await Drive.Dashboard(), "OnTruckInventory_Tapped");
+            var dashboard = await Drive.Dashboard();
+            // A truck page opened and closed before: the save reloads only the open page, not this one.
+            Ui.Tap(dashboard, "OnTruckInventory_Tapped");
+            var closed = (await Ui.Page<OnTruckInventory>()).FindByName<StackLayout>("ProductStack");
+            var card = await Ui.WaitFor(() => closed.Children.FirstOrDefault(), "the truck's cards");
+            await Drive.Nav.PopAsync();
+            Ui.Tap(dashboard, "OnTruckInventory_Tapped");
             var truck = await Ui.Page<OnTruckInventory>();
+            var stack = truck.FindByName<StackLayout>("ProductStack");
+            var shown = await Ui.WaitFor(() => stack.Children.FirstOrDefault(), "the truck's cards");
             var before = await Quantity("BTI");
             Drive.Press(truck, "TransferCommandID");
             var transfer = await Ui.Page<TransferInventory>();
@@ -74,6 +82,8 @@ namespace FieldSeeker.Tests
             Drive.Press(transfer, "Submit");
             await Drive.Answer("OK");
             Assert.Same(truck, await Ui.Page<OnTruckInventory>());
+            await Ui.WaitFor(() => stack.Children.FirstOrDefault() is { } now && now != shown, "the truck's cards again");
+            Assert.Same(card, closed.Children.FirstOrDefault());
             Assert.Equal(before + 5, await Quantity("BTI"));
             Assert.Single(await Rows(AppSetting.Layers.ProductInventory, "INVLOC = 'WH-1' AND PRODUCT = 'BTI' AND QTY = 495"));
             Assert.Single(await Rows(AppSetting.Layers.ProductInventoryTransactions, "TRANSACTIONTYPE = 'TRANSFER' AND INVFROM = 'WH-1' AND INVTO = '" + AppSetting.VehicleName + "' AND QTY = 5"));

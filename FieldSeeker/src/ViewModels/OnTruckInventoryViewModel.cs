@@ -100,8 +100,18 @@ namespace FieldSeeker.ViewModels
             ActionCommand = new Command(OnAction);
             BindProductQuantity();
             // This is a static event, so a save on any transfer screen reloads this list, even
-            // though TransferClicked opens that screen without attaching a handler.
+            // though TransferClicked opens that screen without attaching a handler. The page
+            // detaches it with Release when it leaves the navigation stack.
             TransferInventoryViewModel.OnSaveReconcile += TransferInventory_OnSaveReconcile;
+        }
+
+        /// <summary>
+        /// Detaches this list from the static transfer save event, so a closed page is not kept
+        /// alive and reloaded by later saves.
+        /// </summary>
+        internal void Release()
+        {
+            TransferInventoryViewModel.OnSaveReconcile -= TransferInventory_OnSaveReconcile;
         }
 
         /// <summary>

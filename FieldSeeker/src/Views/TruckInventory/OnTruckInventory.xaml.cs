@@ -25,6 +25,19 @@ public partial class OnTruckInventory : ContentPage
 
     OnTruckInventoryViewModel onTruckInventoryViewModel { get; set; }
 
+    /// <summary>
+    /// A page popped or removed from the navigation stack is done with, so its list stops
+    /// listening for transfer saves.
+    /// </summary>
+    protected override void OnParentSet()
+    {
+        base.OnParentSet();
+        if (Parent == null)
+        {
+            onTruckInventoryViewModel.Release();
+        }
+    }
+
     private void OnActionClicked(object sender, EventArgs e)
     {
     }
