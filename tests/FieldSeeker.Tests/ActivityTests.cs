@@ -673,8 +673,8 @@ namespace FieldSeeker.Tests
             {
                 await StartSpray("ULV Spray Treatment", "Draw in Partial Area");
                 var form = await Draw(SketchCreationMode.Polygon, -81.37, 28.55, -81.36, 28.55, -81.36, 28.56);
-                // Quantity = fog hours x flow rate x 60.
-                await ApplySpray(await StartedHoursAgo(form, 2), field => (field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = ("1", "0.05"));
+                // Quantity = fog hours x flow rate x 60. A lone "." in the fog hours is refused (the box clears), then the hours are typed.
+                await ApplySpray(await StartedHoursAgo(form, 2), field => (field("TREATMENTHOURS-Text").Text, field("TREATMENTHOURS-Text").Text, field("FlowRate-Text").Text) = (".", "1", "0.05"));
                 Drive.Press(await Ui.Page<WebmapView>(), "Apply");
                 var treatment = await Treated("ULV", 3, "TreatmentArea", stock);
                 // The Treatment table has both TREATACRES and TREATHECTARES: the hectares are the drawn area's (m² / 10000).

@@ -474,6 +474,9 @@ public partial class AddSprayLocation : ContentPage
         catch (Exception ex)
         {
             Crashes.TrackError(ex);
+            // The handler was unsubscribed above; subscribed again so later fog-hour edits are taken.
+            TxtTotalFogHours.TextChanged -= FogHoursTextChanged;
+            TxtTotalFogHours.TextChanged += FogHoursTextChanged;
         }
         #endregion
     }
