@@ -608,7 +608,13 @@ namespace FieldSeeker.Tests
             await Ui.Pick(unit, "ft");
             Assert.Equal("", length.Text);
             length.Text = drawn;
-            await ApplySpray(form, field => field("QTY-Text").Text = "1.5");
+            // After a lone "." (refused, the box clears), more than the truck holds is still refused.
+            await ApplySpray(form, field =>
+            {
+                (field("QTY-Text").Text, field("QTY-Text").Text) = (".", (stock + 1).ToString());
+                Assert.Equal("", field("QTY-Text").Text);
+                field("QTY-Text").Text = "1.5";
+            });
             // The form fills the submit model; the map's Apply stores it.
             Drive.Press(await Ui.Page<WebmapView>(), "Apply");
             var treatment = await Treated("Barrier spray", 1.5, "BarrierSpray", stock);

@@ -67,6 +67,9 @@ public partial class AddSprayLocation : ContentPage
         catch (Exception exc)
         {
             Crashes.TrackError(exc);
+            // The handler may have been detached above; attached again so later quantities are checked.
+            TxtQty.TextChanged -= this.ProductQtyTextChanged;
+            TxtQty.TextChanged += this.ProductQtyTextChanged;
         }
     }
 
