@@ -636,7 +636,8 @@ namespace FieldSeeker.Tests
             await Ui.Page<WebmapView>();
         }
 
-        // A saved barrier spray opened on the map, while no truck product is in the crew's units, shows its product as text.
+        // A saved barrier spray opened on the map, while no truck product is in the crew's units, shows its product as text;
+        // one without an end date shows its quantity units as well.
         [Fact]
         public async Task ASavedBarrierSprayShowsItsProductWhenNoProductIsInTheCrewsUnits()
         {
@@ -645,7 +646,12 @@ namespace FieldSeeker.Tests
             await StartSpray("Barrier Spray Treatment", "Draw in Partial Area");
             await ApplySpray(await Draw(SketchCreationMode.Polyline, -81.37, 28.545, -81.368, 28.545), field => field("QTY-Text").Text = "1");
             Drive.Press(await Ui.Page<WebmapView>(), "Apply");
-            await Treated("Barrier spray", 1, "BarrierSpray", stock);
+            var treatment = await Treated("Barrier spray", 1, "BarrierSpray", stock);
+            var treatments = await Drive.Table("Treatment");
+            var end = treatment.GetAttributeValue("ENDDATETIME");
+            treatment.SetAttributeValue("ENDDATETIME", null);
+            await treatments.UpdateFeatureAsync(treatment);
+            await treatments.ApplyEditsAsync();
             var inventory = await Drive.Table(AppSetting.Layers.ProductInventory);
             var row = (await Rows(AppSetting.Layers.ProductInventory, "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single();
             row.SetAttributeValue("QTYUNIT", "liter");
@@ -661,12 +667,16 @@ namespace FieldSeeker.Tests
                 var product = Ui.Field<CustomEntryField>(form, "TxtProduct");
                 Assert.Equal("Permethrin", await Ui.WaitFor(() => product.IsVisible ? product.Text : null, "the saved product"));
                 Assert.Same(form, Ui.Top);
+                Assert.Contains("gal", await Ui.WaitFor(() => Ui.Field<CustomPicker>(form, "QuantityUnitPicker").Items?.Count > 1 ? Ui.Field<CustomPicker>(form, "QuantityUnitPicker").Items : null, "the quantity units"));
             }
             finally
             {
                 row.SetAttributeValue("QTYUNIT", "gal");
                 await inventory.UpdateFeatureAsync(row);
                 await inventory.ApplyEditsAsync();
+                treatment.SetAttributeValue("ENDDATETIME", end);
+                await treatments.UpdateFeatureAsync(treatment);
+                await treatments.ApplyEditsAsync();
             }
         }
 

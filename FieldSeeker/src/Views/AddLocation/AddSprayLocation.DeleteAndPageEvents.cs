@@ -309,10 +309,10 @@ public partial class AddSprayLocation : ContentPage
 
                 DateTime startDate = DateTime.Now.Date;
                 DateTime endDate =
-                    ((DateTimeOffset)ObjAttributesValueDictionary[AppSetting.Field.ENDDATETIME]).DateTime
-                    .ToLocalTime();
+                    ((DateTimeOffset?)ObjAttributesValueDictionary[AppSetting.Field.ENDDATETIME])?.DateTime
+                    .ToLocalTime() ?? DateTime.MinValue;
                 // Only the date parts are compared, so a treatment ending at any time today stays
-                // editable and one that ended yesterday does not.
+                // editable and one that ended yesterday, or has no end date, does not.
                 if (startDate <= endDate.Date)
                 {
                     this.EditFormFrameVisibility.IsVisible = true;

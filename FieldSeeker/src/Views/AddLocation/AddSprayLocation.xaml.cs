@@ -225,7 +225,8 @@ public partial class AddSprayLocation : ContentPage
             EndDateTimePicker.IsDateLabelFrameVisible = false;
             EndDateTimePicker.TimeValue = currentDateTime.TimeOfDay;
             EndDateTimePicker.OnFrameTapped += OnFrameTapChanged;
-            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.ENDDATETIME))
+            if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.ENDDATETIME) &&
+               ObjAttributesValueDictionary[AppSetting.Field.ENDDATETIME] != null)
             {
                 DateTime enddate = DateTime.Now;
                 if (Featuresmode == AppConstant.FeaturesMode.Information.ToString())
