@@ -696,6 +696,17 @@ namespace FieldSeeker.Tests
                 // The Treatment table has both TREATACRES and TREATHECTARES: the hectares are the drawn area's (m² / 10000).
                 var area = (await Rows("TreatmentArea")).Single(r => Equals(r.GetAttributeValue("TREAT_ID"), treatment.GetAttributeValue("GlobalID")));
                 Assert.Equal(GeometryEngine.AreaGeodetic(area.Geometry) / 10000, Convert.ToDouble(treatment.GetAttributeValue("TREATHECTARES")), 0.001);
+                // Opened again on the map and edited, the quantity follows the fog hours typed now, not the saved ones.
+                var view = (Esri.ArcGISRuntime.UI.Controls.MapView)Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await MainMapTests.OpenMap(await Drive.Dashboard())).Single().Handler.PlatformView;
+                var at = new MapPoint(-81.362, 28.552, SpatialReferences.Wgs84);
+                await view.SetViewpointCenterAsync(at, 2000);
+                view.OnGeoViewTapped(view.LocationToScreen(at));
+                var saved = await Ui.Page<AddSprayLocation>();
+                var hours = Ui.Field<CustomEntryField>(saved, "TxtTotalFogHours");
+                await Ui.WaitFor(() => hours.Text == "1" && !Ui.Field<bool>(saved.BindingContext, "IsBusy"), "the saved fog hours");
+                await Ui.Call(saved, "EditButton_Clicked", null, null);
+                (hours.Text, Ui.Field<CustomEntryField>(saved, "TxtFlowRate").Text) = ("0.5", "0.1");
+                Assert.Equal("3", Ui.Field<CustomEntryField>(saved, "TxtQty").Text);
             });
         }
 

@@ -498,10 +498,10 @@ public partial class AddSprayLocation : ContentPage
             if (!String.IsNullOrEmpty(TxtFlowRate.Text))
             {
                 // Check if Fog Hours are available
-                if (ObjAttributesValueDictionary.ContainsKey("TREATMENTHOURS"))
+                if (FogHours <= 0 && ObjAttributesValueDictionary.ContainsKey("TREATMENTHOURS") && ObjAttributesValueDictionary["TREATMENTHOURS"] != null)
                 {
-                    // When the record holds TREATMENTHOURS, that value replaces any typed fog
-                    // hours. The unboxing cast throws unless it is stored as a double.
+                    // Until fog hours are typed, the record's saved TREATMENTHOURS stand for them.
+                    // The unboxing cast throws unless it is stored as a double.
                     FogHours = (double)ObjAttributesValueDictionary["TREATMENTHOURS"];
                 }
 
