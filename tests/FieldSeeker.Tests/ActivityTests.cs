@@ -163,6 +163,16 @@ namespace FieldSeeker.Tests
             Drive.Press(await DrawArea(), "Apply");
             var treatment = await Built(await Ui.Page<SiteVisitTreatment>(), "PRODUCT-");
             await Ui.Pick(Input<CustomPicker>(treatment, "PRODUCT-"), "BTI");
+            // The drawn area in acres: picking acre again leaves it, square feet and back convert it.
+            var area = Input<CustomEntryField>(treatment, "TREATAREA-");
+            var units = Input<CustomPicker>(treatment, "AREAUNIT-");
+            var acres = Convert.ToDouble(await Ui.WaitFor(() => string.IsNullOrEmpty(area.Text) ? null : area.Text, "the drawn area"));
+            foreach (var (unit, shown) in new[] { ("acre", acres), ("sq ft", acres * 43560), ("acre", acres) })
+            {
+                Drive.Tap(units);
+                Drive.All<CollectionView>(units).Single().SelectedItem = unit;
+                Assert.Equal(shown, Convert.ToDouble(area.Text), 6);
+            }
             Input<CustomEntryField>(treatment, "QTY-").Text = "2.5";
             await Ui.Call(treatment, "SubmitButton_Clicked", null, EventArgs.Empty);
             // Back on the site visit (the treatment form put it under itself), a sample with its detail.

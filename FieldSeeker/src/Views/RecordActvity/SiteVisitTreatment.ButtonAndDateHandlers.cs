@@ -285,6 +285,7 @@ public partial class SiteVisitTreatment : ContentPage
                 if (ResponseData.ContainsKey("AreaTreatedUnit") && ResponseData["AreaTreatedUnit"] != null && AreaUnitPicker != null)
                 {
                     AreaUnitPicker.SelectedIndex = AreaUnitPicker.Items.IndexOf(ResponseData["AreaTreatedUnit"].ToString());
+                    selectedAreaUnit = AreaUnitPicker.SelectedItem ?? selectedAreaUnit;
                 }
 
                 if (MainFormLayout != null && MainFormLayout.Children.Count > 0)

@@ -62,16 +62,28 @@ public partial class SiteVisitTreatment : ContentPage
                     string SelectedAreaUnit = SelectedPicker.Items[SelectedPicker.SelectedIndex];
                     if (SelectedAreaUnit != null)
                     {
+                        // The area and rate limits are still in the unit shown before this pick.
+                        string previousAreaUnit = selectedAreaUnit;
                         selectedAreaUnit = SelectedAreaUnit;
 
                         if (objTreatAreaObjectUpperCase != null && objTreatAreaObjectUpperCase.Count > 0)
                         {
                             CustomEntryField ObjTreatAreaUpperCase = objTreatAreaObjectUpperCase[0];
-                            // Area and rate limits are converted only when the area has text. With
-                            // an empty area the new unit is still recorded above, but the limits
-                            // stay as they were.
-                            if (ObjTreatAreaUpperCase.Text != "" && ObjTreatAreaUpperCase.Text != null)
+                            // Area and rate limits are converted only when the area has text and
+                            // the unit changes. With an empty area the new unit is still recorded
+                            // above, but the limits stay as they were.
+                            if (ObjTreatAreaUpperCase.Text != "" && ObjTreatAreaUpperCase.Text != null && previousAreaUnit != SelectedAreaUnit)
                             {
+                                // An area in a unit other than the picked unit's partner is first
+                                // brought into that partner unit, with its limits.
+                                if (previousAreaUnit != null && AcresPerAreaUnit.ContainsKey(previousAreaUnit) && PartnerAreaUnit.ContainsKey(SelectedAreaUnit) && previousAreaUnit != PartnerAreaUnit[SelectedAreaUnit])
+                                {
+                                    double factor = AcresPerAreaUnit[previousAreaUnit] / AcresPerAreaUnit[PartnerAreaUnit[SelectedAreaUnit]];
+                                    ObjTreatAreaUpperCase.Text = (Convert.ToDouble(ObjTreatAreaUpperCase.Text) * factor).ToString();
+                                    Lowrangeval /= factor;
+                                    Highrangeval /= factor;
+                                    Ratetoapplyval /= factor;
+                                }
                                 // Each branch treats the current text as the partner unit. "sq ft"
                                 // and "acre" convert between each other through 43560, and "sq m"
                                 // and "ha" through 10000. For example, 2 acres becomes 2 × 43560 =
@@ -366,6 +378,7 @@ public partial class SiteVisitTreatment : ContentPage
                                 }
                                 else
                                     AreaUnitPicker.SelectedIndex = AreaUnitPicker.Items.IndexOf(productlist[0].AREAUNIT);
+                                selectedAreaUnit = AreaUnitPicker.SelectedItem ?? selectedAreaUnit;
                             }
                         }
                     }
@@ -469,6 +482,8 @@ public partial class SiteVisitTreatment : ContentPage
                                             if (objPickerList != null && objPickerList.Count > 0)
                                             {
                                                 ObjPicker.SelectedIndex = ObjPicker.Items.ToList().IndexOf(objPickerList[0].PickerValue);
+                                                if (item.Key == AppSetting.Field.AREAUNIT)
+                                                    selectedAreaUnit = ObjPicker.SelectedItem ?? selectedAreaUnit;
                                             }
 
                                             if (item.Key.ToLower() == "product")

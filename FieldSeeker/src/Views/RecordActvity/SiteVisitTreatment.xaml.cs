@@ -69,6 +69,9 @@ public partial class SiteVisitTreatment : ContentPage
     bool isLoading = false;
     bool EdittableFlag = false;
     string selectedAreaUnit;
+    // Acres in one of each area unit, and the unit each picked unit converts from.
+    static readonly Dictionary<string, double> AcresPerAreaUnit = new Dictionary<string, double> { { "acre", 1 }, { "sq ft", 0.000022956841138659320 }, { "ha", 2.471053814672 }, { "sq m", 0.0002471053814672 } };
+    static readonly Dictionary<string, string> PartnerAreaUnit = new Dictionary<string, string> { { "acre", "sq ft" }, { "sq ft", "acre" }, { "ha", "sq m" }, { "sq m", "ha" } };
 
     CustomDateTimePicker ObjDateTimePicker;
     CustomDateTimePicker EndDateTimePicker;
