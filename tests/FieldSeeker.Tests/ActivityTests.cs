@@ -618,6 +618,10 @@ namespace FieldSeeker.Tests
             await Ui.Pick(unit, "ft");
             Assert.Equal("", length.Text);
             length.Text = drawn;
+            // Picking the unit already shown leaves the length.
+            Drive.Tap(unit);
+            Drive.All<CollectionView>(unit).Single().SelectedItem = "ft";
+            Assert.Equal(drawn, length.Text);
             // After a lone "." (refused, the box clears), more than the truck holds is still refused.
             await ApplySpray(form, field =>
             {

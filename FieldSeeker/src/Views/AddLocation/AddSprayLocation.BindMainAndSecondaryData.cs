@@ -396,6 +396,7 @@ public partial class AddSprayLocation : ContentPage
                     if (ObjAttributesValueDictionary.ContainsKey(AppSetting.Field.TreatmentLengthUnitsKeyInUpperCase) && ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthUnitsKeyInUpperCase] != null)
                     {
                         TreatLengthUnitPicker.SelectedIndex = TreatLengthUnitPicker.Items.ToList().IndexOf(this.ObjAttributesValueDictionary[AppSetting.Field.TreatmentLengthUnitsKeyInUpperCase].ToString());
+                        TreatLengthUnitIndex = TreatLengthUnitPicker.SelectedIndex;
                     }
                 }
                 else if (FeaturesSubmitModel.FeatureAtteributesDictionary != null && FeaturesSubmitModel.FeatureAtteributesDictionary.Count > 0)

@@ -77,6 +77,10 @@ public partial class AddSprayLocation : ContentPage
     {
         IsUpdate = true;
         CustomPicker _ObjPicker = sender as CustomPicker;
+        // Picking the unit already shown (the picker raises it again) converts nothing.
+        if (_ObjPicker.SelectedIndex == TreatLengthUnitIndex)
+            return;
+        TreatLengthUnitIndex = _ObjPicker.SelectedIndex;
         if (String.IsNullOrEmpty(TxtTreatmentLength.Text))
             return;
         switch (_ObjPicker.Items[_ObjPicker.SelectedIndex])

@@ -68,6 +68,8 @@ public partial class AddSprayLocation : ContentPage
     string TreatAcres = string.Empty;
     List<ProductInventory> GetAllProductList;
     double TreatmentLength;
+    // The length unit the treatment length is shown in; setDafaultData selects index 1.
+    int TreatLengthUnitIndex = 1;
     private double CalculatedQty;
     FeatureLayer SelectedFeatureLayer = null;
     #endregion Private Variables
