@@ -43,6 +43,18 @@ namespace FieldSeeker.Tests
             await PhoneHost.Main;
             var results = await SearchPointsNamed("Ivanhoe");
             Assert.Equal("1 Result", results.SearchResultText);
+            // The row's View Activity History opens the location's history under its name and centre.
+            var list = results.FindByName<CollectionView>("SearchResultCollection");
+            var found = ((IEnumerable<SearchResultInformation>)list.ItemsSource).Single();
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = found;
+            row.Parent = list;
+            lock (PhoneHost.Answers) PhoneHost.Answers.Enqueue("View Activity History");
+            Drive.Tap(row, v => v is Image && v.GestureRecognizers.Count > 0);
+            var history = await Ui.Page<FieldSeeker.Views.ActivityHistory.ActivityHistoryList>();
+            Assert.Equal(found.LocationName, Ui.Field<Label>(history, "LblLocation").Text);
+            var centre = (MapPoint)Ui.Field<Dictionary<string, object>>(history, "TempAttributesDictionary")["FeatureCenterPointGeometry"];
+            Assert.Equal((found.FeatureGeometry.Extent.GetCenter().X, found.FeatureGeometry.Extent.GetCenter().Y), (centre.X, centre.Y));
         }
 
         [Fact]

@@ -190,6 +190,9 @@ public partial class SearchResultPage : ContentPage
         Dictionary<string, object> SiteDetails = new Dictionary<string, object>();
         searchResultViewModel.ObjSearchResultInformation = new SearchResultInformation();
         searchResultViewModel.ObjSearchResultInformation.SelectedArcGISFeature = searchResultViewModel.SearchResultInformationList[index].SelectedArcGISFeature;
+        searchResultViewModel.ObjSearchResultInformation.GlobalID = searchResultViewModel.SearchResultInformationList[index].GlobalID;
+        searchResultViewModel.ObjSearchResultInformation.LocationName = searchResultViewModel.SearchResultInformationList[index].LocationName;
+        searchResultViewModel.ObjSearchResultInformation.FeatureGeometry = searchResultViewModel.SearchResultInformationList[index].FeatureGeometry;
         // The three location layers share the ActivityHistoryList overload that takes a geometry
         // type. The other layers use the overload without one. A FeatureName matching no case does
         // nothing.
