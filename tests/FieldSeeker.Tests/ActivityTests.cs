@@ -544,6 +544,37 @@ namespace FieldSeeker.Tests
             await Ui.Page<WebmapView>();
         }
 
+        // Offline, the summary stores the pond's inspection in the area's copy, and Cancel, confirmed, deletes it again.
+        [Fact]
+        public async Task CancelOnAnOfflineScoutingSummaryDeletesItsInspection()
+        {
+            await PhoneHost.Main;
+            try
+            {
+                await MapToolTests.DownloadZone1(await Drive.Dashboard());
+                Ui.Tap(Drive.Nav.CurrentPage, "field_scouting_Tapped");
+                var map = await Ui.Page<WebmapView>();
+                var scouting = await Ui.WaitFor(() => Ui.All(map).OfType<FieldSeeker.Views.FieldScouting.FieldScouting>().FirstOrDefault(), "the scouting overlay");
+                // The scouting map switched offline, onto the area's copy.
+                Ui.All(map).OfType<Switch>().Single().IsToggled = false;
+                await Ui.WaitFor(() => AppSetting.IsOffline && map.FindByName<Esri.ArcGISRuntime.Maui.MapView>("WebMapView").Map.OperationalLayers.OfType<Esri.ArcGISRuntime.Mapping.FeatureLayer>().All(l => l.FeatureTable is GeodatabaseFeatureTable), "the area's map offline");
+                var local = await Common.GetGeoDatabaseTableName(AppSetting.Layers.MosquitoInspection, "Zone 1");
+                var inspections = (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "1=1" })).Count();
+                PhoneHost.MoveTo(28.531, -81.364);
+                Ui.Tap(scouting, "Larvae");
+                await Ui.WaitFor(() => FieldSeeker.Helpers.FieldScoutingIdentity.FieldScoutingList.Count > 0, "the dip");
+                Ui.Tap(scouting, "Finish");
+                var summary = await Ui.Page<FieldSeeker.Views.FieldScouting.ScoutingDipsSummary>();
+                await Ui.WaitUntil(async () => (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "1=1" })).Count() == inspections + 1, "the pond's inspection in the area's copy");
+                Drive.Press(summary, "SummaryCancelButtonID");
+                await Ui.WaitUntil(async () => (await local.QueryFeaturesAsync(new QueryParameters { WhereClause = "1=1" })).Count() == inspections, "the inspection deleted");
+            }
+            finally
+            {
+                if (Directory.Exists(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"))) Directory.Delete(Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area"), true);
+            }
+        }
+
         // The truck's stock of the spray product, as the treatments lower it.
         static async Task<double> Stock() => Convert.ToDouble((await Rows("ProductInventory", "INVLOC = 'Truck 1' AND PRODUCT = 'Permethrin'")).Single().GetAttributeValue("QTY"));
 

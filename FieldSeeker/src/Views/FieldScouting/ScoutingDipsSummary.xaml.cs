@@ -224,9 +224,8 @@ public partial class ScoutingDipsSummary : ContentPage
                     newAttributesDictionary.Add(AppSetting.Field.StartDateTimeKey, ObjNetDateTime);
                     newAttributesDictionary.Add(AppSetting.Field.ENDDATETIME, ObjNetDateTime);
 
-                    // No object id is captured in offline mode, so Obj is not added to
-                    // FieldScoutingSiteVisitList and neither Cancel nor Site Visit will find these
-                    // inspections.
+                    // Offline, the ids InsertFeatureData leaves in AppSetting are recorded, so
+                    // Cancel and Site Visit find these inspections as they do online.
                     if (AppSetting.IsOffline)
                     {
                         var IsSavedD = await Common.InsertFeatureData(newAttributesDictionary, null, AppSetting.Layers.MosquitoInspection, null);
@@ -236,6 +235,9 @@ public partial class ScoutingDipsSummary : ContentPage
                         }
                         else
                         {
+                            Obj.SiteVisitGUID = new Guid(AppSetting.GlobalID);
+                            Obj.SiteVisitObjectID = AppSetting.SDOfflineObjectID;
+                            FieldSeeker.Helpers.FieldScoutingSiteVisit.FieldScoutingSiteVisitList.Add(Obj);
                             await Common.TrackActivityLogDataAsync(new ContentView(), ActivityTrackType.FIELDSCOUTING);
                         }
                     }
