@@ -704,10 +704,7 @@ namespace FieldSeeker.Tests
             await inventory.ApplyEditsAsync();
             try
             {
-                var view = (Esri.ArcGISRuntime.UI.Controls.MapView)Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await MainMapTests.OpenMap(await Drive.Dashboard())).Single().Handler.PlatformView;
-                var at = new MapPoint(-81.3697, 28.545, SpatialReferences.Wgs84);
-                await view.SetViewpointCenterAsync(at, 2000);
-                view.OnGeoViewTapped(view.LocationToScreen(at));
+                await MainMapTests.TapOnMap(new MapPoint(-81.3697, 28.545, SpatialReferences.Wgs84));
                 var form = await Ui.Page<AddSprayLocation>();
                 var product = Ui.Field<CustomEntryField>(form, "TxtProduct");
                 Assert.Equal("Permethrin", await Ui.WaitFor(() => product.IsVisible ? product.Text : null, "the saved product"));
@@ -742,10 +739,7 @@ namespace FieldSeeker.Tests
                 var area = (await Rows("TreatmentArea")).Single(r => Equals(r.GetAttributeValue("TREAT_ID"), treatment.GetAttributeValue("GlobalID")));
                 Assert.Equal(GeometryEngine.AreaGeodetic(area.Geometry) / 10000, Convert.ToDouble(treatment.GetAttributeValue("TREATHECTARES")), 0.001);
                 // Opened again on the map and edited, the quantity follows the fog hours typed now, not the saved ones.
-                var view = (Esri.ArcGISRuntime.UI.Controls.MapView)Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await MainMapTests.OpenMap(await Drive.Dashboard())).Single().Handler.PlatformView;
-                var at = new MapPoint(-81.362, 28.552, SpatialReferences.Wgs84);
-                await view.SetViewpointCenterAsync(at, 2000);
-                view.OnGeoViewTapped(view.LocationToScreen(at));
+                await MainMapTests.TapOnMap(new MapPoint(-81.362, 28.552, SpatialReferences.Wgs84));
                 var saved = await Ui.Page<AddSprayLocation>();
                 var hours = Ui.Field<CustomEntryField>(saved, "TxtTotalFogHours");
                 await Ui.WaitFor(() => hours.Text == "1" && !Ui.Field<bool>(saved.BindingContext, "IsBusy"), "the saved fog hours");

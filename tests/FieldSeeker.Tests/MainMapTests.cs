@@ -50,11 +50,17 @@ namespace FieldSeeker.Tests
         // Signs in, opens the map and taps the feature at `at`; its form opens.
         static async Task<AddNewLocation> OpenOnMap(MapPoint at)
         {
+            await TapOnMap(at);
+            return await Drive.Page<AddNewLocation>();
+        }
+
+        // Signs in, opens the map and taps it at `at`.
+        internal static async Task TapOnMap(MapPoint at)
+        {
             var mapView = Drive.All<Esri.ArcGISRuntime.Maui.MapView>(await OpenMap(await Drive.Dashboard())).Single();
             var view = (Esri.ArcGISRuntime.UI.Controls.MapView)mapView.Handler.PlatformView;
             await view.SetViewpointCenterAsync(at, 2000);
             view.OnGeoViewTapped(view.LocationToScreen(at));
-            return await Drive.Page<AddNewLocation>();
         }
 
         static async Task<List<Feature>> Rows(string table, string where) =>
