@@ -511,6 +511,7 @@ public partial class FieldRFService : ContentPage
                                     else
                                     {
                                         this.isAddActionBtn = true;
+                                        DisablePickerEvent = true;
                                     }
                                         
 
@@ -876,6 +877,7 @@ public partial class FieldRFService : ContentPage
                                 ObjPicker.isEnabled = IsEnabled;
                                 ObjPicker.ClassId = FieldName;
                                 ObjPicker.Placeholder = "Select " + replaceName;
+                                ObjPicker.SelectionChanged += (picker, args) => ObjPicker_SelectedIndexChanged(picker, EventArgs.Empty);
                                 MainFormLayout.Children.Add(ObjPicker);
                             }
                         }
@@ -1196,14 +1198,15 @@ public partial class FieldRFService : ContentPage
     }
 
     /// <summary>
-    /// For a NEXTACTION picker, the first SelectedIndexChanged only sets DisablePickerEvent. Later
-    /// changes that have a selection are written to the shared store.
+    /// Binding the NEXTACTION picker sets DisablePickerEvent, because setting its SelectedIndex
+    /// raises no SelectionChanged. The picks after that that have a selection are written to the
+    /// shared store.
     /// </summary>
     private void ObjPicker_SelectedIndexChanged(object sender, EventArgs e)
     {
         try
         {
-            Picker picker = sender as Picker;
+            CustomPicker picker = sender as CustomPicker;
             if (DisablePickerEvent == true)
             {
                 if (picker.ClassId.Split('-')[0] == AppSetting.Field.NEXTACTION)
