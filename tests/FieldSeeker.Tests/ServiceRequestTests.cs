@@ -37,7 +37,6 @@ namespace FieldSeeker.Tests
             await Ui.WaitFor(() => (list.ItemsSource as IEnumerable<FeatureAttributesHelper>)?.Single().ObjcetID == open.ObjcetID, "the request on Main St");
             bar.Text = string.Empty;
             open.IsChecked = true;
-            model.AcceptCommand.Execute(null);
             var table = await Common.GetWebMapTable(AppSetting.Layers.ServiceRequest) ?? await Common.GetServiceFeatureTableByName(AppSetting.Layers.ServiceRequest, null);
             Feature row = null;
             async Task<string> Status()
@@ -45,8 +44,22 @@ namespace FieldSeeker.Tests
                 row = (await table.QueryFeaturesAsync(new QueryParameters { WhereClause = "OBJECTID = " + open.ObjcetID })).Single();
                 return row.GetAttributeValue("STATUS")?.ToString();
             }
-            await Ui.WaitUntil(async () => await Status() != "Open", "a new status");
+            // Accepted on a phone west of UTC, the request stores the time it was accepted.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                model.AcceptCommand.Execute(null);
+                await Ui.WaitUntil(async () => await Status() != "Open", "a new status");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
             Assert.Equal("Assigned", await Status());
+            Assert.InRange(((DateTimeOffset)row.GetAttributeValue("ACCEPTEDDATE") - DateTimeOffset.UtcNow).Duration(), TimeSpan.Zero, TimeSpan.FromMinutes(2));
 
             var assigned = await Ui.WaitFor(() => model.FeatureAttributesAssignedRequests?.FirstOrDefault(r => r.ObjcetID == open.ObjcetID), "the request under Assigned");
             assigned.IsChecked = true;

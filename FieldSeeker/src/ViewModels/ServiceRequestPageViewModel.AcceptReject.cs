@@ -63,9 +63,9 @@ namespace FieldSeeker.ViewModels
                         var convertedactionDateUTC = new DateTime(ActionDateUTC.Year, ActionDateUTC.Month, ActionDateUTC.Day, ActionDateUTC.TimeOfDay.Hours, ActionDateUTC.TimeOfDay.Minutes, ActionDateUTC.TimeOfDay.Seconds);
                         var convertedactionDateLocal = new DateTime(ActionDateLocel.Year, ActionDateLocel.Month, ActionDateLocel.Day, ActionDateLocel.TimeOfDay.Hours, ActionDateLocel.TimeOfDay.Minutes, ActionDateLocel.TimeOfDay.Seconds);
                         // The round trip uses the current culture in both directions and gives
-                        // back the same second-precision value. The constructor above already
-                        // yields DateTimeKind Unspecified, so nothing here marks UTCDate as UTC.
-                        var UTCDate = Convert.ToDateTime(convertedactionDateUTC.ToString());
+                        // back the same second-precision value. It yields DateTimeKind
+                        // Unspecified, which is read as local time, so UTCDate is marked as UTC.
+                        var UTCDate = DateTime.SpecifyKind(Convert.ToDateTime(convertedactionDateUTC.ToString()), DateTimeKind.Utc);
                         var LocalDate = Convert.ToDateTime(convertedactionDateLocal.ToString());
                         if (AppSetting.IsOffline)
                         {
@@ -205,7 +205,7 @@ namespace FieldSeeker.ViewModels
                 DateTime ActionDateLocel = DateTime.Now;
                 var convertedactionDateUTC = new DateTime(ActionDateUTC.Year, ActionDateUTC.Month, ActionDateUTC.Day, ActionDateUTC.TimeOfDay.Hours, ActionDateUTC.TimeOfDay.Minutes, ActionDateUTC.TimeOfDay.Seconds);
                 var convertedactionDateLocal = new DateTime(ActionDateLocel.Year, ActionDateLocel.Month, ActionDateLocel.Day, ActionDateLocel.TimeOfDay.Hours, ActionDateLocel.TimeOfDay.Minutes, ActionDateLocel.TimeOfDay.Seconds);
-                var UTCDate = Convert.ToDateTime(convertedactionDateUTC.ToString());
+                var UTCDate = DateTime.SpecifyKind(Convert.ToDateTime(convertedactionDateUTC.ToString()), DateTimeKind.Utc);
                 var LocalDate = Convert.ToDateTime(convertedactionDateLocal.ToString());
                 foreach (ArcGISFeature FeaturesInfo in featureQueryResult)
                 {
@@ -250,9 +250,8 @@ namespace FieldSeeker.ViewModels
                     FeaturesInfo.Attributes[AppSetting.Field.ACCEPTED] = Convert.ToInt16(1);
                     FeaturesInfo.Attributes[AppSetting.Field.REJECTEDREASON] = RejectionType;
                     FeaturesInfo.Attributes[AppSetting.Field.REQPROGRAMACTIONS] = ServiceRequestStatus.Rejected.ToString();
-                    // The rejection date comes from the local clock, while acceptance writes the
-                    // UTC value into ACCEPTEDDATE.
-                    FeaturesInfo.Attributes[AppSetting.Field.REJECTEDDATE] = LocalDate;
+                    // The rejection date is the UTC value, as acceptance writes into ACCEPTEDDATE.
+                    FeaturesInfo.Attributes[AppSetting.Field.REJECTEDDATE] = UTCDate;
                     FeaturesInfo.Attributes[AppSetting.Field.REJECTEDBY] = selectedTech;
                     // Each feature is updated and sent to the service on its own, so a failure
                     // partway through leaves earlier features already saved.
@@ -307,7 +306,7 @@ namespace FieldSeeker.ViewModels
                         DateTime ActionDateLocel = DateTime.Now;
                         var convertedactionDateUTC = new DateTime(ActionDateUTC.Year, ActionDateUTC.Month, ActionDateUTC.Day, ActionDateUTC.TimeOfDay.Hours, ActionDateUTC.TimeOfDay.Minutes, ActionDateUTC.TimeOfDay.Seconds);
                         var convertedactionDateLocal = new DateTime(ActionDateLocel.Year, ActionDateLocel.Month, ActionDateLocel.Day, ActionDateLocel.TimeOfDay.Hours, ActionDateLocel.TimeOfDay.Minutes, ActionDateLocel.TimeOfDay.Seconds);
-                        var UTCDate = Convert.ToDateTime(convertedactionDateUTC.ToString());
+                        var UTCDate = DateTime.SpecifyKind(Convert.ToDateTime(convertedactionDateUTC.ToString()), DateTimeKind.Utc);
                         var LocalDate = Convert.ToDateTime(convertedactionDateLocal.ToString());
                         if (AppSetting.IsOffline)
                         {
@@ -462,7 +461,7 @@ namespace FieldSeeker.ViewModels
                 DateTime ActionDateLocel = DateTime.Now;
                 var convertedactionDateUTC = new DateTime(ActionDateUTC.Year, ActionDateUTC.Month, ActionDateUTC.Day, ActionDateUTC.TimeOfDay.Hours, ActionDateUTC.TimeOfDay.Minutes, ActionDateUTC.TimeOfDay.Seconds);
                 var convertedactionDateLocal = new DateTime(ActionDateLocel.Year, ActionDateLocel.Month, ActionDateLocel.Day, ActionDateLocel.TimeOfDay.Hours, ActionDateLocel.TimeOfDay.Minutes, ActionDateLocel.TimeOfDay.Seconds);
-                var UTCDate = Convert.ToDateTime(convertedactionDateUTC.ToString());
+                var UTCDate = DateTime.SpecifyKind(Convert.ToDateTime(convertedactionDateUTC.ToString()), DateTimeKind.Utc);
                 var LocalDate = Convert.ToDateTime(convertedactionDateLocal.ToString());
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
