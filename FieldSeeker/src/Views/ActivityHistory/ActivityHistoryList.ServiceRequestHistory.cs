@@ -38,7 +38,8 @@ public partial class ActivityHistoryList : ContentPage
                 if (servicesFeature != null)
                 {
                     // Offline reads come from the local geodatabase. Without a selected feature,
-                    // the search table supplies the layer and relationship info.
+                    // the search table supplies the layer and relationship info, and the search
+                    // result with this request's GlobalID is the parent feature.
                     localGeodatabaseFeatureTable = (servicesFeature.FeatureTable as GeodatabaseFeatureTable)!;
                     localEditFieldInfo = localGeodatabaseFeatureTable.LayerInfo!.EditFieldsInfo!;
                     relateTableList = localGeodatabaseFeatureTable.LayerInfo!.RelationshipInfos.ToList();
@@ -91,6 +92,8 @@ public partial class ActivityHistoryList : ContentPage
                     {
                         if (servicesFeature != null)
                             relatedResults = await localGeodatabaseFeatureTable.QueryRelatedFeaturesAsync(servicesFeature, relatedQueryParameters);
+                        else if (AppSetting.SearchInfo.FirstOrDefault(x => x.GlobalID == _servicesRequestInformation.GlobalID) is SearchResultInformation searchResult)
+                            relatedResults = await localGeodatabaseFeatureTable.QueryRelatedFeaturesAsync(searchResult.SelectedArcGISFeature, relatedQueryParameters);
                     }
                     else
                     {
