@@ -189,6 +189,21 @@ namespace FieldSeeker.Tests
             File.WriteAllText(Path.Combine(Folder, "p13", "partial.geodatabase"), "");
             await DownloadZone1(await Drive.Dashboard());
             Assert.False(File.Exists(Path.Combine(Folder, "p13", "partial.geodatabase")));
+            // Updating the area keeps the entry of another area whose name holds this one's.
+            Drive.Write("MapArea.txt", "North Zone 1:North Zone 1_Area," + Drive.Read("MapArea.txt"));
+            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
+            var areas = (await Ui.Page<ManageOfflineMapArea>()).FindByName<CollectionView>("ManageOfflineCollection");
+            var updateRow = (View)areas.ItemTemplate.CreateContent();
+            updateRow.BindingContext = await Ui.WaitFor(() => areas.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
+            updateRow.Parent = areas;
+            Drive.Tap(Ui.All(updateRow).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "updated.png"));
+            var update = await Ui.Page<DownloadOfflineMap>();
+            await Ui.WaitFor(() => Ui.All(update).OfType<CheckBox>().FirstOrDefault(c => c.IsChecked), "Zone 1 checked to update");
+            ((DownloadOfflineMapViewModel)update.BindingContext).DownloadOfflineMapCommand.Execute(null);
+            await Drive.Answer("Confirm");
+            await Drive.Answer("OK");
+            await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
+            Assert.Equal("North Zone 1:North Zone 1_Area,Zone 1:Zone 1_Area", Drive.Read("MapArea.txt"));
             // An edit made offline, in the area's local copy.
             var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
             string note = "offline " + Guid.NewGuid();

@@ -291,10 +291,8 @@ namespace FieldSeeker.ViewModels
                                 var mapList = text.ToString().Split(',');
                                 foreach (var txt in mapList)
                                 {
-                                    // Entries are matched by substring, so every entry containing
-                                    // the zone text is removed, including other zones whose names
-                                    // contain it.
-                                    if (!txt.Contains(UpdateMapZone))
+                                    // Only the entry whose zone part is this zone is removed.
+                                    if (txt.Split(':')[0] != UpdateMapZone)
                                     {
                                         newmap = string.IsNullOrEmpty(newmap) ? txt : newmap + "," + txt;
 
