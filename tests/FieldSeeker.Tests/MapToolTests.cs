@@ -251,7 +251,7 @@ namespace FieldSeeker.Tests
             Drive.Press(row, "Delete");
             await Ui.WaitFor(() => !Directory.Exists(Folder), "the area folder removed");
             await Ui.WaitFor(() => !model.IsBusy, "the list again");
-            Assert.Equal("", Drive.Read("MapArea.txt"));
+            Assert.Equal("North Zone 1:North Zone 1_Area", Drive.Read("MapArea.txt"));
         }
 
         [Fact]

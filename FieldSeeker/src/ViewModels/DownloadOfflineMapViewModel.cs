@@ -658,7 +658,7 @@ namespace FieldSeeker.ViewModels
                             var mapList = text.ToString().Split(',');
                             foreach (var txt in mapList)
                             {
-                                if (!deletingAreas.Split(',').Any(txt.Contains))
+                                if (!deletingAreas.Split(',').Contains(txt.Split(':').Last()))
                                 {
                                     maps = string.IsNullOrEmpty(maps) ? txt : maps + "," + txt;
 
@@ -1489,9 +1489,8 @@ namespace FieldSeeker.ViewModels
                         var mapList = text.ToString().Split(',');
                         foreach (var txt in mapList)
                         {
-                            // Matching is by substring, so every entry containing the zone text is
-                            // dropped.
-                            if (!txt.Contains(zone))
+                            // Only the entry whose folder part is this area's folder is dropped.
+                            if (txt.Split(':').Last() != zone)
                             {
                                 maps = string.IsNullOrEmpty(maps) ? txt : maps + "," + txt;
 
