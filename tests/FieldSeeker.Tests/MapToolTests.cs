@@ -151,13 +151,22 @@ namespace FieldSeeker.Tests
 
         static readonly string Folder = Path.Combine(FileSystem.AppDataDirectory, "Zone 1_Area");
 
-        // Downloads the Zone 1 area from Manage Offline; the app offers to sync the new area, reports the sync and goes to the dashboard.
-        internal static async Task DownloadZone1(DashboardView dashboard)
+        // Downloads the Zone 1 area from Manage Offline (after first trying `existing`, an area already on the phone, when given); the app offers to sync the new area, reports the sync and goes to the dashboard.
+        internal static async Task DownloadZone1(DashboardView dashboard, string existing = null)
         {
             Ui.Tap(dashboard, "ManageOffline_Tapped");
             Drive.Press(await Ui.Page<ManageOfflineMapArea>(), "Download Data");
             var download = await Ui.Page<DownloadOfflineMap>();
             var zone = await Ui.WaitFor(() => Ui.All(download).OfType<CheckBox>().FirstOrDefault(c => c.ClassId == "Zone 1"), "the Zone 1 area");
+            if (existing != null)
+            {
+                var first = Ui.All(download).OfType<CheckBox>().First(c => c.ClassId == existing);
+                first.IsChecked = true;
+                ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
+                Assert.Contains(existing + " Already Exists.", await Drive.PopupText());
+                await Drive.Answer("OK");
+                first.IsChecked = false;
+            }
             zone.IsChecked = true;
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
             await Drive.Answer("Confirm");
@@ -187,7 +196,13 @@ namespace FieldSeeker.Tests
             // A partial folder left by a download that stopped is replaced by the new download.
             Directory.CreateDirectory(Path.Combine(Folder, "p13"));
             File.WriteAllText(Path.Combine(Folder, "p13", "partial.geodatabase"), "");
-            await DownloadZone1(await Drive.Dashboard());
+            // A second area, Zone 2, is already on the phone: trying it first still leaves Zone 1, downloaded next, the default map.
+            var zone2 = Path.Combine(FileSystem.AppDataDirectory, "Zone 2_Area");
+            Directory.CreateDirectory(zone2);
+            foreach (var file in new[] { "data.geodatabase", "package.info", "basemap.tpk", "map.mmap" }) File.WriteAllText(Path.Combine(zone2, file), "");
+            await DownloadZone1(await Drive.Dashboard(), "Zone 2");
+            Directory.Delete(zone2, true);
+            Assert.Equal("Zone 1", Preferences.Get("defaultMap", null));
             Assert.False(File.Exists(Path.Combine(Folder, "p13", "partial.geodatabase")));
             // Updating the area keeps the entry of another area whose name holds this one's.
             Drive.Write("MapArea.txt", "North Zone 1:North Zone 1_Area," + Drive.Read("MapArea.txt"));

@@ -312,6 +312,7 @@ namespace FieldSeeker.ViewModels
                 string UnsuccessfulArea = string.Empty;
                 string deletingAreas = string.Empty;
                 MapArea = string.Empty;
+                SelectedMapAreas.Clear();
                 bool IsAreaChecked = false;
                 IList<IView> childCol = GridData.Children;
                 GetMapAreaData();
