@@ -1470,9 +1470,8 @@ namespace FieldSeeker.ViewModels
 
                 }
                 Common.OfflineMapPackage = null;
-                // IsSynced is false when local commits exist. The user must confirm before
-                // unsynced edits are discarded.
-                if (!ObjOfflineInformation.IsSynced)
+                // The user must confirm before this area's unsynced edits are discarded.
+                if (await Common.HasLocalCommits(AppSetting.Layers.ServiceRequest, zone.Remove(zone.Length - 5)))
                 {
                     var Proceed = await Application.Current.MainPage.DisplayAlert("Info!", "To keep your edits, kindly sync the Map before deleting the Offline Map.", "Continue", "Cancel");
                     if(!Proceed)
