@@ -343,9 +343,10 @@ public partial class SiteVisitTreatment : ContentPage
         }
     }
     /// <summary>
-    /// Deletes the treatment found by ObjectId. Its inventory transactions (TreatId equal to the
-    /// treatment's GlobalId) are deleted first and AddInventoryProduct is run, then the treatment
-    /// itself. Any failure in the first two steps returns before the treatment is touched. Online,
+    /// Deletes the treatment found by ObjectId. AddInventoryProduct is run first, then its
+    /// inventory transactions (TreatId equal to the treatment's GlobalId) are deleted, then the
+    /// treatment itself. Any failure in the first two steps returns before the treatment is
+    /// touched, and a failed inventory update before its transactions are. Online,
     /// each table's edits are pushed with ApplyEditsAsync. Offline, they stay in the local
     /// geodatabase.
     /// </summary>
@@ -390,6 +391,17 @@ public partial class SiteVisitTreatment : ContentPage
                             // lower-case hex without braces, so the value is wrapped in braces
                             // inside UPPER. A GlobalId that is not a GUID throws here.
                             queryParams.WhereClause = AppSetting.Field.TreatId + " = UPPER('{" + new Guid(feature.Attributes[AppSetting.Field.GlobalId].ToString()).ToString() + "}')";
+                            var attrs = new Dictionary<string, object>(feature.Attributes);
+                            // The attributes are copied into a new dictionary, so
+                            // AddInventoryProduct works on its own copy of the values.
+                            var res = await AddInventoryProduct(attrs, null);
+                            if (!res)
+                            {
+                                AlertMessage = "Feature not deleted successfully.".ToString();
+                                await DisplayAlert("Info!", AlertMessage, "OK");
+                                recordActivityViewModel.IsBusy = false;
+                                return;
+                            }
                             FeatureQueryResult results1;
                             if (AppSetting.IsOffline)
                             {
@@ -411,17 +423,6 @@ public partial class SiteVisitTreatment : ContentPage
                                         return;
                                     }
                                 }
-                            }
-                            var attrs = new Dictionary<string, object>(feature.Attributes);
-                            // The attributes are copied into a new dictionary, so
-                            // AddInventoryProduct works on its own copy of the values.
-                            var res = await AddInventoryProduct(attrs, null);
-                            if (!res)
-                            {
-                                AlertMessage = "Feature not deleted successfully.".ToString();
-                                await DisplayAlert("Info!", AlertMessage, "OK");
-                                recordActivityViewModel.IsBusy = false;
-                                return;
                             }
                         }
                     }
