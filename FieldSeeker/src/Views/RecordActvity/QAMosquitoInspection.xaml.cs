@@ -479,9 +479,9 @@ public partial class QAMosquitoInspection : ContentPage
                     }
                 }
                 // Both hidden count labels are created only when their related lists are non-null.
-                // Otherwise this line throws and the picker wiring below is skipped.
-                LblLarvaeCount.Text = LblQALarvaeCount.Text;
-                LblProductObservationCount.Text = LblProductObserveCount.Text;
+                // Without one, its count shows 0.
+                LblLarvaeCount.Text = LblQALarvaeCount?.Text ?? "0";
+                LblProductObservationCount.Text = LblProductObserveCount?.Text ?? "0";
 
                 var objPickers = MainFormLayout.Children.OfType<Microsoft.Maui.Controls.Picker>().ToList();
                 if (objPickers != null && objPickers.Count > 0)
