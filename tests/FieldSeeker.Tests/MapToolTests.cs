@@ -168,10 +168,28 @@ namespace FieldSeeker.Tests
                 first.IsChecked = false;
             }
             zone.IsChecked = true;
+            await Download(download);
+        }
+
+        // Starts the download page's download of the checked areas, confirms it, takes the offered sync and waits for the dashboard.
+        static async Task Download(DownloadOfflineMap download)
+        {
             ((DownloadOfflineMapViewModel)download.BindingContext).DownloadOfflineMapCommand.Execute(null);
             await Drive.Answer("Confirm");
             await Drive.Answer("OK");
             await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
+        }
+
+        // Opens Manage Offline and makes Zone 1's row from the list's own template, as the list does: no platform draws the rows here.
+        static async Task<(ManageOfflineMapArea, CollectionView, View)> Zone1Row()
+        {
+            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
+            var manage = await Ui.Page<ManageOfflineMapArea>();
+            var list = manage.FindByName<CollectionView>("ManageOfflineCollection");
+            var row = (View)list.ItemTemplate.CreateContent();
+            row.BindingContext = await Ui.WaitFor(() => list.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
+            row.Parent = list;
+            return (manage, list, row);
         }
 
         // Downloads the Zone 1 area, opens the main map and switches it offline, onto the area's copy.
@@ -206,18 +224,11 @@ namespace FieldSeeker.Tests
             Assert.False(File.Exists(Path.Combine(Folder, "p13", "partial.geodatabase")));
             // Updating the area keeps the entry of another area whose name holds this one's.
             Drive.Write("MapArea.txt", "North Zone 1:North Zone 1_Area," + Drive.Read("MapArea.txt"));
-            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
-            var areas = (await Ui.Page<ManageOfflineMapArea>()).FindByName<CollectionView>("ManageOfflineCollection");
-            var updateRow = (View)areas.ItemTemplate.CreateContent();
-            updateRow.BindingContext = await Ui.WaitFor(() => areas.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
-            updateRow.Parent = areas;
+            var (_, _, updateRow) = await Zone1Row();
             Drive.Tap(Ui.All(updateRow).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "updated.png"));
             var update = await Ui.Page<DownloadOfflineMap>();
             await Ui.WaitFor(() => Ui.All(update).OfType<CheckBox>().FirstOrDefault(c => c.IsChecked), "Zone 1 checked to update");
-            ((DownloadOfflineMapViewModel)update.BindingContext).DownloadOfflineMapCommand.Execute(null);
-            await Drive.Answer("Confirm");
-            await Drive.Answer("OK");
-            await Ui.WaitFor(() => Drive.Nav.Navigation.NavigationStack.Count == 1 && Drive.Nav.CurrentPage is DashboardView, "the dashboard alone", 180);
+            await Download(update);
             Assert.Equal("North Zone 1:North Zone 1_Area,Zone 1:Zone 1_Area", Drive.Read("MapArea.txt"));
             // An edit made offline, in the area's local copy.
             var local = await Geodatabase.OpenAsync(await Common.GetCorrectDatabasePathFromLocal(AppSetting.Layers.ServiceRequest, Folder));
@@ -234,17 +245,10 @@ namespace FieldSeeker.Tests
             Directory.CreateDirectory(partials[1]);
             foreach (var file in new[] { "package.info", "basemap.tpk", "map.mmap" }) File.WriteAllText(Path.Combine(partials[1], file), "");
 
-            Ui.Tap(Drive.Nav.CurrentPage, "ManageOffline_Tapped");
-            var manage = await Ui.Page<ManageOfflineMapArea>();
+            var (manage, list, row) = await Zone1Row();
             var model = (DownloadOfflineMapViewModel)manage.BindingContext;
-            var list = manage.FindByName<CollectionView>("ManageOfflineCollection");
-            var area = await Ui.WaitFor(() => list.ItemsSource?.OfType<OfflineInformation>().FirstOrDefault(x => x.ZoneName == "Zone 1"), "Zone 1 in the list");
             Assert.DoesNotContain(list.ItemsSource.OfType<OfflineInformation>(), x => x.ZoneName.StartsWith("Part"));
             foreach (var partial in partials) Directory.Delete(partial, true);
-            // No platform draws the list's rows here, so the row is made from the list's own template, as the list does.
-            var row = (View)list.ItemTemplate.CreateContent();
-            row.BindingContext = area;
-            row.Parent = list;
             // Each tap here ends in the app's busy loader; the next tap waits for it to go.
             async Task Tap(View view)
             {
